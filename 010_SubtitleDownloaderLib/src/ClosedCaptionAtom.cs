@@ -1,0 +1,9 @@
+namespace SubtitleDownloaderLib
+{
+    /// <summary>
+    /// Adds no members to the base atom.
+    /// </summary>
+    class ClosedCaptionAtom : InputFormatAtomBase
+    {
+    }
+}

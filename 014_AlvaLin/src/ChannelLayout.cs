@@ -1,0 +1,22 @@
+namespace AlvaLin
+{
+    public enum ChannelLayout
+    {
+        FM_CH_LAYOUT_UNKNOWN = 0,
+        FM_CH_LAYOUT_STEREO = 3,
+        FM_CH_LAYOUT_MONO = 4,
+        FM_CH_LAYOUT_SURROUND = 7,
+        FM_CH_LAYOUT_QUAD = 51,
+        FM_CH_LAYOUT_5POINT0_BACK = 55,
+        FM_CH_LAYOUT_5POINT1_BACK = 63,
+        FM_CH_LAYOUT_7POINT1_WIDE = 255,
+        FM_CH_LAYOUT_2_1 = 259,
+        FM_CH_LAYOUT_4POINT0 = 263,
+        FM_CH_LAYOUT_2_2 = 1539,
+        FM_CH_LAYOUT_5POINT0 = 1543,
+        FM_CH_LAYOUT_5POINT1 = 1551,
+        FM_CH_LAYOUT_7POINT0 = 1591,
+        FM_CH_LAYOUT_7POINT1 = 1599,
+        FM_CH_LAYOUT_STEREO_DOWNMIX = 1610612736
+    }
+}

@@ -1,0 +1,10 @@
+namespace AlvaLin
+{
+    public enum DetectMode
+    {
+        NORMAL,
+        FFMPEG,
+        AUTO,
+        DONTUSE
+    }
+}

@@ -1,0 +1,7 @@
+namespace Interface
+{
+    public interface IBinder
+    {
+        AlvaLin.QualityInfo GetAudioInfoByVideo(AlvaLin.QualityInfo info);
+    }
+}

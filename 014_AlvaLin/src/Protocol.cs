@@ -1,0 +1,21 @@
+using System;
+
+namespace AlvaLin
+{
+    public enum Protocol
+    {
+        UNKNOWN,
+        HTTP,
+        RTMP,
+    }
+
+    [Serializable]
+    public struct RtmpConnectionInfo
+    {
+        public String app;
+        public String playpath;
+        public String pageUrl;
+        public String flashUrl;
+        public System.Collections.Generic.List<String> additionalParam;
+    };
+}

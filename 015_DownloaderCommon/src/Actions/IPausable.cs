@@ -1,0 +1,11 @@
+namespace DownloaderCommon.Actions
+{
+    /// <summary>
+    /// Suspending and continuing a running process.
+    /// </summary>
+    public interface IPausable
+    {
+        void Pause();
+        void Resume();
+    }
+}

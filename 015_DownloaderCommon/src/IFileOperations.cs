@@ -1,0 +1,10 @@
+namespace DownloaderCommon
+{
+    /// <summary>
+    /// File removal abstraction, mockable in tests.
+    /// </summary>
+    public interface IFileOperations
+    {
+        void RemoveFile(string filename);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Analytics.Events.FVC
+{
+    /// <summary>
+    /// Marker event with no data: survey closed.
+    /// </summary>
+    public class CloseSurveyButtonClickedEvent : IEvent
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace GAnalytics.Parameters.Validation
+{
+	public interface IParameterValidator<in T>
+	{
+		/// <summary>
+		/// Returns false when the value should be rejected. AParameter then throws.
+		/// </summary>
+		bool IsValid(T parameter);
+	}
+}

@@ -1,0 +1,12 @@
+namespace GAnalytics.Parameters.Validation
+{
+    public class IntNonNegativeValidator : ParameterValidator<int>
+    {
+        /// <summary>
+        /// Zero passes; only negative values fail.
+        /// </summary>
+        public IntNonNegativeValidator() : base(value => value >= 0)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace GAnalytics.Parameters.Validation
+{
+	public class TrackingIdValidator : ParameterValidator<string>
+	{
+		public TrackingIdValidator() : base(id => id.StartsWith("UA-"))
+		{}
+	}
+}

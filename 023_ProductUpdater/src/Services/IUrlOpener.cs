@@ -1,0 +1,7 @@
+namespace ProductUpdater.Services
+{
+    public interface IUrlOpener
+    {
+        void OpenUri();
+    }
+}

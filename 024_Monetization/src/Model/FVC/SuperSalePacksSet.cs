@@ -1,0 +1,9 @@
+namespace Monetization.Model.FVC
+{
+    public enum SuperSalePacksSet
+    {
+        GoldBrandingPremium,
+        PremiumSubtitles,
+        GoldSubtitlesPremium,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Monetization.Model
+{
+    public enum OfferDesign
+    {
+        Default,
+        NoSubscriptions,
+        TrialMegaPackEverywhere,
+    }
+}

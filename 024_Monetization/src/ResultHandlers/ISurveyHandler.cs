@@ -1,0 +1,10 @@
+namespace Monetization.ResultHandlers
+{
+    /// <summary>
+    /// Handles confirmation of the survey.
+    /// </summary>
+    public interface ISurveyHandler
+    {
+        void HandleOk();
+    }
+}

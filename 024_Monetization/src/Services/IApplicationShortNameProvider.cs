@@ -1,0 +1,10 @@
+namespace Monetization.Services
+{
+    /// <summary>
+    /// Supplies the short application name.
+    /// </summary>
+    public interface IApplicationShortNameProvider
+    {
+        string GetApplicationShortName();
+    }
+}

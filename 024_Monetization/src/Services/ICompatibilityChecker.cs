@@ -1,0 +1,10 @@
+namespace Monetization.Services
+{
+    /// <summary>
+    /// Reports whether the current environment is compatible.
+    /// </summary>
+    public interface ICompatibilityChecker
+    {
+        bool IsCompatible();
+    }
+}

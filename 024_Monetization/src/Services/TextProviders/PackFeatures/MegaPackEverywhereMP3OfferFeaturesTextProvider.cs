@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using Common.Services;
+using Monetization.Packs;
+using Monetization.Resources;
+
+namespace Monetization.Services.TextProviders.PackFeatures
+{
+    public class MegaPackEverywhereMp3OfferFeaturesTextProvider : IPackFeaturesTextProvider
+    {
+        public MegaPackEverywhereMp3OfferFeaturesTextProvider(IDetector multipleFilesSurveyResultDetector)
+        {
+            ExtraFeaturesTitle = Resources.Monetization.FVCMegaPackNewDesignExtraFeaturesTitle;
+            PackFeatures = new List<PackFeature>
+            {
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign12,
+                    IsHighlighted = true
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign2,
+                    IsHighlighted = true
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign1,
+                    IsHighlighted = true
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign9
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign10
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign7
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign8
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign4
+                },
+            };
+
+            if (Toggling.Configuration.IsEnabled<Toggling.FoundlingBuildConfigToggle>()
+                && (bool) SplitTesting.SplitTestExtensions.AddedAndRolledWith(
+                    SplitTesting.SplitTests.Get<SplitTesting.Tests.FileCountSurveySplitTest>(),
+                    SplitTesting.Tests.FileCountSurveySplitTest.Groups.Enabled)
+                && multipleFilesSurveyResultDetector.Detect())
+            {
+                PackFeatures = new List<PackFeature>
+                {
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign0,
+                        IsHighlighted = true
+                    },
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign2,
+                        IsHighlighted = true
+                    },
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign1,
+                        IsHighlighted = true
+                    },
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign9
+                    },
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign10
+                    },
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign6
+                    },
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign7
+                    },
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign8
+                    },
+                    new PackFeature
+                    {
+                        FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign4
+                    },
+                };
+            }
+        }
+
+        public string ExtraFeaturesTitle { get; }
+
+        public List<PackFeature> PackFeatures { get; }
+    }
+}

@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using Common.Services;
+using Monetization.Resources;
+
+namespace Monetization.Services.TextProviders.PackFeatures
+{
+    public class MegaPackEverywhereTrialFeaturesTextProvider : IPackFeaturesTextProvider
+    {
+        public MegaPackEverywhereTrialFeaturesTextProvider(IDetector multipleFilesSurveyResultDetector)
+        {
+            ExtraFeaturesTitle = Resources.Monetization.FVCMegaPackNewDesignExtraFeaturesTitle;
+            var packFeatures = new List<PackFeature>
+            {
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign2,
+                    IsHighlighted = true
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign1,
+                    IsHighlighted = true
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign9
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign10
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign6
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign7
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign8
+                },
+                new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign4
+                },
+            };
+
+            if (Toggling.IncompleteFeatures.IsEnabled<Toggling.GtrNoAudioIncompleteFeature>()
+                && Toggling.Configuration.IsEnabled<Toggling.GTR_BuildConfigToggle>()
+                && (bool) SplitTesting.SplitTestExtensions.AddedAndRolledWith(
+                    SplitTesting.SplitTests.Get<SplitTesting.Tests.GtrNoAudioSplitTest>(),
+                    SplitTesting.Tests.GtrNoAudioSplitTest.Groups.Enabled))
+            {
+                packFeatures[0] = new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackConvertWithAudioFeature,
+                    IsHighlighted = true
+                };
+            }
+
+            if (Toggling.Configuration.IsEnabled<Toggling.FoundlingBuildConfigToggle>()
+                && (bool) SplitTesting.SplitTestExtensions.AddedAndRolledWith(
+                    SplitTesting.SplitTests.Get<SplitTesting.Tests.FileCountSurveySplitTest>(),
+                    SplitTesting.Tests.FileCountSurveySplitTest.Groups.Enabled)
+                && multipleFilesSurveyResultDetector.Detect())
+            {
+                packFeatures.Insert(0, new PackFeature
+                {
+                    FeatureText = Resources.Monetization.FVCMegaPackFeatureNewDesign0,
+                    IsHighlighted = true
+                });
+            }
+
+            PackFeatures = packFeatures;
+        }
+
+        public string ExtraFeaturesTitle { get; }
+
+        public List<PackFeature> PackFeatures { get; }
+    }
+}

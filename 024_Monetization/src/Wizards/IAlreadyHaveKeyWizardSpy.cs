@@ -1,0 +1,12 @@
+using Monetization.Services;
+
+namespace Monetization.Wizards
+{
+    /// <summary>
+    /// Exposes the wizard's UI service so tests can inspect it.
+    /// </summary>
+    public interface IAlreadyHaveKeyWizardSpy
+    {
+        IAlreadyHaveKeyUiServiceSpy AlreadyHaveKeyUiService { get; }
+    }
+}

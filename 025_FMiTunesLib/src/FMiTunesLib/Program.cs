@@ -1,0 +1,9 @@
+namespace FMiTunesLib
+{
+    /// <summary>
+    /// Holds no members; the library's work is done through iTunesProcessor.
+    /// </summary>
+    class Program
+    {
+    }
+}

@@ -1,0 +1,60 @@
+namespace VideoConverter.Tools.LicenseManagers
+{
+    using System;
+    using Common.Tools.License;
+    using ConverterCommon;
+    using ConverterCommon.Models;
+    using ConverterCommon.DataConverters;
+    using ConverterCommon.Tools; 
+
+    public partial class SuperSpeedPackLicenseManager : LicenseManagerBase
+    {
+        //-------------------------------------------
+        #region Constructor
+        public SuperSpeedPackLicenseManager(IOptions options, ILicenseChecker licenseChecker)
+            : base(licenseChecker)
+        {
+            _options = options;
+        }
+        #endregion
+
+        public override bool EnsureLicenseIsValid()
+        {
+            // Initialises on the first call only. After that, the cached key result is returned.
+            if (!IsInitialized)
+            {
+                UpdateLicense();
+            }
+
+            return IsLicenseKeyValid;
+        }
+
+        public override void RemoveLicense()
+        {
+            try
+            {
+                // Replaces the key with a random 32-digit uppercase hex value and persists it.
+                // Errors are swallowed, so the in-memory key may differ from the registry after a
+                // failure.
+                _options.SuperSpeedPackLicenseKey = Guid.NewGuid().ToString("N").ToUpper();
+
+                _options.WriteToRegistry();
+            }
+            catch
+            { }
+        }
+
+        protected override string GetLicenseKey()
+        {
+            return _options.SuperSpeedPackLicenseKey;
+        }
+
+        protected override void UpdateLicenseInternal()
+        {
+            // The flag is written before OnLicenseUpdated so that anything it reads from the
+            // options sees the new state.
+            _options.SuperSpeedPackActivated = IsLicenseKeyValid;
+            OnLicenseUpdated();
+        }
+    }
+}

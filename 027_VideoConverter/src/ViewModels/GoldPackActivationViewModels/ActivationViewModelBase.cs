@@ -1,0 +1,23 @@
+namespace VideoConverter.ViewModels.GoldPackActivationViewModels
+{
+  using System;
+  using ConverterCommon.Tools;
+
+  public abstract class ActivationViewModelBase : ViewModelBase, IPackActivation
+  {
+    public event EventHandler ActivationCompleted;
+
+    public abstract void Activate();
+    public abstract void AcceptLicence();
+
+    /// <summary>
+    /// The sender is passed through unchanged, and nothing is raised when there are no subscribers.
+    /// </summary>
+    protected void OnActivationCompleted(object sender, EventArgs e)
+    {
+      if (ActivationCompleted != null) ActivationCompleted(sender, e);
+    }
+
+    public abstract KeyValidationResult KeyValidationResult { get; }
+  }
+}

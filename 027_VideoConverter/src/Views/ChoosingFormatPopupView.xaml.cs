@@ -1,0 +1,33 @@
+using System.Windows;
+
+
+
+
+namespace VideoConverter.Views
+{
+    public partial class ChoosingFormatPopupView
+    {
+        public ChoosingFormatPopupView()
+        {
+            InitializeComponent();
+
+            Style = (Style)TryFindResource("MyWindowStyle");
+            Loaded += WindowLoadedHandle;
+        }
+
+        private void WindowLoadedHandle(object sender, RoutedEventArgs e)
+        {
+            // Screen coordinates of the main view's corner, where the popup is placed to cover it.
+            Point topLeftPointTranslated = MainView._MainView.PointToScreen(new Point(0, 0));
+
+            // Otherwise the popup keeps its default size and place.
+            if (Application.Current.MainWindow is MainView mainWindow)
+            {
+                Width = mainWindow.Width;
+                Height = mainWindow.Height;
+                Left = topLeftPointTranslated.X;
+                Top = topLeftPointTranslated.Y;
+            }
+        }
+    }
+}

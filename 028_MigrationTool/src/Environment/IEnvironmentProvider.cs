@@ -1,0 +1,10 @@
+namespace MigrationTool.Environment
+{
+    public interface IEnvironmentProvider
+    {
+        /// <summary>
+        /// Reports which environment is in use.
+        /// </summary>
+        ApplicationEnvironment GetEnvironment();
+    }
+}

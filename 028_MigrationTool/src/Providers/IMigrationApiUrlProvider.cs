@@ -1,0 +1,10 @@
+namespace MigrationTool.Providers
+{
+    public interface IMigrationApiUrlProvider
+    {
+        /// <summary>
+        /// Returns the migration service address.
+        /// </summary>
+        string GetApiUrl();
+    }
+}
