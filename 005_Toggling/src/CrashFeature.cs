@@ -1,0 +1,7 @@
+namespace Toggling
+{
+    public class CrashFeature : CommandLineBasedIncompleteFeature
+    {
+        public CrashFeature() : base("CrashFeature") { }
+    }
+}

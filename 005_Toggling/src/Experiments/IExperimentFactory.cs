@@ -1,0 +1,7 @@
+namespace Toggling.Experiments
+{
+    public interface IExperimentFactory<out T>
+    {
+        IExperiment<T> GetExperiment();
+    }
+}

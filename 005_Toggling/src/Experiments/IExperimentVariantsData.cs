@@ -1,0 +1,9 @@
+namespace Toggling.Experiments
+{
+    public interface IExperimentVariantsData
+    {
+        string Name { get; }
+
+        int Weight { get; }
+    }
+}

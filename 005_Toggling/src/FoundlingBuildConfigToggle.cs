@@ -1,0 +1,11 @@
+namespace Toggling
+{
+    public class FoundlingBuildConfigToggle : IConfigToggle
+    {
+#if FoundlingBuild
+        public bool IsEnabled => true;
+#else
+        public bool IsEnabled => false;
+#endif
+    }
+}

@@ -1,0 +1,7 @@
+namespace Toggling
+{
+    public class GtrNoAudioIncompleteFeature : CommandLineBasedIncompleteFeature
+    {
+        public GtrNoAudioIncompleteFeature() : base("GtrNoAudioIncompleteFeature") { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Toggling
+{
+    public class RemoveNewPresetSplitTestIncompleteFeature : CommandLineBasedIncompleteFeature
+    {
+        public RemoveNewPresetSplitTestIncompleteFeature() : base("RemoveNewPresetSplitTestIncompleteFeature") { }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace SplitTesting.Tests
+{
+    public class OpenFilesInPlayerSplitTest : ISplitTest
+    {
+        public class Groups
+        {
+            public static SplitTestGroup Enabled = new SplitTestGroup("Enabled");
+            public static SplitTestGroup Disabled = new SplitTestGroup("Disabled");
+        }
+
+        public SplitTestGroup CurrentGroup { get; private set; }
+
+        public void Init(SplitTestGroup currentGroup)
+        {
+            CurrentGroup = currentGroup;
+        }
+
+        public string Identifier { get; } = "OpenFilesInPlayer";
+        public string StorageKey { get; } = "openFilesInPlayer";
+        public string PaymentParametersIdentifier { get; } = "OpenFilesInPlayer";
+
+        public IEnumerable<SplitTestGroup> TestGroups { get; } = new[]
+        {
+            Groups.Enabled,
+            Groups.Disabled
+        };
+    }
+}
