@@ -14,6 +14,24 @@ namespace PlayerMSLib
     [ComImport, Guid("936A6967-5C28-47B6-8240-7E268823B494"), TypeLibType(TypeLibTypeFlags.FDispatchable), InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _DPlayerMS
     {
+        [DispId(1)]
+        long CTime { get; set; }
+        [DispId(2)]
+        long Duration { get; set; }
+        [DispId(3)]
+        byte Volume { get; set; }
+        [DispId(4)]
+        bool Mute { get; set; }
+        [DispId(5)]
+        short Balance { get; set; }
+        [DispId(6)]
+        byte CountAudio { get; set; }
+        [DispId(7)]
+        byte PlayState { get; set; }
+        [DispId(8)]
+        byte LoadState { get; set; }
+        [DispId(9)]
+        uint BackColorVideo { get; set; }
         /// <summary>
         /// Time positions are 64-bit longs; a position taken from GetCurrentTimeFrame or the
         /// CurrentTime event can be passed back unchanged as rtPos.

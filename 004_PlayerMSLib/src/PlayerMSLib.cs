@@ -204,102 +204,105 @@ namespace PlayerMSLib
         /// Each add creates its own sink and its own COM connection. Adding the same delegate twice
         /// gives two connections, so it is called twice per event and needs two removes.
         /// </summary>
-        public void add_CurrentTime(_DPlayerMSEvents_CurrentTimeEventHandler value)
+        public event _DPlayerMSEvents_CurrentTimeEventHandler CurrentTime
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                // Monitor.Enter with lockTaken, so the finally block releases the lock only if it
-                // was actually acquired, even if Enter itself throws.
-                Monitor.Enter((object)this, ref lockTaken);
-                // Connects lazily. This runs on the first add and again after the last handler has
-                // been removed.
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                // If Advise throws, the sink never reaches the list, and remove has nothing to
-                // find for it.
-                this.m_ConnectionPoint.Advise((object)eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                // Assigned after Advise. The sink's null check covers any callback that arrives
-                // before this line.
-                eventSinkHelper.m_CurrentTimeDelegate = value;
-                // Added only after the cookie is set, so remove always has the cookie it needs for
-                // Unadvise.
-                this.m_aEventSinkHelpers.Add((object)eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    // Monitor.Enter with lockTaken, so the finally block releases the lock only if it
+                    // was actually acquired, even if Enter itself throws.
+                    Monitor.Enter((object)this, ref lockTaken);
+                    // Connects lazily. This runs on the first add and again after the last handler has
+                    // been removed.
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    // If Advise throws, the sink never reaches the list, and remove has nothing to
+                    // find for it.
+                    this.m_ConnectionPoint.Advise((object)eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    // Assigned after Advise. The sink's null check covers any callback that arrives
+                    // before this line.
+                    eventSinkHelper.m_CurrentTimeDelegate = value;
+                    // Added only after the cookie is set, so remove always has the cookie it needs for
+                    // Unadvise.
+                    this.m_aEventSinkHelpers.Add((object)eventSinkHelper);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Detaches the first sink whose delegate equals value. Equals matches on the same target
-        /// and method. A null value or an unknown handler matches nothing, and nothing happens.
-        /// </summary>
-        public void remove_CurrentTime(_DPlayerMSEvents_CurrentTimeEventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                // Null when nothing is subscribed or the last handler was already removed. In that
-                // case the call returns quietly.
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    // The count is taken before removal. Below, count > 1 means other sinks are
-                    // still in the list after this one is removed.
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper)this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_CurrentTimeDelegate != null)
-                            {
-                                // Sinks for other event kinds have a null field here and were
-                                // already skipped by the check above.
-                                if (((Delegate)eventSinkHelper.m_CurrentTimeDelegate).Equals((object)value))
-                                {
-                                    // Removing while iterating is fine here, because the loop
-                                    // always breaks right after the removal.
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    // The sink is taken out of the list before Unadvise. If
-                                    // Unadvise throws, the list no longer holds it.
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    // Other subscriptions still use the connection point, so it is
-                                    // kept.
-                                    if (count > 1)
-                                        break;
-                                    // The last sink is gone. The connection point is released and
-                                    // both fields are cleared, so the next add runs Init again.
-                                    Marshal.ReleaseComObject((object)this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
-                                    // Nulling the list as well keeps the rule that the list and
-                                    // the connection point are either both set or both null.
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList)null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        }
-                        while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+            /// <summary>
+            /// Detaches the first sink whose delegate equals value. Equals matches on the same target
+            /// and method. A null value or an unknown handler matches nothing, and nothing happens.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    // Null when nothing is subscribed or the last handler was already removed. In that
+                    // case the call returns quietly.
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        // The count is taken before removal. Below, count > 1 means other sinks are
+                        // still in the list after this one is removed.
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper)this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_CurrentTimeDelegate != null)
+                                {
+                                    // Sinks for other event kinds have a null field here and were
+                                    // already skipped by the check above.
+                                    if (((Delegate)eventSinkHelper.m_CurrentTimeDelegate).Equals((object)value))
+                                    {
+                                        // Removing while iterating is fine here, because the loop
+                                        // always breaks right after the removal.
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        // The sink is taken out of the list before Unadvise. If
+                                        // Unadvise throws, the list no longer holds it.
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        // Other subscriptions still use the connection point, so it is
+                                        // kept.
+                                        if (count > 1)
+                                            break;
+                                        // The last sink is gone. The connection point is released and
+                                        // both fields are cleared, so the next add runs Init again.
+                                        Marshal.ReleaseComObject((object)this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
+                                        // Nulling the list as well keeps the rule that the list and
+                                        // the connection point are either both set or both null.
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList)null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            }
+                            while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -307,77 +310,79 @@ namespace PlayerMSLib
         /// <summary>
         /// Same pattern as add_CurrentTime, for StatusChange.
         /// </summary>
-        public void add_StatusChange(_DPlayerMSEvents_StatusChangeEventHandler value)
+        public event _DPlayerMSEvents_StatusChangeEventHandler StatusChange
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                this.m_ConnectionPoint.Advise((object)eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                eventSinkHelper.m_StatusChangeDelegate = value;
-                this.m_aEventSinkHelpers.Add((object)eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    this.m_ConnectionPoint.Advise((object)eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    eventSinkHelper.m_StatusChangeDelegate = value;
+                    this.m_aEventSinkHelpers.Add((object)eventSinkHelper);
                 }
-            }
-        }
-
-        
-        /// <summary>
-        /// Same pattern as remove_CurrentTime, for StatusChange.
-        /// </summary>
-        public void remove_StatusChange(
-          _DPlayerMSEvents_StatusChangeEventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper)this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_StatusChangeDelegate != null)
-                            {
-                                if (((Delegate)eventSinkHelper.m_StatusChangeDelegate).Equals((object)value))
-                                {
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    if (count > 1)
-                                        break;
-                                    Marshal.ReleaseComObject((object)this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList)null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        }
-                        while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+        
+            /// <summary>
+            /// Same pattern as remove_CurrentTime, for StatusChange.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper)this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_StatusChangeDelegate != null)
+                                {
+                                    if (((Delegate)eventSinkHelper.m_StatusChangeDelegate).Equals((object)value))
+                                    {
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        if (count > 1)
+                                            break;
+                                        Marshal.ReleaseComObject((object)this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList)null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            }
+                            while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -385,75 +390,78 @@ namespace PlayerMSLib
         /// <summary>
         /// Same pattern as add_CurrentTime, for ButtonDownL.
         /// </summary>
-        public void add_ButtonDownL(_DPlayerMSEvents_ButtonDownLEventHandler value)
+        public event _DPlayerMSEvents_ButtonDownLEventHandler ButtonDownL
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                this.m_ConnectionPoint.Advise((object)eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                eventSinkHelper.m_ButtonDownLDelegate = value;
-                this.m_aEventSinkHelpers.Add((object)eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    this.m_ConnectionPoint.Advise((object)eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    eventSinkHelper.m_ButtonDownLDelegate = value;
+                    this.m_aEventSinkHelpers.Add((object)eventSinkHelper);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Same pattern as remove_CurrentTime, for ButtonDownL.
-        /// </summary>
-        public void remove_ButtonDownL(_DPlayerMSEvents_ButtonDownLEventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper)this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_ButtonDownLDelegate != null)
-                            {
-                                if (((Delegate)eventSinkHelper.m_ButtonDownLDelegate).Equals((object)value))
-                                {
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    if (count > 1)
-                                        break;
-                                    Marshal.ReleaseComObject((object)this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList)null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        }
-                        while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+            /// <summary>
+            /// Same pattern as remove_CurrentTime, for ButtonDownL.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper)this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_ButtonDownLDelegate != null)
+                                {
+                                    if (((Delegate)eventSinkHelper.m_ButtonDownLDelegate).Equals((object)value))
+                                    {
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        if (count > 1)
+                                            break;
+                                        Marshal.ReleaseComObject((object)this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint)null;
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList)null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            }
+                            while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -461,74 +469,77 @@ namespace PlayerMSLib
         /// <summary>
         /// Same pattern as add_CurrentTime, for ButtonUpL.
         /// </summary>
-        public void add_ButtonUpL(_DPlayerMSEvents_ButtonUpLEventHandler value)
+        public event _DPlayerMSEvents_ButtonUpLEventHandler ButtonUpL
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                eventSinkHelper.m_ButtonUpLDelegate = value;
-                this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    eventSinkHelper.m_ButtonUpLDelegate = value;
+                    this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Same pattern as remove_CurrentTime, for ButtonUpL.
-        /// </summary>
-        public void remove_ButtonUpL(_DPlayerMSEvents_ButtonUpLEventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_ButtonUpLDelegate != null)
-                            {
-                                if (((Delegate) eventSinkHelper.m_ButtonUpLDelegate).Equals((object) value))
-                                {
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    if (count > 1)
-                                        break;
-                                    Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        } while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+            /// <summary>
+            /// Same pattern as remove_CurrentTime, for ButtonUpL.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_ButtonUpLDelegate != null)
+                                {
+                                    if (((Delegate) eventSinkHelper.m_ButtonUpLDelegate).Equals((object) value))
+                                    {
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        if (count > 1)
+                                            break;
+                                        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            } while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -536,74 +547,77 @@ namespace PlayerMSLib
         /// <summary>
         /// Same pattern as add_CurrentTime, for ButtonDownR.
         /// </summary>
-        public void add_ButtonDownR(_DPlayerMSEvents_ButtonDownREventHandler value)
+        public event _DPlayerMSEvents_ButtonDownREventHandler ButtonDownR
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                eventSinkHelper.m_ButtonDownRDelegate = value;
-                this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    eventSinkHelper.m_ButtonDownRDelegate = value;
+                    this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Same pattern as remove_CurrentTime, for ButtonDownR.
-        /// </summary>
-        public void remove_ButtonDownR(_DPlayerMSEvents_ButtonDownREventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_ButtonDownRDelegate != null)
-                            {
-                                if (((Delegate) eventSinkHelper.m_ButtonDownRDelegate).Equals((object) value))
-                                {
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    if (count > 1)
-                                        break;
-                                    Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        } while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+            /// <summary>
+            /// Same pattern as remove_CurrentTime, for ButtonDownR.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_ButtonDownRDelegate != null)
+                                {
+                                    if (((Delegate) eventSinkHelper.m_ButtonDownRDelegate).Equals((object) value))
+                                    {
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        if (count > 1)
+                                            break;
+                                        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            } while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -611,74 +625,77 @@ namespace PlayerMSLib
         /// <summary>
         /// Same pattern as add_CurrentTime, for ButtonUpR.
         /// </summary>
-        public void add_ButtonUpR(_DPlayerMSEvents_ButtonUpREventHandler value)
+        public event _DPlayerMSEvents_ButtonUpREventHandler ButtonUpR
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                eventSinkHelper.m_ButtonUpRDelegate = value;
-                this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    eventSinkHelper.m_ButtonUpRDelegate = value;
+                    this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Same pattern as remove_CurrentTime, for ButtonUpR.
-        /// </summary>
-        public void remove_ButtonUpR(_DPlayerMSEvents_ButtonUpREventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_ButtonUpRDelegate != null)
-                            {
-                                if (((Delegate) eventSinkHelper.m_ButtonUpRDelegate).Equals((object) value))
-                                {
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    if (count > 1)
-                                        break;
-                                    Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        } while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+            /// <summary>
+            /// Same pattern as remove_CurrentTime, for ButtonUpR.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_ButtonUpRDelegate != null)
+                                {
+                                    if (((Delegate) eventSinkHelper.m_ButtonUpRDelegate).Equals((object) value))
+                                    {
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        if (count > 1)
+                                            break;
+                                        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            } while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -686,74 +703,77 @@ namespace PlayerMSLib
         /// <summary>
         /// Same pattern as add_CurrentTime, for MouseMove.
         /// </summary>
-        public void add_MouseMove(_DPlayerMSEvents_MouseMoveEventHandler value)
+        public event _DPlayerMSEvents_MouseMoveEventHandler MouseMove
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                eventSinkHelper.m_MouseMoveDelegate = value;
-                this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    eventSinkHelper.m_MouseMoveDelegate = value;
+                    this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Same pattern as remove_CurrentTime, for MouseMove.
-        /// </summary>
-        public void remove_MouseMove(_DPlayerMSEvents_MouseMoveEventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_MouseMoveDelegate != null)
-                            {
-                                if (((Delegate) eventSinkHelper.m_MouseMoveDelegate).Equals((object) value))
-                                {
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    if (count > 1)
-                                        break;
-                                    Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        } while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+            /// <summary>
+            /// Same pattern as remove_CurrentTime, for MouseMove.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_MouseMoveDelegate != null)
+                                {
+                                    if (((Delegate) eventSinkHelper.m_MouseMoveDelegate).Equals((object) value))
+                                    {
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        if (count > 1)
+                                            break;
+                                        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            } while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -761,74 +781,77 @@ namespace PlayerMSLib
         /// <summary>
         /// Same pattern as add_CurrentTime, for ButtonDblL.
         /// </summary>
-        public void add_ButtonDblL(_DPlayerMSEvents_ButtonDblLEventHandler value)
+        public event _DPlayerMSEvents_ButtonDblLEventHandler ButtonDblL
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                eventSinkHelper.m_ButtonDblLDelegate = value;
-                this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    eventSinkHelper.m_ButtonDblLDelegate = value;
+                    this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Same pattern as remove_CurrentTime, for ButtonDblL.
-        /// </summary>
-        public void remove_ButtonDblL(_DPlayerMSEvents_ButtonDblLEventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_ButtonDblLDelegate != null)
-                            {
-                                if (((Delegate) eventSinkHelper.m_ButtonDblLDelegate).Equals((object) value))
-                                {
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    if (count > 1)
-                                        break;
-                                    Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        } while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+            /// <summary>
+            /// Same pattern as remove_CurrentTime, for ButtonDblL.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_ButtonDblLDelegate != null)
+                                {
+                                    if (((Delegate) eventSinkHelper.m_ButtonDblLDelegate).Equals((object) value))
+                                    {
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        if (count > 1)
+                                            break;
+                                        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            } while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -836,74 +859,77 @@ namespace PlayerMSLib
         /// <summary>
         /// Same pattern as add_CurrentTime, for ButtonDblR.
         /// </summary>
-        public void add_ButtonDblR(_DPlayerMSEvents_ButtonDblREventHandler value)
+        public event _DPlayerMSEvents_ButtonDblREventHandler ButtonDblR
         {
-            _DPlayerMSEvents_SinkHelper eventSinkHelper;
-            int cookie;
-            bool lockTaken = false;
-            try
+            add
             {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_ConnectionPoint == null)
-                    this.Init();
-                eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
-                cookie = 0;
-                this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
-                eventSinkHelper.m_dwCookie = cookie;
-                eventSinkHelper.m_ButtonDblRDelegate = value;
-                this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
-            }
-            finally
-            {
-                if (lockTaken)
+                _DPlayerMSEvents_SinkHelper eventSinkHelper;
+                int cookie;
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_ConnectionPoint == null)
+                        this.Init();
+                    eventSinkHelper = new _DPlayerMSEvents_SinkHelper();
+                    cookie = 0;
+                    this.m_ConnectionPoint.Advise((object) eventSinkHelper, out cookie);
+                    eventSinkHelper.m_dwCookie = cookie;
+                    eventSinkHelper.m_ButtonDblRDelegate = value;
+                    this.m_aEventSinkHelpers.Add((object) eventSinkHelper);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Same pattern as remove_CurrentTime, for ButtonDblR.
-        /// </summary>
-        public void remove_ButtonDblR(_DPlayerMSEvents_ButtonDblREventHandler value)
-        {
-            bool lockTaken = false;
-            try
-            {
-                Monitor.Enter((object)this, ref lockTaken);
-                if (this.m_aEventSinkHelpers != null)
+                finally
                 {
-                    int count = this.m_aEventSinkHelpers.Count;
-                    int index = 0;
-                    if (0 < count)
+                    if (lockTaken)
                     {
-                        do
-                        {
-                            _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
-                            if (eventSinkHelper.m_ButtonDblRDelegate != null)
-                            {
-                                if (((Delegate) eventSinkHelper.m_ButtonDblRDelegate).Equals((object) value))
-                                {
-                                    this.m_aEventSinkHelpers.RemoveAt(index);
-                                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
-                                    if (count > 1)
-                                        break;
-                                    Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
-                                    this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
-                                    this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
-                                    break;
-                                }
-                            }
-                            ++index;
-                        } while (index < count);
+                        Monitor.Exit(this);
                     }
                 }
             }
-            finally
+
+            /// <summary>
+            /// Same pattern as remove_CurrentTime, for ButtonDblR.
+            /// </summary>
+            remove
             {
-                if (lockTaken)
+                bool lockTaken = false;
+                try
                 {
-                    Monitor.Exit(this);
+                    Monitor.Enter((object)this, ref lockTaken);
+                    if (this.m_aEventSinkHelpers != null)
+                    {
+                        int count = this.m_aEventSinkHelpers.Count;
+                        int index = 0;
+                        if (0 < count)
+                        {
+                            do
+                            {
+                                _DPlayerMSEvents_SinkHelper eventSinkHelper = (_DPlayerMSEvents_SinkHelper) this.m_aEventSinkHelpers[index];
+                                if (eventSinkHelper.m_ButtonDblRDelegate != null)
+                                {
+                                    if (((Delegate) eventSinkHelper.m_ButtonDblRDelegate).Equals((object) value))
+                                    {
+                                        this.m_aEventSinkHelpers.RemoveAt(index);
+                                        this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                                        if (count > 1)
+                                            break;
+                                        Marshal.ReleaseComObject((object) this.m_ConnectionPoint);
+                                        this.m_ConnectionPoint = (System.Runtime.InteropServices.ComTypes.IConnectionPoint) null;
+                                        this.m_aEventSinkHelpers = (System.Collections.ArrayList) null;
+                                        break;
+                                    }
+                                }
+                                ++index;
+                            } while (index < count);
+                        }
+                    }
+                }
+                finally
+                {
+                    if (lockTaken)
+                    {
+                        Monitor.Exit(this);
+                    }
                 }
             }
         }
@@ -919,9 +945,41 @@ namespace PlayerMSLib
             this.m_wkConnectionPointContainer = new WeakReference((object) (System.Runtime.InteropServices.ComTypes.IConnectionPointContainer) connectionPointContainer, false);
         }
         
+        /// <summary>
+        /// Unadvises every sink still connected and releases the connection point.
+        /// </summary>
+        ~_DPlayerMSEvents_EventProvider()
+        {
+            this.Release();
+        }
+
+        private void Release()
+        {
+            bool lockTaken = false;
+            try
+            {
+                Monitor.Enter((object)this, ref lockTaken);
+                if (this.m_ConnectionPoint == null)
+                    return;
+                foreach (_DPlayerMSEvents_SinkHelper eventSinkHelper in this.m_aEventSinkHelpers)
+                    this.m_ConnectionPoint.Unadvise(eventSinkHelper.m_dwCookie);
+                Marshal.ReleaseComObject((object)this.m_ConnectionPoint);
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                if (lockTaken)
+                {
+                    Monitor.Exit(this);
+                }
+            }
+        }
+
         public void Dispose()
         {
-          this.Finalize();
+          this.Release();
           GC.SuppressFinalize((object) this);
         }
     }
@@ -938,6 +996,43 @@ namespace PlayerMSLib
     [TypeLibType(TypeLibTypeFlags.FCanCreate)]
     public class PlayerMSClass : _DPlayerMS, PlayerMS, _DPlayerMSEvents_Event
     {
+        [DispId(1)]
+        public virtual extern long CTime { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        [DispId(2)]
+        public virtual extern long Duration { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        [DispId(3)]
+        public virtual extern byte Volume { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        [DispId(4)]
+        public virtual extern bool Mute { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        [DispId(5)]
+        public virtual extern short Balance { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        [DispId(6)]
+        public virtual extern byte CountAudio { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        [DispId(7)]
+        public virtual extern byte PlayState { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        [DispId(8)]
+        public virtual extern byte LoadState { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        [DispId(9)]
+        public virtual extern uint BackColorVideo { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
+
+        public virtual extern event _DPlayerMSEvents_CurrentTimeEventHandler CurrentTime;
+        public virtual extern event _DPlayerMSEvents_StatusChangeEventHandler StatusChange;
+        public virtual extern event _DPlayerMSEvents_ButtonDownLEventHandler ButtonDownL;
+        public virtual extern event _DPlayerMSEvents_ButtonUpLEventHandler ButtonUpL;
+        public virtual extern event _DPlayerMSEvents_ButtonDownREventHandler ButtonDownR;
+        public virtual extern event _DPlayerMSEvents_ButtonUpREventHandler ButtonUpR;
+        public virtual extern event _DPlayerMSEvents_MouseMoveEventHandler MouseMove;
+        public virtual extern event _DPlayerMSEvents_ButtonDblLEventHandler ButtonDblL;
+        public virtual extern event _DPlayerMSEvents_ButtonDblREventHandler ButtonDblR;
+
         /// <summary>
         /// The video source is passed as a raw IUnknown pointer. The extern members have no managed
         /// body, so each call goes through to the COM object, and the DispId must match the
