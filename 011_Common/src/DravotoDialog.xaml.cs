@@ -7,6 +7,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Common;
 using Common.Commands;
+using Common.DravotoDialogs;
 using Common.ViewModels;
 using Dravoto.CustomControls;
 

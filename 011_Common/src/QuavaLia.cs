@@ -563,5 +563,549 @@ namespace Common
                 return ResourceManager.GetString("Yes", resourceCulture);
             }
         }
+
+        public static string AddAudioDots
+        {
+            get
+            {
+                return ResourceManager.GetString("AddAudioDots", resourceCulture);
+            }
+        }
+
+        public static string Auto
+        {
+            get
+            {
+                return ResourceManager.GetString("Auto", resourceCulture);
+            }
+        }
+
+        public static string BDTooLong
+        {
+            get
+            {
+                return ResourceManager.GetString("BDTooLong", resourceCulture);
+            }
+        }
+
+        public static string CalculatingFormatProperties
+        {
+            get
+            {
+                return ResourceManager.GetString("CalculatingFormatProperties", resourceCulture);
+            }
+        }
+
+        public static string ChooseFormatWndTitleOutputParameters
+        {
+            get
+            {
+                return ResourceManager.GetString("ChooseFormatWndTitleOutputParameters", resourceCulture);
+            }
+        }
+
+        public static string ChooseOutputFolder
+        {
+            get
+            {
+                return ResourceManager.GetString("ChooseOutputFolder", resourceCulture);
+            }
+        }
+
+        public static string Custom
+        {
+            get
+            {
+                return ResourceManager.GetString("Custom", resourceCulture);
+            }
+        }
+
+        public static string CustomPresetSizeUpTo
+        {
+            get
+            {
+                return ResourceManager.GetString("CustomPresetSizeUpTo", resourceCulture);
+            }
+        }
+
+        public static string DiscDetectingDots
+        {
+            get
+            {
+                return ResourceManager.GetString("DiscDetectingDots", resourceCulture);
+            }
+        }
+
+        public static string Format
+        {
+            get
+            {
+                return ResourceManager.GetString("Format", resourceCulture);
+            }
+        }
+
+        public static string InitializingDots
+        {
+            get
+            {
+                return ResourceManager.GetString("InitializingDots", resourceCulture);
+            }
+        }
+
+        public static string MegaPackInstalledSuccessButton
+        {
+            get
+            {
+                return ResourceManager.GetString("MegaPackInstalledSuccessButton", resourceCulture);
+            }
+        }
+
+        public static string MsgTextBDTooLongMovie
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextBDTooLongMovie", resourceCulture);
+            }
+        }
+
+        public static string MsgTextErrExpToiTunes
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextErrExpToiTunes", resourceCulture);
+            }
+        }
+
+        public static string MsgTextErrInitiTunes
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextErrInitiTunes", resourceCulture);
+            }
+        }
+
+        public static string MsgTextErrorCanNotCreateOutputDirectory
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextErrorCanNotCreateOutputDirectory", resourceCulture);
+            }
+        }
+
+        public static string MsgTextFormatDisc
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextFormatDisc", resourceCulture);
+            }
+        }
+
+        public static string MsgTextGetInfoFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextGetInfoFailed", resourceCulture);
+            }
+        }
+
+        public static string MsgTextInsertWritableDVD
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextInsertWritableDVD", resourceCulture);
+            }
+        }
+
+        public static string MsgTextNoFile
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextNoFile", resourceCulture);
+            }
+        }
+
+        public static string MsgTextNoFreeSpaceOnOutputPath
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextNoFreeSpaceOnOutputPath", resourceCulture);
+            }
+        }
+
+        public static string MsgTextNoFreeSpaceOrCanNotCreateTempDirectory
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextNoFreeSpaceOrCanNotCreateTempDirectory", resourceCulture);
+            }
+        }
+
+        public static string MsgTextNoVideo
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextNoVideo", resourceCulture);
+            }
+        }
+
+        public static string MsgTextOpeningError
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextOpeningError", resourceCulture);
+            }
+        }
+
+        public static string MsgTextOverwriteFileFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextOverwriteFileFailed", resourceCulture);
+            }
+        }
+
+        public static string MsgTextPlayerOpenSourceError
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextPlayerOpenSourceError", resourceCulture);
+            }
+        }
+
+        public static string MsgTextPlayerWillBeClosed
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextPlayerWillBeClosed", resourceCulture);
+            }
+        }
+
+        public static string MsgTextRequiredFreeSpace
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextRequiredFreeSpace", resourceCulture);
+            }
+        }
+
+        public static string MsgTextSiteNotSupported
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextSiteNotSupported", resourceCulture);
+            }
+        }
+
+        public static string MsgTextTooLongMovie
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextTooLongMovie", resourceCulture);
+            }
+        }
+
+        public static string MsgTextUploadingError
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextUploadingError", resourceCulture);
+            }
+        }
+
+        public static string MsgTextWrongCountry
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextWrongCountry", resourceCulture);
+            }
+        }
+
+        public static string MsgTextWrongDVDMediaType
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTextWrongDVDMediaType", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleConversionError
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleConversionError", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleConversionIsComplete
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleConversionIsComplete", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleDiscIsNonRewritable
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleDiscIsNonRewritable", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleDiscIsNotDVD
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleDiscIsNotDVD", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleDownloadingError
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleDownloadingError", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleFailedToCreateTempFolder
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleFailedToCreateTempFolder", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleFormatDisc
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleFormatDisc", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleGetInfoFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleGetInfoFailed", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleNoFile
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleNoFile", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleNoFreeSpace
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleNoFreeSpace", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleNoVideo
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleNoVideo", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleOpeningError
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleOpeningError", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleOverwriteFileFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleOverwriteFileFailed", resourceCulture);
+            }
+        }
+
+        public static string MsgTitlePlayerError
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitlePlayerError", resourceCulture);
+            }
+        }
+
+        public static string MsgTitlePlayerOpenSourceError
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitlePlayerOpenSourceError", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleSiteNotSupported
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleSiteNotSupported", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleWrongCountry
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleWrongCountry", resourceCulture);
+            }
+        }
+
+        public static string MsgTitleWrongDVDMediaType
+        {
+            get
+            {
+                return ResourceManager.GetString("MsgTitleWrongDVDMediaType", resourceCulture);
+            }
+        }
+
+        public static string NoAudio
+        {
+            get
+            {
+                return ResourceManager.GetString("NoAudio", resourceCulture);
+            }
+        }
+
+        public static string Original
+        {
+            get
+            {
+                return ResourceManager.GetString("Original", resourceCulture);
+            }
+        }
+
+        public static string PhotoSlideshow
+        {
+            get
+            {
+                return ResourceManager.GetString("PhotoSlideshow", resourceCulture);
+            }
+        }
+
+        public static string PlayerWithRLButton
+        {
+            get
+            {
+                return ResourceManager.GetString("PlayerWithRLButton", resourceCulture);
+            }
+        }
+
+        public static string PlayerWithRLLabel
+        {
+            get
+            {
+                return ResourceManager.GetString("PlayerWithRLLabel", resourceCulture);
+            }
+        }
+
+        public static string ReactivateButton
+        {
+            get
+            {
+                return ResourceManager.GetString("ReactivateButton", resourceCulture);
+            }
+        }
+
+        public static string ReactivateFailedText
+        {
+            get
+            {
+                return ResourceManager.GetString("ReactivateFailedText", resourceCulture);
+            }
+        }
+
+        public static string ReactivateFailedTitle
+        {
+            get
+            {
+                return ResourceManager.GetString("ReactivateFailedTitle", resourceCulture);
+            }
+        }
+
+        public static string ReactivateSuccessText
+        {
+            get
+            {
+                return ResourceManager.GetString("ReactivateSuccessText", resourceCulture);
+            }
+        }
+
+        public static string ReactivateSuccessTitle
+        {
+            get
+            {
+                return ResourceManager.GetString("ReactivateSuccessTitle", resourceCulture);
+            }
+        }
+
+        public static string Untitled
+        {
+            get
+            {
+                return ResourceManager.GetString("Untitled", resourceCulture);
+            }
+        }
+
+        public static string WndLblAddYourPreset
+        {
+            get
+            {
+                return ResourceManager.GetString("WndLblAddYourPreset", resourceCulture);
+            }
+        }
+
+        public static string WndLblCopyNum
+        {
+            get
+            {
+                return ResourceManager.GetString("WndLblCopyNum", resourceCulture);
+            }
+        }
+
+        public static string WndLblUploading
+        {
+            get
+            {
+                return ResourceManager.GetString("WndLblUploading", resourceCulture);
+            }
+        }
+
+        public static string WndMnMute
+        {
+            get
+            {
+                return ResourceManager.GetString("WndMnMute", resourceCulture);
+            }
+        }
+
+        public static string WndMnPlayPause
+        {
+            get
+            {
+                return ResourceManager.GetString("WndMnPlayPause", resourceCulture);
+            }
+        }
+
+        public static string WndTitleOutputParameters
+        {
+            get
+            {
+                return ResourceManager.GetString("WndTitleOutputParameters", resourceCulture);
+            }
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GAnalytics.Common;
+using GAnalytics.GAnalytics;
 using GAnalytics.Logging;
 using GAnalytics.Parameters;
 
@@ -10,7 +11,7 @@ namespace GAnalytics
     /// Base for collectors that turn ApplicationEvents into parameters. Sending and logging happen
     /// only while the statistics predicate returns true.
     /// </summary>
-    public abstract class AnalyticsCollectorBase : IAnalyticsCollector
+    public abstract class AnalyticsCollectorBase : IAnalyticsCollector, IGAnalyticsCollector
     {
         private readonly IAnalyticsEventLogger _analyticsEventLogger;
         private readonly Func<bool> _statisticsAllowedFunc;

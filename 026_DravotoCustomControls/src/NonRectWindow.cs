@@ -109,6 +109,18 @@ namespace Dravoto.CustomControls
         private static extern IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
         #endregion
 
+        #region STATIC EVENTS
+        /// <summary>
+        /// Raised when any NonRectWindow has loaded; the sender is the window's type name.
+        /// </summary>
+        public static event EventHandler WindowLoadedEvent;
+
+        /// <summary>
+        /// Raised when any NonRectWindow has closed; the sender is the window's type name.
+        /// </summary>
+        public static event EventHandler WindowClosedEvent;
+        #endregion // STATIC EVENTS
+
         #region DECLARE DP
 
         public static readonly DependencyProperty HasMinButtonProperty = DependencyProperty.Register("HasMinButton",
@@ -325,6 +337,20 @@ namespace Dravoto.CustomControls
             // Default Style
             DefaultStyleKey = typeof(NonRectWindow);
             CheckAeroTheme();
+            Loaded += NonRectWindow_Loaded;
+            Closed += NonRectWindow_Closed;
+        }
+
+        private void NonRectWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            var handler = WindowLoadedEvent;
+            if (handler != null) handler(GetType().Name, EventArgs.Empty);
+        }
+
+        private void NonRectWindow_Closed(object sender, EventArgs e)
+        {
+            var handler = WindowClosedEvent;
+            if (handler != null) handler(GetType().Name, EventArgs.Empty);
         }
 
         private void CheckAeroTheme()

@@ -15,22 +15,25 @@ namespace Analytics.Amplitude
         private const string UrlAmplitudeApi = "https://api.amplitude.com/httpapi";
 
         private readonly string _apiKey;
+        private readonly string _apiUrl;
         private readonly HttpClient _httpClient;
         private readonly CommonAmplitudeEventParameters _commonAmplitudeEventParameters;
 
         public AmplitudeAnalyticsSender(
             string apiKey,
             CommonAmplitudeEventParameters commonAmplitudeEventParameters,
-            HttpClient httpClient)
+            HttpClient httpClient,
+            string apiUrl = UrlAmplitudeApi)
         {
             this._apiKey = apiKey;
+            this._apiUrl = apiUrl;
             // Null checks happen here, so a missing dependency fails at construction and not later
             // inside a send.
             this._httpClient = httpClient ?? throw new ArgumentNullException(nameof(httpClient));
             this._commonAmplitudeEventParameters = commonAmplitudeEventParameters ?? throw new ArgumentNullException(nameof(commonAmplitudeEventParameters));
         }
 
-        public bool Send(IEvent @event)
+        public bool Send(IEvent @event, long elapsed)
         {
             switch (@event)
             {
@@ -57,7 +60,7 @@ namespace Analytics.Amplitude
 
             // The post is not awaited. The empty continuation runs only on fault, so it observes
             // the exception and keeps it from going unobserved.
-            _httpClient.PostAsync(UrlAmplitudeApi, httpContent)
+            _httpClient.PostAsync(_apiUrl, httpContent)
                 .ContinueWith(rm =>
                 {
                 }, TaskContinuationOptions.OnlyOnFaulted);

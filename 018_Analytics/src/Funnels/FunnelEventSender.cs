@@ -12,7 +12,7 @@ using Analytics.Events.FVC.Editor;
 using Analytics.Events.FVC.FileCountSurveyWindowEvents;
 using Analytics.Events.FVC.LinkFieldEvents;
 using Analytics.Events.FVC.MainWindowEvents;
-using Analytics.Events.FVC.MainWindowEvents.MainWindowEvents;
+using static Analytics.Events.FVC.MainWindowEvents.MainWindowEvents;
 using Analytics.Events.FVC.SplitTests;
 using Analytics.Events.FVC.SplitTests.EmailCollectingSoft;
 using Analytics.Events.FVC.SplitTests.PlayerAfterConversionEvents;

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using Analytics.Clients;
 using Analytics.Events;
 using Analytics.Events.FAC;
 using Analytics.Events.FVC;
@@ -139,6 +138,7 @@ namespace Analytics.Google
 
         private readonly HttpClient _httpClient;
         private readonly string _clientId;
+        private readonly string _apiUrl;
         private string _seamlessClientId;
 
         /// <summary>
@@ -166,14 +166,20 @@ namespace Analytics.Google
         /// non-empty value.
         /// </summary>
         public GoogleAnalyticsSender(HttpClient httpClient, string clientId)
+            : this(httpClient, clientId, null, GoogleAnalyticsApiUrl)
         {
-            _httpClient = httpClient;
-            _clientId = clientId;
         }
 
         public GoogleAnalyticsSender(HttpClient httpClient, string clientId, string seamlessClientId)
-            : this(httpClient, clientId)
+            : this(httpClient, clientId, seamlessClientId, GoogleAnalyticsApiUrl)
         {
+        }
+
+        public GoogleAnalyticsSender(HttpClient httpClient, string clientId, string seamlessClientId, string apiUrl)
+        {
+            _httpClient = httpClient;
+            _clientId = clientId;
+            _apiUrl = apiUrl;
             // This goes through the property setter, so a non-empty id here also starts draining
             // the queue, which is still empty at this point.
             SeamlessClientId = seamlessClientId;
@@ -342,7 +348,7 @@ namespace Analytics.Google
                 case YoutubeParsingSucceedEvent _:
                     SendGoogleAnalyticsEvent(FvdPremiumPackTrackingId, ParsingErrors, "YoutubeParsingSucceed");
                     break;
-                case YoutubeParsingFailedEvent e:
+                case Events.FVD.YoutubeParsingFailedEvent e:
                     SendGoogleAnalyticsEvent(FvdPremiumPackTrackingId, ParsingErrors, "YoutubeParsingFailed", e.ErrorUrl);
                     break;
 
@@ -894,7 +900,7 @@ namespace Analytics.Google
 
             // The cast requires the builder's result to be FormUrlEncodedContent; any other type
             // throws here.
-            var runningRequestTask = _httpClient.PostAsync(GoogleAnalyticsApiUrl, (FormUrlEncodedContent)content);
+            var runningRequestTask = _httpClient.PostAsync(_apiUrl, (FormUrlEncodedContent)content);
             AddRunningRequest(runningRequestTask);
             runningRequestTask.ContinueWith(task =>
             {
@@ -917,7 +923,7 @@ namespace Analytics.Google
                 .WithCustomDimensions(analyticsEventInfo.CustomDimensions)
                 .WithSessionControl(sessionControl);
 
-            var runningRequestTask = _httpClient.PostAsync(GoogleAnalyticsApiUrl, (FormUrlEncodedContent)content);
+            var runningRequestTask = _httpClient.PostAsync(_apiUrl, (FormUrlEncodedContent)content);
             AddRunningRequest(runningRequestTask);
             // This continuation runs however the request ends, including a fault or cancellation.
             // A failed mirrored send therefore still moves the queue drain on to the next event.

@@ -29,7 +29,7 @@ namespace Analytics.UserBehaviour
         /// Returns true only for the event types listed below; for any other type it returns false
         /// and posts nothing.
         /// </summary>
-        public bool Send(IEvent @event)
+        public bool Send(IEvent @event, long elapsed)
         {
             switch (@event)
             {

@@ -6,7 +6,7 @@ using GAnalytics.Parameters.Custom;
 
 namespace GAnalytics.GAnalytics
 {
-	public class DelayedGAnalyticsCollector<T> : IDelayedGAnalyticsCollector<T> where T : IOnceSendParameter<T>
+	public class DelayedGAnalyticsCollector<T> : IDelayedGAnalyticsCollector<T>, IWaitableCollector where T : IOnceSendParameter<T>
 	{
 		private readonly IGAnalyticsCollector _collector;
 		private readonly IList<IOnceSendParameter<T>> _parameters = new List<IOnceSendParameter<T>>();

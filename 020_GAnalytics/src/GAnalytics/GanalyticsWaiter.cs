@@ -18,9 +18,14 @@ namespace GAnalytics.GAnalytics
 		private readonly List<GAnalyticsAsyncCollector> _asyncCollectorList = new List<GAnalyticsAsyncCollector>();
 		private readonly List<SessionedGAnalyticsCollector> _sessionedCollectorList = new List<SessionedGAnalyticsCollector>();
 		private readonly List<DelayedGAnalyticsCollector> _delayedCollectorList = new List<DelayedGAnalyticsCollector>();
+		private readonly List<IWaitableCollector> _waitableCollectorList = new List<IWaitableCollector>();
 		
 		public void AddCollector(DelayedGAnalyticsCollector collector) {
 			_delayedCollectorList.Add(collector);
+		}
+
+		public void AddCollector(IWaitableCollector collector) {
+			_waitableCollectorList.Add(collector);
 		}
 
 		public void AddCollector(SessionedGAnalyticsCollector collector)
@@ -42,6 +47,11 @@ namespace GAnalytics.GAnalytics
 			foreach (var delayedGAnalyticsCollector in _delayedCollectorList)
 			{
 				delayedGAnalyticsCollector.WaitWorkCompleted();
+			}
+
+			foreach (var waitableCollector in _waitableCollectorList)
+			{
+				waitableCollector.WaitWorkCompleted();
 			}
 
 			// Sending the end marker here is what lets the async wait below include it.

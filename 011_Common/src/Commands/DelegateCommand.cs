@@ -1,0 +1,56 @@
+using System;
+using System.Windows.Input;
+
+namespace Common.Commands
+{
+    /// <summary>
+    /// Command over an action and an optional can-execute function. Every execution is announced
+    /// through the static CommandExecutionStarted event under the action's method name.
+    /// </summary>
+    public class DelegateCommand : ICommand
+    {
+        private readonly Action _execute;
+        private readonly Func<bool> _canExecute;
+
+        public static event EventHandler<CommandExecutionStartedEventArgs> CommandExecutionStarted;
+
+        public event EventHandler CanExecuteChanged;
+
+        public DelegateCommand(Action execute)
+            : this(execute, null)
+        {
+        }
+
+        public DelegateCommand(Action execute, Func<bool> canExecute)
+        {
+            if (execute == null) throw new ArgumentNullException("execute");
+            _execute = execute;
+            _canExecute = canExecute;
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return _canExecute == null || _canExecute();
+        }
+
+        public void Execute(object parameter)
+        {
+            if (!CanExecute(parameter)) return;
+
+            OnCommandExecutionStarted(this, _execute.Method.Name);
+            _execute();
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            var handler = CanExecuteChanged;
+            if (handler != null) handler(this, EventArgs.Empty);
+        }
+
+        internal static void OnCommandExecutionStarted(object command, string commandName)
+        {
+            var handler = CommandExecutionStarted;
+            if (handler != null) handler(command, new CommandExecutionStartedEventArgs(commandName));
+        }
+    }
+}

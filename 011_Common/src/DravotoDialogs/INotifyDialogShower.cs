@@ -1,0 +1,10 @@
+namespace Common.DravotoDialogs
+{
+    /// <summary>
+    /// Shows one fixed notification.
+    /// </summary>
+    public interface INotifyDialogShower
+    {
+        void Show();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Common.Interfaces
+{
+    public interface IDateTimeProvider
+    {
+        DateTime Now { get; }
+    }
+}

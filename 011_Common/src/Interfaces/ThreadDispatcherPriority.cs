@@ -1,0 +1,9 @@
+namespace Common.Interfaces
+{
+    public enum ThreadDispatcherPriority
+    {
+        Background,
+        Normal,
+        Render
+    }
+}

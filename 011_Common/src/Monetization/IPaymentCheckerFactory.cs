@@ -1,0 +1,9 @@
+using Common.Tools;
+
+namespace Common.Monetization
+{
+    public interface IPaymentCheckerFactory
+    {
+        IPackPaymentChecker CreateInstance();
+    }
+}

@@ -1,0 +1,11 @@
+using Common.Tools;
+
+namespace Common.Monetization
+{
+    public interface IPaymentFactory
+    {
+        IWebPayment GetPayPalPayment();
+
+        IWebPayment GetCardWebPayment();
+    }
+}

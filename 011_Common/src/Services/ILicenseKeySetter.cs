@@ -1,0 +1,7 @@
+namespace Common.Services
+{
+    public interface ILicenseKeySetter
+    {
+        void SetLicenseKey(string key);
+    }
+}

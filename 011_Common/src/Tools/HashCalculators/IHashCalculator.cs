@@ -1,0 +1,9 @@
+using System;
+
+namespace Common.Tools.HashCalculators
+{
+    public interface IHashCalculator
+    {
+        Guid GetHash();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Tools
+{
+    public interface IKeyActivationStatisticsSender
+    {
+        void SendKeyActivation(string key);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Tools
+{
+    public interface IProcessStarter
+    {
+        void StartProcess(string fileName);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Common.Tools
+{
+    public interface IVersionProvider
+    {
+        Version GetVersion();
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Common.Tools.License
+{
+    public interface ILicenseManager
+    {
+        event EventHandler LicenseUpdated;
+
+        bool EnsureLicenseIsValid();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.Views
+{
+    /// <summary>
+    /// Marks a window that pops up as a notification.
+    /// </summary>
+    public interface INotificationView
+    {
+    }
+}

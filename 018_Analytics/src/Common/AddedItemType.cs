@@ -1,0 +1,11 @@
+namespace Analytics.Common
+{
+    public enum AddedItemType
+    {
+        Video,
+        Audio,
+        Photo,
+        Dvd,
+        Url
+    }
+}

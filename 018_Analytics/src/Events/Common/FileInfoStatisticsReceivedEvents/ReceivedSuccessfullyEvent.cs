@@ -1,0 +1,6 @@
+namespace Analytics.Events.Common.FileInfoStatisticsReceivedEvents
+{
+    public class ReceivedSuccessfullyEvent : IEvent
+    {
+    }
+}

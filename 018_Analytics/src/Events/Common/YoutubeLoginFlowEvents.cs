@@ -1,0 +1,9 @@
+namespace Analytics.Events.Common
+{
+    public static class YoutubeLoginFlowEvents
+    {
+        public class EmptyVideoLinkAfterLogin : IEvent
+        {
+        }
+    }
+}

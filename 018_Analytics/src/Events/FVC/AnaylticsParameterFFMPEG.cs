@@ -1,0 +1,8 @@
+namespace Analytics.Events.FVC
+{
+    public enum AnaylticsParameterFFMPEG
+    {
+        Old,
+        New
+    }
+}

@@ -1,0 +1,9 @@
+namespace Analytics.Events.FVC.Editor
+{
+    public class EndCutCommand : UniqueKeyEventBase
+    {
+        public EndCutCommand(string uniqueKey) : base(uniqueKey)
+        {
+        }
+    }
+}

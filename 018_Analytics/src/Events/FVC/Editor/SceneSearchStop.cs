@@ -1,0 +1,9 @@
+namespace Analytics.Events.FVC.Editor
+{
+    public class SceneSearchStop : UniqueKeyEventBase
+    {
+        public SceneSearchStop(string uniqueKey) : base(uniqueKey)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Analytics.Events.FVC.Editor
+{
+    public class SetPlaybackPositionCommand : UniqueKeyEventBase
+    {
+        public SetPlaybackPositionCommand(string uniqueKey) : base(uniqueKey)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Analytics.Events.FVC.Editor
+{
+    public class SubtitlesPackComingSoonCommand : UniqueKeyEventBase
+    {
+        public SubtitlesPackComingSoonCommand(string uniqueKey) : base(uniqueKey)
+        {
+        }
+    }
+}

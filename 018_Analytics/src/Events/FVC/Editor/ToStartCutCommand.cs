@@ -1,0 +1,9 @@
+namespace Analytics.Events.FVC.Editor
+{
+    public class ToStartCutCommand : UniqueKeyEventBase
+    {
+        public ToStartCutCommand(string uniqueKey) : base(uniqueKey)
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Analytics.Events.FVC.Editor
+{
+    public class UndoSelectCommand : UniqueKeyEventBase
+    {
+        public UndoSelectCommand(string uniqueKey) : base(uniqueKey)
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Analytics.Events.FVC.FileCountSurveyWindowEvents
+{
+    public class SelectOneFileEvent : IEvent
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Analytics.Events.FVC
+{
+    public class GiraffeSpeedPackShowFormEvent : IEvent
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace Analytics.Events.FVC
+{
+    public class KeyActivationSuccessWindowShowEvent : IEvent
+    {
+        public KeyActivationSuccessWindowShowEvent(string licenseKey)
+        {
+            LicenseKey = licenseKey;
+        }
+
+        public string LicenseKey { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Analytics.Events.FVC.LinkFieldEvents
+{
+    public class DownloadWithLinkEvent : IEvent
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Analytics.Events.FVC.MainWindowEvents
+{
+    public class GoldPackBannerInstallClickedEvent : IEvent
+    {
+    }
+}

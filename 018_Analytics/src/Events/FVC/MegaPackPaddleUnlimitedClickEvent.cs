@@ -1,0 +1,14 @@
+using System;
+
+namespace Analytics.Events.FVC
+{
+    public class MegaPackPaddleUnlimitedClickEvent : IEvent, IWizardSessionId
+    {
+        public MegaPackPaddleUnlimitedClickEvent(Guid wizardSessionId = default)
+        {
+            WizardSessionId = wizardSessionId;
+        }
+
+        public Guid WizardSessionId { get; }
+    }
+}

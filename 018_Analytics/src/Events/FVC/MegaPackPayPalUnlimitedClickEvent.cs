@@ -1,0 +1,14 @@
+using System;
+
+namespace Analytics.Events.FVC
+{
+    public class MegaPackPayPalUnlimitedClickEvent : IEvent, IWizardSessionId
+    {
+        public MegaPackPayPalUnlimitedClickEvent(Guid wizardSessionId = default)
+        {
+            WizardSessionId = wizardSessionId;
+        }
+
+        public Guid WizardSessionId { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Analytics.Events.FVC.SplitTests.EmailCollectingSoft
+{
+    public class ClosePopup : IEvent
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using SplitTesting;
+
+namespace Analytics.Events.FVC.SplitTests.OpenFilesInPlayerEvents
+{
+    public class FirstStartEvent : IEvent
+    {
+        public FirstStartEvent(SplitTestGroup group)
+        {
+            Group = group;
+        }
+
+        public SplitTestGroup Group { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Analytics.Events.FVC.SplitTests.OpenFilesInPlayerEvents
+{
+    public class ShowConversionCompleteNotificationEvent : IEvent
+    {
+    }
+}

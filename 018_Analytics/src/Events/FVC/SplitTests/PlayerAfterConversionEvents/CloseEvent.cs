@@ -1,0 +1,6 @@
+namespace Analytics.Events.FVC.SplitTests.PlayerAfterConversionEvents
+{
+    public class CloseEvent : IEvent
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Analytics.Events.FVC.SplitTests.SlowSpeedAttentionPopupEvents
+{
+    public class ShowDuringConversionEvent : IEvent
+    {
+    }
+}

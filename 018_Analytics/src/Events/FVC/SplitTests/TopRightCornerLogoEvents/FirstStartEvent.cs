@@ -1,0 +1,14 @@
+using SplitTesting;
+
+namespace Analytics.Events.FVC.SplitTests.TopRightCornerLogoEvents
+{
+    public class FirstStartEvent : IEvent
+    {
+        public FirstStartEvent(SplitTestGroup group)
+        {
+            Group = group;
+        }
+
+        public SplitTestGroup Group { get; }
+    }
+}

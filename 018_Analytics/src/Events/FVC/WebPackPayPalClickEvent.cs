@@ -1,0 +1,14 @@
+using System;
+
+namespace Analytics.Events.FVC
+{
+    public class WebPackPayPalClickEvent : IEvent, IWizardSessionId
+    {
+        public WebPackPayPalClickEvent(Guid wizardSessionId = default)
+        {
+            WizardSessionId = wizardSessionId;
+        }
+
+        public Guid WizardSessionId { get; }
+    }
+}

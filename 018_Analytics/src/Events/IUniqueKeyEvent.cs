@@ -1,0 +1,7 @@
+namespace Analytics.Events
+{
+    public interface IUniqueKeyEvent : IEvent
+    {
+        string UniqueKey { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Analytics.Events
+{
+    public class LicenseServerStatusInaccessibilityEvent : IEvent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Analytics
+{
+    public interface IAnalytics
+    {
+        void HandleEvent(IEvent @event);
+
+        long GetElapsedMillis();
+    }
+}

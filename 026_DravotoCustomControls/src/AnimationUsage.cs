@@ -1,0 +1,11 @@
+namespace Dravoto.CustomControls
+{
+    /// <summary>
+    /// Moment a window animation is played at.
+    /// </summary>
+    public enum AnimationUsage
+    {
+        ShowWindow,
+        HideWindow
+    }
+}
