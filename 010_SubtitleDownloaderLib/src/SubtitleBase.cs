@@ -107,13 +107,13 @@ namespace SubtitleDownloaderLib
                 string key = null;
                 string redirected = null;
 
-                if (!ValriNo.Misc.parseVideoKey(url, "watch?v=", Constants.KeyLength, ref key) ||
+                if (!ValriNo.Misc.ParseVideoKey(url, "watch?v=", Constants.KeyLength, ref key) ||
                     string.IsNullOrEmpty(key))
                 {
-                    if (!ValriNo.Misc.parseVideoKey(url, "watch#v=", Constants.KeyLength, ref key) ||
+                    if (!ValriNo.Misc.ParseVideoKey(url, "watch#v=", Constants.KeyLength, ref key) ||
                         string.IsNullOrEmpty(key))
                     {
-                        ValriNo.HTTPOperations.redirect(url, ref redirected);
+                        ValriNo.HTTPOperations.Redirect(url, ref redirected);
 
                         // A null result or the literal "not redirected" means the original URL is
                         // kept.
@@ -123,7 +123,7 @@ namespace SubtitleDownloaderLib
 
                             // A key after "/" that contains "=" came from a query string, so the
                             // "=" fallback is used instead.
-                            if (((!ValriNo.Misc.parseVideoKey(url, "watch?v=", Constants.KeyLength, ref key) ||
+                            if (((!ValriNo.Misc.ParseVideoKey(url, "watch?v=", Constants.KeyLength, ref key) ||
                                     string.IsNullOrEmpty(key))) && ((!backParse(url, "/", ref key) || 
                                     string.IsNullOrEmpty(key) || key.Contains("="))))
                             {

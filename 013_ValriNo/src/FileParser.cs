@@ -1,5 +1,7 @@
 namespace ValriNo
 {
+    using ValriNo.SupportedSite;
+
     using AlvaLin;
 
     /// <summary>
@@ -56,7 +58,7 @@ namespace ValriNo
         {
             // Replaces any earlier site on each call, so ParseSite returns null until this has run
             // once.
-            _site = new global::SupportedSite.UrlFile();
+            _site = new UrlFile();
         }
 
         /// <summary>
@@ -132,8 +134,8 @@ namespace ValriNo
         {
             get
             {
-            // Before GenerateSite has run, reports SiteID.Error.
-            return _site != null ? _site.SiteID : SiteID.Error;
+            // Before GenerateSite has run, reports SiteID.ERROR.
+            return _site != null ? _site.SiteID : SiteID.ERROR;
             }
         }
 

@@ -5,6 +5,7 @@ namespace AlvaLin
         NORMAL,
         FFMPEG,
         AUTO,
-        DONTUSE
+        DONTUSE,
+        MEDIANFOLIB
     }
 }

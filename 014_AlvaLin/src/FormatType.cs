@@ -18,6 +18,7 @@ namespace AlvaLin
         public const Int32 MPG = 5;
         public const Int32 WEBM = 6;
         public const Int32 MKV = 7;
+        public const Int32 ThreeD = 8;
         private Int32 m_format;
 
         public static implicit operator FormatType(Int32 type)

@@ -56,6 +56,16 @@ namespace AlvaLin
         _56COM,
         SAYMOVE,
         URL_FILE,
-        GLOBO_TV
+        GLOBO_TV,
+        ERROR,
+        GENERIC_MEDIA,
+        LENTA_RU,
+        MOEVIDEO_NET,
+        TVIGLE_RU,
+        MEGOGO_NET,
+        AMIGO_NET,
+        WEB_KZ,
+        YOUVIDEO_TV,
+        ODNOKLASSNIKI_RU
     }
 }

@@ -46,6 +46,12 @@ namespace DownloaderCommon
                 return debugFfmpeg;
             else if (File.Exists(releaseFfmpeg))
                 return releaseFfmpeg;
+            var onPath = (Environment.GetEnvironmentVariable("PATH") ?? string.Empty)
+                .Split(Path.PathSeparator)
+                .Select(dir => Path.Combine(dir, "ffmpeg"))
+                .FirstOrDefault(File.Exists);
+            if (onPath != null)
+                return onPath;
             else
             {
 

@@ -67,7 +67,7 @@ namespace DownloaderCommon
                     _fileOperations);
 
             // Mixes the two temporary files into _path, using the video's format type.
-            IDownloadAction mixAction = new VideoAudioMixAction(
+            IStatefulProcess mixAction = new VideoAudioMixAction(
                 videoPath,
                 audioPath,
                 _path,

@@ -400,7 +400,7 @@ namespace DownloaderCommon.Actions
         private void StartWithQualityInfoCheck()
         {
             _detector = new Detector();
-            _detector.Open(_videoInfo, DetectMode.Quality);
+            _detector.Open(_videoInfo, DetectMode.NORMAL);
             // Polls every 100 ms with no timeout, so a detector that never completes blocks this
             // thread forever.
             while (!_detector.isCompleted)

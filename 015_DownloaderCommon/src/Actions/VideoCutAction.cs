@@ -96,7 +96,7 @@ namespace DownloaderCommon.Actions
             catch (Exception)
             {
                 // Any failure, including the move, is reported as the same converting error.
-                return ConversionError.ExternalConvertingError;
+                return (ConversionError)ConversionError.ExternalConvertingError;
             }
             return null;
         }

@@ -14,6 +14,7 @@ namespace DownloaderCommon.Errors
         public uint Error { get; set; }
 
         public const uint Unknown = 0xc;
+        public const uint ExternalConvertingError = 0xd;
 
         public ErrorMessageCategory GetMessageCategory()
         {
@@ -21,7 +22,8 @@ namespace DownloaderCommon.Errors
             {
                 case CannotSave: return ErrorMessageCategory.CannotSave;
                 case InitializationFailed:
-                case ConversionFailed: return ErrorMessageCategory.ConversionFailed;
+                case ConversionFailed:
+                case ExternalConvertingError: return ErrorMessageCategory.ConversionFailed;
                 default: return ErrorMessageCategory.Unknown;
             }
         }

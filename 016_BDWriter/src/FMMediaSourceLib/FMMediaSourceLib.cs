@@ -3,18 +3,18 @@ using System.Runtime.InteropServices;
 
 namespace FMMediaSourceLib
 {
-	[TypeIdentifier("21365bb8-55e5-4d5f-8fc9-b56d5a1de903", "FMMediaSourceLib.FM_ACCELERATION")]
 	public enum FM_ACCELERATION
 	{
 		FM_ACCEL_NONE,
 		/// <summary>
 		/// The explicit 1 keeps this aligned with the native enum value.
 		/// </summary>
-		FM_ACCEL_DXVA = 1
+		FM_ACCEL_DXVA = 1,
+		FM_ACCELERATION_OFF = 0,
+		FM_ACCELERATION_ON = 1
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("e7c8d439-92c5-4bfa-bbd1-7bf00b9e363a")]
 	public interface IDeleteInterval
 	{
@@ -26,7 +26,6 @@ namespace FMMediaSourceLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("63352CB4-A345-4D40-B5CD-AF7189E2954E")]
 	public interface IMediaSource
 	{
@@ -46,7 +45,6 @@ namespace FMMediaSourceLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("bb66678b-c7f5-4958-9150-780372b8395c")]
 	public interface IMediaSourceLoop : IMediaSourceStreams, IMediaSource
 	{
@@ -72,7 +70,6 @@ namespace FMMediaSourceLib
 
 	[ComImport]
 	[Guid("9FBD481C-2888-432B-BAD8-BD4CFED30DC4")]
-	[TypeIdentifier]
 	public interface IMediaSourceSyncReader : IMediaSourceStreams, IMediaSource
 	{
 		/// <summary>
@@ -84,7 +81,6 @@ namespace FMMediaSourceLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("cbe0a0cb-38b8-4ba9-beac-c26cb95a5c5f")]
 	public interface IMediaSourceMultiview : IMediaSourceStreams, IMediaSource
 	{
@@ -109,7 +105,6 @@ namespace FMMediaSourceLib
 		void AddView([In][MarshalAs(UnmanagedType.IUnknown)] object pSource, [In] int lVideoTrackNumber, [In] int posX, [In] int posY, [In] int viewWidth, [In] int viewHeight, [In] int viewAspectX, [In] int viewAspectY, [In] int IsSampleAspect, [In] int CropFactor);
 	}
 
-	[TypeIdentifier]
 	[Guid("3d09445c-efdf-4126-aea3-ee7d35342aa3")]
 	[ComImport]
 	public interface IMediaSourceStreams : IMediaSource
@@ -148,7 +143,6 @@ namespace FMMediaSourceLib
 		}
 	}
 
-	[TypeIdentifier]
 	[Guid("62b3bfe9-670c-4888-b58a-93fe5b084731")]
 	[ComImport]
 	public interface IMediaSourceAudioSilence : IMediaSourceContainer, IMediaSourceStreams, IMediaSource

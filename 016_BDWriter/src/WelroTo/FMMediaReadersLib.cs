@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 namespace WelroTo
 {
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("92AA846D-DF87-4267-BB72-804D55ACF14F")]
 	public interface IFormatCodecAudio : IFormatCodecBase, IFormatBase
 	{
@@ -56,7 +55,6 @@ namespace WelroTo
 
 	[ComImport]
 	[Guid("84572DBF-EB05-45FD-8206-444A749D7B71")]
-	[TypeIdentifier]
 	public interface IFormatCodecVideo : IFormatCodecBase, IFormatBase
 	{
 		[DispId(100)]

@@ -3,11 +3,6 @@ using System.Runtime.InteropServices;
 
 namespace WelroTo
 {
-	/// <summary>
-	/// TypeIdentifier makes this an embedded COM type, so its GUID and dispatch ids must match the
-	/// registered interface exactly.
-	/// </summary>
-	[TypeIdentifier]
 	[ComImport]
 	[Guid("27F29E96-6CD1-45A4-9BD4-C4F5BB4D8EB6")]
 	public interface IFormatFile : IFormatBase

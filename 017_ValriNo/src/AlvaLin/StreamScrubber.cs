@@ -8,17 +8,13 @@ using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using ValriNo;
-using ValriNo.Miscellaneous;
 using AlvaLin;
-using AlvaLin.Miscellaneous;
 using WelroTo;
 using PrineLinSourceLib;
 using PrineLinUtilsLib;
 using SelraTiaBaseLib;
 using MyDownloader.Extension.Protocols;
 using Microsoft.CSharp.RuntimeBinder;
-using MediaSource_SourceLibExtensions;
-using ValriNo.GlobalSettings.Classes;
 using Binder = Microsoft.CSharp.RuntimeBinder.Binder;
 using System.Net;
 
@@ -77,13 +73,13 @@ namespace AlvaLin
             // назначить протоколы ссылкам
             DetectorHelper.AssingProtocol(m_videoInfo);
             // Behind a proxy the full check is downgraded to the light one.
-            if (GlobalSettings.HttpGen.Instance().UseProxy && level == DetectMode.FULL)
+            if (GlobalSettings.HttpGen.Instance().UseProxy && level == DetectMode.FFMPEG)
             {
-                level = DetectMode.MINIMAL;
+                level = DetectMode.NORMAL;
             }
             // The counter is set before any worker is queued, so a fast worker cannot take it to
             // zero early.
-            if (level == DetectMode.MINIMAL || level == DetectMode.FULL)
+            if (level == DetectMode.NORMAL || level == DetectMode.FFMPEG)
             {
                 ProcessDetect(info, level);
             }
@@ -112,9 +108,9 @@ namespace AlvaLin
             for (int k = 0; k < info.VideoLink.Count; k++)
             {
                 QualityInfo qInfo = info.VideoLink[k];
-                // RTMP links always take the light path, even in FULL mode, because the full check
+                // RTMP links always take the light path, even in FFMPEG mode, because the full check
                 // reads the stream over HTTP.
-                if (level == DetectMode.MINIMAL || qInfo.m_protocol == Protocol.Rtmp)
+                if (level == DetectMode.NORMAL || qInfo.m_protocol == Protocol.RTMP)
                 {
                     ThreadPool.QueueUserWorkItem(o =>
                         ProcessDetectResult(DetectorHelper.ProcessNormalDetect(qInfo)));
@@ -239,14 +235,14 @@ namespace ValriNo
             Match match = System.Text.RegularExpressions.Regex.Match(p, @"^http://");
             if (match.Success)
             {
-                protocol = Protocol.Tcp;
+                protocol = Protocol.HTTP;
             }
             else
             {
                 match = System.Text.RegularExpressions.Regex.Match(p, @"^rtmp.?://");
                 if (match.Success)
                 {
-                    protocol = Protocol.Rtmp;
+                    protocol = Protocol.RTMP;
                 }
             }
         }
@@ -255,7 +251,7 @@ namespace ValriNo
         {
             DetectResult ret = new DetectResult { isAlive = true, QualityInfo = info };
             //если протокол tcp
-            if (info.m_protocol == Protocol.Tcp)
+            if (info.m_protocol == Protocol.HTTP)
             {
                 // Up to 10 HEAD attempts, with the timeout growing from 1 s to 10 s. If all fail,
                 // isAlive stays false.
@@ -269,7 +265,7 @@ namespace ValriNo
                 }
             }
             //если протокол rtmp
-            else if (info.m_protocol == Protocol.Rtmp)
+            else if (info.m_protocol == Protocol.RTMP)
             {
                 ProcessRTMPDetect(info, ret);
             }
@@ -356,14 +352,14 @@ namespace ValriNo
                 //Определяем codecID для видео
                 int videodatarate = ExtractInt(buff, @"videocodecid.+?(\d+)");
                 // Numeric FLV codec ids are mapped here. Ids not listed leave CodecID unchanged.
-                if (videodatarate == 2) l.m_video.CodecID = CodecID.FLV1;
-                else if (videodatarate == 4) l.m_video.CodecID = CodecID.VP6F;
-                else if (videodatarate == 7) l.m_video.CodecID = CodecID.AVC;
+                if (videodatarate == 2) l.m_video.CodecID = CodecID.FM_CODEC_ID_FLV1;
+                else if (videodatarate == 4) l.m_video.CodecID = CodecID.FM_CODEC_ID_VP6F;
+                else if (videodatarate == 7) l.m_video.CodecID = CodecID.FM_CODEC_ID_H264;
                 
                 //Определяем codecID для аудио
                 int audiodatarate = ExtractInt(buff, @"audiocodecid.+?(\d+)");
-                if (audiodatarate == 2) l.m_audio.CodecID = CodecID.MP3;
-                else if (audiodatarate == 10) l.m_audio.CodecID = CodecID.AAC;
+                if (audiodatarate == 2) l.m_audio.CodecID = CodecID.FM_CODEC_ID_MP3;
+                else if (audiodatarate == 10) l.m_audio.CodecID = CodecID.FM_CODEC_ID_AAC;
 
                 // These patterns need a decimal point. A value printed without one is not matched
                 // and is read as 0.
@@ -448,6 +444,8 @@ namespace ValriNo
                             {
                                 var buffer = new byte[20 * 1024];
                                 int size = s.Read(buffer, 0, buffer.Length);
+                                if (size == 0)
+                                    break;
 
                                 fs.Write(buffer, 0, size);
 
@@ -555,7 +553,7 @@ namespace ValriNo
 
             // Bitmap wraps bufferPtr without copying it, so that memory must stay allocated for as
             // long as the preview is used.
-            r.preview = new Bitmap(origin.Width, origin.Height, tStride, PixelFormat.Format24bppRgb, bufferPtr);
+            r.preview = new Bitmap(origin.Width, origin.Height, tStride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, bufferPtr);
 
         }
 

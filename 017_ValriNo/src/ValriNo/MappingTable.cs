@@ -73,24 +73,24 @@ namespace ValriNo
             // * 1024 * 1024.
             Dictionary<QualityID, FormatCodecVideoAdapter> tempo = new Dictionary<QualityID, FormatCodecVideoAdapter>()
             {
-                {QualityID.v240p,InitFormatCodecVideo(CodecID.FLV,262144,426,240)},
-                {QualityID.v360p,InitFormatCodecVideo(CodecID.H264,524288,640,360)},
-                {QualityID.v480p,InitFormatCodecVideo(CodecID.H264,1048576,848,480)},
-                {QualityID.v480p_2,InitFormatCodecVideo(CodecID.H264,524288,480,270)},
-                {QualityID.v720p,InitFormatCodecVideo(CodecID.H264,2097152,1280,720)},
-                {QualityID.v1080p,InitFormatCodecVideo(CodecID.H264,5242880,1920,1080)},
-                {QualityID.vHigRes,InitFormatCodecVideo(CodecID.H264,15728640,4096,3072)},
-                {QualityID.v144p,InitFormatCodecVideo(CodecID.H264,104448,176,144)},
-                {QualityID.v144p_2,InitFormatCodecVideo(CodecID.MPEG4,262144,176,144)},
-                {QualityID.v240p_3,InitFormatCodecVideo(CodecID.MPEG4,419840,320,240)},
+                {QualityID.H263_MP3_FLV,InitFormatCodecVideo(CodecID.FM_CODEC_ID_FLV1,262144,426,240)},
+                {QualityID.H264_AAC_MP4_SD,InitFormatCodecVideo(CodecID.FM_CODEC_ID_H264,524288,640,360)},
+                {QualityID.H264_AAC_FLV_HD,InitFormatCodecVideo(CodecID.FM_CODEC_ID_H264,1048576,848,480)},
+                {QualityID.H264_AAC_FLV_SD,InitFormatCodecVideo(CodecID.FM_CODEC_ID_H264,524288,480,270)},
+                {QualityID.H264_AAC_MP4_HD,InitFormatCodecVideo(CodecID.FM_CODEC_ID_H264,2097152,1280,720)},
+                {QualityID.H264_AAC_MP4_HD2,InitFormatCodecVideo(CodecID.FM_CODEC_ID_H264,5242880,1920,1080)},
+                {QualityID.H264_AAC_MP4_4K,InitFormatCodecVideo(CodecID.FM_CODEC_ID_H264,15728640,4096,3072)},
+                {QualityID.H263_AMR_3GP_LQ,InitFormatCodecVideo(CodecID.FM_CODEC_ID_H264,104448,176,144)},
+                {QualityID.MPEG4_AAC_3GP_SQ,InitFormatCodecVideo(CodecID.FM_CODEC_ID_MPEG4,262144,176,144)},
+                {QualityID.MPEG4_AAC_3GP_HQ,InitFormatCodecVideo(CodecID.FM_CODEC_ID_MPEG4,419840,320,240)},
             };
             // Dictionary.Add throws on a duplicate site key, so each site is added once.
-            Video.Add ( SiteID.Youtube, tempo);
+            Video.Add ( SiteID.YOUTUBE_COM, tempo);
             tempo = new Dictionary<QualityID, FormatCodecVideoAdapter>()
             {
-                {QualityID.vUnkinown,InitFormatCodecVideo(CodecID.Flash,512000,320,240)}
+                {QualityID.UNKNOWN,InitFormatCodecVideo(CodecID.FM_CODEC_ID_FLV1,512000,320,240)}
             };
-            Video.Add ( SiteID.GenericMedia , tempo);
+            Video.Add ( SiteID.GENERIC_MEDIA , tempo);
         }
 
         private static void AssingAudioParam()
@@ -102,23 +102,23 @@ namespace ValriNo
             // table by the same key succeeds.
             Dictionary<QualityID, FormatCodecAudioAdapter> tempo = new Dictionary<QualityID, FormatCodecAudioAdapter>()
             {
-                {QualityID.v240p,InitFormatCodecAudio(CodecID.MP42,50000,22050,2)},
-                {QualityID.v360p,InitFormatCodecAudio(CodecID.MP4A,115000,44100,2)},
-                {QualityID.v480p,InitFormatCodecAudio(CodecID.MP4A,115000,44100,2)},
-                {QualityID.v480p_2,InitFormatCodecAudio(CodecID.MP4A,115000,44100,2)},
-                {QualityID.v720p,InitFormatCodecAudio(CodecID.MP4A,115000,44100,2)},
-                {QualityID.v1080p,InitFormatCodecAudio(CodecID.MP4A,115000,44100,2)},
-                {QualityID.vHigRes,InitFormatCodecAudio(CodecID.MP4A,115000,48000,2)},
-                {QualityID.v144p,InitFormatCodecAudio(CodecID.AMR,12000,44100,1)},
-                {QualityID.v144p_2,InitFormatCodecAudio(CodecID.MP4A,30000,44100,1)},
-                {QualityID.v240p_3,InitFormatCodecAudio(CodecID.MP4A,50000,44100,1)},
+                {QualityID.H263_MP3_FLV,InitFormatCodecAudio(CodecID.FM_CODEC_ID_MP3,50000,22050,2)},
+                {QualityID.H264_AAC_MP4_SD,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,115000,44100,2)},
+                {QualityID.H264_AAC_FLV_HD,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,115000,44100,2)},
+                {QualityID.H264_AAC_FLV_SD,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,115000,44100,2)},
+                {QualityID.H264_AAC_MP4_HD,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,115000,44100,2)},
+                {QualityID.H264_AAC_MP4_HD2,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,115000,44100,2)},
+                {QualityID.H264_AAC_MP4_4K,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,115000,48000,2)},
+                {QualityID.H263_AMR_3GP_LQ,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AMR_NB,12000,44100,1)},
+                {QualityID.MPEG4_AAC_3GP_SQ,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,30000,44100,1)},
+                {QualityID.MPEG4_AAC_3GP_HQ,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,50000,44100,1)},
             };
-            Audio.Add ( SiteID.Youtube ,tempo);
+            Audio.Add ( SiteID.YOUTUBE_COM ,tempo);
             tempo = new Dictionary<QualityID, FormatCodecAudioAdapter>()
             {
-                {QualityID.vUnkinown,InitFormatCodecAudio(CodecID.MP4A,64,44100,2)},
+                {QualityID.UNKNOWN,InitFormatCodecAudio(CodecID.FM_CODEC_ID_AAC,64,44100,2)},
             };
-            Audio.Add ( SiteID.GenericMedia, tempo);
+            Audio.Add ( SiteID.GENERIC_MEDIA, tempo);
         }
     }
 }

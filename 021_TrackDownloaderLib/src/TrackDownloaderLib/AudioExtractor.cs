@@ -201,7 +201,7 @@ namespace TrackDownloaderLib
                     formF.FormatBSTR = ProcessFormatBSTR(codecID);
                     
 
-                    VideoConverter vConverter = (VideoConverter)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("3777ECF9-632B-4580-9963-0E71C60C64AA")));
+                    ValviNia.VideoConverter vConverter = (ValviNia.VideoConverter)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("3777ECF9-632B-4580-9963-0E71C60C64AA")));
                     vConverter.SetFileFormat(formF);
                     vConverter.SetTrackFormat((int)trackInfo.TrackType, (int)trackInfo.TrackNumber, iAAC);
                     // The format and track settings are applied before the source is attached and
@@ -242,17 +242,17 @@ namespace TrackDownloaderLib
             switch (codecID)
             {
                 
-                case CodecID.MediaCodecIDAAC:
+                case CodecID.FM_CODEC_ID_AAC:
                     fbstr = "ipod";
                     break;
 
-                case CodecID.MediaCodecIDMP3:
-                case CodecID.MediaCodecIDMP3COMPRESSONAUDIO:
-                case CodecID.MediaCodecIDMP3FMOD:
+                case CodecID.FM_CODEC_ID_MP3:
+                case CodecID.FM_CODEC_ID_MP3ADU:
+                case CodecID.FM_CODEC_ID_MP3ON4:
                     fbstr = "mp3";
                     break;
                                    
-                case CodecID.MediaCodecIDVORBIS:
+                case CodecID.FM_CODEC_ID_VORBIS:
                     fbstr = "ogg";
                     break;
 
@@ -274,8 +274,8 @@ namespace TrackDownloaderLib
         {
             uint result = (uint)ExtractionError.TRACK_EXTRACTION_OK;
 
-            if ((qInfo.m_formatType == M4fDecodeMediaType.M4fMediaProxyAACVideoAVC1) &&
-                (qInfo.m_audio.CodecID == CodecID.MediaCodecIDAAC))
+            if (((int)qInfo.m_formatType == (int)M4fDecodeMediaType.M4fMediaProxyAACVideoAVC1) &&
+                (qInfo.m_audio.CodecID == CodecID.FM_CODEC_ID_AAC))
             {
                 result = AddAACHeader(qInfo.m_url, infile, outfile, trackInfo, qInfo.m_audio.CodecID);
             }

@@ -2,9 +2,9 @@ using System.Runtime.InteropServices;
 
 namespace WelroTo {
     /// <summary>
-    /// COM interface matched by GUID; TypeIdentifier embeds it, so GUID must stay unchanged.
+    /// COM interface matched by GUID, so GUID must stay unchanged.
     /// </summary>
-    [ComImport, TypeIdentifier, Guid("0E6A82FB-E403-482F-9793-14E96FBEF369")]
+    [ComImport, Guid("0E6A82FB-E403-482F-9793-14E96FBEF369")]
     public interface IFormatCodecBase : IFormatBase {
         int IsUseExtraData { [DispId(105)] get; [DispId(105)] [param: In] set; }
         /// <summary>

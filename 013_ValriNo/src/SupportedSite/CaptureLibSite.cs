@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text.RegularExpressions;
+using AlvaLin;
+using GlobalSettings;
+
+namespace ValriNo.SupportedSite
+{
+    /// <summary>
+    /// Any other address: a media response is taken as it is, and a page gives the media links quoted in it.
+    /// </summary>
+    public class CaptureLibSite : ISite
+    {
+        private static readonly Regex MediaLink = new Regex(
+            @"(?<=[""'])[^""'<>\s]+?\.(?:mp4|m4v|flv|webm|mkv|3gp|mov|mpg|mp3|m4a|aac)(?:\?[^""'<>\s]*)?(?=[""'])",
+            RegexOptions.IgnoreCase);
+
+        public SiteID SiteID
+        {
+            get { return SiteID.CAPTURELIB_SITE; }
+        }
+
+        public uint Parse(string url, out AbstractInfo info)
+        {
+            info = null;
+            var request = HttpGen.Instance().CreateRequest(url);
+            string page;
+            using (var response = (HttpWebResponse)request.GetResponse())
+            {
+                string type = response.ContentType ?? string.Empty;
+                if (type.StartsWith("video/") || type.StartsWith("audio/"))
+                    return new UrlFile().Parse(url, out info);
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    page = reader.ReadToEnd();
+            }
+
+            var video = new SingleVideoInfo { m_url = url, m_siteID = SiteID };
+            string title = null;
+            if (Misc.GetHtmlElement(page, "<title>", "</title>", ref title))
+                video.m_title = title.Trim();
+            var baseUri = new Uri(url);
+            foreach (Match match in MediaLink.Matches(page))
+            {
+                string link = new Uri(baseUri, match.Value).AbsoluteUri;
+                if (video.VideoLink.Exists(q => q.m_url == link))
+                    continue;
+                AbstractInfo linkInfo;
+                new UrlFile().Parse(link, out linkInfo);
+                video.AddVideoLinkInfo(((SingleVideoInfo)linkInfo).VideoLink[0]);
+            }
+            info = video;
+            return video.VideoLink.Count == 0 ? ParserError.CAPTURELIB_EMPTY_LIST : 0;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DownloaderCommon.Actions
+{
+    public interface IDownloadAction : IAction, IWaitable, IPausable, IDownloadInfo
+    {
+    }
+}

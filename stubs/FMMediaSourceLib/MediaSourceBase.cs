@@ -1,0 +1,108 @@
+// Stand-in for the engine's FMMediaSourceLib COM library: what every media source keeps; it decodes no media.
+using System.Collections.Generic;
+using WelroTo;
+
+namespace FMMediaSourceLib
+{
+    public class MediaSourceBase
+    {
+        readonly Dictionary<(int, int), object> _formats = new Dictionary<(int, int), object>();
+        readonly Dictionary<(int, int), int> _enabled = new Dictionary<(int, int), int>();
+        readonly Dictionary<(int, int), object> _transforms = new Dictionary<(int, int), object>();
+        DeleteInterval _deleteInterval;
+
+        public virtual long Duration { get { return DurationOriginal; } }
+        public long DurationOriginal { get; set; }
+        public FM_ACCELERATION Acceleration { get; set; }
+        public string FileName { get; private set; }
+        public object FileFormat { get; set; }
+
+        /// <summary>
+        /// Opens an existing file; its tracks are those the stand-in is given (SetTrackCodecFormat).
+        /// </summary>
+        public virtual int Open(string fileName)
+        {
+            if (!System.IO.File.Exists(fileName))
+                return 1;
+            FileName = fileName;
+            return 0;
+        }
+
+        public virtual void Close() { }
+        public void ReleaseInternalData() { }
+
+        public virtual object GetTrackCodecFormat(int trackType, int trackIndex)
+        {
+            object format;
+            return _formats.TryGetValue((trackType, trackIndex), out format) ? format : null;
+        }
+
+        public dynamic GetTrackCodecFormat(TrackTypeEnum trackType, int trackIndex) { return GetTrackCodecFormat((int)trackType, trackIndex); }
+
+        public void SetTrackCodecFormat(int trackType, int trackIndex, object format) { _formats[(trackType, trackIndex)] = format; }
+
+        static readonly int[] TrackTypes = { 16, 32, 64, 128 };
+
+        /// <summary>
+        /// Track types are bits (video 16, audio 32, subtitle 64, other 128); trackType may combine them.
+        /// </summary>
+        public int GetTrackCount(int trackType)
+        {
+            int count = 0;
+            foreach (int type in TrackTypes)
+                for (int index = 0; (type & trackType) != 0 && GetTrackCodecFormat(type, index) != null; index++)
+                    count++;
+            return count;
+        }
+
+        public void GetTrackIndex(int position, out int trackType, out int trackNumber)
+        {
+            foreach (int type in TrackTypes)
+            {
+                int count = GetTrackCount(type);
+                if (position < count)
+                {
+                    trackType = type;
+                    trackNumber = position;
+                    return;
+                }
+                position -= count;
+            }
+            trackType = 0;
+            trackNumber = 0;
+        }
+
+        public int GetTrackCount(MediaSourceTrackTypes trackType) { return GetTrackCount((int)trackType); }
+        public int GetTrackCount(FM_TRACK_TYPE trackType) { return GetTrackCount((int)trackType); }
+        public dynamic GetTrackCodecFormat(FM_TRACK_TYPE trackType, int trackIndex) { return GetTrackCodecFormat((int)trackType, trackIndex); }
+        public void SetTrackEnabled(FM_TRACK_TYPE trackType, int trackIndex, int enabled) { SetTrackEnabled((int)trackType, trackIndex, enabled); }
+
+        public int GetTrackEnabled(int trackType, int trackIndex)
+        {
+            int enabled;
+            return _enabled.TryGetValue((trackType, trackIndex), out enabled) ? enabled : (GetTrackCodecFormat(trackType, trackIndex) != null ? 1 : 0);
+        }
+
+        public void SetTrackEnabled(int trackType, int trackIndex, int enabled) { _enabled[(trackType, trackIndex)] = enabled; }
+        public void SetTrackCompressed(int trackType, int trackIndex, int compressed) { }
+
+        public void SetTrackTransform(int trackType, int trackIndex, object transform) { _transforms[(trackType, trackIndex)] = transform; }
+
+        public dynamic GetTrackTransform(int trackType, int trackIndex)
+        {
+            object transform;
+            return _transforms.TryGetValue((trackType, trackIndex), out transform) ? transform : null;
+        }
+
+        public void SetSizeBySampleAspect(int width, int height, int sampleAspectX, int sampleAspectY)
+        {
+            var video = GetTrackCodecFormat(16, 0) as FormatCodecVideo ?? new FormatCodecVideo();
+            video.InitBySampleAspect(width, height, sampleAspectX, sampleAspectY);
+            SetTrackCodecFormat(16, 0, video);
+        }
+
+        public void SetDeleteInterval(object deleteInterval) { _deleteInterval = deleteInterval as DeleteInterval; }
+        public DeleteInterval GetDeleteInterval() { return _deleteInterval ?? (_deleteInterval = new DeleteIntervalClass()); }
+        public dynamic GetFormat() { return FileFormat; }
+    }
+}

@@ -1,0 +1,30 @@
+// Stand-in for the engine's FMMediaSourceLib COM library: tracks taken from other sources and read side by side.
+using System.Collections.Generic;
+
+namespace FMMediaSourceLib
+{
+    public class MediaSourceSyncReaderClass : MediaSourceBase, MediaSourceSyncReader
+    {
+        readonly Dictionary<(int, int), (object Source, int Track)> _tracks = new Dictionary<(int, int), (object, int)>();
+
+        public override long Duration
+        {
+            get
+            {
+                long duration = 0;
+                foreach (var track in _tracks.Values)
+                    duration = System.Math.Max(duration, (track.Source as IMediaSource)?.Duration ?? 0);
+                return duration;
+            }
+        }
+
+        public void AddTrack(int TrackType, int TrackNumber, object pSource, int SourceTrackNumber) { _tracks[(TrackType, TrackNumber)] = (pSource, SourceTrackNumber); }
+        public void RemoveTrack(int trackType, int trackNumber) { _tracks.Remove((trackType, trackNumber)); }
+
+        public override object GetTrackCodecFormat(int trackType, int trackIndex)
+        {
+            (object Source, int Track) track;
+            return _tracks.TryGetValue((trackType, trackIndex), out track) ? (track.Source as MediaSource)?.GetTrackCodecFormat(trackType, track.Track) : null;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+// Stand-in for the engine's WelroTo COM library: the video codec format coclass; keeps what it is set.
+using System.Runtime.InteropServices;
+
+namespace WelroTo
+{
+    [ComImport, Guid("BAAD6AA7-889D-4DB4-8666-F71544310E82"), CoClass(typeof(FormatCodecVideoClass))]
+    public interface FormatCodecVideo : IFormatCodecVideo
+    {
+        int Width { get; set; }
+        int Height { get; set; }
+        int AspectX { get; set; }
+        int AspectY { get; set; }
+        int FrameAspectX { get; set; }
+        int FrameAspectY { get; set; }
+        double FrameRate { get; set; }
+        int AVCodecID { get; set; }
+        int CodecTag { get; set; }
+        int PassCount { get; set; }
+        FM_PixelFormat PixelFormat { get; set; }
+        FM_CodecID CodecID { get; set; }
+        string Options { get; set; }
+        int Orientation { get; set; }
+        void InitByFrameAspect(int newWidth, int newHeight, int newFrameAspectX, int newFrameAspectY);
+        FormatCodecVideo CreateCopy();
+    }
+
+    public class FormatCodecVideoClass : FormatCodecVideo
+    {
+        public int Type { get; set; }
+        public string CodecBSTR { get; set; }
+        public int Bitrate { get; set; }
+        public int IsUseExtraData { get; set; }
+        public object GetExtraData() { return null; }
+        public int TimeBaseNum { get; set; }
+        public int TimeBaseDen { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public int AspectX { get; set; }
+        public int AspectY { get; set; }
+        public int FrameAspectX { get; set; }
+        public int FrameAspectY { get; set; }
+        public double FrameRate { get; set; }
+        public int AVCodecID { get; set; }
+        public int CodecTag { get; set; }
+        public int PassCount { get; set; }
+        public FM_PixelFormat PixelFormat { get; set; }
+        public FM_CodecID CodecID { get; set; }
+        public string Options { get; set; }
+        public int Orientation { get; set; }
+
+        public void InitBySampleAspect(int newWidth, int newHeight, int newSampleAspectX, int newSampleAspectY)
+        {
+            Width = newWidth;
+            Height = newHeight;
+            AspectX = newSampleAspectX;
+            AspectY = newSampleAspectY;
+            FrameAspectX = newWidth * newSampleAspectX;
+            FrameAspectY = newHeight * newSampleAspectY;
+        }
+
+        public void InitByFrameAspect(int newWidth, int newHeight, int newFrameAspectX, int newFrameAspectY)
+        {
+            Width = newWidth;
+            Height = newHeight;
+            FrameAspectX = newFrameAspectX;
+            FrameAspectY = newFrameAspectY;
+            AspectX = newFrameAspectX * newHeight;
+            AspectY = newFrameAspectY * newWidth;
+        }
+
+        public FormatCodecVideo CreateCopy() { return (FormatCodecVideo)MemberwiseClone(); }
+    }
+}
