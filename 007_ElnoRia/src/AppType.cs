@@ -18,12 +18,17 @@ namespace ElnoRia
     /// </summary>
     public enum AppType
     {
-        VideoDownloader,
-        VideoConverter,
-        AudioConverter,
-        MusicBox,
-        YoutubeMp3Converter,
-        VideoConverterBusiness,
-        YoutubeToMp3Boom
+        DravotoVideoDownloader,
+        DravotoVideoConverter,
+        DravotoAudioConverter,
+        DravotoMusicBox,
+        DravotoYoutubeMp3Converter,
+        DravotoVideoConverterBusiness,
+        DravotoYouTubeToMP3Boom,
+        DravotoBurningStudio,
+        DravotoYouTubeConverter,
+        DravotoYouTubeBlaster,
+        Foundling,
+        VideoConverterPortable
     }
 }

@@ -14,23 +14,31 @@ namespace ElnoRia
 
             switch (appType)
             {
-                case AppType.VideoDownloader:
+                case AppType.DravotoVideoDownloader:
                     return VideoDownloader;
-                case AppType.VideoConverter:
+                case AppType.DravotoVideoConverter:
                     return VideoConverter;
-                case AppType.AudioConverter:
+                case AppType.DravotoAudioConverter:
                     return AudioConverter;
-                case AppType.MusicBox:
+                case AppType.DravotoMusicBox:
                     return MusicBox;
-                case AppType.YoutubeMp3Converter:
+                case AppType.DravotoYoutubeMp3Converter:
                     return YoutubeMp3Converter;
-                case AppType.VideoConverterBusiness:
+                case AppType.DravotoVideoConverterBusiness:
                     return VideoConverterBusiness;
-                case AppType.YoutubeToMp3Boom:
+                case AppType.DravotoYouTubeToMP3Boom:
                     return YoutubeToMp3Boom;
                 default:
-                    return string.Empty;
+                    return appType.ToString();
             }
+        }
+
+        /// <summary>
+        /// The key under Software\Dravoto that holds the application's settings.
+        /// </summary>
+        public static string GetRegistryPath(AppType appType)
+        {
+            return appType.GetString();
         }
     }
 }

@@ -16,8 +16,21 @@ namespace ElnoRia
 
         public static UpdateStatus CheckForUpdate(AppType applicationType, Version currentVersion, CultureInfo culture)
         {
+            return CheckForUpdate(applicationType, currentVersion, culture, UpdateRequestStingBase);
+        }
+
+        /// <summary>
+        /// Asks the update server on the domain that getDomain gives, e.g. "www.update-server.example".
+        /// </summary>
+        public static UpdateStatus CheckForUpdate(AppType applicationType, Version currentVersion, CultureInfo culture, Func<string> getDomain)
+        {
+            return CheckForUpdate(applicationType, currentVersion, culture, "http://" + getDomain() + "/update?");
+        }
+
+        private static UpdateStatus CheckForUpdate(AppType applicationType, Version currentVersion, CultureInfo culture, string requestBase)
+        {
             UpdateInformation = UpdateInfo.Empty;
-            string url = MakeUpdateInfoURL(applicationType, currentVersion, culture);
+            string url = MakeUpdateInfoURL(applicationType, currentVersion, culture, requestBase);
             UpdateInfo latestVersionInfo = GetUpdateInfo(url);
 
             if (latestVersionInfo == UpdateInfo.Empty)
@@ -33,7 +46,7 @@ namespace ElnoRia
             return UpdateStatus.UpToDate;
         }
 
-        private static string MakeUpdateInfoURL(AppType applicationType, Version version, CultureInfo culture)
+        private static string MakeUpdateInfoURL(AppType applicationType, Version version, CultureInfo culture, string requestBase)
         {
             string appType = applicationType.GetString();
 
@@ -42,7 +55,7 @@ namespace ElnoRia
             if (lang == "ja")
                 lang = "jp";
 
-            return UpdateRequestStingBase
+            return requestBase
                 + "id="
                 + appType
                 + "&hl="

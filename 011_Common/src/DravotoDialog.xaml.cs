@@ -54,6 +54,8 @@ namespace Common
 
         public BitmapImage IconSource { get; set; }
 
+        public DravotoDialogButtonTextProvider ButtonTexts { get; set; } = DravotoDialogButtonTextProvider.Default;
+
         public Thickness CancelMargin { get; set; }
 
         /// <summary>
@@ -931,6 +933,13 @@ namespace Common
         public static DravotoDialogResult Show(string dialogCaptionText, string dialogText, DravotoDialogIcon dialogIcon)
         {
             DravotoDialog dlg = new DravotoDialog(dialogCaptionText, dialogText, dialogIcon);
+            dlg.ShowDravotoDialog();
+            return dlg.result;
+        }
+
+        public static DravotoDialogResult Show(string dialogCaptionText, string dialogText, DravotoDialogIcon dialogIcon, DravotoDialogButtonTextProvider buttonTexts)
+        {
+            DravotoDialog dlg = new DravotoDialog(dialogCaptionText, dialogText, dialogIcon) { ButtonTexts = buttonTexts };
             dlg.ShowDravotoDialog();
             return dlg.result;
         }

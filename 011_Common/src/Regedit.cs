@@ -29,6 +29,16 @@ namespace Common
             key.Close();
             return path;
         }
+        public static string SpecialFolder_MyDocuments(string defaultDocumentsPath)
+        {
+            RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders");
+            var path = key.GetValue("Personal", defaultDocumentsPath) as string;
+            key.Close();
+            return path;
+        }
+        public static string SpecialFolder_SampleVideo => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonVideos), "Sample Videos");
+        public static string SpecialFolder_SampleMusic => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonMusic), "Sample Music");
+        public static string SpecialFolder_SamplePictures => System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonPictures), "Sample Pictures");
         #endregion
 
         #region Fields

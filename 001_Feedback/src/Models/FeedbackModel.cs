@@ -4,6 +4,7 @@ using Analytics;
 using Analytics.Events.FVC;
 using Common.Interfaces;
 using Common.Models;
+using Common.Tools;
 using ConverterCommon.Models;
 using NLog;
 

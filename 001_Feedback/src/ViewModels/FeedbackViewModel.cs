@@ -1,6 +1,6 @@
 using System.Windows.Input;
 using Common.Commands;
-using Common.Services.Interfaces;
+using Common.Services;
 using Common.ViewModels;
 using Feedback.Models;
 

@@ -5,6 +5,17 @@ namespace Common.DravotoDialogs
     /// </summary>
     public class DravotoDialogShower : IDravotoDialogShower
     {
+        private readonly DravotoDialogButtonTextProvider _buttonTextProvider;
+
+        public DravotoDialogShower()
+        {
+        }
+
+        public DravotoDialogShower(DravotoDialogButtonTextProvider buttonTextProvider)
+        {
+            _buttonTextProvider = buttonTextProvider;
+        }
+
         public DravotoDialogResult Show(string caption, string text)
         {
             return DravotoDialog.Show(caption, text);
@@ -12,7 +23,9 @@ namespace Common.DravotoDialogs
 
         public DravotoDialogResult Show(string caption, string text, DravotoDialogIcon icon)
         {
-            return DravotoDialog.Show(caption, text, icon);
+            return _buttonTextProvider == null
+                ? DravotoDialog.Show(caption, text, icon)
+                : DravotoDialog.Show(caption, text, icon, _buttonTextProvider);
         }
 
         public DravotoDialogResult Show(string caption, string text, DravotoDialogButton button)

@@ -65,14 +65,7 @@ namespace Common.Tools
         public string GetValue(string name, string defaultValue) => Read(s => s.GetValue(name, defaultValue));
         public bool GetValue(string name, bool defaultValue) => Read(s => s.GetValue(name, defaultValue));
 
-        public bool KeyExists(string name)
-        {
-            if (_openSession == null)
-            {
-                throw new InvalidOperationException();
-            }
-            return _openSession.KeyExists(name);
-        }
+        public bool KeyExists(string name) => Read(s => s.KeyExists(name));
 
         private T Read<T>(Func<IReadonlyRegistrySession, T> read)
         {

@@ -24,6 +24,14 @@ namespace Common.Tools
             return _registryKey.GetValue(name) != null;
         }
 
+        /// <summary>
+        /// The names of the key's values.
+        /// </summary>
+        public string[] GetAllValues()
+        {
+            return _registryKey?.GetValueNames() ?? new string[0];
+        }
+
         public int GetValue(string name, int defaultValue)
         {
             return name == null || _registryKey == null ? defaultValue : (int)_registryKey.GetValue(name, defaultValue);

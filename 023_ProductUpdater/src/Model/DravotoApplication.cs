@@ -26,6 +26,7 @@ namespace ProductUpdater.Model
 		private readonly IUpdateDownloader _updateDownloader;
 		private readonly IOnlineInstallerUrlProvider _onlineInstallerUrlProvider;
 		private readonly IInstallationDetector _installationDetector;
+		private readonly Uri _iconUri;
 		private bool? _isNewVersionAvailable;
 
 		public DravotoApplication(AppType appType, string applicationSettingsRegistryPath, Uri iconUri, IRegistryHelper registryHelper, IOnlineInstallerUrlProvider onlineInstallerUrlProvider, IInstallationDetector installationDetector, bool isOverrideByOtherApplication)
@@ -38,7 +39,7 @@ namespace ProductUpdater.Model
 			// Popup times and the installation timestamp live under this path, not under the
 			// settings path.
 			_applicationRegistryPath = @"Software\Dravoto\" + AppTypeExtension.GetRegistryPath(AppType);
-			Icon = new BitmapImage(iconUri);
+			_iconUri = iconUri;
 			_updateDownloader = new UpdateDownloader();
 			_updateChecker = new UpdateChecker();
 			IsOverrideByOtherApplication = isOverrideByOtherApplication;
@@ -62,7 +63,7 @@ namespace ProductUpdater.Model
 
 		public AppType AppType { get; }
 
-		public BitmapImage Icon { get; }
+		public BitmapImage Icon => new BitmapImage(_iconUri);
 
 		public bool IsInstalled
 		{
@@ -172,7 +173,7 @@ namespace ProductUpdater.Model
 
 		private Uri GetOnlineInstallerUrl()
 		{
-			return _onlineInstallerUrlProvider.GetOnlineInstallerUrl();
+			return _onlineInstallerUrlProvider.GetOnlineInstallerUrl(this);
 		}
 	}
 }

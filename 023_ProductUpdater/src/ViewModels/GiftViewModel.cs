@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using Common.Commands;
 using GAnalytics;
 using GAnalytics.Parameters.Events;
 using Microsoft.Win32;

@@ -87,7 +87,7 @@ namespace VideoConverter.ViewModels
             // Business builds check the portable update channel; all others check the regular one.
             if (!ConverterCommon.BusinessChecker.IsBusiness)
             {
-                return ElnoRia.AppUpdater.CheckForUpdate(ElnoRia.AppType.VideoConverter, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version, ConverterCommon.Models.Options.Instance.CultureInfo);
+                return ElnoRia.AppUpdater.CheckForUpdate(ElnoRia.AppType.DravotoVideoConverter, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version, ConverterCommon.Models.Options.Instance.CultureInfo);
             }
             return ElnoRia.AppUpdater.CheckForUpdate(ElnoRia.AppType.VideoConverterPortable, System.Reflection.Assembly.GetExecutingAssembly().GetName().Version, ConverterCommon.Models.Options.Instance.CultureInfo);
         }

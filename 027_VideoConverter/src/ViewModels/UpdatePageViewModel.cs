@@ -49,10 +49,10 @@ namespace VideoConverter.ViewModels
             // Business and standard builds check for updates under separate application types,
             // both using the running assembly's version and the UI culture from options.
             return _isBusiness
-                ? AppUpdater.CheckForUpdate(AppType.VideoConverterBusiness,
+                ? AppUpdater.CheckForUpdate(AppType.DravotoVideoConverterBusiness,
                     Assembly.GetExecutingAssembly().GetName().Version, _options.CultureInfo,
                     () => AvailableDomain.Get())
-                : AppUpdater.CheckForUpdate(AppType.VideoConverter,
+                : AppUpdater.CheckForUpdate(AppType.DravotoVideoConverter,
                     Assembly.GetExecutingAssembly().GetName().Version, _options.CultureInfo, () => AvailableDomain.Get());
         }
 

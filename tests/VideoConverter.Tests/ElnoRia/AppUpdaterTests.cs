@@ -6,7 +6,7 @@ using Xunit;
 
 namespace VideoConverter.Tests.ElnoRia
 {
-    [Collection("DefaultProxy")]
+    [Collection("Serial")]
     public class AppUpdaterTests
     {
         private const string Manifest =
@@ -17,7 +17,7 @@ namespace VideoConverter.Tests.ElnoRia
         {
             server = new LocalHttpServer(request => (status, body));
             using (server.AsDefaultProxy())
-                return AppUpdater.CheckForUpdate(AppType.VideoConverter, current, new CultureInfo("ja-JP"));
+                return AppUpdater.CheckForUpdate(AppType.DravotoVideoConverter, current, new CultureInfo("ja-JP"));
         }
 
         [Fact]
@@ -29,6 +29,18 @@ namespace VideoConverter.Tests.ElnoRia
                 Assert.Equal(UpdateStatus.NewVersion, status);
                 Assert.Equal("2.0.0", AppUpdater.UpdateInformation.AppVersion);
                 Assert.Contains("id=DravotoVideoConverter&hl=jp&v=1.5", server.Requests[0].Url);
+            }
+        }
+
+        [Fact]
+        public void DomainFromTheProviderIsAsked()
+        {
+            using (var server = new LocalHttpServer(request => (200, string.Format(Manifest, "1.0"))))
+            using (server.AsDefaultProxy())
+            {
+                var status = AppUpdater.CheckForUpdate(AppType.DravotoVideoConverterBusiness, new Version(1, 5), new CultureInfo("en-US"), () => "updates.example");
+                Assert.Equal(UpdateStatus.UpToDate, status);
+                Assert.Equal("http://updates.example/update?id=DravotoVideoConverterBusiness&hl=en&v=1.5", server.Requests[0].Url);
             }
         }
 

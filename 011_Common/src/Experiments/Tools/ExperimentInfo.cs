@@ -3,7 +3,7 @@ namespace Common.Experiments.Tools
     /// <summary>
     /// An experiment and the case the user is in, as the payment site is told them.
     /// </summary>
-    public abstract class ExperimentInfo
+    public abstract class ExperimentInfo : IExperimentInfo
     {
         protected abstract string ExperimentName { get; }
 

@@ -121,59 +121,14 @@ namespace ProblemHandler.Views
                     return;
                 }
 
-                HttpWebRequest request;
-
-                if (App.Version != null)
-                {
-                    request = (HttpWebRequest)WebRequest.Create("http://reports.example/uploader.php?version=" + App.Version);
-                }
-                else
-                {
-                    request = (HttpWebRequest)WebRequest.Create("http://reports.example/uploader.php");
-                }
-
-                request.Method = "POST";
-                var data = DateTime.Now.Ticks.ToString("x", System.Globalization.CultureInfo.InvariantCulture);
-                request.ContentType = "multipart/form-data; boundary=" + data;
-
-                var sb = new StringBuilder();
-                string boundary = "--";
-                string crlf = "\r\n";
-                sb.Append(boundary).Append(data).Append(crlf);
-                sb.Append("Content-Disposition: form-data; name=\"uploadedfile\"; filename=\"" + Guid.NewGuid().ToString() + "\"");
-                sb.Append(crlf);
-                sb.Append(crlf);
-
-                sb.Append(_email + "\n");
-                using (StreamReader sr = new StreamReader(_logPath))
-                {
-                    sb.Append(sr.ReadToEnd());
-                }
-
-                sb.Append(boundary).Append(data).Append(crlf);
-
-                byte[] dataProper = Encoding.UTF8.GetBytes(sb.ToString());
-                request.ContentLength = dataProper.Length;
+                var upload = new ReportUpload(_logPath, _email, App.Version);
                 try
                 {
-                    using (Stream rqst = request.GetRequestStream())
-                    {
-                        rqst.Write(dataProper, 0, dataProper.Length);
-                        rqst.Close();
-                    }
-
-                    using (HttpWebResponse resp = (HttpWebResponse)request.GetResponse())
-                    {
-                        using (StreamReader sr = new StreamReader(resp.GetResponseStream()))
+                    if (!upload.Send())
+                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (ThreadStart)(() =>
                         {
-                            string resultHtml = sr.ReadToEnd();
-                            if (!resultHtml.Contains("has been uploaded"))
-                                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (ThreadStart)(() =>
-                                {
-                                    DravotoDialog.Show(QuavaLia.MsgTitleConnectionError, QuavaLia.MsgTextUploadingError);
-                                }));
-                        }
-                    }
+                            DravotoDialog.Show(QuavaLia.MsgTitleConnectionError, QuavaLia.MsgTextUploadingError);
+                        }));
                 }
                 catch (Exception)
                 {

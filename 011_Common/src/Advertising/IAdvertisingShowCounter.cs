@@ -1,0 +1,12 @@
+namespace Common.Advertising
+{
+    /// <summary>
+    /// Counts how often an advertisement was shown.
+    /// </summary>
+    public interface IAdvertisingShowCounter
+    {
+        bool IsShowsLessThan(int count);
+
+        void Delete();
+    }
+}

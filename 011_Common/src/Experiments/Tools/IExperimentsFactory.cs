@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Common.Experiments.Tools
+{
+    public interface IExperimentsFactory<out T>
+    {
+        IEnumerable<T> GetExperiments();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Common.Features
+{
+    public interface IBusinessFeatureActivationDateProvider
+    {
+        DateTime DateWhenFeatureWasActivated { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Models.Packs
+{
+    public interface IPackFactory
+    {
+        IPack CreatePack();
+    }
+}

@@ -1,9 +1,0 @@
-using System;
-
-namespace Common.Tools
-{
-    public interface IVersionProvider
-    {
-        Version GetVersion();
-    }
-}

@@ -1,0 +1,7 @@
+namespace Common.Tools.LicenseValidation
+{
+    public interface IValidator
+    {
+        bool Check(string key);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ProductUpdater.Model
+{
+	public interface IInstallationDetector
+	{
+		bool IsInstalled();
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ProductUpdater.Model
+{
+	public interface ILastDisplayTimeInfoProvider
+	{
+		DateTime? GetLastDisplayTime();
+
+		void SetLastDisplayTime();
+	}
+}

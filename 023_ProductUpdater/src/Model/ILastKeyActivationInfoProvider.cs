@@ -1,0 +1,9 @@
+using System;
+
+namespace ProductUpdater.Model
+{
+	public interface ILastKeyActivationInfoProvider
+	{
+		DateTime? GetLastKeyActivationTime();
+	}
+}

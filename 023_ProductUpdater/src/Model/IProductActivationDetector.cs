@@ -1,0 +1,7 @@
+namespace ProductUpdater.Model
+{
+	public interface IProductActivationDetector
+	{
+		bool UserHasActivatedProducts();
+	}
+}

@@ -1,0 +1,7 @@
+namespace ProductUpdater.Model
+{
+	public interface ISegmentProvider
+	{
+		string GetSegment();
+	}
+}

@@ -1,0 +1,8 @@
+namespace ProductUpdater.Model
+{
+	public enum SubscriptionStatuses
+	{
+		Active,
+		Expired
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace ConverterCommon.DataConverters
+{
+    public static class MicroSecsToTimeSpanConverter
+    {
+        public static TimeSpan Convert(long microSecs)
+        {
+            return TimeSpan.FromTicks(microSecs * 10);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using ConverterCommon.Models.ConvertSettings;
+
+namespace VideoConverter.Models.ConvertSettings
+{
+    public interface IDiscSettings : ISettings
+    {
+    }
+}

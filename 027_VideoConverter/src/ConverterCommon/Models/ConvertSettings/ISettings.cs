@@ -1,0 +1,7 @@
+namespace ConverterCommon.Models.ConvertSettings
+{
+    public interface ISettings
+    {
+        string Format { get; }
+    }
+}

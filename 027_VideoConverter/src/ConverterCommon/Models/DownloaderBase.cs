@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Tracks;
+
+namespace ConverterCommon.Models
+{
+    /// <summary>
+    /// Downloads the job's URL tracks before they are converted.
+    /// </summary>
+    public abstract class DownloaderBase : IDisposable
+    {
+        public enum OperationType
+        {
+            Detect,
+            FFmpegDetect,
+            Analization,
+            GetInfo,
+            SelectOutputVideoPath,
+            Download,
+            DetectAndDownload,
+            DetectAndDonloadDASH,
+            ExtractAudio,
+            DownloadAndExtractAudio,
+            DetectAndExtractAudio
+        }
+
+        protected SettingsBase _convertProperties;
+
+        protected DownloaderBase(SettingsBase cProps)
+        {
+            _convertProperties = cProps;
+        }
+
+        public abstract List<DownloadSource> DownloadSourceQueue { get; }
+
+        public OperationState State { get; protected set; }
+
+        public double Progress { get; protected set; }
+
+        public long TotalDuration { get; protected set; }
+
+        public abstract void Init();
+
+        public abstract bool Download(List<URLTrackBase> tracks);
+
+        public abstract void Cancel(object obj = null);
+
+        public abstract void Pause();
+
+        public abstract void Resume();
+
+        public abstract void ShowErrorMessage();
+
+        public abstract void UpdateSettings(ISettings settings);
+
+        public abstract QualityInfo QualityInfoToDownload(URLTrackBase track, ISettings cProps);
+
+        public virtual void Dispose()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ConverterCommon.Models.Tracks
+{
+    /// <summary>
+    /// A title of a DVD read as a source.
+    /// </summary>
+    public class DVDTitleTrack : VideoTrack
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ConverterCommon.Models.Tracks
+{
+    public interface IVideoTrack : ITrack
+    {
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using AlvaLin;
+using ConverterCommon.Models.ConvertSettings;
+using WelroTo;
+
+namespace ConverterCommon.Models.Tracks
+{
+    /// <summary>
+    /// A track to be downloaded from a media site before it is converted.
+    /// </summary>
+    public abstract class URLTrackBase : Track, IParseble
+    {
+        public enum DetectResultType
+        {
+            None,
+            Ok,
+            OK = Ok,
+            Completed = Ok,
+            ReadyToDownload = Ok,
+            detectSucceded = Ok,
+            VideoSingle,
+            MusicSingle,
+            Warning
+        }
+
+        protected string _title;
+        protected TimeSpan _duration;
+        protected bool _useCuda;
+
+        public override string Title
+        {
+            get { return _title; }
+            set { _title = value; }
+        }
+
+        public override TimeSpan Duration
+        {
+            get { return _duration; }
+            set { _duration = value; }
+        }
+
+        public MediaSiteParser Parser { get; set; }
+
+        public SingleVideoInfo LinkInfo { get; set; }
+
+        public string URLPath { get; set; }
+
+        public DetectResultType DetectResult { get; set; }
+
+        public bool IsAdultVideo { get; set; }
+
+        public bool HasNewCodec { get; set; }
+
+        public FormatCodecVideo VideoFormatWithAspect { get; set; }
+
+        public abstract void FillProperties(SettingsBase cProps);
+
+        public abstract bool IsCalculating();
+    }
+}

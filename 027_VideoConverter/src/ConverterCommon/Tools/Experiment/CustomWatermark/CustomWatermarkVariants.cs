@@ -1,0 +1,8 @@
+namespace ConverterCommon.Tools.Experiment.CustomWatermark
+{
+    public enum CustomWatermarkVariants
+    {
+        WithoutCustomWatermark,
+        WithCustomWatermark
+    }
+}

@@ -1,0 +1,11 @@
+namespace ConverterCommon.Tools.Experiment.SubtitleWatermark
+{
+    public enum SubtitleWatermarkVariants
+    {
+        NoWatermark,
+        CornerTwo,
+        DiagonalTwo,
+        CenterThree,
+        BlinkCenterThree
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ConverterCommon.Tools
+{
+    public interface IPackInstaller
+    {
+        void Install(Func<string, string> differentOriginEventActionStringBuilder);
+    }
+}

@@ -1,0 +1,36 @@
+namespace ConverterCommon.Tools.Mediator
+{
+    public enum ViewModelMessage
+    {
+        ActivationStatusChanged,
+        AddProgressForm,
+        Cancel,
+        CANCEL,
+        CancelConverting,
+        CancelMessage,
+        ChangeURL,
+        CheckTrackSize,
+        CHOSE_URLS_FOR_DOWNLOADING_COMPLETE,
+        CloseProgress,
+        ContentConvertStartProcess,
+        ConvertingStatusChanged,
+        ConvertSizeInBytes,
+        DOWNLOAD_FINISHED,
+        Downloaded,
+        DownloadingFinished,
+        DVDConverterStarted,
+        NoEnoughSpace,
+        NullifySpeed,
+        NunsubscribeFromDownloaderDetectionFinished,
+        Progress,
+        PROGRESS_UPDATED,
+        ShowGoldPackPage,
+        ShowProgress,
+        SourceStateChanged,
+        STATUS_CHANGED,
+        TrackFinishedDownload,
+        TrackProgress,
+        UpdateProgress,
+        UpdateRowState
+    }
+}
