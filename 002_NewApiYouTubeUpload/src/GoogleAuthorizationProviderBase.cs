@@ -135,14 +135,14 @@ namespace NewApiYouTubeUpload
             // GoogleClientSecrets.Load reads from a stream, so the JSON constant is wrapped in one
             // here.
             using (Stream stream = GenerateStreamFromString(_clientSecrets)) {
-                // The broker's launcher is static, so it is set before every authorization.
-                GoogleWebAuthorizationBroker.LaunchBrowserMethod = _launchBrowserMethod;
+                // The consent page is opened through the launcher this provider was given.
                 _userCredential = GoogleWebAuthorizationBroker.AuthorizeAsync(
                     GoogleClientSecrets.Load(stream).Secrets,
                     Scopes,
                     "user",
                     CancellationToken.None,
-                    null).Result;
+                    null,
+                    new LaunchBrowserCodeReceiver(_launchBrowserMethod)).Result;
             }
             return _userCredential;
         }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's FMMediaSourceLib COM library: a still image as a video source of the image's size.
-using FMSharedLib;
+using FMTransformBaseLib;
 using WelroTo;
 
 namespace FMMediaSourceLib

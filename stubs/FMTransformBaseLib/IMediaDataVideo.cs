@@ -9,6 +9,7 @@ namespace FMTransformBaseLib
         int Width { get; }
         int Height { get; }
         int RowStep { get; }
+        int this[int plane] { get; }
         object GetSafeArray();
     }
 
@@ -30,6 +31,7 @@ namespace FMTransformBaseLib
         public int Width { get; }
         public int Height { get; }
         public int RowStep { get; }
+        public int this[int plane] { get { return plane == 0 ? RowStep : 0; } }
         public object GetSafeArray() { return _data; }
     }
 }

@@ -19,6 +19,7 @@ namespace WelroTo
         FM_PixelFormat PixelFormat { get; set; }
         FM_CodecID CodecID { get; set; }
         string Options { get; set; }
+        string this[int pass] { get; set; }
         int Orientation { get; set; }
         void InitByFrameAspect(int newWidth, int newHeight, int newFrameAspectX, int newFrameAspectY);
         FormatCodecVideo CreateCopy();
@@ -26,6 +27,8 @@ namespace WelroTo
 
     public class FormatCodecVideoClass : FormatCodecVideo
     {
+        string[] _passOptions = new string[2];
+
         public int Type { get; set; }
         public string CodecBSTR { get; set; }
         public int Bitrate { get; set; }
@@ -46,6 +49,7 @@ namespace WelroTo
         public FM_PixelFormat PixelFormat { get; set; }
         public FM_CodecID CodecID { get; set; }
         public string Options { get; set; }
+        public string this[int pass] { get { return _passOptions[pass]; } set { _passOptions[pass] = value; } }
         public int Orientation { get; set; }
 
         public void InitBySampleAspect(int newWidth, int newHeight, int newSampleAspectX, int newSampleAspectY)
@@ -68,6 +72,11 @@ namespace WelroTo
             AspectY = newFrameAspectY * newWidth;
         }
 
-        public FormatCodecVideo CreateCopy() { return (FormatCodecVideo)MemberwiseClone(); }
+        public FormatCodecVideo CreateCopy()
+        {
+            var copy = (FormatCodecVideoClass)MemberwiseClone();
+            copy._passOptions = (string[])_passOptions.Clone();
+            return copy;
+        }
     }
 }

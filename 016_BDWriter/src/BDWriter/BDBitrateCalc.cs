@@ -23,13 +23,13 @@ namespace BDWriter
         {
             this.m_a_titles = new List<BDItem>();
 
-            this.m_p_menuCodecV = (IFormatCodecVideo)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("BAAD6AA7-889D-4DB4-8666-F71544310E82")));
+            this.m_p_menuCodecV = new FormatCodecVideo();
             this.m_p_menuCodecV.InitBySampleAspect(1920, 1080, 1, 1);
             this.m_p_menuCodecV.CodecBSTR = "libx264";
             this.m_p_menuCodecV.TimeBaseNum = 1;
             this.m_p_menuCodecV.TimeBaseDen = 25;
             this.m_p_menuCodecV.Bitrate = 5 * 1024 * 1024;
-            this.m_p_menuCodecA = (IFormatCodecAudio)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("B666A837-BA9D-4894-9977-1037C562A1FF")));
+            this.m_p_menuCodecA = new FormatCodecAudio();
             this.m_p_menuCodecA.CodecBSTR = "ac3";
             this.m_p_menuCodecA.Bitrate = 256000;
             this.m_p_menuCodecA.SampleRate = 44100;
@@ -89,7 +89,7 @@ namespace BDWriter
             long menuLenUsec = 0;
             if (MenuType == BDMenuType.BD_MENU_TEXT)
                 menuLenUsec = this.m_i_menuDuration;
-            else if (MenuType == BDMenuType.BD_MENU_MOVIE)
+            else if (MenuType == BDMenuType.BD_MENU_MOTION)
             {
                 // A motion menu has one page per MOTION_MENU_ELEMENT_COUNT titles, rounded up.
                 int pageCount = this.m_a_titles.Count / Const.MOTION_MENU_ELEMENT_COUNT + ((this.m_a_titles.Count % Const.MOTION_MENU_ELEMENT_COUNT == 0) ? 0 : 1);

@@ -15,5 +15,13 @@ namespace BDWriter
         /// its value.
         /// </summary>
         BD_UNKNOWN = 100,
+
+        Good = BD_GREEN,
+        Econom = BD_YELLOW,
+        Worse = BD_YELLOW,
+        Bad = BD_RED,
+        TooSmall = BD_BLACK,
+        NoQuality = BD_BLACK,
+        Auto = BD_UNKNOWN
     }
 }

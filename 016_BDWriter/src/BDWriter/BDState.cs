@@ -14,6 +14,8 @@ namespace BDWriter
         CAN_NOT_OPEN_FILE,
         CAN_NOT_REMUX_FILE,
         CAN_NOT_ADD_STRUCTURE_ELEMENTS,
-        CAN_NOT_CREATE_PICTURE
+        CAN_NOT_CREATE_PICTURE,
+        bdsNone = FM_OK,
+        eOk = FM_OK
     }
 }

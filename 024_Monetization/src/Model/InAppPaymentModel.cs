@@ -2,7 +2,7 @@ using System;
 using System.Timers;
 using Analytics;
 using Analytics.Events.FVC;
-using Analytics.Events.FVC.SplitTests.FvcInApp;
+using static Analytics.Events.FVC.SplitTests.FvcInApp;
 using Common.Interfaces;
 using Common.Services;
 using Monetization.Payments;

@@ -11,6 +11,11 @@ namespace Monetization.Packs
             return false;
         }
 
+        public bool IsKeyExpired()
+        {
+            return false;
+        }
+
         public bool IsKeyBlacklisted()
         {
             return false;
@@ -22,5 +27,7 @@ namespace Monetization.Packs
         }
 
         public string Key { get; }
+
+        public bool CanBeUsedOnThisPc => false;
     }
 }

@@ -147,7 +147,7 @@ namespace Monetization.Packs
                 StateMachine<State, InfinitePackStateMachineTrigger>.TriggerWithParameters<object> triggerWithParameters = WrapTriggerWithParameters(trigger);
                 // An invalid transition makes Stateless throw InvalidOperationException, which is
                 // rethrown below with the trigger history added.
-                _stateMachine.Fire(triggerWithParameters, parameters);
+                _stateMachine.Fire(triggerWithParameters, (object)parameters);
             }
             catch (InvalidOperationException e)
             {
@@ -234,7 +234,7 @@ namespace Monetization.Packs
 
         public string ExportToDotGraph()
         {
-            return _stateMachine.ToDotGraph();
+            return Stateless.Graph.UmlDotGraph.Format(_stateMachine.GetInfo());
         }
 
         public enum State

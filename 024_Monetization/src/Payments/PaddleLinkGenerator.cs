@@ -38,7 +38,7 @@ namespace Monetization.Payments
         {
             // Every environment other than Prod uses the sandbox checkout.
             DefaultUriProvider uriProvider = new DefaultUriProvider(new Uri(_environmentProvider.GetEnvironment() 
-                == ApplicationEnvironment.Prod ? DefaultProductionUriString : DefaultStagingUriString));
+                == ApplicationEnvironment.Production ? DefaultProductionUriString : DefaultStagingUriString));
 
             var product = paymentInfo.Offer.Product;
             var advancedSubscription = GetAdvancedSubscription(paymentInfo);

@@ -2164,6 +2164,12 @@ namespace Monetization.Resources {
             }
         }
         
+        public static string FVCMegaPackConvertWithAudioFeature {
+            get {
+                return ResourceManager.GetString("FVCMegaPackConvertWithAudioFeature", resourceCulture);
+            }
+        }
+        
         public static string YearTextLowercase {
             get {
                 return ResourceManager.GetString("YearTextLowercase", resourceCulture);

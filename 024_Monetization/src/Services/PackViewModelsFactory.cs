@@ -30,17 +30,17 @@ namespace Monetization.Services
         private readonly bool _isReferralSystemEnabled;
 
         public PackViewModelsFactory([NotNull]IKeyValidationTextProvider keyValidationTextProvider,
-                                     [NotNull]IPackFormsTextProvider packFormsTextProvider,
+                                     [NotNull]IPackFormsTextProvider packTrialFormsTextProvider,
                                      [NotNull]IOfferDesignProvider offerDesignProvider,
                                      IDiscountOfferViewModelFactory discountOfferViewModelFactory,
                                      IEnumerable<IOffer> offers,
                                      IAnalytics analytics,
                                      [NotNull]IOfferFeatureProvider offerFeatureProvider,
                                      IOfferwallTunnelMap offerwallTunnelMap,
-                                     bool isReferralSystemEnabled)
+                                     bool isReferralSystemEnabled = false)
         {
             _keyValidationTextProvider = keyValidationTextProvider;
-            _packFormsTextProvider = packFormsTextProvider;
+            _packFormsTextProvider = packTrialFormsTextProvider;
             _offerDesignProvider = offerDesignProvider;
             _discountOfferViewModelFactory = discountOfferViewModelFactory;
             _offers = offers;

@@ -8,7 +8,7 @@ namespace Monetization.ViewModels
     /// <summary>
     /// Represents the 'Enter key' dialog view model.
     /// </summary>
-    public interface IEnterKeyViewModel : IViewModelWithVisibility
+    public interface IEnterKeyViewModel : IViewModelWithVisibility, System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
         /// Gets or sets the licence key entered by an user.

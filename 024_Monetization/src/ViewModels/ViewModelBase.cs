@@ -1,6 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using System.ComponentModel;
-using Dravoto.CustomControls.Commands;
+using System.Runtime.CompilerServices;
+using Common.Commands;
 
 namespace Monetization.ViewModels
 {
@@ -12,7 +13,7 @@ namespace Monetization.ViewModels
         /// Raises the event with the given name; an empty or null name tells WPF bindings that all
         /// properties changed.
         /// </summary>
-        protected void OnPropertyChanged(string propertyName)
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }

@@ -26,11 +26,9 @@ namespace FMiTunesLib
         {
             try
             {
-                // Creates the player's automation object by its class id, which starts the player
-                // if it is not already running.
-                iTunes = (iTunesLib.iTunesApp)System.Activator.CreateInstance(
-                      System.Type.GetTypeFromCLSID(
-                          new System.Guid("DC0C2640-1415-4644-875C-6F4D769839BA")));
+                // Creates the player's automation object through its coclass, which starts the
+                // player if it is not already running.
+                iTunes = new iTunesLib.iTunesApp();
 
                 return State.ErrorCode.ALL_RIGHT;
             }

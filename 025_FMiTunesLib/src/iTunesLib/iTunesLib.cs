@@ -13,7 +13,6 @@ namespace iTunesLib {
     /// must match the player's own or calls reach the wrong member.
     /// </summary>
     [ComImport]
-    [TypeIdentifier]
     [Guid("4CB0915D-1E54-4727-BAF3-CE6CC9A225A1")]
     public interface IITTrack : IITObject {
         [DispId(1610743809)]
@@ -25,7 +24,6 @@ namespace iTunesLib {
 
     [ComImport]
     [Guid("206479C9-FE32-4F9B-A18A-475AC939B479")]
-    [TypeIdentifier]
     public interface IITOperationStatus {
         /// <summary>
         /// Polled by addTrack until it turns false, which marks the end of an AddFile operation.
@@ -34,7 +32,6 @@ namespace iTunesLib {
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("3D5E072F-2A77-4B17-9E73-E03B77CCCCA9")]
     public interface IITPlaylist : IITObject {
         [DispId(1610743809)]
@@ -42,7 +39,6 @@ namespace iTunesLib {
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("00D7FE99-7868-4CC7-AD9E-ACFD70D09566")]
     public interface IITFileOrCDTrack : IITTrack, IITObject {
         /// <summary>
@@ -63,7 +59,6 @@ namespace iTunesLib {
     }
 
     [ComImport]
-    [TypeIdentifier]
     [Guid("0A504DED-A0B5-465A-8A94-50E20D7DF692")]
     public interface IITUserPlaylist : IITPlaylist, IITObject {
         [DispId(1610809344)]

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using Common;
 using Common.Features;
+using Common.Tools;
 
 namespace VideoConverter.Features
 {

@@ -3,6 +3,7 @@ using System.Globalization;
 
 using Common;
 using Common.Features;
+using Common.Tools;
 
 namespace VideoConverter.Features
 {

@@ -4,6 +4,7 @@ namespace VideoConverter.Features
   using System.Globalization;
   using Common;
   using Common.Features;
+  using Common.Tools;
 
   /// <summary>
   /// Determinate is feature for removing branding activate or not.

@@ -3,6 +3,7 @@ using System.Globalization;
 
 using Common;
 using Common.Features;
+using Common.Tools;
 
 namespace VideoConverter.Features
 {
@@ -20,7 +21,7 @@ namespace VideoConverter.Features
             try
             {
                 var installationTimeStamp = DateTime.Parse(
-                    regedit.GetValue("InstallationTimeStamp"),
+                    regedit.GetValue("InstallationTimeStamp", null),
                     CultureInfo.InvariantCulture);
                 // Installs at exactly the activation moment count as applicable.
                 _isApplicable = installationTimeStamp >= featureActivationDateProvider.DateWhenFeatureWasActivated;

@@ -22,7 +22,7 @@ namespace VideoConverter.Models
 			_logger.Debug("ChangeGlobalSettings", "AssignGlobalSettings");
 			// The login is stored at the slot whose index is the site's id, and the whole settings
 			// object is then applied again.
-			Info.Logins[(int)siteID] = loginInfo;
+			Info.Logins[(uint)siteID] = loginInfo;
 			GlobalSettings.GlobalSettings.Init(Info);
 		}
 

@@ -5,9 +5,7 @@ using Common.Monetization;
 using Common.Tools;
 using Common.Tools.Monetization;
 using Monetization.Payments;
-using VideoConverter.Constants;
 using VideoConverter.Monetization.Analytics;
-using VideoConverter.Monetization.Analytics.Managers;
 
 namespace VideoConverter.Monetization
 {

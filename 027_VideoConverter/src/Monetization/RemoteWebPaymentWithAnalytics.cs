@@ -9,7 +9,6 @@ using Common.Tools;
 using Common.Tools.PaymentLinkExperiments;
 using Monetization.Payments.DefaultPaymentUriProviders;
 using VideoConverter.Monetization.Analytics;
-using VideoConverter.Monetization.Analytics.Managers;
 using VideoConverter.Monetization.PaymentExperiment;
 
 namespace VideoConverter.Monetization

@@ -1,6 +1,6 @@
 using System;
 using Analytics;
-using Analytics.Events.FVC.SplitTests.FvcInApp;
+using static Analytics.Events.FVC.SplitTests.FvcInApp;
 using Common.Tools;
 
 namespace VideoConverter.Services

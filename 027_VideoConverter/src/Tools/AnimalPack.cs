@@ -79,7 +79,7 @@ namespace VideoConverter.Tools
     /// </summary>
     class AnimalPackPriceLoader : GoldPackOnExitPriceLoader
     {
-        public override void LoadPrice()
+        public override void LoadPriceAsync()
         {
             try
             {

@@ -1,4 +1,3 @@
-using VideoConverter.MediaResources;
 
 namespace VideoConverter.Tools
 {

@@ -4,7 +4,7 @@ using System.IO;
 namespace VideoConverter.Tools
 {
     /// <summary>
-    /// Fixed price of 9. LoadPrice is virtual and the raisers are protected so subclasses can
+    /// Fixed price of 9. LoadPriceAsync is virtual and the raisers are protected so subclasses can
     /// supply another fixed price.
     /// </summary>
     public class GoldPackOnExitPriceLoader : IPackPriceLoader
@@ -15,7 +15,7 @@ namespace VideoConverter.Tools
 
         public event EventHandler ErrorOccured;
 
-        public virtual void LoadPrice()
+        public virtual void LoadPriceAsync()
         {
             try
             {

@@ -1,5 +1,4 @@
 using Common.DravotoDialogs;
-using VideoConverter.MediaResources;
 
 namespace VideoConverter.Tools
 {

@@ -4,7 +4,7 @@ using System.IO;
 namespace VideoConverter.Tools
 {
     /// <summary>
-    /// Fixed price of 19. Nothing is fetched, so PriceLoaded fires synchronously inside LoadPrice.
+    /// Fixed price of 19. Nothing is fetched, so PriceLoaded fires synchronously inside LoadPriceAsync.
     /// </summary>
     public class RemoveBrandingPriceLoader : IPackPriceLoader
     {
@@ -12,7 +12,7 @@ namespace VideoConverter.Tools
 
         public event EventHandler ErrorOccured;
 
-        public void LoadPrice()
+        public void LoadPriceAsync()
         {
             try
             {

@@ -1,4 +1,3 @@
-using ConverterCommon.Statistics;
 using GAnalytics;
 using GAnalytics.GAnalytics;
 using Common;
@@ -26,7 +25,7 @@ namespace VideoConverter.Tools
         {
             return _goldPackSalesPipelineGAnalyticsCollector ??
                    (_goldPackSalesPipelineGAnalyticsCollector = new CondititonAnalyticsSender(new UserAllowedAnalyticsSender(
-                       SessionedGAnalyticsCollector.Create("UA-XXXXXXXX-X", Common.ApplicationSettings.Instance.UserID.ToString(), ApplicationSettings.CurrentApplicationShortName, Common.ApplicationSettings.Instance.Version), ApplicationSettings.Instance.IsStatisticsInstalled),
+                       SessionedGAnalyticsCollector.Create("UA-XXXXXXXX-X", Common.ApplicationSettings.Instance.UserID.ToString(), ApplicationSettings.Instance.CurrentApplicationShortName, Common.ApplicationSettings.Instance.Version), ApplicationSettings.Instance.IsStatisticsInstalled),
                                    () => !ConverterCommon.Models.Options.Instance.GoldPackActivated)
                        );
         }
@@ -40,7 +39,7 @@ namespace VideoConverter.Tools
             return _goldPackAdvertisingFvcMainWindowGAnalyticsCollector ?? 
                 (_goldPackAdvertisingFvcMainWindowGAnalyticsCollector = new ConditionDelayedGAnalyticsSender<OnceSendParameter>(new DelayedGAnalyticsCollector(
                     new UserAllowedAnalyticsSender(SessionedGAnalyticsCollector.Create("UA-XXXXXXXX-X",
-                    ApplicationSettings.Instance.UserID.ToString(), ApplicationSettings.CurrentApplicationShortName, ApplicationSettings.Instance.Version), 
+                    ApplicationSettings.Instance.UserID.ToString(), ApplicationSettings.Instance.CurrentApplicationShortName, ApplicationSettings.Instance.Version), 
                     ApplicationSettings.Instance.IsStatisticsInstalled)),
                 () => !ConverterCommon.Models.Options.Instance.GoldPackActivated));
         }
@@ -53,7 +52,7 @@ namespace VideoConverter.Tools
         {
             return _removeBrandingSalesPipelineGAnalyticsCollector ??
                    (_removeBrandingSalesPipelineGAnalyticsCollector = new CondititonAnalyticsSender(new UserAllowedAnalyticsSender(
-                       SessionedGAnalyticsCollector.Create("UA-XXXXXXXX-X", Common.ApplicationSettings.Instance.UserID.ToString(), ApplicationSettings.CurrentApplicationShortName, Common.ApplicationSettings.Instance.Version), ApplicationSettings.Instance.IsStatisticsInstalled),
+                       SessionedGAnalyticsCollector.Create("UA-XXXXXXXX-X", Common.ApplicationSettings.Instance.UserID.ToString(), ApplicationSettings.Instance.CurrentApplicationShortName, Common.ApplicationSettings.Instance.Version), ApplicationSettings.Instance.IsStatisticsInstalled),
                                    () => !ConverterCommon.Models.Options.Instance.GoldPackActivated)
                        );
         }

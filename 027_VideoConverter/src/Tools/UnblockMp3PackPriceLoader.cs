@@ -11,7 +11,7 @@ namespace VideoConverter.Tools
 
         public event EventHandler ErrorOccured;
 
-        public void LoadPrice()
+        public void LoadPriceAsync()
         {
             OnPriceLoaded(this.LoadPriceInternal());
         }

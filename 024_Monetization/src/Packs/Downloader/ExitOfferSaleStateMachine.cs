@@ -178,7 +178,7 @@ namespace Monetization.Packs.Downloader
 
                 // All triggers go through the parameterised wrapper, so handlers registered with
                 // OnEntryFrom receive the params array as a single object argument.
-                _stateMachine.Fire(triggerBinding, parameters);
+                _stateMachine.Fire(triggerBinding, (object)parameters);
             }
             // Free exception if trigger is not permitted.
             catch (InvalidOperationException ex)
@@ -333,7 +333,7 @@ namespace Monetization.Packs.Downloader
         /// </summary>
         public string ExportToDotGraph()
         {
-            return _stateMachine.ToDotGraph();
+            return Stateless.Graph.UmlDotGraph.Format(_stateMachine.GetInfo());
         }
 
         #endregion

@@ -213,7 +213,7 @@ namespace Monetization.Packs.Downloader
 
                 var triggerBinding = WrapTriggerWithParameters(trigger);
 
-                _stateMachine.Fire(triggerBinding, parameters);
+                _stateMachine.Fire(triggerBinding, (object)parameters);
             }
             // Free exception if trigger is not permitted.
             catch (InvalidOperationException ex)
@@ -360,7 +360,7 @@ namespace Monetization.Packs.Downloader
         /// </summary>
         public string ExportToDotGraph()
         {
-            return _stateMachine.ToDotGraph();
+            return Stateless.Graph.UmlDotGraph.Format(_stateMachine.GetInfo());
         }
 
         #endregion

@@ -132,7 +132,7 @@ namespace Monetization.Packs.ExitOffer
                 // Every trigger is wrapped as a one-parameter trigger, so that the OnEntryFrom
                 // handlers receive the whole params array as their single argument.
                 var t = WrapTriggerWithParameters(trigger);
-                _stateMachine.Fire(t, parameters);
+                _stateMachine.Fire(t, (object)parameters);
             }
             catch (InvalidOperationException e)
             {
@@ -275,7 +275,7 @@ namespace Monetization.Packs.ExitOffer
 
         public string ExportToDotGraph()
         {
-            return _stateMachine.ToDotGraph();
+            return Stateless.Graph.UmlDotGraph.Format(_stateMachine.GetInfo());
         }
     }
 }

@@ -471,7 +471,7 @@ namespace Monetization.Packs.Mega
         /// </summary>
         public string ExportToDotGraph()
         {
-            return this._stateMachine.ToDotGraph();
+            return Stateless.Graph.UmlDotGraph.Format(this._stateMachine.GetInfo());
         }
     }
 }

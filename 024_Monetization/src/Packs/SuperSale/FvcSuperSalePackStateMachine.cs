@@ -176,7 +176,7 @@ namespace Monetization.Packs.SuperSale
                 // Every trigger is wrapped as a parameterised trigger so the whole parameters
                 // array reaches OnEntryFrom handlers as one object.
                 var triggerWithParameters = WrapTriggerWithParameters(trigger);
-                _stateMachine.Fire(triggerWithParameters, parameters);
+                _stateMachine.Fire(triggerWithParameters, (object)parameters);
             }
             catch (InvalidOperationException e)
             {
@@ -252,7 +252,7 @@ namespace Monetization.Packs.SuperSale
 
         public string ExportToDotGraph()
         {
-            return _stateMachine.ToDotGraph();
+            return Stateless.Graph.UmlDotGraph.Format(_stateMachine.GetInfo());
         }
 
         #endregion

@@ -179,7 +179,7 @@ namespace Monetization.Packs.SuperSale
                 // Wrapping every trigger lets the whole parameters array arrive as one object in
                 // OnEntryFrom handlers; triggers without one ignore it.
                 var triggerWithParameters = WrapTriggerWithParameters(trigger);
-                _stateMachine.Fire(triggerWithParameters, parameters);
+                _stateMachine.Fire(triggerWithParameters, (object)parameters);
             }
             catch (InvalidOperationException e)
             {
@@ -302,7 +302,7 @@ namespace Monetization.Packs.SuperSale
 
         public string ExportToDotGraph()
         {
-            return _stateMachine.ToDotGraph();
+            return Stateless.Graph.UmlDotGraph.Format(_stateMachine.GetInfo());
         }
 
 

@@ -16,18 +16,18 @@ namespace Monetization.Services.TextProviders
 
         public string TimerText { get; }
 
-        public GiraffeOfferTextProvider(string title, int discount, decimal discountPrice, string currency)
+        public GiraffeOfferTextProvider(string title, int discount, decimal discountPrice, string currencySign)
         {
             PackName = title;
             // With ImprovedOffers on, the pack offer text does not take the discount number.
-            PackOffer = Tests.ImprovedOffers.IsEnabled
+            PackOffer = SplitTesting.Tests.ImprovedOffers.IsEnabled
                 ? Resources.Monetization.DiscountForThisPackWS608
                 : string.Format(Resources.Monetization.DiscountForThisPack, discount);
 
             // The price is formatted invariantly, so 9.99m always shows as "9.99", never "9,99",
             // whatever the culture.
-            OfferText = string.Format(Tests.ImprovedOffers.IsEnabled ? Resources.Monetization.OnlyTodayWS608 : Resources.Monetization.OnlyToday,
-                discountPrice.ToString(CultureInfo.InvariantCulture), currency);
+            OfferText = string.Format(SplitTesting.Tests.ImprovedOffers.IsEnabled ? Resources.Monetization.OnlyTodayWS608 : Resources.Monetization.OnlyToday,
+                discountPrice.ToString(CultureInfo.InvariantCulture), currencySign);
 
             TimerText = Resources.Monetization.ThisOfferWillExpire;
         }

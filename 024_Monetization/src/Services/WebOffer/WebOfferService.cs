@@ -1,6 +1,7 @@
 using System;
 using Common.Tools;
 using Common.Tools.Web;
+using Monetization.Packs;
 
 namespace Monetization.Services.WebOffer
 {

@@ -16,7 +16,7 @@ namespace Monetization.Services.WebOffer
 
         public WebOfferUriProvider(IEnvironmentProvider environmentProvider)
         {
-            _isTestMode = environmentProvider.GetEnvironment() != Common.Tools.Environment.Prod;
+            _isTestMode = environmentProvider.GetEnvironment() != ApplicationEnvironment.Production;
             _baseUri = _isTestMode 
                 ? new Uri("http://staging-direct.offers.example")
                 : new Uri("https://direct.offers.example");

@@ -167,6 +167,11 @@ namespace Monetization.Wizards.Downloader
             _stateMachine.Fire(PremiumPackStateMachineTrigger.CloseClicked);
         }
 
+        void ISurveyHandler.HandleOk()
+        {
+            _stateMachine.Fire(PremiumPackStateMachineTrigger.CloseClicked);
+        }
+
         public IPackSaleUiServiceSpy PackSaleUiService => (IPackSaleUiServiceSpy)_packSaleUiService;
 
         private void EnterKeyInstalled(object sender, KeyChangedEventArgs e)

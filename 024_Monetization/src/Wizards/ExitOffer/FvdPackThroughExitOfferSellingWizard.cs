@@ -7,7 +7,6 @@ namespace Monetization.Wizards.ExitOffer
 	using Common.Services;
 	using Common.Tools;
 	using Common.Tools.License;
-	using QuavaLia;
 	using Packs;
 	using Packs.Downloader;
 	using Payments;
@@ -190,7 +189,7 @@ namespace Monetization.Wizards.ExitOffer
 			// name is exactly "FVC".
 			if (_application.Equals("FVC"))
 			{
-				_analytics.HandleEvent(new Analytics.Events.FVC.ClickPaymentButtonEvent("Exit Offer Gold Pack", "PP",
+				_analytics.HandleEvent(new global::Analytics.Events.FVC.ClickPaymentButtonEvent("Exit Offer Gold Pack", "PP",
 				offerAcceptedEventArgs.Offer.Type.ToString(), "default"));
 			}
 			// UrlOpened is fired only after Pay and analytics return; an exception there leaves

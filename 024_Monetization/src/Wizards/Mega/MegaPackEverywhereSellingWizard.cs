@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Analytics;
 using Common.Experiments.Tools;
-using Common.Extensions;
 using Common.Features;
 using Common.Interfaces;
 using Common.Models;

@@ -17,7 +17,6 @@ using Monetization.Services.TextProviders.PackFeatures;
 using Monetization.Services.WebOffer;
 using Monetization.Wizards.Mega;
 using Common.Tools;
-using Analytics.Providers;
 using Common;
 using Common.Features;
 using Monetization.Services.DesignProviders;

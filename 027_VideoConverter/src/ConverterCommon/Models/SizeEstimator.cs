@@ -1,3 +1,4 @@
+using ConverterCommon.Models.Tracks;
 using System;
 using System.Linq;
 using WelroTo;

@@ -1,5 +1,6 @@
+using ConverterCommon.Models.Tracks;
 using System;
-using ConverterCommon.Models;
+
 
 namespace ConverterCommon.Tools
 {

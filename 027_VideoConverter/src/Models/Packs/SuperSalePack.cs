@@ -8,7 +8,6 @@ using Common.Tools;
 using Common.Tools.LicenseValidation;
 using Common.Tools.Web;
 using Common.ViewModels;
-using MiroVia;
 using GAnalytics;
 using Monetization.Payments;
 using Monetization.Services.ReactivateKey;

@@ -5,7 +5,6 @@ using Common.Models.Packs;
 using Common.Monetization;
 using Common.Services;
 using Common.ViewModels;
-using MiroVia;
 using Monetization.Payments;
 using VideoConverter.Monetization;
 using VideoConverter.Services;

@@ -1,8 +1,6 @@
 using System;
 using ConverterCommon.Tools.Experiment.SubtitleWatermark;
 using Common.Experiments.Tools;
-using Common.Monetization.Analytics;
-using VideoConverter.Monetization.Analytics.Enum;
 using Toggling;
 using Toggling.Experiments;
 

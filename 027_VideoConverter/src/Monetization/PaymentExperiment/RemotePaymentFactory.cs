@@ -6,7 +6,6 @@ using Common.Tools;
 using Common.Tools.Monetization;
 using Monetization.Payments;
 using Monetization.Payments.DefaultPaymentUriProviders;
-using VideoConverter.Constants;
 
 namespace VideoConverter.Monetization.PaymentExperiment
 {

@@ -40,9 +40,9 @@ namespace VideoConverter.Services.EmailGathering
         /// </summary>
         public void SendEmail(string email, string userId, bool allowToSendInfo, string country, string source)
         {
-            // The Test environment posts to staging over plain HTTP; every other environment uses
+            // The Staging environment posts to staging over plain HTTP; every other environment uses
             // the production HTTPS endpoint.
-            var url = _environmentProvider.GetEnvironment() == ApplicationEnvironment.Test
+            var url = _environmentProvider.GetEnvironment() == ApplicationEnvironment.Staging
                 ? @"http://staging-contacts.example/api/v1.0/Contacts"
                 : @"https://contacts.example/api/v1.0/Contacts";
 

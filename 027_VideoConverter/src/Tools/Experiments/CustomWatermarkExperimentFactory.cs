@@ -25,7 +25,7 @@ namespace VideoConverter.Tools.Experiments
             var croupier = new EngagedCroupier<CustomWatermarkVariants>(
                 new Dictionary<CustomWatermarkVariants, int>
                 {
-                    { CustomWatermarkVariants.AddCustomWatermark, 100 }
+                    { CustomWatermarkVariants.WithCustomWatermark, 100 }
                 }, 
                 new OrdinaryRandom());
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using VideoConverter.Properties;
 using Toggling;
 using Toggling.Experiments;
 using Application=System.Windows.Application;

@@ -1,6 +1,7 @@
 namespace VideoConverter.ViewModels.GoldPackActivationViewModels
 {
   using System;
+  using Common.Tools;
   using ConverterCommon.Tools;
 
   public abstract class ActivationViewModelBase : ViewModelBase, IPackActivation

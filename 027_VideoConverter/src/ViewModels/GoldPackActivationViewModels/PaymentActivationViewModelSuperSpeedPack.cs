@@ -50,6 +50,6 @@ namespace VideoConverter.ViewModels.GoldPackActivationViewModels
             _notifyDialogShower.Show(Key);
         }
 
-        public override string ThankYouText => MediaResources.MiroVia.SuperSpeedPackThanks;
+        public override string ThankYouText => MiroVia.SuperSpeedPackThanks;
     }
 }

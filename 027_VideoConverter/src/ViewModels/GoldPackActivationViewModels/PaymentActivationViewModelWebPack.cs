@@ -37,6 +37,6 @@ namespace VideoConverter.ViewModels.GoldPackActivationViewModels
              _notifyDialogShower.Show(Key);
         }
 
-        public override string ThankYouText => MediaResources.MiroVia.TbThanks;
+        public override string ThankYouText => MiroVia.TbThanks;
     }
 }

@@ -10,7 +10,7 @@ namespace Monetization.Services.TextProviders.PackForms
     {
         public MegaPackEverywhereTrialFormsTextProvider()
         {
-            PurchaseHeader = Tests.ImprovedOffers.IsEnabled
+            PurchaseHeader = SplitTesting.Tests.ImprovedOffers.IsEnabled
                 ? Resources.Monetization.MegaPackBuyTitleWS608
                 : Resources.Monetization.MegaPackBuyTitle;
             // The body description uses the lifetime header text.
@@ -21,7 +21,7 @@ namespace Monetization.Services.TextProviders.PackForms
             PayPalButtonText = Resources.Monetization.PayPalButtonText;
             PayWithCardButtonText = Resources.Monetization.BuyButtonText;
             ExtraFeaturesTitle = Resources.Monetization.FVCMegaPackExtraFeaturesTitle;
-            PurchaseBodyTopText = Tests.ImprovedOffers.IsEnabled
+            PurchaseBodyTopText = SplitTesting.Tests.ImprovedOffers.IsEnabled
                 ? Resources.Monetization.FVCChooseOptionToGetMegaPack
                 : Resources.Monetization.FVCUpgradeToKingLevel;
         }

@@ -11,7 +11,6 @@ using ConverterCommon.Models;
 using GAnalytics.GAnalytics;
 using GAnalytics.Parameters;
 using GAnalytics.Parameters.Events;
-using VideoConverter.MediaResources;
 
 namespace VideoConverter.ViewModels.Packs.Advertising
 {

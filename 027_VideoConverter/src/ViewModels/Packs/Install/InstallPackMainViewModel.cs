@@ -6,6 +6,13 @@ namespace VideoConverter.ViewModels.Packs.Install
 {
     public class InstallPackMainViewModel : ViewModelBase
     {
+        /// <summary>
+        /// For a wizard that sets Current itself (LegacyPackWizard).
+        /// </summary>
+        public InstallPackMainViewModel()
+        {
+        }
+
         public InstallPackMainViewModel(Func<Action<ViewModelBase>, IPackInstallViewModelsFactory> createInstallViewModelsFactory)
         {
             // Each created view model gets this callback, so any step can switch the dialog to the

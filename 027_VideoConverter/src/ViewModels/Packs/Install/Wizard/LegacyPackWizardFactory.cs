@@ -1,5 +1,3 @@
-using Common.Settings;
-
 namespace VideoConverter.ViewModels.Packs.Install.Wizard
 {
     public class LegacyPackWizardFactory : ILegacyPackWizardFactory

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using WelroTo;
 
-namespace ConverterCommon.Models
+namespace ConverterCommon.Models.Tracks
 {
     /// <summary>
     /// A source the user added; Tracks holds the job's tracks in the order shown.

@@ -1,0 +1,39 @@
+namespace Monetization.Payments
+{
+    /// <summary>
+    /// The form of an offer: period, trial or one-time payment.
+    /// </summary>
+    public enum OfferType
+    {
+        NotDefined,
+        Annual,
+        AutoRebillingSubscriptionIntroductionPriceMatching,
+        AutoRebillingSubscriptionIntroductionPriceNotMatching,
+        DiscountSubscription,
+        ExitOffer,
+        FlashLifetime,
+        FlashSubscription,
+        InstallmentMultiDevice,
+        LifeTime,
+        Lifetime,
+        LimitedAvailabilityOneTimePayment,
+        Month,
+        Monthly,
+        Offerwall,
+        OneTimeMultiDevice,
+        OneTimePayment,
+        OneYear,
+        SixMonth,
+        SixMonths,
+        SmartTrial,
+        Subscription,
+        SubscriptionWeekly,
+        Trial,
+        TrialWithRetryingPayment,
+        TrialWithoutRetryingPayment,
+        Unlimited,
+        Week,
+        Weekly,
+        Yearly
+    }
+}

@@ -1,0 +1,7 @@
+namespace Monetization.Payments.PriceProvidersInterfaces
+{
+    public interface IUnlimitedPriceProvider
+    {
+        decimal GetUnlimitedPrice();
+    }
+}

@@ -1,0 +1,56 @@
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Threading;
+using Common.Services;
+using Common.Tools;
+using VideoConverter.ViewModels;
+using VideoConverter.Views;
+
+namespace VideoConverter
+{
+    /// <summary>
+    /// The program's start: creates the services and shows the main window.
+    /// </summary>
+    public partial class App : Application
+    {
+        public static TraceSwitch ATraceSwitch = new TraceSwitch("ATraceSwitch", "The converter's trace level");
+
+        private AppServices _services;
+        private Navigator _navigator;
+
+        /// <summary>
+        /// Lets the dispatcher run what is queued, so the window stays painted during a long step on the UI thread.
+        /// </summary>
+        public static void DoEvents()
+        {
+            DoEvents(null);
+        }
+
+        public static void DoEvents(object state)
+        {
+            var frame = new DispatcherFrame();
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background,
+                new DispatcherOperationCallback(f => ((DispatcherFrame)f).Continue = false), frame);
+            Dispatcher.PushFrame(frame);
+        }
+
+        private void OnStartup(object sender, StartupEventArgs e)
+        {
+            _services = new AppServices(new Regedit(AppServices.RegistryPath));
+            TrackerApplication.Init(_services.Analytics);
+            _navigator = new Navigator();
+
+            var mainView = new MainView
+            {
+                DataContext = new MainViewModel(_services.Regedit, null, null, null)
+            };
+            MainWindow = mainView;
+            mainView.Show();
+        }
+
+        private void OnExit(object sender, ExitEventArgs e)
+        {
+            _services?.Shutdown();
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Globalization;
+using System.Net.Http;
+using System.Reflection;
+using Analytics;
+using Analytics.AnalyticsProperties;
+using Analytics.Google;
+using Analytics.RealtimeDiagnostics;
+using Analytics.UserBehaviour;
+using Common;
+using Common.DravotoDialogs;
+using Common.Tools;
+using ConverterCommon.Models;
+
+namespace VideoConverter
+{
+    /// <summary>
+    /// The program's services that need no window, created once at start and joined; App adds the navigator and shows the main window.
+    /// </summary>
+    public class AppServices
+    {
+        public const string RegistryPath = @"Software\Dravoto\DravotoVideoConverter";
+        private const string ApplicationName = "DravotoVideoConverter";
+        private const string ApplicationShortName = "FVC";
+
+        private readonly GoogleAnalyticsSender _googleAnalyticsSender;
+
+        public AppServices(IRegedit regedit)
+        {
+            Regedit = regedit;
+            var version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+
+            ApplicationSettings = new ApplicationSettings(regedit)
+            {
+                CurrentApplication = ApplicationName,
+                CurrentApplicationShortName = ApplicationShortName,
+                Version = version,
+                TargetedVersion = version
+            };
+            Options = new Options(regedit);
+            EnvironmentProvider = new EnvironmentProvider(regedit);
+
+            var httpClient = new HttpClient();
+            var userId = ApplicationSettings.UserID.ToString();
+            var sessionId = ApplicationSettings.SessionId.ToString();
+            var country = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+            _googleAnalyticsSender = new GoogleAnalyticsSender(httpClient, userId);
+            Analytics = new Analytics.Analytics(!ApplicationSettings.IsStatisticsInstalled, new IAnalyticsSender[]
+            {
+                _googleAnalyticsSender,
+                new UserBehaviourAnalyticsSender(httpClient, userId, sessionId, country),
+                new RealtimeDiagnosticsSender(httpClient, country, EnvironmentProvider, ApplicationName, version, new YoutubeIssues()),
+                new RealtimeEventsSender(httpClient, country, userId, EnvironmentProvider)
+            }, new ElapsedTimer());
+
+            DialogShower = new DravotoDialogShower();
+        }
+
+        public IRegedit Regedit { get; }
+        public ApplicationSettings ApplicationSettings { get; }
+        public Options Options { get; }
+        public IEnvironmentProvider EnvironmentProvider { get; }
+        public IAnalytics Analytics { get; }
+        public IDravotoDialogShower DialogShower { get; }
+
+        /// <summary>
+        /// Sends what the analytics still hold; called once when the program ends.
+        /// </summary>
+        public void Shutdown()
+        {
+            _googleAnalyticsSender.HandleApplicationShutdown();
+            GAnalytics.GAnalytics.GAnalyticsWaiter.Instance.WaitWorkCompleted();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace VideoConverter
+{
+    public enum GiftExperimentVariants
+    {
+        NoGift,
+        Gift
+    }
+}

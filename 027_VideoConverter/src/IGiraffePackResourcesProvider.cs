@@ -1,0 +1,11 @@
+namespace VideoConverter
+{
+    public interface IGiraffePackResourcesProvider
+    {
+        string GetResourceForGiraffePackOffer();
+
+        string GetResourceForGiraffePackDescription();
+
+        string GetResourceForGiraffePackOfferTextFormat();
+    }
+}

@@ -1,0 +1,11 @@
+namespace VideoConverter.Models.Analytics
+{
+    public interface IPackAnalyticsSender
+    {
+        void SendShowPurchaseForm();
+
+        void SendPayPalChoice();
+
+        void SendCardChoice();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace VideoConverter.Services
+{
+    public interface IVersionProvider
+    {
+        Version GetVersion();
+    }
+}

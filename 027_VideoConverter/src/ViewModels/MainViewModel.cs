@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Common.Models.Packs;
+using Common.Tools;
+using VideoConverter.Views;
+
+namespace VideoConverter.ViewModels
+{
+    /// <summary>
+    /// The main window's model: the track list, the chosen format's settings, the favourite format buttons and the packs' install entries.
+    /// </summary>
+    public class MainViewModel : ViewModelBase, IMainModel
+    {
+        private const string FavouriteKeyPrefix = "Favourite";
+
+        /// <summary>
+        /// Image extensions (upper case, no dot) a slideshow takes.
+        /// </summary>
+        public static readonly string[] PhotoExtensions = { "JPG", "JPEG", "BMP", "PNG", "GIF", "TIF", "TIFF" };
+
+        /// <summary>
+        /// The formats that have a button in the format chooser, in its order.
+        /// </summary>
+        public static readonly string[] FormatNames =
+        {
+            "AVI", "WMV", "Youtube", "DVD", "MP4", "MP3", "MPG", "3GP", "MKV", "FLV", "Sony", "Xbox", "Samsung",
+            "Android", "Apple", "BD", "SWF", "HTML5", "Nokia", "BlackBerry"
+        };
+
+        private readonly IPack _goldPack;
+        private readonly IPack _subtitlesPack;
+        private readonly IPack _superSpeedPack;
+
+        public MainViewModel(IRegedit regedit, IPack goldPack, IPack subtitlesPack, IPack superSpeedPack)
+        {
+            Regedit = regedit;
+            _goldPack = goldPack;
+            _subtitlesPack = subtitlesPack;
+            _superSpeedPack = superSpeedPack;
+
+            Regedit.Open(false);
+            ReadFromRegistryFavouriteButton(Regedit);
+            Regedit.Close();
+        }
+
+        public IRegedit Regedit { get; }
+
+        public ObservableCollection<object> Tracks { get; } = new ObservableCollection<object>();
+
+        /// <summary>
+        /// The format names whose buttons are marked as favourites.
+        /// </summary>
+        public ObservableCollection<string> FavouriteFormats { get; } = new ObservableCollection<string>();
+
+        public void ReadFromRegistryFavouriteButton(IRegedit regedit)
+        {
+            FavouriteFormats.Clear();
+            foreach (var format in FormatNames)
+            {
+                if (regedit.GetValue(FavouriteKeyPrefix + format, false))
+                {
+                    FavouriteFormats.Add(format);
+                }
+            }
+        }
+
+        public void WriteToRegistryFavouriteButton(IRegedit regedit)
+        {
+            foreach (var format in FormatNames)
+            {
+                regedit.SetValue(FavouriteKeyPrefix + format, FavouriteFormats.Contains(format));
+            }
+        }
+
+        /// <summary>
+        /// Tells the bindings that the joined output (duration, size) changed.
+        /// </summary>
+        public void UpdateJoinProperties()
+        {
+            OnPropertyChanged(null);
+        }
+
+        public void InstallGoldPack(string source)
+        {
+            _goldPack.Install(source, MainView._MainView);
+        }
+
+        public void InstallSubtitlePack()
+        {
+            _subtitlesPack.Install("From menu", MainView._MainView);
+        }
+
+        public void InstallSuperSpeedPack()
+        {
+            _superSpeedPack.Install("From menu", MainView._MainView);
+        }
+    }
+}

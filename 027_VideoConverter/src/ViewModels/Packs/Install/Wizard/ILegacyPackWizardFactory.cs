@@ -1,0 +1,7 @@
+namespace VideoConverter.ViewModels.Packs.Install.Wizard
+{
+    public interface ILegacyPackWizardFactory
+    {
+        LegacyPackWizard Create(InstallPackMainViewModel installPackMainViewModel);
+    }
+}

@@ -1,0 +1,7 @@
+namespace VideoConverter.Views
+{
+    public interface IPackOfferViewFactory
+    {
+        IPackOfferView Create(object ownerWindow, object dataContext);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace VideoConverter.Views
+{
+    public interface IWindowFactory
+    {
+        Window CreateWindow();
+    }
+}

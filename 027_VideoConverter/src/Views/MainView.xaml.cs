@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Interop;
+using VideoConverter.ViewModels;
+
+namespace VideoConverter.Views
+{
+    /// <summary>
+    /// The main window: owner of the dialogs, and the source of disc-arrival notices for the burn managers.
+    /// </summary>
+    public partial class MainView
+    {
+        private const int WM_DEVICECHANGE = 0x0219;
+        private const int DBT_DEVICEARRIVAL = 0x8000;
+        private const int DBT_DEVTYP_VOLUME = 2;
+
+        public static MainView _MainView;
+
+        public static bool CancelOperation;
+
+        public MainView()
+        {
+            InitializeComponent();
+
+            _MainView = this;
+            Style = (Style)TryFindResource("MyWindowStyle");
+            SourceInitialized += (s, e) => HwndSource.FromHwnd(new WindowInteropHelper(this).Handle)?.AddHook(WndProc);
+        }
+
+        /// <summary>
+        /// The drive letter ("E:") of a disc that was inserted.
+        /// </summary>
+        public event Action<string> DiscArrival;
+
+        public void UpdateJoinProperties()
+        {
+            (DataContext as MainViewModel)?.UpdateJoinProperties();
+        }
+
+        private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
+        {
+            if (msg == WM_DEVICECHANGE && wParam.ToInt32() == DBT_DEVICEARRIVAL && lParam != IntPtr.Zero
+                && Marshal.ReadInt32(lParam, 4) == DBT_DEVTYP_VOLUME)
+            {
+                // DEV_BROADCAST_VOLUME: size, device type, reserved, unit mask (one bit per drive letter)
+                var unitMask = Marshal.ReadInt32(lParam, 12);
+                for (var i = 0; i < 26; i++)
+                {
+                    if ((unitMask & (1 << i)) != 0)
+                    {
+                        DiscArrival?.Invoke((char)('A' + i) + ":");
+                    }
+                }
+            }
+            return IntPtr.Zero;
+        }
+    }
+}

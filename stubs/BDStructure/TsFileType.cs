@@ -1,0 +1,8 @@
+// Stand-in for TsRemux's BDStructure: the output kinds.
+namespace BDStructure
+{
+    public enum TsFileType
+    {
+        ContentFileM2TS
+    }
+}

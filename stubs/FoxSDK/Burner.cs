@@ -1,0 +1,93 @@
+// Stand-in for the FoxSDK disc burning library: keeps the project it is given; with no drive attached every job ends with an error.
+using System;
+using System.Collections.Generic;
+
+namespace FoxSDK
+{
+    public class Burner
+    {
+        public BurnerOptions Options { get; } = new BurnerOptions();
+        public string Language { get; set; }
+        public string BurnDevice { get; set; }
+        public ProjectType Project { get; private set; }
+        public List<string> Dirs { get; } = new List<string>();
+
+        public event EventHandler<ProcessEventArgs> ProcessEvent;
+        public event EventHandler FinalizeEvent;
+        public event EventHandler JobDoneEvent;
+        public event EventHandler<BurnDoneEventArgs> BurnDoneEvent;
+        public event EventHandler<EraseDoneEventArgs> EraseDoneEvent;
+
+        public bool Initialize(string licenseKey, ASPIInterface aspi, bool scanDevices) { return false; }
+        public void CreateProject(ProjectType project) { Project = project; }
+        public void ClearAll() { Dirs.Clear(); }
+
+        public bool AddDir(string sourceDir, string targetDir, string mask, FileAttributes attributes, bool recursive, SavePathOption option)
+        {
+            if (!System.IO.Directory.Exists(sourceDir))
+                return false;
+            Dirs.Add(sourceDir);
+            return true;
+        }
+
+        public string GetLastError() { return "No burning device"; }
+        public MediumInfo GetMediumInfo() { return null; }
+        public bool LockMedium(bool lockValue) { return false; }
+        public void EjectDevice() { }
+        public bool Prepare() { return true; }
+
+        public bool Burn()
+        {
+            ProcessEvent?.Invoke(this, new ProcessEventArgs { m_fPercent = 100 });
+            BurnDoneEvent?.Invoke(this, new BurnDoneEventArgs { m_strError = GetLastError() });
+            JobDoneEvent?.Invoke(this, EventArgs.Empty);
+            return true;
+        }
+
+        public void Erase(bool quick, bool eject)
+        {
+            EraseDoneEvent?.Invoke(this, new EraseDoneEventArgs { m_strError = GetLastError() });
+            JobDoneEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Abort() { }
+    }
+
+    public class BurnerOptions
+    {
+        public bool TestBurn { get; set; }
+        public bool PerformOPC { get; set; }
+        public bool Joliet { get; set; }
+        public bool RockRidge { get; set; }
+        public bool EjectAfterBurn { get; set; }
+        public int CacheSize { get; set; }
+        public bool VerifyAfterBurn { get; set; }
+        public string VolumeLabel { get; set; }
+    }
+
+    public class MediumInfo
+    {
+        public long UsedSize { get; set; }
+        public MediumType TypeCode { get; set; }
+    }
+
+    public class ProcessEventArgs : EventArgs { public float m_fPercent; }
+    public class BurnDoneEventArgs : EventArgs { public string m_strError = ""; }
+    public class EraseDoneEventArgs : EventArgs { public string m_strError = ""; }
+
+    [Flags]
+    public enum FileAttributes
+    {
+        Normal = 0x80,
+        ReadOnly = 0x1,
+        Hidden = 0x2,
+        Archive = 0x20,
+        Temporary = 0x100,
+        Offline = 0x1000
+    }
+
+    public enum ASPIInterface { Internal, ASPI }
+    public enum ProjectType { DVD, DVDV, BluRay }
+    public enum SavePathOption { NoPath, FullPath }
+    public enum MediumType { Unknown, DVDPlusR, DVDPlusRW, DVDRam, DVDRWIncRestricted, DVDRWSeqRestricted, DVDRWovr, DVDPlusRDL, DVDPlusRWDL, DVDMinusRDL }
+}

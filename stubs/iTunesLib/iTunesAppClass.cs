@@ -1,0 +1,115 @@
+// Stand-in for the iTunes COM application: keeps the library and the playlists it is given in memory.
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+
+namespace iTunesLib
+{
+    public class iTunesAppClass : iTunesApp, IITSource
+    {
+        readonly Library _library;
+        readonly List<IITPlaylist> _playlists = new List<IITPlaylist>();
+        readonly List<IITTrack> _tracks = new List<IITTrack>();
+
+        public iTunesAppClass()
+        {
+            _library = new Library(this);
+            _playlists.Add(_library);
+        }
+
+        public IITLibraryPlaylist LibraryPlaylist { get { return _library; } }
+        public IITSource LibrarySource { get { return this; } }
+        public IITPlaylistCollection Playlists { get { return new Collection<IITPlaylist>(_playlists); } }
+
+        public IITPlaylist CreatePlaylist(string playlistName)
+        {
+            var playlist = new UserPlaylist(this, playlistName);
+            _playlists.Add(playlist);
+            return playlist;
+        }
+
+        internal IITTrackCollection Tracks { get { return new Collection<IITTrack>(_tracks); } }
+
+        /// <summary>
+        /// Imports a file into the library; the track remembers the playlist it was added through.
+        /// </summary>
+        internal IITOperationStatus AddFile(string filePath, IITPlaylist playlist)
+        {
+            var file = new FileInfo(filePath);
+            if (!file.Exists)
+                throw new FileNotFoundException("No such file", filePath);
+            _tracks.Add(new Track(this, playlist, file));
+            return new OperationStatus();
+        }
+
+        internal void Remove(IITTrack track) { _tracks.Remove(track); }
+        internal void Remove(IITPlaylist playlist) { _playlists.Remove(playlist); }
+
+        class Library : IITLibraryPlaylist
+        {
+            readonly iTunesAppClass _app;
+
+            public Library(iTunesAppClass app) { _app = app; }
+
+            public string Name { get; set; } = "Library";
+            public IITTrackCollection Tracks { get { return _app.Tracks; } }
+            public IITOperationStatus AddFile(string filePath) { return _app.AddFile(filePath, this); }
+        }
+
+        class UserPlaylist : IITUserPlaylist
+        {
+            readonly iTunesAppClass _app;
+
+            public UserPlaylist(iTunesAppClass app, string name)
+            {
+                _app = app;
+                Name = name;
+            }
+
+            public string Name { get; set; }
+            public void Delete() { _app.Remove(this); }
+            public IITOperationStatus AddFile(string filePath) { return _app.AddFile(filePath, this); }
+        }
+
+        class Track : IITFileOrCDTrack
+        {
+            readonly iTunesAppClass _app;
+
+            public Track(iTunesAppClass app, IITPlaylist playlist, FileInfo file)
+            {
+                _app = app;
+                Playlist = playlist;
+                Name = Path.GetFileNameWithoutExtension(file.Name);
+                Location = file.FullName;
+                Size = (int)file.Length;
+            }
+
+            public string Name { get; set; }
+            public IITPlaylist Playlist { get; }
+            public int Duration { get { return 0; } }
+            public int Size { get; }
+            public string Location { get; set; }
+            public void Delete() { _app.Remove(this); }
+        }
+
+        class OperationStatus : IITOperationStatus
+        {
+            public bool InProgress { get { return false; } }
+        }
+
+        /// <summary>
+        /// A snapshot with the player's 1-based indexer.
+        /// </summary>
+        class Collection<T> : IITTrackCollection, IITPlaylistCollection
+        {
+            readonly List<T> _items;
+
+            public Collection(List<T> items) { _items = new List<T>(items); }
+
+            public int Count { get { return _items.Count; } }
+            IITTrack IITTrackCollection.this[int index] { get { return (IITTrack)_items[index - 1]; } }
+            IITPlaylist IITPlaylistCollection.this[int index] { get { return (IITPlaylist)_items[index - 1]; } }
+            public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
+        }
+    }
+}
