@@ -1,8 +1,9 @@
-using ConverterCommon.Models.Tracks;
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System;
+using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
 
 namespace ConverterCommon.Models
 {

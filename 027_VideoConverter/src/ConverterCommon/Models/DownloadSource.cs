@@ -1,4 +1,5 @@
 using System;
+using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 
 namespace ConverterCommon.Models

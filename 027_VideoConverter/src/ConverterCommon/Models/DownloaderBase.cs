@@ -1,6 +1,7 @@
-using System;
 using System.Collections.Generic;
+using System;
 using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 
 namespace ConverterCommon.Models

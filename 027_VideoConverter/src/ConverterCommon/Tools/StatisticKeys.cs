@@ -1,6 +1,5 @@
-using ConverterCommon.Models.Tracks;
 using System;
-
+using ConverterCommon.Models.Tracks;
 
 namespace ConverterCommon.Tools
 {

@@ -1,4 +1,5 @@
 using System;
+using Common.Presets;
 using Common.Tools;
 using WelroTo;
 
@@ -30,6 +31,8 @@ namespace ConverterCommon.Models.ConvertSettings
         {
             get { return CurrentFormat; }
         }
+
+        public abstract Preset LoadPreset();
 
         /// <summary>
         /// Bytes of an output with this audio format and video bitrate (bits per second) for this long.

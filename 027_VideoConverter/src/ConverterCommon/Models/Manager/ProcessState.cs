@@ -1,4 +1,4 @@
-namespace ConverterCommon.Models
+namespace ConverterCommon.Models.Manager
 {
     /// <summary>
     /// State shown on a job's row. The code names each state in several ways; every other name

@@ -1,9 +1,9 @@
-using ConverterCommon.Models.Tracks;
-using System;
 using System.Linq;
+using System;
+using ConverterCommon.Models.Tracks;
 using WelroTo;
 
-namespace ConverterCommon.Models
+namespace ConverterCommon.Models.ConvertSettings
 {
     /// <summary>
     /// Durations and output sizes of the job's tracks.

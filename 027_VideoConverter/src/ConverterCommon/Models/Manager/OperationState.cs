@@ -1,4 +1,4 @@
-namespace ConverterCommon.Models
+namespace ConverterCommon.Models.Manager
 {
     /// <summary>
     /// State of a conversion, download, upload or burn source. The code names each state in several

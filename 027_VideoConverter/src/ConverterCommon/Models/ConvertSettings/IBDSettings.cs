@@ -1,0 +1,6 @@
+namespace VideoConverter.Models.ConvertSettings
+{
+    public interface IBDSettings : IDiscSettings
+    {
+    }
+}
