@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Threading;
 using Common.Services;
+using GAnalytics.GAnalytics;
 using Common.Tools;
 using VideoConverter.ViewModels;
 using VideoConverter.Views;
@@ -40,12 +41,13 @@ namespace VideoConverter
             TrackerApplication.Init(_services.Analytics);
             _navigator = new Navigator();
 
-            var mainView = new MainView
-            {
-                DataContext = new MainViewModel(_services.Regedit, null, null, null)
-            };
+            var updatePage = new UpdatePageViewModel(_services.Options, _services.Regedit, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
+                _services.ApplicationSettings, new GAnalyticsCollector(GATrackingBuckets.RealUpdateTrackingID, _services.ApplicationSettings.UserID.ToString()), null);
+            var mainViewModel = new MainViewModel(_services.Regedit, updatePage, null, null, null);
+            var mainView = new MainView { DataContext = mainViewModel };
             MainWindow = mainView;
             mainView.Show();
+            mainViewModel.CheckForUpdateAsync();
         }
 
         private void OnExit(object sender, ExitEventArgs e)

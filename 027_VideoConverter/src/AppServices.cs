@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using System.Net.Http;
 using System.Reflection;
@@ -10,7 +9,10 @@ using Analytics.UserBehaviour;
 using Common;
 using Common.DravotoDialogs;
 using Common.Tools;
+using Common.Tools.HashCalculators;
+using Common.Tools.License;
 using ConverterCommon.Models;
+using VideoConverter.Tools.LicenseManagers;
 
 namespace VideoConverter
 {
@@ -54,6 +56,14 @@ namespace VideoConverter
             }, new ElapsedTimer());
 
             DialogShower = new DravotoDialogShower();
+            BusinessLicenseManager = new BusinessLicenseManager(Options, CreateLicenseChecker("Business"));
+            LicenseManagers = new LicenseManagerCollection(
+                new GoldPackLicenseManager(Options, CreateLicenseChecker("GoldPack")),
+                new RemoveBrandingLicenseManager(Options, CreateLicenseChecker("RemoveBranding")),
+                new SubtitlePackLicenseManager(Options, CreateLicenseChecker("SubtitlesPack")),
+                new SuperSalePackLicenseManager(Options, CreateLicenseChecker("SuperSalePack")),
+                new SuperSpeedPackLicenseManager(Options, CreateLicenseChecker("SuperSpeedPack")),
+                new WebPackLicenseManager(Options, CreateLicenseChecker("WebPack")));
         }
 
         public IRegedit Regedit { get; }
@@ -62,6 +72,16 @@ namespace VideoConverter
         public IEnvironmentProvider EnvironmentProvider { get; }
         public IAnalytics Analytics { get; }
         public IDravotoDialogShower DialogShower { get; }
+        public BusinessLicenseManager BusinessLicenseManager { get; }
+        public ILicenseManagers LicenseManagers { get; }
+
+        /// <summary>
+        /// The licence server's checker for one product, on the server the environment names.
+        /// </summary>
+        public ILicenseChecker CreateLicenseChecker(string productId)
+        {
+            return new LicenseChecker(productId, new WebClient(), new SoftwareHashCalculator(), EnvironmentProvider);
+        }
 
         /// <summary>
         /// Sends what the analytics still hold; called once when the program ends.

@@ -5,6 +5,18 @@ namespace Common.Presets
     /// </summary>
     public class Preset
     {
+        public Preset()
+        {
+        }
+
+        /// <summary>
+        /// A deep copy: changing the copy leaves the preset it was made from as it was.
+        /// </summary>
+        public Preset(Preset preset)
+        {
+            Newtonsoft.Json.JsonConvert.PopulateObject(Newtonsoft.Json.JsonConvert.SerializeObject(preset), this);
+        }
+
         public string Name { get; set; }
 
         public string GroupName { get; set; }

@@ -5,5 +5,6 @@ namespace Common.Tools
     /// </summary>
     public interface IPackPaymentChecker
     {
+        KeyValidationResult CheckKey(string key);
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Presets;
 using WelroTo;
-using QuavaLia;
 using VideoConverter.Tools;
 
 namespace VideoConverter.Models
@@ -253,7 +252,7 @@ namespace VideoConverter.Models
             return DiscQualities.CanNotWrite;
         }
 
-        public static double MenuSize(VideoConverter.Models.BDWriter.BDMenuType menuType, int chapterCount)
+        public static double MenuSize(BDWriter.BDMenuType menuType, int chapterCount)
         {
             // Menu bytes equal (0.256 + 6 Mbps)/8 = 782,000 bytes per second times the menu
             // length; a three-page scroll menu of 180 seconds comes to about 141 MB.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ConverterCommon.Models;
-using QuavaLia;
+using ConverterCommon.Models.ConvertSettings;
 using Common;
 
 namespace VideoConverter.Models

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using ConverterCommon.Models;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Tracks;
 using Common.Presets;
 using VideoConverter.Tools;
 

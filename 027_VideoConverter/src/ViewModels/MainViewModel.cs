@@ -1,5 +1,6 @@
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using Common.Advertising.Pages.ViewModel;
 using Common.Models.Packs;
 using Common.Tools;
 using VideoConverter.Views;
@@ -30,10 +31,12 @@ namespace VideoConverter.ViewModels
         private readonly IPack _goldPack;
         private readonly IPack _subtitlesPack;
         private readonly IPack _superSpeedPack;
+        private bool _isUpdatePageVisible;
 
-        public MainViewModel(IRegedit regedit, IPack goldPack, IPack subtitlesPack, IPack superSpeedPack)
+        public MainViewModel(IRegedit regedit, IAdvertisingPage updatePage, IPack goldPack, IPack subtitlesPack, IPack superSpeedPack)
         {
             Regedit = regedit;
+            UpdatePage = updatePage;
             _goldPack = goldPack;
             _subtitlesPack = subtitlesPack;
             _superSpeedPack = superSpeedPack;
@@ -46,6 +49,21 @@ namespace VideoConverter.ViewModels
         public IRegedit Regedit { get; }
 
         public ObservableCollection<object> Tracks { get; } = new ObservableCollection<object>();
+
+        /// <summary>
+        /// The new-version banner, shown when the update server has a newer version.
+        /// </summary>
+        public IAdvertisingPage UpdatePage { get; }
+
+        public bool IsUpdatePageVisible
+        {
+            get { return _isUpdatePageVisible; }
+            private set
+            {
+                _isUpdatePageVisible = value;
+                OnPropertyChanged("IsUpdatePageVisible");
+            }
+        }
 
         /// <summary>
         /// The format names whose buttons are marked as favourites.
@@ -69,6 +87,18 @@ namespace VideoConverter.ViewModels
             foreach (var format in FormatNames)
             {
                 regedit.SetValue(FavouriteKeyPrefix + format, FavouriteFormats.Contains(format));
+            }
+        }
+
+        /// <summary>
+        /// Asks the update server off the UI thread and shows the banner when there is a newer version.
+        /// </summary>
+        public async Task CheckForUpdateAsync()
+        {
+            if (await Task.Run(() => UpdatePage.NeedToShow()))
+            {
+                UpdatePage.Show();
+                IsUpdatePageVisible = true;
             }
         }
 

@@ -14,6 +14,10 @@ namespace VideoConverter.ViewModels
 {
     public partial class UpdatePageViewModel : UpdatePageBase
     {
+        private readonly IOptions _options;
+        private readonly IRegedit _regedit;
+        private readonly bool _isBusiness;
+
         public UpdatePageViewModel(IOptions options, IRegedit regedit, bool isBusiness,
             ApplicationSettings applicationSettings, AnalyticsCollectorBase analyticsCollector,
             Action runOnlineInstaller)

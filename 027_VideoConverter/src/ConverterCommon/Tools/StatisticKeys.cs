@@ -1,4 +1,5 @@
 using System;
+using Common;
 using ConverterCommon.Models.Tracks;
 
 namespace ConverterCommon.Tools
@@ -42,6 +43,15 @@ namespace ConverterCommon.Tools
             if (name.EndsWith("Track"))
                 name = name.Substring(0, name.Length - "Track".Length);
             return name.ToUpperInvariant();
+        }
+
+        /// <summary>
+        /// Logs each track of the job: its kind with its duration in tens of seconds.
+        /// </summary>
+        public static void LogTracks()
+        {
+            foreach (var track in Track.Tracks)
+                StatisticLog.LogValues(TrackToString(track), StatisticTimeSpanToSeconds10(track.Duration));
         }
 
         /// <summary>

@@ -7,7 +7,6 @@ using Common.Presets;
 using Common;
 using ConverterCommon.DataConverters;
 using VideoConverter.Models.ConvertSettings;
-using VideoConverter.EnumConverters;
 using ConverterCommon.Tools;
 using ConverterCommon.Models;
 using System.Linq;

@@ -6,7 +6,22 @@ namespace VideoConverter.ViewModels.GoldPackActivationViewModels
 
   public abstract class ActivationViewModelBase : ViewModelBase, IPackActivation
   {
+    private double _price;
+
     public event EventHandler ActivationCompleted;
+
+    /// <summary>
+    /// The price of the offer the user chose; the two-price offer screens set it.
+    /// </summary>
+    public double Price
+    {
+      get { return _price; }
+      set
+      {
+        _price = value;
+        OnPropertyChanged("Price");
+      }
+    }
 
     public abstract void Activate();
     public abstract void AcceptLicence();

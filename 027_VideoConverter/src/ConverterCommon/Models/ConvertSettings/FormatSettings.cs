@@ -14,6 +14,7 @@ namespace ConverterCommon.Models.ConvertSettings
         public FormatSettings(string groupName)
         {
             GroupName = groupName;
+            Format = groupName;
             CorrectnessFileSizeFactor = 1;
             OutputPathCurrentIndex = -1;
         }
@@ -29,11 +30,6 @@ namespace ConverterCommon.Models.ConvertSettings
                 List<Preset> presets = Presets.PresetsByGroup(GroupName);
                 return PresetIndex >= 0 && PresetIndex < presets.Count ? presets[PresetIndex] : new Preset();
             }
-        }
-
-        public override string Format
-        {
-            get { return GroupName; }
         }
 
         /// <summary>

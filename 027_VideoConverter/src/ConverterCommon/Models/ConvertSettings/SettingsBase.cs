@@ -27,10 +27,7 @@ namespace ConverterCommon.Models.ConvertSettings
             get { return SizeEstimator.TotalDuration; }
         }
 
-        public virtual string Format
-        {
-            get { return CurrentFormat; }
-        }
+        public string Format { get; protected set; }
 
         public abstract Preset LoadPreset();
 

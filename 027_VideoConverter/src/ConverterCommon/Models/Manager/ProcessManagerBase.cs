@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Shell;
+using Common;
+using Common.Tools;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Tracks;
 using NLog;
@@ -27,7 +29,11 @@ namespace ConverterCommon.Models.Manager
 
         public static SlideShowTrack SlideShowTrack { get; set; }
 
-        protected readonly IOptions _options;
+        protected IOptions _options;
+        protected ITempFolderManager _tempFolderManager;
+        protected IEnvironmentProvider _environmentProvider;
+        protected ApplicationSettings _applicationSettings;
+        protected int _toYoutubeCount;
         protected Window _analogWaiting;
         protected bool _analogWaitingOpened;
         protected bool _tracksOpened;
@@ -35,7 +41,6 @@ namespace ConverterCommon.Models.Manager
 
         protected ProcessManagerBase(ISettings settings, IOptions options, DownloaderBase downloader = null)
         {
-            Settings = settings;
             _options = options;
             Downloader = downloader;
             Estimator = new SizeEstimator();
@@ -48,8 +53,6 @@ namespace ConverterCommon.Models.Manager
         public event Action<int> TrackManagerPercentChanged;
 
         public event Action DownloadsFinished;
-
-        public ISettings Settings { get; }
 
         public DownloaderBase Downloader { get; protected set; }
 

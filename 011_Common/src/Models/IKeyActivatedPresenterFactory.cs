@@ -1,0 +1,7 @@
+namespace Common.Models
+{
+    public interface IKeyActivatedPresenterFactory
+    {
+        IKeyActivatedPresenter Create();
+    }
+}

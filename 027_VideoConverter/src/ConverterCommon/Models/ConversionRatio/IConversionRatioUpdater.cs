@@ -1,0 +1,6 @@
+namespace ConverterCommon.Models.ConversionRatio
+{
+    public interface IConversionRatioUpdater
+    {
+    }
+}

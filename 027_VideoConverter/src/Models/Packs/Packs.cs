@@ -1,0 +1,15 @@
+namespace VideoConverter.Models.Packs
+{
+    /// <summary>
+    /// The packs a price entry of CountryPacksPrices is kept for.
+    /// </summary>
+    public enum Packs
+    {
+        Gold,
+        RemoveBranding,
+        UnblockMp3,
+        Subtitles,
+        SuperSpeed,
+        Web
+    }
+}

@@ -1,0 +1,7 @@
+namespace VideoConverter.Services
+{
+    public interface IDisplayCondition
+    {
+        bool IsNeedToShow();
+    }
+}

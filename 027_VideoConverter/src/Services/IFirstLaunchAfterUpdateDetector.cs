@@ -1,0 +1,7 @@
+namespace VideoConverter.Services
+{
+    public interface IFirstLaunchAfterUpdateDetector
+    {
+        bool IsFirstLaunchAfterUpdate();
+    }
+}
