@@ -37,8 +37,13 @@ namespace Common.Commands
         {
             if (!CanExecute(parameter)) return;
 
-            OnCommandExecutionStarted(this, _execute.Method.Name);
+            AnnounceExecution(_execute.Method.Name);
             _execute();
+        }
+
+        protected virtual void AnnounceExecution(string commandName)
+        {
+            OnCommandExecutionStarted(this, commandName);
         }
 
         public void RaiseCanExecuteChanged()

@@ -4,10 +4,11 @@ using System.Linq;
 using Common.Presets;
 using WelroTo;
 using VideoConverter.Tools;
+using VideoConverter.Models.ConvertSettings;
 
 namespace VideoConverter.Models
 {
-    public class BDSettings : DiscSettings
+    public class BDSettings : DiscSettings, IBDSettings
     {
         public const string DriveString = "BDDrive";
         public const string MenuTypeString = "BDMenuType";

@@ -6,10 +6,11 @@ using System.Windows;
 using ConverterCommon.Models;
 using Common.Presets;
 using VideoConverter.Tools;
+using VideoConverter.Models.ConvertSettings;
 
 namespace VideoConverter.Models
 {
-    public class DVDSettings : DiscSettings
+    public class DVDSettings : DiscSettings, IDVDSettings
     {
         private const int MaxDVDVideoBitrate = 9000000; //9 MBit
 

@@ -4,10 +4,11 @@ using System.IO;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using Common;
+using VideoConverter.Models.ConvertSettings;
 
 namespace VideoConverter.Models
 {
-    public abstract class DiscSettings : SettingsBase
+    public abstract class DiscSettings : SettingsBase, IDiscSettings
     {
         public const string OutputDVDDirectoryString = "OutputDVDDirectory";
 
@@ -122,13 +123,6 @@ namespace VideoConverter.Models
 
         public virtual void UpdateDiscFormats()
         { }
-
-        public enum BurnActionEnum
-        {
-            Burn,
-            SaveISO,
-            SaveFolder
-        }
 
         public enum DiscQualities
         {

@@ -26,6 +26,18 @@ namespace ConverterCommon.Models
             DetectAndExtractAudio
         }
 
+        public enum DownloadError
+        {
+            NoError,
+            InternetProblems,
+            NotFound,
+            NotEnoughFreeSpace,
+            SegmentNotFound,
+            SystemError,
+            IntegrityCheckFail,
+            InfoProblem
+        }
+
         protected SettingsBase _convertProperties;
 
         protected DownloaderBase(SettingsBase cProps)
@@ -34,6 +46,8 @@ namespace ConverterCommon.Models
         }
 
         public abstract List<DownloadSource> DownloadSourceQueue { get; }
+
+        public List<URLTrackBase> Tracks { get; protected set; }
 
         public OperationState State { get; protected set; }
 

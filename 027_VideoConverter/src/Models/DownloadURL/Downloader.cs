@@ -8,7 +8,6 @@ using Analytics;
 using Analytics.Events.FVC;
 using Common;
 using Common.DravotoDialogs;
-using Common.Tools.Serialization;
 using ConverterCommon;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
@@ -25,10 +24,8 @@ using WelroTo;
 using FMMediaSourceLib;
 using NLog;
 using Monetization;
-using VideoConverter.Models.DownloadURL.HtmlParser;
 using Toggling;
 using VideoConverter.Models.ConvertSettings;
-using VideoConverter.Models.DownloadURL.YoutubeDl;
 
 namespace VideoConverter.Models.DownloadURL
 {

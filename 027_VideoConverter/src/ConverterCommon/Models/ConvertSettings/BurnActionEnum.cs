@@ -1,0 +1,9 @@
+namespace VideoConverter.Models.ConvertSettings
+{
+    public enum BurnActionEnum
+    {
+        Burn,
+        SaveISO,
+        SaveFolder
+    }
+}
