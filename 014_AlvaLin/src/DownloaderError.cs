@@ -17,6 +17,13 @@ namespace AlvaLin
         public const UInt32 TrackDownloadParsingError = 0x15u;
         public const UInt32 NotEnoughFreeSpaceError = 0x16u;
         public const UInt32 UnknownError = 0x17u;
+        public const UInt32 ErrorStream = Namespace;
+        public const UInt32 ErrorStreamNoFreeSpaceOnStorage = NotEnoughFreeSpaceError;
+        public const UInt32 ErrorStreamStreamFileSystemIOError = CannotOpenFile;
+        public const UInt32 ErrorStreamSegmentNotFound = CannotGetRemoteFileInfo;
+        public const UInt32 ErrorStreamStreamIntegrityCheckFail = TrackDownloadParsingError;
+        public const UInt32 ErrorDownloadSegment = Namespace;
+        public const UInt32 ErrorInternetConnection = ConnectionError.Namespace;
 
         public UInt32 m_error;
 

@@ -7,6 +7,7 @@ namespace AlvaLin
         UNKNOWN,
         HTTP,
         RTMP,
+        M3u8,
     }
 
     [Serializable]

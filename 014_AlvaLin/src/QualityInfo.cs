@@ -108,6 +108,9 @@ namespace AlvaLin
 
         public RtmpConnectionInfo m_rtmpConnectionInfo;
 
+        public bool UseDash;
+        public HlsInfo HlsInfo;
+
         public List<SerializeableCookie> m_cookie = new List<SerializeableCookie>();
 
         /// <summary>

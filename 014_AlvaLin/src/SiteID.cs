@@ -66,6 +66,9 @@ namespace AlvaLin
         AMIGO_NET,
         WEB_KZ,
         YOUVIDEO_TV,
-        ODNOKLASSNIKI_RU
+        ODNOKLASSNIKI_RU,
+        BDSM, CliphuntlerComBDSM, CliphuntlerComBDSM_loops, CliphuntlerComTOP, CliphuntlerComBlonde, CliphuntlerComBrunette,
+        CliphuntlerComClips, CliphuntlerComCumshot, CliphuntlerComShemale, CliphuntlerCombonus, EPYX_OVER_18,
+        VkcomvideoRu, CamsodaCom, AlphaporncamModels, AlphaporncamPorner, BongacamsCom, BongacamsCom_RU, XV
     }
 }

@@ -10,7 +10,7 @@ namespace AlvaLin
         /// <summary>
         /// Separate audio-only qualities; the best of them is joined with this video quality.
         /// </summary>
-        readonly List<QualityInfo> _audioInfos = new List<QualityInfo>();
+        public readonly List<QualityInfo> _audioInfos = new List<QualityInfo>();
 
         public YouTubeQualityInfo()
         {

@@ -24,6 +24,7 @@ namespace BDWriter
         StillIllustration = BD_MENU_TEXT,
         NONE = BD_MENU_NONE,
         bdmtScene = BD_MENU_MOTION,
+        AnimatedMenu = BD_MENU_MOTION,
         Domestic = BD_MENU_TEXT
     }
 }

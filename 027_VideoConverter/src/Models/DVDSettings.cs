@@ -4,6 +4,8 @@ using System.Linq;
 using WelroTo;
 using System.Windows;
 using ConverterCommon.Models;
+using ConverterCommon.Models.Tracks;
+using ConverterCommon.Models.ConvertSettings;
 using Common.Presets;
 using VideoConverter.Tools;
 using VideoConverter.Models.ConvertSettings;

@@ -275,7 +275,7 @@ namespace VideoConverter.Tools
                 return;
             }
 
-            FormatCodecVideo menuVideoFormat = (FormatCodecVideo)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("BAAD6AA7-889D-4DB4-8666-F71544310E82")));
+            FormatCodecVideo menuVideoFormat = new FormatCodecVideo();
             switch (_BDSettings.DiscSize)
             {
                 case DiscSettings.DiscSizes.BDStandard:
@@ -436,7 +436,7 @@ namespace VideoConverter.Tools
             for (int i = 0; i < bitrateCalc.MovieCount; i++)
             {
                 bitrateCalc.GetTrackFormat(i, out bitrate, out width, out height, out aspx, out aspy, out num, out den);
-                FormatCodecVideo format = (FormatCodecVideo)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("BAAD6AA7-889D-4DB4-8666-F71544310E82")));
+                FormatCodecVideo format = new FormatCodecVideo();
                 format.CodecBSTR = "libx264";
                 format.Bitrate = bitrate;
                 format.TimeBaseNum = num;

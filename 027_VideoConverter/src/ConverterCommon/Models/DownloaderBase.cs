@@ -38,9 +38,11 @@ namespace ConverterCommon.Models
             InfoProblem
         }
 
-        protected SettingsBase _convertProperties;
+        protected ISettings _convertProperties;
+        protected double _progress;
+        protected long _totalDuration;
 
-        protected DownloaderBase(SettingsBase cProps)
+        protected DownloaderBase(ISettings cProps)
         {
             _convertProperties = cProps;
         }
@@ -51,9 +53,9 @@ namespace ConverterCommon.Models
 
         public OperationState State { get; protected set; }
 
-        public double Progress { get; protected set; }
+        public double Progress { get { return _progress; } }
 
-        public long TotalDuration { get; protected set; }
+        public long TotalDuration { get { return _totalDuration; } }
 
         public abstract void Init();
 

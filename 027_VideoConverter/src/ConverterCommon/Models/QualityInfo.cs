@@ -12,6 +12,8 @@ namespace ConverterCommon.Models
 
         public FormatCodecVideo Video { get; set; }
 
+        public FormatCodecAudio Audio { get; set; }
+
         public string Extension { get; set; }
 
         public string ExtractAudioExtension { get; set; }

@@ -29,7 +29,7 @@ using VideoConverter.Models.ConvertSettings;
 
 namespace VideoConverter.Models.DownloadURL
 {
-    public class Downloader : DownloaderBase
+    public partial class Downloader : DownloaderBase
     {
         private static readonly Logger _logger;
         public override List<DownloadSource> DownloadSourceQueue { get { return _downloadSourceQueue; } }
@@ -59,7 +59,7 @@ namespace VideoConverter.Models.DownloadURL
 
         public override void Init()
         {
-            State = OperationState.Stopped;
+            State = OperationState.Default;
             _progress = 0;
 
             _downloadSourceQueue.Clear();
@@ -95,7 +95,7 @@ namespace VideoConverter.Models.DownloadURL
                     s.Name = urlTrack.Title;
                 }
 
-                s.State = OperationState.Stopped;
+                s.State = OperationState.Default;
                 s.Operation = OperationType.Detect;
                 s.Track = urlTrack;
                 s.TryExtractAudio = false;
@@ -149,7 +149,7 @@ namespace VideoConverter.Models.DownloadURL
             int trackIndex = -1;
             for (int i = 0; i < _downloadSourceQueue.Count; i++)
             {
-                if (_downloadSourceQueue[i].State == OperationState.Stopped && _downloadSourceQueue[i].Operation == OperationType.Detect)
+                if (_downloadSourceQueue[i].State == OperationState.Default && _downloadSourceQueue[i].Operation == OperationType.Detect)
                 {
                     trackIndex = i;
                     break;
@@ -176,9 +176,9 @@ namespace VideoConverter.Models.DownloadURL
                 var s = _downloadSourceQueue[i];
                 // A source whose detection is Finished is also picked. This is how detected tracks
                 // enter the download phase.
-                if (s.State == OperationState.Stopped && s.Operation == OperationType.Download || 
-                    s.State == OperationState.Stopped && s.Operation == OperationType.DownloadAndExtractAudio || 
-                    s.State == OperationState.Stopped && s.Operation == OperationType.ExtractAudio || 
+                if (s.State == OperationState.Default && s.Operation == OperationType.Download || 
+                    s.State == OperationState.Default && s.Operation == OperationType.DownloadAndExtractAudio || 
+                    s.State == OperationState.Default && s.Operation == OperationType.ExtractAudio || 
                     s.State == OperationState.Finished && s.Operation == OperationType.Detect)
                 {
                     trackIndex = i;
@@ -202,7 +202,7 @@ namespace VideoConverter.Models.DownloadURL
             {
                 QualityInfoActionCreator visitor = new QualityInfoActionCreator(smi, new DownloaderErrorHandler(), false,
                     default,  _downloadSourceQueue[trackIndex].TempPath, new MediaPathCreator("MiroViaTemp"), _applicationSettings.SegmentsCount,
-                    new SimpleFileOperations(), _analytics);
+                    new SimpleFileOperations());
                 chosenQInfo.Visit(visitor);
                 _downloadSourceQueue[trackIndex].Downloader = visitor.DownloadAction;
                 ((IPlayable) visitor.DownloadAction).Start(null);
@@ -214,7 +214,7 @@ namespace VideoConverter.Models.DownloadURL
             {
                 QualityInfoActionCreator visitor = new QualityInfoActionCreator(smi, new DownloaderErrorHandler(), false,
                     default, _downloadSourceQueue[trackIndex].OutputPath, new MediaPathCreator("MiroViaTemp"), _applicationSettings.SegmentsCount,
-                    new SimpleFileOperations(), _analytics);
+                    new SimpleFileOperations());
                 chosenQInfo.Visit(visitor);
                 // A source coming back from a failed extraction is marked ExtractAudio, which
                 // moves its progress into the stage above ExtractAudioPercent.
@@ -245,7 +245,7 @@ namespace VideoConverter.Models.DownloadURL
                 IDownloadAction downloadAction = (IDownloadAction)_downloadSourceQueue[i].Downloader;
                 switch (_downloadSourceQueue[i].State)
                 {
-                    case OperationState.Stopped:
+                    case OperationState.Default:
                         _downloadSourceQueue[i].Percent = 0;
                         finishedSources++;
                         break;
@@ -437,7 +437,7 @@ namespace VideoConverter.Models.DownloadURL
             // On the first tick, parsing has not started for the head of the queue. Start up to
             // five detections now and leave the rest to later ticks, each started as one of these
             // finishes.
-            if (_downloadSourceQueue[0].State == OperationState.Stopped && _downloadSourceQueue[0].Operation == OperationType.Detect)
+            if (_downloadSourceQueue[0].State == OperationState.Default && _downloadSourceQueue[0].Operation == OperationType.Detect)
             {
                 // Each DetectTrack call claims the next Stopped Detect source, so this loop starts
                 // at most five parsers at once.
@@ -462,7 +462,7 @@ namespace VideoConverter.Models.DownloadURL
                         if (((URLTrack) _downloadSourceQueue[i].Track).Parser.IsCompleted)
                         {
                             MediaSiteParser.ParsingResult result = ((URLTrack) _downloadSourceQueue[i].Track).Parser.LastError;
-                            if (result == MediaSiteParser.ParsingResult.NoError)
+                            if (result == MediaSiteParser.ParsingResult.Success)
                             {
                                 _downloadSourceQueue[i].State = OperationState.Finished;
 
@@ -554,7 +554,7 @@ namespace VideoConverter.Models.DownloadURL
                                         _downloadSourceQueue[i].TempPath, _downloadSourceQueue[i].OutputPath,
                                         new TrackDownloadInfo
                                         {
-                                            TrackType = FM_TrackType.FM_TT_DATA_AUDIO,
+                                            TrackType = FM_TrackType.FM_TRACK_AUDIO,
                                             TrackNumber = 0
                                         }, ((AlvaLin.QualityInfo) _downloadSourceQueue[i].QualityInfo.DownloaderQInfo).m_audio.CodecID, mediaSource));
                                 }
@@ -574,7 +574,7 @@ namespace VideoConverter.Models.DownloadURL
                                     default:
                                         _logger.Info("Audio extract error " + extractError + ". Try download video");
                                         _downloadSourceQueue[i].TryExtractAudio = false;
-                                        _downloadSourceQueue[i].State = OperationState.Stopped;
+                                        _downloadSourceQueue[i].State = OperationState.Default;
                                         _downloadSourceQueue[i].Operation = OperationType.DownloadAndExtractAudio;
                                         DownloadTrack();
                                         // A new action has just been started for this source, so
@@ -723,7 +723,7 @@ namespace VideoConverter.Models.DownloadURL
                             !(_downloadSourceQueue[i].State == OperationState.Finished && _downloadSourceQueue[i].Operation == OperationType.Download) &&
                             !(_downloadSourceQueue[i].State == OperationState.Finished && _downloadSourceQueue[i].Operation == OperationType.ExtractAudio) && 
                             !(_downloadSourceQueue[i].State == OperationState.Finished && _downloadSourceQueue[i].Operation == OperationType.DownloadAndExtractAudio) &&
-                            !(_downloadSourceQueue[i].State == OperationState.Stopped && _downloadSourceQueue[i].Operation == OperationType.Detect))
+                            !(_downloadSourceQueue[i].State == OperationState.Default && _downloadSourceQueue[i].Operation == OperationType.Detect))
                         {
                             _downloadSourceQueue[i].State = OperationState.Cancelled;
                             Mediator.Instance.NotifyColleagues(ViewModelMessage.SourceStateChanged, i);
@@ -987,8 +987,8 @@ namespace VideoConverter.Models.DownloadURL
             {
                 case "Youtube":
                 case "BD":
-                    desiredWidth = ConverterBase.HDWidth;
-                    desiredHeight = ConverterBase.HDHeight;
+                    desiredWidth = 1920;
+                    desiredHeight = 1080;
                     break;
                 case "DVD":
                     switch ((cProps as DVDSettings).VideoFormat.Height)
@@ -1034,7 +1034,7 @@ namespace VideoConverter.Models.DownloadURL
                     desiredHeight = 0;
                     break;
                 default:
-                    OutputPropertiesCalcBase.OutputWidthHeight(preset, ConverterBase.HDWidth, ConverterBase.HDHeight, ref desiredWidth, ref desiredHeight, useCuda);
+                    //TMP OutputPropertiesCalcBase.OutputWidthHeight(preset, 1920, 1080, ref desiredWidth, ref desiredHeight, useCuda);
                     break;
             }
 
@@ -1053,7 +1053,7 @@ namespace VideoConverter.Models.DownloadURL
                             // kept only as a fallback in case nothing within HD is found.
                             if (info.m_size > 0)
                             {
-                                if (info.m_video.Width <= ConverterBase.HDWidth)
+                                if (info.m_video.Width <= 1920)
                                 {
                                     chosenQInfo = info;
                                 }
@@ -1066,7 +1066,7 @@ namespace VideoConverter.Models.DownloadURL
                         else
                         {
                             _logger.Debug("Size = " + info.m_video.Width + "x" + info.m_video.Height);
-                            if (info.m_video.Width <= ConverterBase.HDWidth)
+                            if (info.m_video.Width <= 1920)
                             {
 
                                 // A wider entry replaces the current choice only while the current
@@ -1119,7 +1119,7 @@ namespace VideoConverter.Models.DownloadURL
                             {
                                 chosenQInfo = info;
                             }
-                            else if (info.m_audio.Bitrate == chosenQInfo.m_audio.Bitrate && info.m_audio.CodecID == CodecID.CODEC_ID_AAC && info.m_formatType == AlvaLin.FormatType.MP4)
+                            else if (info.m_audio.Bitrate == chosenQInfo.m_audio.Bitrate && info.m_audio.CodecID == CodecID.FM_CODEC_ID_AAC && info.m_formatType == AlvaLin.FormatType.MP4)
                             {
                                 chosenQInfo = info;
                             }
@@ -1210,18 +1210,18 @@ namespace VideoConverter.Models.DownloadURL
                 // ExtractAudioExtension unset.
                 switch (downloaderInfo.m_audio.CodecID)
                 {
-                    case CodecID.CODEC_ID_AAC:
+                    case CodecID.FM_CODEC_ID_AAC:
                         qInfo.ExtractAudioExtension = "aac";
                         break;
 
-                    case CodecID.CODEC_ID_MP3:
-                    case CodecID.CODEC_ID_MP3ADU:
-                    case CodecID.CODEC_ID_MP3ON4:
+                    case CodecID.FM_CODEC_ID_MP3:
+                    case CodecID.FM_CODEC_ID_MP3ADU:
+                    case CodecID.FM_CODEC_ID_MP3ON4:
                             qInfo.ExtractAudioExtension = "mp3";
                             break;
 
-                    case CodecID.CODEC_ID_AMR_NB:
-                    case CodecID.CODEC_ID_AMR_WB:
+                    case CodecID.FM_CODEC_ID_AMR_NB:
+                    case CodecID.FM_CODEC_ID_AMR_WB:
                         qInfo.ExtractAudioExtension = "amr";
                         break;
                 }

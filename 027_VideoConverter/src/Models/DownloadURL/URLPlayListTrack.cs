@@ -9,7 +9,7 @@ using AlvaLin;
 
 namespace VideoConverter.Models.DownloadURL
 {
-    public class URLPlayListTrack : URLTrack, IParseble
+    public partial class URLPlayListTrack : URLTrack, IParseble
     {
         public URLPlayListTrack(bool useCuda) : base(useCuda)
         {
@@ -51,10 +51,10 @@ namespace VideoConverter.Models.DownloadURL
 
             switch (playlistParser.SiteID)
             {
-                case SiteID.PhotobucketCom:
-                case SiteID.VKCom:
-                case SiteID.OkRu:
-                case SiteID.RutubeRu:
+                case SiteID.PHOTOBUCKET_COM:
+                case SiteID.VKONTAKTE:
+                case SiteID.ODNOKLASSNIKI_RU:
+                case SiteID.RUTUBE:
                 case SiteID.VkcomvideoRu:
                 case SiteID.CamsodaCom:
                 case SiteID.AlphaporncamModels:

@@ -70,7 +70,7 @@ namespace VideoConverter.Models.DownloadURL
 				case SiteID.EPYX_OVER_18:
 					track.IsAdultVideo = true;
 					break;
-				case SiteID.YouTube:
+				case SiteID.YOUTUBE_COM:
 					track.HasNewCodec = true;
 					break;
 			}
@@ -82,7 +82,7 @@ namespace VideoConverter.Models.DownloadURL
 
 		public override void FillProperties(SettingsBase cProps)
 		{
-			QualityInfo vi = Downloader.QualityInfoToDownloadStatic(this, cProps, _useCuda);
+			AlvaLin.QualityInfo vi = Downloader.QualityInfoToDownloadStatic(this, cProps, _useCuda);
 			if (vi == null)
 				return;
 
@@ -152,7 +152,7 @@ namespace VideoConverter.Models.DownloadURL
 				AudioFormat.CodecBSTR	= audio.CodecBSTR;
 				AudioFormat.FrameSize	= audio.FrameSize;
 				AudioFormat.SampleRate	= audio.SampleRate;
-				AudioFormat.SampleFormat = audio.SampleFormat;
+				AudioFormat.SampleFormat = (FM_SampleFormat)audio.SampleFormat;
 			}
 		}
 

@@ -1,7 +1,11 @@
+using Common.Presets;
+
 namespace ConverterCommon.Models.ConvertSettings
 {
     public interface ISettings
     {
         string Format { get; }
+
+        Preset LoadPreset();
     }
 }

@@ -20,5 +20,11 @@ namespace ConverterCommon.Models.Tracks
         public virtual FormatCodecVideo VideoFormat { get; set; }
 
         public virtual FormatCodecAudio AudioFormat { get; set; }
+
+        public FormatCodecVideo VideoFormatWithAspect { get; set; }
+
+        public FormatCodecVideo OutputVideoFormat { get; set; }
+
+        public FormatCodecAudio OutputAudioFormat { get; set; }
     }
 }

@@ -18,9 +18,16 @@ namespace ConverterCommon.Models.Tracks
             Completed = Ok,
             ReadyToDownload = Ok,
             detectSucceded = Ok,
+            ContainsVideo = Ok,
             VideoSingle,
             MusicSingle,
-            Warning
+            Warning,
+            ContainsNoVideo,
+            NeedDetectTracks,
+            Queue,
+            Checking,
+            SupportedSite,
+            KnownMediaSite
         }
 
         protected string _title;
@@ -45,13 +52,19 @@ namespace ConverterCommon.Models.Tracks
 
         public string URLPath { get; set; }
 
+        /// <summary> Where the download is written (set by the manager in the temp folder). </summary>
+        public string FileName { get; set; }
+
         public DetectResultType DetectResult { get; set; }
 
         public bool IsAdultVideo { get; set; }
 
         public bool HasNewCodec { get; set; }
 
-        public FormatCodecVideo VideoFormatWithAspect { get; set; }
+        public virtual bool IsPlaylistTrack
+        {
+            get { return false; }
+        }
 
         public abstract void FillProperties(SettingsBase cProps);
 

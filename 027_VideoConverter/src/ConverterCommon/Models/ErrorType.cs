@@ -1,0 +1,14 @@
+namespace ConverterCommon.Models
+{
+    /// <summary>
+    /// Why a conversion job failed.
+    /// </summary>
+    public enum ErrorType
+    {
+        None = 0, NoError = None,
+        NoFile,
+        ConversionError,
+        NoSpaceOnTargetDisk,
+        NoSpaceOnTempDisk
+    }
+}

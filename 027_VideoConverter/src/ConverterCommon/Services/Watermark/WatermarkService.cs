@@ -1,0 +1,34 @@
+using FMMediaSourceLib;
+using FMTransformBaseLib;
+
+namespace ConverterCommon.Services.Watermark
+{
+    /// <summary>
+    /// Lays the program's watermark over the video track of a source.
+    /// </summary>
+    public class WatermarkService
+    {
+        public const int VideoTrackType = 16;
+
+        public WatermarkService(string text)
+        {
+            Text = text;
+        }
+
+        public string Text { get; }
+
+        /// <summary>
+        /// Puts the watermark in front of the transforms the first video track already has.
+        /// </summary>
+        public virtual void AddWatermark(MediaSource source)
+        {
+            if (source.GetTrackCount(VideoTrackType) == 0)
+                return;
+            TransformQueue queue = new TransformQueue();
+            queue.Add(new TransformSubtitle());
+            if (source.GetTrackTransform(VideoTrackType, 0) is TransformBase current)
+                queue.Add(current);
+            source.SetTrackTransform(VideoTrackType, 0, queue);
+        }
+    }
+}
