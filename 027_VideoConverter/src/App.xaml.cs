@@ -43,7 +43,7 @@ namespace VideoConverter
 
             var updatePage = new UpdatePageViewModel(_services.Options, _services.Regedit, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
                 _services.ApplicationSettings, new GAnalyticsCollector(GATrackingBuckets.RealUpdateTrackingID, _services.ApplicationSettings.UserID.ToString()), null);
-            var mainViewModel = new MainViewModel(_services.Regedit, updatePage, null, null, null);
+            var mainViewModel = new MainViewModel(_services.Regedit, AppServices.CreateSettingsList(), updatePage, null, null, null);
             var mainView = new MainView { DataContext = mainViewModel };
             MainWindow = mainView;
             mainView.Show();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Net.Http;
 using System.Reflection;
@@ -12,7 +13,10 @@ using Common.Tools;
 using Common.Tools.HashCalculators;
 using Common.Tools.License;
 using ConverterCommon.Models;
+using ConverterCommon.Models.ConvertSettings;
+using VideoConverter.Models;
 using VideoConverter.Tools.LicenseManagers;
+using VideoConverter.ViewModels;
 
 namespace VideoConverter
 {
@@ -40,6 +44,7 @@ namespace VideoConverter
                 TargetedVersion = version
             };
             Options = new Options(regedit);
+            SettingsBase.Regedit = regedit;
             EnvironmentProvider = new EnvironmentProvider(regedit);
 
             var httpClient = new HttpClient();
@@ -74,6 +79,28 @@ namespace VideoConverter
         public IDravotoDialogShower DialogShower { get; }
         public BusinessLicenseManager BusinessLicenseManager { get; }
         public ILicenseManagers LicenseManagers { get; }
+
+        /// <summary>
+        /// The settings of each output, read from the program's key; Apple's (FormatMP4Settings) also holds MP3's preset.
+        /// </summary>
+        public static Dictionary<string, SettingsBase> CreateSettingsList()
+        {
+            var settingsList = new Dictionary<string, SettingsBase>
+            {
+                { "DVD", new DVDSettings() },
+                { "BD", new BDSettings() },
+                { "Apple", new FormatMP4Settings() },
+                { "HTML5", new HTML5Settings("HTML5") }
+            };
+            foreach (var format in MainViewModel.FormatNames)
+            {
+                if (!settingsList.ContainsKey(format) && format != "Youtube")
+                {
+                    settingsList.Add(format, new FormatSettings(format));
+                }
+            }
+            return settingsList;
+        }
 
         /// <summary>
         /// The licence server's checker for one product, on the server the environment names.

@@ -16,6 +16,7 @@ namespace BDWriter
         CAN_NOT_ADD_STRUCTURE_ELEMENTS,
         CAN_NOT_CREATE_PICTURE,
         bdsNone = FM_OK,
-        eOk = FM_OK
+        eOk = FM_OK,
+        Success = FM_OK
     }
 }

@@ -8,6 +8,7 @@ namespace FMiTunesLib
         public enum ErrorCode : long
         {
             ALL_RIGHT = 0,
+            ok = ALL_RIGHT,
             SOME_VAL_NOT_DEF = 101,
             CAN_NOT_ADD_TRACK = 102,
             CAN_NOT_FIND_PLAYLIST = 103,

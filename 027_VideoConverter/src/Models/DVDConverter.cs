@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using Common;
 using Common.Presets;
 using Common.Statistics;
-using FMDVDMenu;
+using FMDVDMenuLib;
 using WelroTo;
 using FMMediaSourceLib;
 using FMTransformBaseLib;
@@ -15,6 +15,7 @@ using ConverterCommon.DataConverters;
 using ConverterCommon.Models;
 using ConverterCommon.Statistics;
 using VideoConverter.Models;
+using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Tools;
 
 namespace VideoConverter.Models
@@ -157,14 +158,14 @@ namespace VideoConverter.Models
         {
             _logger.Info("PrepareToConvert function begin");
             TrackCount = trackCount;
-            _DVDMenu = (CDVDMenu)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{335B8891-6F99-4CA5-BA36-D21855C8C6C3}")));
+            _DVDMenu = new CDVDMenu();
 
             CurrentTrackIndex = -1;
             State = OperationState.Ready;
 
             // Only the disc-image action needs the output directory up front. Failing to create it
             // sets CantCreateFiles and returns false.
-            if (_DVDSettings.BurnAction == DiscSettings.BurnActionEnum.SaveISO)
+            if (_DVDSettings.BurnAction == BurnActionEnum.SaveISO)
             {
                 string outputFolder = this._DVDSettings.OutputDirectory;
                 if (!Directory.Exists(outputFolder))
@@ -199,7 +200,7 @@ namespace VideoConverter.Models
                 State = OperationState.Finished;
                 return;
             }
-            if (_DVDSettings.BurnAction == DiscSettings.BurnActionEnum.SaveFolder)
+            if (_DVDSettings.BurnAction == BurnActionEnum.SaveFolder)
             {
                 if (Directory.Exists(_DVDSettings.OutputPath))
                 {
@@ -261,7 +262,7 @@ namespace VideoConverter.Models
                 try
                 {
                     _options.DeleteTempFolder();
-                    if (_DVDSettings.BurnAction == DiscSettings.BurnActionEnum.SaveFolder)
+                    if (_DVDSettings.BurnAction == BurnActionEnum.SaveFolder)
                     {
                         if (SourceQueue.Count > 0 && Directory.Exists(SourceQueue[0].OutputPath))
                         {
@@ -434,7 +435,7 @@ namespace VideoConverter.Models
             MediaSourceImage mediaSource = track.MediaSources[0];
             mediaSource.DurationOriginal = TimeSpanToMicroSecsConverter.Convert(track.Interval);
 
-            MediaSourceJoin mediaSourceJoin = (MediaSourceJoin)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{ECE91A65-C03B-42AF-BE5B-0258E47EFB7D}")));
+            MediaSourceJoin mediaSourceJoin = new MediaSourceJoin();
             List<object> pics = new List<object>();
 
             int i;
@@ -483,44 +484,44 @@ namespace VideoConverter.Models
                 (pics[j] as MediaSourceImage).SetSizeByFrameAspect(width, height, frameAspectX, frameAspectY);
             }
 
-            MediaSourceSyncReader mediaSourceSync = (MediaSourceSyncReader)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{28BE759F-B95F-4AD5-8748-0550CF9F9A0B}")));
+            MediaSourceSyncReader mediaSourceSync = new MediaSourceSyncReader();
             mediaSourceSync.AddTrack(
                 (uint)MSS_TRACK_TYPE.MST_VIDEO, 0, mediaSourceJoin, 0);
 
             // Volume rises from 5 to 100 percent over the first FadeStart and falls back to 5 over
             // the last FadeEnd of the slideshow. Both lengths come from SlideShowTrack.
-            TransformAudioFade fadeStart = (TransformAudioFade)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{27CB0CB2-ABC2-41A8-8A43-211163A92CD9}")));
+            TransformAudioFade fadeStart = new TransformAudioFade();
             fadeStart.SetTimeAction(0, TimeSpanToMicroSecsConverter.Convert(SlideShowTrack.FadeStart));
             fadeStart.VolumeStart = 5;
             fadeStart.VolumeEnd = 100;
 
-            TransformAudioFade fadeEnd = (TransformAudioFade)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{27CB0CB2-ABC2-41A8-8A43-211163A92CD9}")));
+            TransformAudioFade fadeEnd = new TransformAudioFade();
             fadeEnd.SetTimeAction(mediaSourceJoin.Duration - TimeSpanToMicroSecsConverter.Convert(SlideShowTrack.FadeEnd), mediaSourceJoin.Duration);
             fadeEnd.VolumeStart = 100;
             fadeEnd.VolumeEnd = 5;
 
-            TransformQueue transformQueue = (TransformQueue)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{EBDF4619-C280-497B-8365-D63AEDA9D37E}")));
+            TransformQueue transformQueue = new TransformQueue();
             transformQueue.Add(fadeStart);
             transformQueue.Add(fadeEnd);
 
             // Without a readable audio file, the stream has video only.
             if (!string.IsNullOrEmpty(track.AudioFileName) && track.IsAudio && File.Exists(track.AudioFileName))
             {
-                MediaSourceFile mediaSourceFile = (MediaSourceFile)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{D277BB23-C17D-49C3-9991-052911DBF47A}")));
+                MediaSourceFile mediaSourceFile = new MediaSourceFile();
                 mediaSourceFile.Open(track.AudioFileName);
                 // Music shorter than the slides is repeated enough times to cover them. Example:
                 // 50 s of slides and a 20 s song give 50/20 = 2, plus 1, so three copies lasting
                 // 60 s.
                 if (mediaSourceJoin.Duration > mediaSourceFile.Duration)
                 {
-                    MediaSourceJoin mediaSourceJoinMusic = (MediaSourceJoin)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{ECE91A65-C03B-42AF-BE5B-0258E47EFB7D}")));
+                    MediaSourceJoin mediaSourceJoinMusic = new MediaSourceJoin();
                     int count = (int)(mediaSourceJoin.Duration / mediaSourceFile.Duration) + 1;
                     for (int j = 0; j < count; j++)
                     {
                         mediaSourceJoinMusic.Add(
                             mediaSourceFile, FM_TRANSITION.FM_TRANSITION_NONE, 0);
                     }
-                    DeleteInterval intervalMusicJoin = (DeleteInterval)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{E010F47E-EA65-44DF-8FF5-BAF2C9E102D6}")));
+                    DeleteInterval intervalMusicJoin = new DeleteInterval();
                     // Audio from one microsecond past the slideshow's end onward is cut, so both
                     // tracks end together.
                     intervalMusicJoin.AddInterval((long)(mediaSourceJoin.Duration + 1), mediaSourceJoinMusic.Duration);
@@ -532,7 +533,7 @@ namespace VideoConverter.Models
                 }
                 else
                 {
-                    DeleteInterval intervalMusic = (DeleteInterval)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("{E010F47E-EA65-44DF-8FF5-BAF2C9E102D6}")));
+                    DeleteInterval intervalMusic = new DeleteInterval();
                     intervalMusic.AddInterval((long)(mediaSourceJoin.Duration + 1), mediaSourceFile.Duration);
                     mediaSourceFile.SetDeleteInterval(intervalMusic);
                     mediaSourceFile.SetTrackTransform(
@@ -702,8 +703,7 @@ namespace VideoConverter.Models
         /// </summary>
         private MediaSource AddAdvertising(MediaSource source, FormatCodecVideo formatVideo, int advertisingDuration)
         {
-            MediaSourceDravoto dravoto = (MediaSourceDravoto)Activator.CreateInstance
-                (Type.GetTypeFromCLSID(new Guid("{3131D6C2-71A1-4839-944A-4FDC916228D2}")));
+            MediaSourceDravoto dravoto = new MediaSourceDravoto();
             string advertisingImagePath = this.GetAdvertisingImagePath();
             dravoto.Open(advertisingImagePath);
             dravoto.DurationOriginal = advertisingDuration;
@@ -721,8 +721,7 @@ namespace VideoConverter.Models
                 }
                 dravoto.SetSizeBySampleAspect(formatVideo.Width, formatVideo.Height, aspectX, aspectY);
             }
-            MediaSourceJoin join = (MediaSourceJoin)Activator.CreateInstance
-                (Type.GetTypeFromCLSID(new Guid("{ECE91A65-C03B-42AF-BE5B-0258E47EFB7D}")));
+            MediaSourceJoin join = new MediaSourceJoin();
             join.Add(source, FM_TRANSITION.FM_TRANSITION_NONE, 0);
             join.Add(dravoto, FM_TRANSITION.FM_TRANSITION_NONE, 0);
             return join as MediaSource;

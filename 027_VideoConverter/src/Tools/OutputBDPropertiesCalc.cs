@@ -11,6 +11,7 @@ using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Tracks;
 using ConverterCommon.Tools;
+using VideoConverter.Models;
 using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.DownloadURL;
 using WelroTo;
@@ -432,7 +433,7 @@ namespace VideoConverter.Tools
                 _logger.Debug("bitrateCalc.CalcBitrates error: " + calcResult);
 
             int bitrate,width,height,num,den;
-            byte aspx, aspy;
+            int aspx, aspy;
             for (int i = 0; i < bitrateCalc.MovieCount; i++)
             {
                 bitrateCalc.GetTrackFormat(i, out bitrate, out width, out height, out aspx, out aspy, out num, out den);

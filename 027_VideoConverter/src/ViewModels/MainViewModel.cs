@@ -1,8 +1,10 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Common.Advertising.Pages.ViewModel;
 using Common.Models.Packs;
 using Common.Tools;
+using ConverterCommon.Models.ConvertSettings;
 using VideoConverter.Views;
 
 namespace VideoConverter.ViewModels
@@ -33,9 +35,11 @@ namespace VideoConverter.ViewModels
         private readonly IPack _superSpeedPack;
         private bool _isUpdatePageVisible;
 
-        public MainViewModel(IRegedit regedit, IAdvertisingPage updatePage, IPack goldPack, IPack subtitlesPack, IPack superSpeedPack)
+        public MainViewModel(IRegedit regedit, Dictionary<string, SettingsBase> settingsList, IAdvertisingPage updatePage, IPack goldPack,
+            IPack subtitlesPack, IPack superSpeedPack)
         {
             Regedit = regedit;
+            SettingsList = settingsList;
             UpdatePage = updatePage;
             _goldPack = goldPack;
             _subtitlesPack = subtitlesPack;
@@ -49,6 +53,11 @@ namespace VideoConverter.ViewModels
         public IRegedit Regedit { get; }
 
         public ObservableCollection<object> Tracks { get; } = new ObservableCollection<object>();
+
+        /// <summary>
+        /// The settings of each output, keyed "DVD", "BD", "Apple" (also MP3's presets) and the format names.
+        /// </summary>
+        public Dictionary<string, SettingsBase> SettingsList { get; }
 
         /// <summary>
         /// The new-version banner, shown when the update server has a newer version.

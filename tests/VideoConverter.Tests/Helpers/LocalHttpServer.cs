@@ -31,11 +31,11 @@ namespace VideoConverter.Tests.Helpers
 
         public List<Request> Requests { get; } = new List<Request>();
 
-        /// <summary>Sends every web request through this server, as a proxy would, so a fixed URL reaches it.</summary>
+        /// <summary>Sends every web request to a non-local address through this server, as a proxy would, so a fixed URL reaches it.</summary>
         public IDisposable AsDefaultProxy()
         {
             var old = WebRequest.DefaultWebProxy;
-            WebRequest.DefaultWebProxy = new WebProxy(Address);
+            WebRequest.DefaultWebProxy = new WebProxy(Address, true);
             return new Restore(() => WebRequest.DefaultWebProxy = old);
         }
 

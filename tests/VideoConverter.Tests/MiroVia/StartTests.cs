@@ -28,6 +28,7 @@ namespace VideoConverter.Tests.MiroVia
 
             Assert.Same(services.ApplicationSettings, ApplicationSettings.Instance);
             Assert.Same(services.Options, Options.Instance);
+            Assert.Same(services.Regedit, global::ConverterCommon.Models.ConvertSettings.SettingsBase.Regedit);
             Assert.Equal("DravotoVideoConverter", ApplicationSettings.Instance.CurrentApplication);
             Assert.NotNull(services.Analytics);
             Assert.NotNull(services.DialogShower);
@@ -38,14 +39,14 @@ namespace VideoConverter.Tests.MiroVia
         public void FavouriteFormatsSurviveARestart()
         {
             var regedit = new Regedit(_path);
-            var mainViewModel = new MainViewModel(regedit, null, null, null, null);
+            var mainViewModel = new MainViewModel(regedit, null, null, null, null, null);
             mainViewModel.FavouriteFormats.Add("MP4");
             mainViewModel.FavouriteFormats.Add("DVD");
             regedit.Open(true);
             mainViewModel.WriteToRegistryFavouriteButton(regedit);
             regedit.Close();
 
-            var restarted = new MainViewModel(new Regedit(_path), null, null, null, null);
+            var restarted = new MainViewModel(new Regedit(_path), null, null, null, null, null);
 
             Assert.Equal(new[] { "DVD", "MP4" }, restarted.FavouriteFormats);
         }
@@ -54,7 +55,7 @@ namespace VideoConverter.Tests.MiroVia
         {
             services = new AppServices(new Regedit(_path));
             var updatePage = new UpdatePageViewModel(services.Options, services.Regedit, false, services.ApplicationSettings, null, null);
-            return new MainViewModel(services.Regedit, updatePage, null, null, null);
+            return new MainViewModel(services.Regedit, null, updatePage, null, null, null);
         }
 
         [Fact]

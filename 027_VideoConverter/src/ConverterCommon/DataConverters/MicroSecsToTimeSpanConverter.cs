@@ -4,7 +4,7 @@ namespace ConverterCommon.DataConverters
 {
     public static class MicroSecsToTimeSpanConverter
     {
-        public static TimeSpan Convert(long microSecs)
+        public static TimeSpan Convert(this long microSecs)
         {
             return TimeSpan.FromTicks(microSecs * 10);
         }

@@ -7,7 +7,7 @@ namespace ConverterCommon.DataConverters
         /// <summary>
         /// A tick is 100 ns, so ticks / 10 are microseconds.
         /// </summary>
-        public static long Convert(TimeSpan time)
+        public static long Convert(this TimeSpan time)
         {
             return time.Ticks / 10;
         }

@@ -4,20 +4,24 @@ using System.Linq;
 using System;
 using System.Windows.Threading;
 using Common;
+using Common.Presets;
 using Common.Tools;
+using ConverterCommon.DataConverters;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
 using FMMediaSourceLib;
 using NLog;
+using WelroTo;
 
 namespace ConverterCommon.Models
 {
     /// <summary>
     /// Converts the job's tracks through the engine, one ConvertSource at a time, and reports each
     /// source's state and percent by its index in SourceQueue. A timer polls the engine: progress
-    /// -1 means it is idle, and a source is done when its output file exists.
+    /// -1 means it is idle, and a source is done when its output file exists. Sources wait (Wait),
+    /// run (Running) and end Finished, Error or Cancelled.
     /// </summary>
     public abstract class ConverterBase : IDisposable
     {
@@ -40,6 +44,7 @@ namespace ConverterCommon.Models
         protected long _convertedTracksDuration;
         protected bool _delayPause;
         protected double _sizeInBytes;
+        protected Dictionary<int, URLTrackBase> _URLTracksInJoin;
         private MediaSource _openedSource;
 
         protected ConverterBase(ISettings settings, IOptions options, Func<bool> needToAddBranding, ITempFolderManager tempFolderManager,
@@ -67,6 +72,8 @@ namespace ConverterCommon.Models
         public List<Track> Tracks { get; } = new List<Track>();
 
         public List<ConvertSource> SourceQueue { get; } = new List<ConvertSource>();
+
+        public SizeEstimator Estimator { get; } = new SizeEstimator();
 
         public int TrackCount { get; set; }
 
@@ -108,7 +115,47 @@ namespace ConverterCommon.Models
             }
         }
 
+        /// <summary>
+        /// Where the outputs go; the free space is checked there.
+        /// </summary>
+        public virtual string OutputFolder
+        {
+            get { return null; }
+        }
+
         public abstract double CreateSourceQueue();
+
+        /// <summary>
+        /// Fills the single source of a join; its estimated size in bytes, -1 when none can be made.
+        /// </summary>
+        public virtual double CreateJoinSource(ConvertSource source)
+        {
+            return -1;
+        }
+
+        public virtual VideoCodecPreset LoadCodecPreset()
+        {
+            return new VideoCodecPreset();
+        }
+
+        /// <summary>
+        /// A downloaded track joins the job: opened from the temp folder and queued; false when it
+        /// can't be opened (its source is queued in error).
+        /// </summary>
+        public virtual bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
+        {
+            sizeInBytes = 0;
+            Tracks.Add(track);
+            var source = new ConvertSource { Track = track, Name = track.Title, Duration = track.Duration.Convert(), State = OperationState.Wait };
+            MediaSource mediaSource = new MediaSourceFile();
+            if (mediaSource.Open(Path.Combine(_options?.TempFolder ?? string.Empty, track.FileName ?? string.Empty)) != 0)
+                source.State = OperationState.Error;
+            else
+                track.MediaSource = mediaSource;
+            SourceQueue.Add(source);
+            StateChangedCall(SourceQueue.Count - 1);
+            return source.State != OperationState.Error;
+        }
 
         public virtual void Init()
         {
@@ -119,25 +166,36 @@ namespace ConverterCommon.Models
             _convertedTracksDuration = 0;
             _delayPause = false;
             Error = ErrorType.None;
-            State = OperationState.NotStarted;
+            State = OperationState.Wait;
+        }
+
+        /// <summary>
+        /// A fresh engine and state before a job of trackCount tracks; false when the job can't start.
+        /// </summary>
+        public virtual bool PrepareToConvert(int trackCount)
+        {
+            _delayPause = false;
+            TrackCount = trackCount;
             _converter = new ValviNia.VideoConverter();
+            CurrentTrackIndex = -1;
+            State = OperationState.Wait;
+            return true;
         }
 
         public virtual void Convert()
         {
             if (SourceQueue.Count == 0)
             {
-                State = OperationState.ConversionFinished;
+                State = OperationState.Finished;
                 return;
             }
-            CurrentTrackIndex = -1;
-            State = OperationState.Converting;
+            State = OperationState.Running;
             _timer.Start();
         }
 
         /// <summary>
-        /// One poll of the engine: finishes a cancel once the engine is idle, starts the next
-        /// waiting source when it is idle, and reports progress.
+        /// One poll of the engine (progress -1: idle): finishes a cancel, or hands the finished
+        /// source over and starts the next waiting one; then reports progress.
         /// </summary>
         public virtual void CheckConvertStatus(object obj, EventArgs e)
         {
@@ -145,50 +203,92 @@ namespace ConverterCommon.Models
                 return;
             int progress = ConvertProgress;
 
-            if (State == OperationState.Canceled)
+            if (State == OperationState.Cancelling && progress == -1)
             {
-                if (progress != -1)
+                FinishCancel();
+                return;
+            }
+
+            if (progress == -1 && State == OperationState.Running && SourceQueue.Count > 0)
+            {
+                if (CurrentTrackIndex == -1)
+                {
+                    StartFirstConversion();
                     return;
-                if (CurrentTrackIndex >= 0 && CurrentTrackIndex < SourceQueue.Count)
-                    DeleteOutput(SourceQueue[CurrentTrackIndex].OutputPath);
-                Close();
-                State = OperationState.Stopped;
-                return;
+                }
+                if (SourceQueue[CurrentTrackIndex].State == OperationState.Running)
+                    HandleFinishedConversion();
+                if (SourceQueue[CurrentTrackIndex].State != OperationState.Running)
+                    StartNextConversion();
             }
 
-            if (progress == -1 && State == OperationState.Converting)
-            {
-                if (CurrentTrackIndex >= 0 && SourceQueue[CurrentTrackIndex].State == OperationState.Converting)
-                {
-                    ConvertSource current = SourceQueue[CurrentTrackIndex];
-                    CloseSource();
-                    if (File.Exists(current.OutputPath))
-                    {
-                        current.ConversionEndTime = DateTime.Now;
-                        current.Percent = 100;
-                        current.State = OperationState.ConversionFinished;
-                    }
-                    else
-                    {
-                        _logger.Error("Convert error: After converting output file doesn't exist");
-                        current.State = OperationState.ConversionError;
-                    }
-                    _convertedTracksDuration += current.Duration;
-                    _progress = TotalDuration > 0 ? 100d * _convertedTracksDuration / TotalDuration : 100;
-                    ConvertFinishedCall(CurrentTrackIndex);
-                }
-                if (!StartNextSource())
-                {
-                    Close();
-                    if (!CheckConvertErrors())
-                        State = OperationState.ConversionFinished;
-                }
-                return;
-            }
-
-            if (State == OperationState.ConversionError)
+            if (State == OperationState.Error)
                 Close();
             UpdateProgress(progress);
+        }
+
+        public virtual void StartFirstConversion()
+        {
+            _progress = 0;
+            CurrentTrackIndex = -1;
+            StartNextConversion();
+        }
+
+        /// <summary>
+        /// The engine went idle on the current source: done when its output file exists.
+        /// </summary>
+        public virtual void HandleFinishedConversion()
+        {
+            ConvertSource current = SourceQueue[CurrentTrackIndex];
+            CloseSource();
+            if (File.Exists(current.OutputPath))
+            {
+                current.Percent = 100;
+                current.State = OperationState.Finished;
+            }
+            else
+            {
+                _logger.Error("Convert error: After converting output file doesn't exist");
+                current.State = OperationState.Error;
+            }
+            current.ConversionEndTime = DateTime.Now;
+            LogConversionParams();
+            ConvertFinishedCall(CurrentTrackIndex);
+            _convertedTracksDuration += current.Duration;
+            _progress = TotalDuration > 0 ? 100d * _convertedTracksDuration / TotalDuration : 100;
+        }
+
+        /// <summary>
+        /// Starts the next waiting source; the job ends (finished or in error) after the last one.
+        /// </summary>
+        public virtual void StartNextConversion()
+        {
+            for (CurrentTrackIndex++; CurrentTrackIndex < SourceQueue.Count; CurrentTrackIndex++)
+            {
+                if (SourceQueue[CurrentTrackIndex].State != OperationState.Wait)
+                    continue;
+                SourceQueue[CurrentTrackIndex].State = OperationState.Running;
+                StateChangedCall(CurrentTrackIndex);
+                ConvertTrack();
+                return;
+            }
+            CurrentTrackIndex = SourceQueue.Count - 1;
+            if (Tracks.Count != TrackCount)
+                return;
+            Close();
+            if (!CheckConvertErrors())
+                State = OperationState.Finished;
+        }
+
+        /// <summary>
+        /// The engine stopped after a cancel: the partial output goes and the job ends cancelled.
+        /// </summary>
+        public virtual void FinishCancel()
+        {
+            if (CurrentTrackIndex >= 0 && CurrentTrackIndex < SourceQueue.Count)
+                DeleteOutput(SourceQueue[CurrentTrackIndex].OutputPath);
+            Close();
+            State = OperationState.Cancelled;
         }
 
         public virtual void UpdateProgress(int progress)
@@ -196,7 +296,7 @@ namespace ConverterCommon.Models
             if (progress < 0 || CurrentTrackIndex < 0 || CurrentTrackIndex >= SourceQueue.Count)
                 return;
             ConvertSource current = SourceQueue[CurrentTrackIndex];
-            if (current.State != OperationState.Converting)
+            if (current.State != OperationState.Running)
                 return;
             current.Percent = progress;
             if (TotalDuration > 0)
@@ -206,11 +306,20 @@ namespace ConverterCommon.Models
 
         /// <summary>
         /// Hands the current source to the engine: opened, branded when the licences ask for it,
-        /// with its formats, and saved to its output path.
+        /// with its formats, and saved to its output path; the job fails when the output disk
+        /// lacks the estimated size.
         /// </summary>
         public virtual void ConvertTrack()
         {
             ConvertSource current = SourceQueue[CurrentTrackIndex];
+            if (_tempFolderManager != null && OutputFolder != null && !_tempFolderManager.CheckFreeSpace((long)_sizeInBytes, OutputFolder))
+            {
+                current.State = OperationState.Error;
+                Error = ErrorType.NoSpaceOnTargetDisk;
+                State = OperationState.Error;
+                ConvertFinishedCall(CurrentTrackIndex);
+                return;
+            }
             int convertResult;
             try
             {
@@ -238,19 +347,14 @@ namespace ConverterCommon.Models
             if (convertResult != 0)
             {
                 CloseSource();
-                current.State = OperationState.ConversionError;
+                current.State = OperationState.Error;
                 ConvertFinishedCall(CurrentTrackIndex);
-            }
-            else
-            {
-                current.State = OperationState.Converting;
-                StateChangedCall(CurrentTrackIndex);
             }
         }
 
         public virtual void Pause()
         {
-            if (State != OperationState.Converting)
+            if (State != OperationState.Running)
                 return;
             State = OperationState.Paused;
             if (!CanPause)
@@ -260,7 +364,7 @@ namespace ConverterCommon.Models
             }
             _timer.Stop();
             if (CurrentTrackIndex >= 0 && CurrentTrackIndex < SourceQueue.Count
-                && SourceQueue[CurrentTrackIndex].State == OperationState.Converting)
+                && SourceQueue[CurrentTrackIndex].State == OperationState.Running)
             {
                 SourceQueue[CurrentTrackIndex].State = OperationState.Paused;
                 _converter.Pause();
@@ -273,44 +377,44 @@ namespace ConverterCommon.Models
             if (_delayPause)
             {
                 _delayPause = false;
-                State = OperationState.Converting;
+                State = OperationState.Running;
                 return;
             }
             if (State != OperationState.Paused)
                 return;
-            State = OperationState.Converting;
+            State = OperationState.Running;
             _timer.Start();
             if (CurrentTrackIndex >= 0 && CurrentTrackIndex < SourceQueue.Count
                 && SourceQueue[CurrentTrackIndex].State == OperationState.Paused)
             {
-                SourceQueue[CurrentTrackIndex].State = OperationState.Converting;
+                SourceQueue[CurrentTrackIndex].State = OperationState.Running;
                 _converter.Resume();
                 StateChangedCall(CurrentTrackIndex);
             }
         }
 
         /// <summary>
-        /// Stops the engine; the next poll that finds it idle deletes the partial output and ends the job.
+        /// Stops the engine; the poll that finds it idle finishes the cancel (FinishCancel).
         /// </summary>
         public virtual void Cancel()
         {
-            if (State == OperationState.Converting || State == OperationState.Paused)
+            if (State == OperationState.Running || State == OperationState.Paused)
             {
                 _converter.Cancel();
                 if (CurrentTrackIndex >= 0 && CurrentTrackIndex < SourceQueue.Count)
                 {
-                    SourceQueue[CurrentTrackIndex].State = OperationState.Stopped;
+                    SourceQueue[CurrentTrackIndex].State = OperationState.Cancelled;
                     ConvertFinishedCall(CurrentTrackIndex);
                 }
-                foreach (ConvertSource source in SourceQueue.Where(s => s.State == OperationState.Waiting))
-                    source.State = OperationState.Stopped;
+                foreach (ConvertSource source in SourceQueue.Where(s => s.State == OperationState.Wait))
+                    source.State = OperationState.Cancelled;
                 if (State == OperationState.Paused)
                     _timer.Start();
-                State = OperationState.Canceled;
+                State = OperationState.Cancelling;
             }
             else
             {
-                State = OperationState.Stopped;
+                State = OperationState.Cancelled;
                 Close();
             }
         }
@@ -320,10 +424,10 @@ namespace ConverterCommon.Models
         /// </summary>
         public virtual bool CheckConvertErrors()
         {
-            if (SourceQueue.All(s => s.State != OperationState.ConversionError))
+            if (SourceQueue.All(s => s.State != OperationState.Error))
                 return false;
             Error = ErrorType.ConversionError;
-            State = OperationState.ConversionError;
+            State = OperationState.Error;
             return true;
         }
 
@@ -386,16 +490,55 @@ namespace ConverterCommon.Models
             if (!_delayPause || !CanPause)
                 return false;
             _delayPause = false;
-            State = OperationState.Converting;
+            State = OperationState.Running;
             Pause();
             return true;
         }
 
+        protected virtual FormatCodecVideo GetOutputVideoFormat()
+        {
+            return CurrentTrackIndex >= 0 && CurrentTrackIndex < SourceQueue.Count ? SourceQueue[CurrentTrackIndex].VideoFormat : null;
+        }
+
+        protected virtual FormatCodecAudio GetOutputAudioFormat()
+        {
+            return CurrentTrackIndex >= 0 && CurrentTrackIndex < SourceQueue.Count ? SourceQueue[CurrentTrackIndex].AudioFormat : null;
+        }
+
         /// <summary>
-        /// The track's file opened for the engine.
+        /// Puts the downloaded tracks of a join back in the order the user gave them.
+        /// </summary>
+        protected void ReorganizeURLTracks()
+        {
+            if (_URLTracksInJoin == null)
+                return;
+            foreach (var pair in _URLTracksInJoin.OrderBy(p => p.Key))
+            {
+                Tracks.Remove(pair.Value);
+                Tracks.Insert(Math.Min(pair.Key, Tracks.Count), pair.Value);
+            }
+        }
+
+        /// <summary>
+        /// Logs what the current source was converted to and how long it took.
+        /// </summary>
+        protected void LogConversionParams()
+        {
+            if (CurrentTrackIndex < 0 || CurrentTrackIndex >= SourceQueue.Count)
+                return;
+            ConvertSource source = SourceQueue[CurrentTrackIndex];
+            _logger.Info("Converted " + source.Name + " in " + (source.ConversionEndTime - source.ConversionStartTime));
+            OutputPropertiesCalcBase.TraceWriteFormatVideo(GetOutputVideoFormat());
+            OutputPropertiesCalcBase.TraceWriteFormatAudio(GetOutputAudioFormat());
+        }
+
+        /// <summary>
+        /// The track's media source (a downloaded track has it open already), else its file opened.
         /// </summary>
         protected virtual MediaSource OpenSource(ConvertSource convertSource)
         {
+            if (convertSource.Track?.MediaSource != null)
+                return convertSource.Track.MediaSource;
             string fileName = (convertSource.Track as VideoTrack)?.FileName ?? (convertSource.Track as AudioTrack)?.FileName;
             MediaSource source = new MediaSourceFile();
             if (fileName == null || source.Open(fileName) != 0)
@@ -418,21 +561,6 @@ namespace ConverterCommon.Models
             MediaSourceJoin join = _logoJoiner.Join(source);
             convertSource.MediaSourceJoin = join;
             return join;
-        }
-
-        private bool StartNextSource()
-        {
-            for (CurrentTrackIndex++; CurrentTrackIndex < SourceQueue.Count; CurrentTrackIndex++)
-            {
-                if (SourceQueue[CurrentTrackIndex].State != OperationState.Waiting)
-                    continue;
-                SourceQueue[CurrentTrackIndex].State = OperationState.Converting;
-                ConvertTrack();
-                if (SourceQueue[CurrentTrackIndex].State == OperationState.Converting)
-                    return true;
-            }
-            CurrentTrackIndex = SourceQueue.Count - 1;
-            return false;
         }
 
         private void CloseSource()

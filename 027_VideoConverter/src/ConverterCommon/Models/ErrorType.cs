@@ -7,6 +7,8 @@ namespace ConverterCommon.Models
     {
         None = 0, NoError = None,
         NoFile,
+        CorruptedSource,
+        FailOutputDirectory,
         ConversionError,
         NoSpaceOnTargetDisk,
         NoSpaceOnTempDisk

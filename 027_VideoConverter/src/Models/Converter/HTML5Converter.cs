@@ -18,7 +18,6 @@ using NLog;
 using Monetization;
 using ConverterCommon.Services.Watermark;
 using Common.Tools;
-using Monetization.Monetize.Interface;
 using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.Manager;
 using static ConverterCommon.Models.ConvertSettings.SettingsBase;
@@ -59,6 +58,16 @@ namespace VideoConverter.Models.Converter
                 FileFormats = new List<FormatFile>();
                 OutputPaths = new List<string>();
             }
+
+            private int _index;
+
+            public List<FormatCodecVideo> VideoFormats { get; set; }
+
+            public List<FormatCodecAudio> AudioFormats { get; set; }
+
+            public List<FormatFile> FileFormats { get; set; }
+
+            public List<string> OutputPaths { get; set; }
 
             public int Index
             {

@@ -987,8 +987,8 @@ namespace VideoConverter.Models.DownloadURL
             {
                 case "Youtube":
                 case "BD":
-                    desiredWidth = 1920;
-                    desiredHeight = 1080;
+                    desiredWidth = ConverterBase.HDWidth;
+                    desiredHeight = ConverterBase.HDHeight;
                     break;
                 case "DVD":
                     switch ((cProps as DVDSettings).VideoFormat.Height)
@@ -1034,7 +1034,7 @@ namespace VideoConverter.Models.DownloadURL
                     desiredHeight = 0;
                     break;
                 default:
-                    //TMP OutputPropertiesCalcBase.OutputWidthHeight(preset, 1920, 1080, ref desiredWidth, ref desiredHeight, useCuda);
+                    OutputPropertiesCalcBase.OutputWidthHeight(preset, ConverterBase.HDWidth, ConverterBase.HDHeight, ref desiredWidth, ref desiredHeight, useCuda);
                     break;
             }
 
@@ -1053,7 +1053,7 @@ namespace VideoConverter.Models.DownloadURL
                             // kept only as a fallback in case nothing within HD is found.
                             if (info.m_size > 0)
                             {
-                                if (info.m_video.Width <= 1920)
+                                if (info.m_video.Width <= ConverterBase.HDWidth)
                                 {
                                     chosenQInfo = info;
                                 }
@@ -1066,7 +1066,7 @@ namespace VideoConverter.Models.DownloadURL
                         else
                         {
                             _logger.Debug("Size = " + info.m_video.Width + "x" + info.m_video.Height);
-                            if (info.m_video.Width <= 1920)
+                            if (info.m_video.Width <= ConverterBase.HDWidth)
                             {
 
                                 // A wider entry replaces the current choice only while the current

@@ -16,10 +16,9 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using VideoConverter.Models.Converter;
 using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.DownloadURL;
-using VideoConverter.Models.DravotoBurner;
+using static VideoConverter.Models.DravotoBurner;
 using VideoConverter.Views;
 using Common;
 using Common.Presets;
@@ -33,7 +32,7 @@ namespace VideoConverter.Models.Manager
     /// conversion manager, then, only for Burn, a burning manager at the end. Several handlers find
     /// their entry by position, so this order must hold.
     /// </summary>
-    public class BDBurnManager : BurnManager
+    public partial class BDBurnManager : BurnManager
 	{
 	    public BDSettings BDSettings
         { get { return _BDSettings; } }
@@ -289,15 +288,15 @@ namespace VideoConverter.Models.Manager
             {
                 switch (Burner.DiscSize)
                 {
-                    case DiscSettings.DiscSizes.BDStandard:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.BDStandard:
                         {
-                            if (_BDSettings.DiscSize == DiscSettings.DiscSizes.BDStandard)
+                            if (_BDSettings.DiscSize == VideoConverter.Models.DiscSettings.DiscSizes.BDStandard)
                                 res = true;
                             else
                                 res = false;
                         }
                         break;
-                    case DiscSettings.DiscSizes.BDDoubleLayer:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.BDDoubleLayer:
                         res = true;
                         break;
                 }
@@ -312,9 +311,9 @@ namespace VideoConverter.Models.Manager
             // Unknown disc sizes are not limited, so they always pass.
             switch (Burner.DiscSize)
             {
-                case DiscSettings.DiscSizes.BDStandard:
+                case VideoConverter.Models.DiscSettings.DiscSizes.BDStandard:
                     return BDSettings.StandardBDSize >= Converter.SizeInBytes;
-                case DiscSettings.DiscSizes.BDDoubleLayer:
+                case VideoConverter.Models.DiscSettings.DiscSizes.BDDoubleLayer:
                     return BDSettings.DoubleLayerBDSize >= Converter.SizeInBytes;
                 default:
                     return true;
@@ -354,7 +353,7 @@ namespace VideoConverter.Models.Manager
 
         public override CheckDiscResult CheckDiscCompilanceToConvertProperties()
         {
-            if (_BDSettings.DiscQuality == DiscSettings.DiscQualities.CanNotWrite)
+            if (_BDSettings.DiscQuality == VideoConverter.Models.DiscSettings.DiscQualities.CanNotWrite)
             {
                 DravotoDialog.Show(MainView._MainView, MiroVia.MsgTitleTooLongMovie, QuavaLia.MsgTextBDTooLongMovie, DravotoDialogButton.Yes_No, DravotoDialogIcon.Question);
                 return CheckDiscResult.Cancel;
@@ -569,7 +568,7 @@ namespace VideoConverter.Models.Manager
         {
             var discType = "Blu-ray";
             var formatBDVD = "BD-R/RE";
-            if (_BDSettings.DiscQuality == DiscSettings.DiscQualities.CanNotWrite)
+            if (_BDSettings.DiscQuality == VideoConverter.Models.DiscSettings.DiscQualities.CanNotWrite)
             {
                 DravotoDialog.Show(MiroVia.MsgTitleTooLongMovie, QuavaLia.MsgTextBDTooLongMovie, DravotoDialogButton.Yes_No, DravotoDialogIcon.Question);
                 return CheckDiscResult.Cancel;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ConverterCommon.Models.Manager;
 
 namespace VideoConverter.Models.Manager
 {
@@ -779,7 +780,7 @@ namespace VideoConverter.Models.Manager
                 {
                     _logger.InfoException(this._discSettings.OutputPath + " :", ex);
 
-                    Common.DravotoDialogs.DravotoDialog.Show(Common.QuavaLia.MsgTitleOverwriteFileFailed, string.Format(Common.QuavaLia.MsgTextOverwriteFileFailed, this._discSettings.OutputPath));
+                    Common.DravotoDialog.Show(Common.QuavaLia.MsgTitleOverwriteFileFailed, string.Format(Common.QuavaLia.MsgTextOverwriteFileFailed, this._discSettings.OutputPath));
                     return false;
                 }
             }
@@ -825,7 +826,7 @@ namespace VideoConverter.Models.Manager
                 {
                     if (this.BaseConverter.State == ConverterCommon.Models.Manager.OperationState.Error && this.BaseConverter.Error == ConverterCommon.Models.ErrorType.CanNotCreateOutputDirectory)
                     {
-                        Common.DravotoDialogs.DravotoDialog.Show(Common.QuavaLia.MsgTitleConversionError, string.Format(Common.QuavaLia.MsgTextErrorCanNotCreateOutputDirectory, this._discSettings.OutputDirectory));
+                        Common.DravotoDialog.Show(Common.QuavaLia.MsgTitleConversionError, string.Format(Common.QuavaLia.MsgTextErrorCanNotCreateOutputDirectory, this._discSettings.OutputDirectory));
                     }
                     return false;
                 }
@@ -836,7 +837,7 @@ namespace VideoConverter.Models.Manager
                 {
                     if (this.BaseConverter.State == ConverterCommon.Models.Manager.OperationState.Error && this.BaseConverter.Error == ConverterCommon.Models.ErrorType.CanNotCreateOutputDirectory)
                     {
-                        Common.DravotoDialogs.DravotoDialog.Show(Common.QuavaLia.MsgTitleConversionError, string.Format(Common.QuavaLia.MsgTextErrorCanNotCreateOutputDirectory, this._discSettings.OutputDirectory));
+                        Common.DravotoDialog.Show(Common.QuavaLia.MsgTitleConversionError, string.Format(Common.QuavaLia.MsgTextErrorCanNotCreateOutputDirectory, this._discSettings.OutputDirectory));
                     }
                     return false;
                 }
@@ -860,11 +861,11 @@ namespace VideoConverter.Models.Manager
                         {
                             // The required size is shown in MiB; for example, 5 GiB gives 5120.
                             // The slideshow message omits it.
-                            Common.DravotoDialogs.DravotoDialog.Show(Common.QuavaLia.MsgTitleNoFreeSpace, Common.QuavaLia.MsgTextNoFreeSpaceOnOutputPath + ".\n\n" + string.Format(Common.QuavaLia.MsgTextRequiredFreeSpace, (int)(needFreeSpase / 1024 / 1024)));
+                            Common.DravotoDialog.Show(Common.QuavaLia.MsgTitleNoFreeSpace, Common.QuavaLia.MsgTextNoFreeSpaceOnOutputPath + ".\n\n" + string.Format(Common.QuavaLia.MsgTextRequiredFreeSpace, (int)(needFreeSpase / 1024 / 1024)));
                         }
                         else
                         {
-                            Common.DravotoDialogs.DravotoDialog.Show(Common.QuavaLia.MsgTitleNoFreeSpace, Common.QuavaLia.MsgTextNoFreeSpaceOnOutputPath);
+                            Common.DravotoDialog.Show(Common.QuavaLia.MsgTitleNoFreeSpace, Common.QuavaLia.MsgTextNoFreeSpaceOnOutputPath);
                         }
 
                         return false;

@@ -16,7 +16,7 @@ using ConverterCommon.Models.Manager;
 using ConverterCommon.Services.Watermark;
 using FMiTunesLib;
 using NLog;
-using FMiTunesLib.State;
+using static FMiTunesLib.State;
 using VideoConverter.Models.DownloadURL;
 
 #endregion

@@ -1,28 +1,23 @@
 using Common;
-using Common.QuavaLia;
 using Common.DravotoDialogs;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
-using ConverterCommon.Models.Uploader;
 using ConverterCommon.Services.Watermark;
 using ConverterCommon.Tools.Mediator;
 using Dravoto.CustomControls;
 using Dravoto.Themes;
-using QuavaLia;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
-using VideoConverter.Models.Converter;
 using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.DownloadURL;
-using VideoConverter.Models.DravotoBurner;
-using VideoConverter.Models.Uploader;
+using static VideoConverter.Models.DravotoBurner;
 using VideoConverter.Views;
 
 namespace VideoConverter.Models.Manager
@@ -32,7 +27,7 @@ namespace VideoConverter.Models.Manager
     /// a disc or saves it as an ISO image or a VIDEO_TS folder. It also keeps the TrackManagers
     /// rows that the UI shows in step with the converter, downloader and burner.
     /// </summary>
-    public class DVDBurnManager : BurnManager
+    public partial class DVDBurnManager : BurnManager
     {
         private static readonly NLog.Logger _logger = NLog.LogManager.GetCurrentClassLogger();
 
@@ -321,20 +316,20 @@ namespace VideoConverter.Models.Manager
             else
                 switch (Burner.DiscSize)
                 {
-                    case DiscSettings.DiscSizes.DVDDoubleLayer:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDDoubleLayer:
                         discLiyerIsCompatible = true;
                         break;
-                    case DiscSettings.DiscSizes.DVDStandard:
-                        if (_DVDSettings.DVDSize == DiscSettings.DiscSizes.DVDMini)
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDStandard:
+                        if (_DVDSettings.DVDSize == VideoConverter.Models.DiscSettings.DiscSizes.DVDMini)
                             discLiyerIsCompatible = true;
                         else
-                            if (DVDSettings.CalculateDVDQuality(Estimator.JoinDuration, Burner.DiscSize) == DiscSettings.DiscQualities.Perfect && DVDSettings.CalculateDVDQuality(Estimator.JoinDuration, _DVDSettings.DVDSize) == DiscSettings.DiscQualities.Perfect)
+                            if (DVDSettings.CalculateDVDQuality(Estimator.JoinDuration, Burner.DiscSize) == VideoConverter.Models.DiscSettings.DiscQualities.Perfect && DVDSettings.CalculateDVDQuality(Estimator.JoinDuration, _DVDSettings.DVDSize) == VideoConverter.Models.DiscSettings.DiscQualities.Perfect)
                             discLiyerIsCompatible = true;
                         else
                             discLiyerIsCompatible = false;
                         break;
-                    case DiscSettings.DiscSizes.DVDMini:
-                        if (DVDSettings.CalculateDVDQuality(Estimator.JoinDuration, Burner.DiscSize) == DiscSettings.DiscQualities.Perfect && DVDSettings.CalculateDVDQuality(Estimator.JoinDuration, _DVDSettings.DVDSize) == DiscSettings.DiscQualities.Perfect)
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDMini:
+                        if (DVDSettings.CalculateDVDQuality(Estimator.JoinDuration, Burner.DiscSize) == VideoConverter.Models.DiscSettings.DiscQualities.Perfect && DVDSettings.CalculateDVDQuality(Estimator.JoinDuration, _DVDSettings.DVDSize) == VideoConverter.Models.DiscSettings.DiscQualities.Perfect)
                             discLiyerIsCompatible = true;
                         else
                             discLiyerIsCompatible = false;
@@ -350,13 +345,13 @@ namespace VideoConverter.Models.Manager
             double totalSize = _DVDSettings.TotalDVDSize();
             switch (_DVDSettings.DVDSize)
             {
-                case DiscSettings.DiscSizes.DVDMini:
+                case VideoConverter.Models.DiscSettings.DiscSizes.DVDMini:
                     sizeMax = DVDSettings.MiniDVDSize;
                     break;
-                case DiscSettings.DiscSizes.DVDStandard:
+                case VideoConverter.Models.DiscSettings.DiscSizes.DVDStandard:
                     sizeMax = DVDSettings.StandardDVDSize;
                     break;
-                case DiscSettings.DiscSizes.DVDDoubleLayer:
+                case VideoConverter.Models.DiscSettings.DiscSizes.DVDDoubleLayer:
                     sizeMax = DVDSettings.DoubleLayerDVDSize;
                     break;
                 default:
@@ -378,11 +373,11 @@ namespace VideoConverter.Models.Manager
         {
             switch (Burner.DiscSize)
             {
-                case DiscSettings.DiscSizes.DVDMini:
+                case VideoConverter.Models.DiscSettings.DiscSizes.DVDMini:
                     return DVDSettings.MiniDVDSize >= _DVDSettings.TotalDVDSize();
-                case DiscSettings.DiscSizes.DVDDoubleLayer:
+                case VideoConverter.Models.DiscSettings.DiscSizes.DVDDoubleLayer:
                     return DVDSettings.DoubleLayerDVDSize >= _DVDSettings.TotalDVDSize();
-                case DiscSettings.DiscSizes.DVDStandard:
+                case VideoConverter.Models.DiscSettings.DiscSizes.DVDStandard:
                     return DVDSettings.StandardDVDSize >= _DVDSettings.TotalDVDSize();
                 default:
                     return true;
@@ -439,23 +434,23 @@ namespace VideoConverter.Models.Manager
             var discRewritable = "DVD-R/RW";
             // A movie too long for the chosen size can't be fixed by changing the disc, so the job
             // stops here whatever the user answers.
-            if (_DVDSettings.DiscQuality == DiscSettings.DiscQualities.CanNotWrite)
+            if (_DVDSettings.DiscQuality == VideoConverter.Models.DiscSettings.DiscQualities.CanNotWrite)
             {
                 switch (_DVDSettings.DVDSize)
                 {
-                    case DiscSettings.DiscSizes.DVDMini:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDMini:
                         DravotoDialog.Show(MainView._MainView, MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthMiniInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
-                    case DiscSettings.DiscSizes.DVDStandard:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDStandard:
                         DravotoDialog.Show(MainView._MainView, MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthStandardInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
-                    case DiscSettings.DiscSizes.DVDDoubleLayer:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDDoubleLayer:
                         DravotoDialog.Show(MainView._MainView, MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthDoubleLayerInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
-                    case DiscSettings.DiscSizes.BDStandard:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.BDStandard:
                         DravotoDialog.Show(MainView._MainView, MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthDoubleLayerInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
-                    case DiscSettings.DiscSizes.BDDoubleLayer:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.BDDoubleLayer:
                         DravotoDialog.Show(MainView._MainView, MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthDoubleLayerInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
                 }
@@ -680,23 +675,23 @@ _analogWaiting.InitializeStyle();
         {
             var discType = "DVD";
             var discRewritable = "DVD-R/RW";
-            if (_DVDSettings.DiscQuality == DiscSettings.DiscQualities.CanNotWrite)
+            if (_DVDSettings.DiscQuality == VideoConverter.Models.DiscSettings.DiscQualities.CanNotWrite)
             {
                 switch (_DVDSettings.DVDSize)
                 {
-                    case DiscSettings.DiscSizes.DVDMini:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDMini:
                         DravotoDialog.Show(MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthMiniInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
-                    case DiscSettings.DiscSizes.DVDStandard:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDStandard:
                         DravotoDialog.Show(MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthStandardInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
-                    case DiscSettings.DiscSizes.DVDDoubleLayer:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.DVDDoubleLayer:
                         DravotoDialog.Show(MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthDoubleLayerInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
-                    case DiscSettings.DiscSizes.BDStandard:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.BDStandard:
                         DravotoDialog.Show(MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthDoubleLayerInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
-                    case DiscSettings.DiscSizes.BDDoubleLayer:
+                    case VideoConverter.Models.DiscSettings.DiscSizes.BDDoubleLayer:
                         DravotoDialog.Show(MiroVia.MsgTitleTooLongMovie, string.Format(QuavaLia.MsgTextTooLongMovie, DVDSettings.DVDMaxLengthDoubleLayerInHours), DravotoDialogButton.TryAgain_Cancel, DravotoDialogIcon.Error);
                         break;
                 }

@@ -10,11 +10,27 @@ using VideoConverter.Models.ConvertSettings;
 using ConverterCommon.Tools;
 using ConverterCommon.DataConverters;
 using System;
+using ConverterCommon.Models.ConversionRatio;
+using ConverterCommon.Services.Watermark;
 
 namespace VideoConverter.Models.Manager
 {
     public class HTML5Manager : ConvertManager
     {
+        public HTML5Manager(HTML5Settings html5Settings, IOptions options, Func<bool> needToAddBranding, ITempFolderManager tempFolderManager,
+            LogoJoiner logoJoiner, WatermarkService watermarkService, Common.Tools.IEnvironmentProvider environmentProvider,
+            Common.ApplicationSettings applicationSettings, bool isBusiness, IConversionRatioUpdater conversionRatioUpdater,
+            Common.DravotoDialogs.IDravotoDialogShower dravotoDialogShower, DownloaderBase downloader = null)
+            : base(html5Settings, options, needToAddBranding, tempFolderManager, logoJoiner, watermarkService, environmentProvider,
+                applicationSettings, isBusiness, conversionRatioUpdater, dravotoDialogShower, downloader)
+        {
+            HTML5Settings = html5Settings;
+            SetConverter(new VideoConverter.Models.Converter.HTML5Converter(html5Settings, options, needToAddBranding, tempFolderManager, logoJoiner,
+                watermarkService, environmentProvider, applicationSettings, isBusiness));
+        }
+
+        public HTML5Settings HTML5Settings { get; private set; }
+
         /// <summary>
         /// Builds one output name per track, in track order, and assigns them by index at the end.
         /// </summary>

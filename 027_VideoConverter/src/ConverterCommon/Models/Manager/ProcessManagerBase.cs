@@ -6,10 +6,13 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Shell;
 using Common;
+using Common.Presets;
 using Common.Tools;
+using ConverterCommon.DataConverters;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Tracks;
 using NLog;
+using WelroTo;
 
 namespace ConverterCommon.Models.Manager
 {
@@ -34,7 +37,16 @@ namespace ConverterCommon.Models.Manager
         protected IEnvironmentProvider _environmentProvider;
         protected ApplicationSettings _applicationSettings;
         protected int _toYoutubeCount;
-        protected Window _analogWaiting;
+        private object _analogWaitingWindow;
+
+        /// <summary>
+        /// The waiting dialog; kept untyped underneath so a manager loads where WPF is missing (tests under Mono).
+        /// </summary>
+        protected Window _analogWaiting
+        {
+            get { return (Window)_analogWaitingWindow; }
+            set { _analogWaitingWindow = value; }
+        }
         protected bool _analogWaitingOpened;
         protected bool _tracksOpened;
         private readonly HashSet<TrackManager> _finishedTracks = new HashSet<TrackManager>();
@@ -295,6 +307,35 @@ namespace ConverterCommon.Models.Manager
             if (double.IsNaN(progress) || progress < 0)
                 return 0;
             return Math.Min(progress, 100);
+        }
+
+        /// <summary>
+        /// The row text of a source: its output video, audio and length.
+        /// </summary>
+        public virtual string FormatProperties(FormatCodecVideo formatVideo, FormatCodecAudio formatAudio, TimeSpan duration)
+        {
+            string properties = string.Empty;
+            if (formatVideo != null)
+                properties = OutputPropertiesCalcBase.VideoPropsString(formatVideo, OutputPropertiesCalcBase.VideoPropType.All) + " — ";
+            properties += OutputPropertiesCalcBase.AudioPropsString(formatAudio, OutputPropertiesCalcBase.AudioPropType.All);
+            return properties + " — " + TimeSpanToStringConverter.Convert(duration, false);
+        }
+
+        /// <summary>
+        /// The output formats a preset gives for a download of the given quality.
+        /// </summary>
+        public virtual void FormatProperties(QualityInfo qInfo, Preset preset, TimeSpan duration, out FormatCodecVideo formatVideo, out FormatCodecAudio formatAudio)
+        {
+            formatVideo = qInfo?.Video == null ? null : OutputPropertiesCalcBase.OutputFormatVideo(preset, qInfo.Video);
+            formatAudio = OutputPropertiesCalcBase.OutputFormatAudio(preset, qInfo?.Audio);
+        }
+
+        public string FormatProperties(QualityInfo qInfo, Preset preset, TimeSpan duration)
+        {
+            FormatCodecVideo formatVideo;
+            FormatCodecAudio formatAudio;
+            FormatProperties(qInfo, preset, duration, out formatVideo, out formatAudio);
+            return FormatProperties(formatVideo, formatAudio, duration);
         }
 
         public virtual void Dispose()

@@ -26,5 +26,7 @@ namespace ConverterCommon.Models.Tracks
         public FormatCodecVideo OutputVideoFormat { get; set; }
 
         public FormatCodecAudio OutputAudioFormat { get; set; }
+
+        public FMMediaSourceLib.MediaSource MediaSource { get; set; }
     }
 }

@@ -34,6 +34,12 @@ namespace ConverterCommon.Models.Tracks
         protected TimeSpan _duration;
         protected bool _useCuda;
 
+        protected URLTrackBase()
+        {
+            VideoFormat = new FormatCodecVideo();
+            VideoFormatWithAspect = new FormatCodecVideo();
+        }
+
         public override string Title
         {
             get { return _title; }

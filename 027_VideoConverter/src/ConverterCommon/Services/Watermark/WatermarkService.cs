@@ -18,12 +18,10 @@ namespace ConverterCommon.Services.Watermark
         public string Text { get; }
 
         /// <summary>
-        /// Puts the watermark in front of the transforms the first video track already has.
+        /// Puts the watermark in front of the transforms of the first video track.
         /// </summary>
         public virtual void AddWatermark(MediaSource source)
         {
-            if (source.GetTrackCount(VideoTrackType) == 0)
-                return;
             TransformQueue queue = new TransformQueue();
             queue.Add(new TransformSubtitle());
             if (source.GetTrackTransform(VideoTrackType, 0) is TransformBase current)

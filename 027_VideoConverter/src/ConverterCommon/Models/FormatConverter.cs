@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using Common;
+using Common.Presets;
+using Common.Tools;
+using ConverterCommon.DataConverters;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Manager;
+using ConverterCommon.Services.Watermark;
+using WelroTo;
+
+namespace ConverterCommon.Models
+{
+    /// <summary>
+    /// Converts each track to the chosen preset of a file format, one output per track.
+    /// </summary>
+    public class FormatConverter : ConverterBase
+    {
+        protected readonly bool _isBusiness;
+
+        public FormatConverter(FormatSettings settings, IOptions options, Func<bool> needToAddBranding, ITempFolderManager tempFolderManager,
+            LogoJoiner logoJoiner, WatermarkService watermarkService, IEnvironmentProvider environmentProvider = null,
+            ApplicationSettings applicationSettings = null, bool isBusiness = false)
+            : base(settings, options, needToAddBranding, tempFolderManager, logoJoiner, watermarkService, environmentProvider, applicationSettings)
+        {
+            FormatSettings = settings;
+            _isBusiness = isBusiness;
+        }
+
+        public FormatSettings FormatSettings { get; set; }
+
+        /// <summary>
+        /// Where the outputs go; the free space is checked there.
+        /// </summary>
+        public override string OutputFolder
+        {
+            get { return FormatSettings.OutputDirectory; }
+        }
+
+        /// <summary>
+        /// Also makes the output folder; the job fails (FailOutputDirectory) when it can't be made.
+        /// </summary>
+        public override bool PrepareToConvert(int trackCount)
+        {
+            if (!base.PrepareToConvert(trackCount))
+                return false;
+            try
+            {
+                Directory.CreateDirectory(OutputFolder);
+                return true;
+            }
+            catch (Exception)
+            {
+                State = OperationState.Error;
+                Error = ErrorType.FailOutputDirectory;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The codec options of the settings' preset (its codec profile); none for a preset without one.
+        /// </summary>
+        public virtual VideoCodecPreset LoadCodecPreset(FormatSettings settings)
+        {
+            return LoadCodecPreset();
+        }
+
+        /// <summary>
+        /// The single source of a join: all tracks' duration, with the formats of the track
+        /// TrackIndexForJoin picks; returns its estimated size in bytes.
+        /// </summary>
+        public override double CreateJoinSource(ConvertSource source)
+        {
+            source.Duration = Estimator.JoinDuration.Convert();
+            FormatCodecVideo videoFormat;
+            FormatCodecAudio audioFormat;
+            source.Track = Tracks[TrackIndexForJoin(out videoFormat, out audioFormat)];
+            return FillFormats(LoadPreset(), LoadCodecPreset(FormatSettings), source);
+        }
+
+        /// <summary>
+        /// The track whose formats a join takes: the one with the largest picture (the first if none
+        /// has video).
+        /// </summary>
+        public int TrackIndexForJoin(out FormatCodecVideo videoFormat, out FormatCodecAudio audioFormat)
+        {
+            int index = 0;
+            for (int i = 1; i < Tracks.Count; i++)
+            {
+                FormatCodecVideo video = Tracks[i].VideoFormat;
+                FormatCodecVideo best = Tracks[index].VideoFormat;
+                if (video != null && (best == null || video.Width * video.Height > best.Width * best.Height))
+                    index = i;
+            }
+            videoFormat = Tracks.Count > 0 ? Tracks[index].VideoFormat : null;
+            audioFormat = Tracks.Count > 0 ? Tracks[index].AudioFormat : null;
+            return index;
+        }
+
+        /// <summary>
+        /// The program writes an embedding page for FLV/SWF outputs; its generator (EmbedFlashGenerator)
+        /// is not in the tree, so no page is written.
+        /// </summary>
+        protected virtual void CreateHtmlIfNecessary()
+        {
+        }
+
+        public virtual Preset LoadPreset()
+        {
+            return FormatSettings.LoadPreset();
+        }
+
+        /// <summary>
+        /// One waiting source per track, written to the output folder under the track's output
+        /// name; returns the estimated size of the outputs in bytes.
+        /// </summary>
+        public override double CreateSourceQueue()
+        {
+            SourceQueue.Clear();
+            _sizeInBytes = 0;
+            TotalDuration = 0;
+            Preset preset = LoadPreset();
+            foreach (var track in Tracks)
+            {
+                var source = new ConvertSource
+                {
+                    Track = track,
+                    Duration = TimeSpanToMicroSecsConverter.Convert(track.Duration),
+                    Name = track.Title,
+                    State = OperationState.Wait,
+                    OutputPath = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, track.OutputFileName ?? track.Title ?? string.Empty)
+                };
+                ContainsUnwantedSymbols(ref source.Name);
+                _sizeInBytes += FillFormats(preset, LoadCodecPreset(FormatSettings), source);
+                TotalDuration += source.Duration;
+                SourceQueue.Add(source);
+            }
+            TrackCount = Tracks.Count;
+            return _sizeInBytes;
+        }
+
+        /// <summary>
+        /// The engine formats of the preset for this source; returns its estimated size in bytes.
+        /// </summary>
+        public virtual double FillFormats(Preset preset, VideoCodecPreset codecPreset, ConvertSource source)
+        {
+            source.FormatFile = new FormatFile { FormatBSTR = preset.FormatFile.Format };
+            source.VideoFormat = source.Track.OutputVideoFormat ?? OutputPropertiesCalcBase.OutputFormatVideo(preset, source.Track.VideoFormat);
+            source.AudioFormat = source.Track.OutputAudioFormat ?? OutputPropertiesCalcBase.OutputFormatAudio(preset, source.Track.AudioFormat);
+            if (source.VideoFormat != null && codecPreset != null && codecPreset.PassCount > 0)
+                source.VideoFormat.PassCount = codecPreset.PassCount;
+            source.Track.OutputVideoFormat = source.VideoFormat;
+            source.Track.OutputAudioFormat = source.AudioFormat;
+            TimeSpan duration = MicroSecsToTimeSpanConverter.Convert(source.Duration);
+            return SettingsBase.FileSize(source.AudioFormat, source.VideoFormat?.Bitrate ?? 0, duration);
+        }
+    }
+}

@@ -1,0 +1,232 @@
+using System;
+using System.IO;
+using Common;
+using Common.DravotoDialogs;
+using Common.Tools;
+using ConverterCommon.DataConverters;
+using ConverterCommon.Models.ConversionRatio;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Tracks;
+using ConverterCommon.Services.Watermark;
+using WelroTo;
+
+namespace ConverterCommon.Models.Manager
+{
+    /// <summary>
+    /// Runs a conversion to a file format: a row per track, the converter over the engine, and the
+    /// rows kept in step with the converter's sources.
+    /// </summary>
+    public class ConvertManager : ProcessManagerBase
+    {
+        protected readonly IConversionRatioUpdater _conversionRatioUpdater;
+        protected readonly IDravotoDialogShower _dravotoDialogShower;
+        protected readonly bool _isBusiness;
+
+        public ConvertManager(FormatSettings settings, IOptions options, Func<bool> needToAddBranding, ITempFolderManager tempFolderManager,
+            LogoJoiner logoJoiner, WatermarkService watermarkService, IEnvironmentProvider environmentProvider, ApplicationSettings applicationSettings,
+            bool isBusiness, IConversionRatioUpdater conversionRatioUpdater, IDravotoDialogShower dravotoDialogShower, DownloaderBase downloader = null)
+            : base(settings, options, downloader)
+        {
+            FormatSettings = settings;
+            _tempFolderManager = tempFolderManager;
+            _environmentProvider = environmentProvider;
+            _applicationSettings = applicationSettings;
+            _isBusiness = isBusiness;
+            _conversionRatioUpdater = conversionRatioUpdater;
+            _dravotoDialogShower = dravotoDialogShower;
+            SetConverter(new FormatConverter(settings, options, needToAddBranding, tempFolderManager, logoJoiner, watermarkService,
+                environmentProvider, applicationSettings, isBusiness));
+        }
+
+        public FormatConverter Converter { get; protected set; }
+
+        public FormatSettings FormatSettings { get; private set; }
+
+        /// <summary>
+        /// The job's state follows its converter's once it runs.
+        /// </summary>
+        public override ProcessState State
+        {
+            get
+            {
+                switch (Converter?.State)
+                {
+                    case OperationState.Running:
+                        return ProcessState.Converting;
+                    case OperationState.Paused:
+                        return ProcessState.Paused;
+                    case OperationState.Cancelling:
+                        return ProcessState.Cancelling;
+                    case OperationState.Cancelled:
+                        return ProcessState.Cancelled;
+                    case OperationState.Finished:
+                        return ProcessState.Finished;
+                    case OperationState.Error:
+                        return ProcessState.Error;
+                    default:
+                        return base.State;
+                }
+            }
+            set { base.State = value; }
+        }
+
+        public override double Progress
+        {
+            get { return RecalculateProgress(Converter.Progress); }
+        }
+
+        /// <summary>
+        /// The converter of the format (a subclass's own, e.g. HTML5's), its sources tied to the rows.
+        /// </summary>
+        protected void SetConverter(FormatConverter converter)
+        {
+            if (Converter != null)
+            {
+                Converter.StateChanged -= ConvertTrackStateChangedHandler;
+                Converter.PercentChanged -= ConvertTrackPercentChangedHandler;
+                Converter.ConvertFinished -= ConvertTrackManageFinishedHandler;
+                Converter.Dispose();
+            }
+            BaseConverter = Converter = converter;
+            Converter.StateChanged += ConvertTrackStateChangedHandler;
+            Converter.PercentChanged += ConvertTrackPercentChangedHandler;
+            Converter.ConvertFinished += ConvertTrackManageFinishedHandler;
+        }
+
+        public void UpdateSettings(FormatSettings settings)
+        {
+            FormatSettings = settings;
+            Converter.FormatSettings = settings;
+        }
+
+        /// <summary>
+        /// The output name of each track: the chosen file name when joining or for a single track,
+        /// else the track's title, with the preset's extension.
+        /// </summary>
+        public override void FillOutputFileNames()
+        {
+            string extension = "." + FormatSettings.Preset.FormatFile.Extension;
+            for (int i = 0; i < Track.Tracks.Count; i++)
+            {
+                string name = (i == 0 && (JoinSettings.Join || Track.Tracks.Count == 1) && !string.IsNullOrEmpty(FormatSettings.OutputFileName))
+                    ? Path.ChangeExtension(FormatSettings.OutputFileName, extension)
+                    : Track.Tracks[i].Title + extension;
+                ConverterBase.ContainsUnwantedSymbols(ref name);
+                Track.Tracks[i].OutputFileName = name;
+            }
+        }
+
+        /// <summary>
+        /// Starts converting the program's tracks; false (nothing started) when there are none, or
+        /// the output or temp folder can't be made.
+        /// </summary>
+        public override bool Convert()
+        {
+            Init();
+            if (Track.Tracks.Count == 0)
+                return false;
+            FillOutputFileNames();
+            Converter.Init();
+            Converter.Tracks.Clear();
+            Converter.Tracks.AddRange(Track.Tracks);
+            if (!Converter.PrepareToConvert(Track.Tracks.Count))
+                return false;
+            double sizeInBytes = Converter.CreateSourceQueue();
+            if (!CreateTempFolder((long)sizeInBytes))
+                return false;
+            for (int i = 0; i < Converter.SourceQueue.Count; i++)
+            {
+                ConvertSource source = Converter.SourceQueue[i];
+                TrackManagers.Add(new TrackManager
+                {
+                    Track = source.Track,
+                    Name = source.Name,
+                    FileName = source.OutputPath,
+                    Duration = MicroSecsToTimeSpanConverter.Convert(source.Duration),
+                    IndexInConverter = i,
+                    State = ProcessState.Waiting,
+                    FormatProperties = FormatProperties(source.VideoFormat, source.AudioFormat, MicroSecsToTimeSpanConverter.Convert(source.Duration))
+                });
+            }
+            State = ProcessState.Converting;
+            Converter.Convert();
+            RaiseConversionStartedEvent();
+            return true;
+        }
+
+        public override bool CreateTempFolder(long sizeInBytes)
+        {
+            return _tempFolderManager == null || _tempFolderManager.CreateTempFolder(sizeInBytes) != null;
+        }
+
+        public override bool CanPause()
+        {
+            return Converter.CanPause;
+        }
+
+        public override void Pause()
+        {
+            Converter.Pause();
+        }
+
+        public override void Resume()
+        {
+            Converter.Resume();
+        }
+
+        public override void Cancel()
+        {
+            Converter.Cancel();
+        }
+
+        /// <summary>
+        /// The row of the source follows its state.
+        /// </summary>
+        public override void ConvertTrackStateChangedHandler(int sourceIndex)
+        {
+            int index = TrackManagerIndexByIndexInConverter(sourceIndex);
+            if (index == -1)
+                return;
+            TrackManager row = TrackManagers[index];
+            ConvertSource source = Converter.SourceQueue[sourceIndex];
+            switch (source.State)
+            {
+                case OperationState.Running:
+                    row.State = ProcessState.CurrentConverting;
+                    break;
+                case OperationState.Paused:
+                    row.State = ProcessState.Paused;
+                    break;
+                case OperationState.Finished:
+                    row.State = ProcessState.Finished;
+                    row.Percent = 100;
+                    break;
+                case OperationState.Error:
+                    row.State = ProcessState.ErrorConversion;
+                    break;
+                case OperationState.Cancelled:
+                    row.State = ProcessState.Cancelled;
+                    break;
+            }
+            TrackManagerStateChangedCall(index);
+        }
+
+        public override void ConvertTrackPercentChangedHandler(int sourceIndex)
+        {
+            int index = TrackManagerIndexByIndexInConverter(sourceIndex);
+            if (index == -1)
+                return;
+            TrackManagers[index].Percent = Converter.SourceQueue[sourceIndex].Percent;
+            TrackManagerPercentChangedCall(index);
+        }
+
+        /// <summary>
+        /// A source ended: its row is updated and moved below the running ones.
+        /// </summary>
+        public override void ConvertTrackManageFinishedHandler(int sourceIndex)
+        {
+            ConvertTrackStateChangedHandler(sourceIndex);
+            MoveFinishedTrack(TrackManagerIndexByIndexInConverter(sourceIndex));
+        }
+    }
+}

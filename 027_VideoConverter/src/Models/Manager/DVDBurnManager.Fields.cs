@@ -1,0 +1,11 @@
+namespace VideoConverter.Models.Manager
+{
+    public partial class DVDBurnManager
+    {
+        private readonly DVDSettings _DVDSettings;
+
+        public DVDConverter Converter { get; set; }
+
+        public bool DiscIsInput { get; set; }
+    }
+}
