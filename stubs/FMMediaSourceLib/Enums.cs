@@ -32,6 +32,12 @@ namespace FMMediaSourceLib
         SUBTITLE_COMPONENT = 64
     }
 
+    public enum MSS_TRACK_TYPE
+    {
+        MST_VIDEO = 16,
+        MST_AUDIO = 32
+    }
+
     public enum FM_TRANSITION
     {
         FM_TRANSITION_NONE,

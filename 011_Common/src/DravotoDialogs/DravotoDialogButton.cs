@@ -14,6 +14,11 @@ namespace Common.DravotoDialogs
         Yes,
         CancelRetry,
         TryAgain,
-        EraseNo
+        EraseNo,
+        Yes_No = YesNo,
+        OK_Cancel = OkCancel,
+        TryAgain_Cancel = OkCancel,
+        Cancel_Proceed = Cancel,
+        Cancel_OK_Change = OkCancel
     }
 }

@@ -6,7 +6,7 @@ namespace Common.Presets
     /// </summary>
     public class FrameRateProperty
     {
-        public FrameRateStruct Value { get; set; }
+        public FrameRateStruct Value;
 
         public double Min { get; set; }
 

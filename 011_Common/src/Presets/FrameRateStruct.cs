@@ -3,7 +3,7 @@ namespace Common.Presets
     /// <summary>
     /// A frame rate as a time base: TimeDen frames per TimeNum seconds.
     /// </summary>
-    public struct FrameRateStruct
+    public struct FrameRateStruct : System.IComparable<FrameRateStruct>
     {
         public FrameRateStruct(int timeNum, int timeDen)
         {
@@ -19,5 +19,10 @@ namespace Common.Presets
         /// Frames per second; 0 for an empty time base.
         /// </summary>
         public double Quotient => TimeNum == 0 ? 0 : (double)TimeDen / TimeNum;
+
+        public int CompareTo(FrameRateStruct other)
+        {
+            return Quotient.CompareTo(other.Quotient);
+        }
     }
 }

@@ -8,5 +8,7 @@ namespace Common.Presets
         public List<VideoCodecOptions> Options { get; set; } = new List<VideoCodecOptions>();
 
         public int PassCount { get; set; }
+
+        public string CodecSTR { get; set; }
     }
 }

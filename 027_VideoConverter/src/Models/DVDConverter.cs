@@ -13,7 +13,12 @@ using FMTransformBaseLib;
 using NLog;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models;
+using ConverterCommon.Models.Tracks;
+using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Services.Watermark;
 using ConverterCommon.Statistics;
+using Common.Tools;
 using VideoConverter.Models;
 using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Tools;
@@ -77,8 +82,9 @@ namespace VideoConverter.Models
         #endregion
 
         #region Ctor
-        public DVDConverter(DVDSettings dvdSettings)
-            : base(dvdSettings)
+        public DVDConverter(DVDSettings dvdSettings, IOptions options, Func<bool> needToAddBranding, ITempFolderManager tempFolderManager,
+            LogoJoiner logoJoiner, WatermarkService watermarkService, IEnvironmentProvider environmentProvider, ApplicationSettings applicationSettings)
+            : base(dvdSettings, options, needToAddBranding, tempFolderManager, logoJoiner, watermarkService, environmentProvider, applicationSettings)
         {
             this._DVDSettings = dvdSettings;
         }
@@ -186,6 +192,20 @@ namespace VideoConverter.Models
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// The whole disc is one source, named after the disc; returns the estimated disc size in bytes.
+        /// </summary>
+        public override double CreateSourceQueue()
+        {
+            SourceQueue.Clear();
+            TotalDuration = 0;
+            foreach (var track in Tracks)
+                TotalDuration += TimeSpanToMicroSecsConverter.Convert(track.Duration);
+            SourceQueue.Add(new ConvertSource { Name = _DVDSettings.DiscName, Duration = TotalDuration, State = OperationState.Wait, OutputPath = OutputFolder });
+            _sizeInBytes = SettingsBase.FileSize(_DVDSettings.AudioFormat, _DVDSettings.VideoFormat?.Bitrate ?? 0, MicroSecsToTimeSpanConverter.Convert(TotalDuration));
+            return _sizeInBytes;
         }
 
         /// <summary>
@@ -428,7 +448,7 @@ namespace VideoConverter.Models
         /// optional music track with fade in and fade out. This needs at least one image and one
         /// media source per file name.
         /// </summary>
-        public override FMMediaSourceLib.MediaSourceStreams OpenEditedSource(SlideShowTrack track, Preset preset)
+        public virtual FMMediaSourceLib.MediaSourceStreams OpenEditedSource(SlideShowTrack track, Preset preset)
         {
             _logger.Debug("OpenEditedSource(SlideShowTrack) function begin");
 
@@ -486,7 +506,7 @@ namespace VideoConverter.Models
 
             MediaSourceSyncReader mediaSourceSync = new MediaSourceSyncReader();
             mediaSourceSync.AddTrack(
-                (uint)MSS_TRACK_TYPE.MST_VIDEO, 0, mediaSourceJoin, 0);
+                (int)MSS_TRACK_TYPE.MST_VIDEO, 0, mediaSourceJoin, 0);
 
             // Volume rises from 5 to 100 percent over the first FadeStart and falls back to 5 over
             // the last FadeEnd of the slideshow. Both lengths come from SlideShowTrack.
@@ -527,9 +547,9 @@ namespace VideoConverter.Models
                     intervalMusicJoin.AddInterval((long)(mediaSourceJoin.Duration + 1), mediaSourceJoinMusic.Duration);
                     mediaSourceJoinMusic.SetDeleteInterval(intervalMusicJoin);
                     mediaSourceJoinMusic.SetTrackTransform(
-                        (uint)MSS_TRACK_TYPE.MST_AUDIO, 0, transformQueue);
+                        (int)MSS_TRACK_TYPE.MST_AUDIO, 0, transformQueue);
                     mediaSourceSync.AddTrack(
-                        (uint)MSS_TRACK_TYPE.MST_AUDIO, 0, mediaSourceJoinMusic, 0);
+                        (int)MSS_TRACK_TYPE.MST_AUDIO, 0, mediaSourceJoinMusic, 0);
                 }
                 else
                 {
@@ -537,9 +557,9 @@ namespace VideoConverter.Models
                     intervalMusic.AddInterval((long)(mediaSourceJoin.Duration + 1), mediaSourceFile.Duration);
                     mediaSourceFile.SetDeleteInterval(intervalMusic);
                     mediaSourceFile.SetTrackTransform(
-                        (uint)MSS_TRACK_TYPE.MST_AUDIO, 0, transformQueue);
+                        (int)MSS_TRACK_TYPE.MST_AUDIO, 0, transformQueue);
                     mediaSourceSync.AddTrack(
-                        (uint)MSS_TRACK_TYPE.MST_AUDIO, 0, mediaSourceFile, 0);
+                        (int)MSS_TRACK_TYPE.MST_AUDIO, 0, mediaSourceFile, 0);
                 }
             }
 
@@ -572,7 +592,7 @@ namespace VideoConverter.Models
             try
             {
                 _logger.Info("ConvertTrack function begin");
-                Tracks[0].ConversionStartTime = DateTime.Now;
+                SourceQueue[0].ConversionStartTime = DateTime.Now;
                 SendConvertationStatistics();
                 CreateDVD();
                 _logger.Info("ConvertTrack function end");
@@ -707,7 +727,7 @@ namespace VideoConverter.Models
             string advertisingImagePath = this.GetAdvertisingImagePath();
             dravoto.Open(advertisingImagePath);
             dravoto.DurationOriginal = advertisingDuration;
-            Preset fvideo = base.LoadPreset();
+            Preset fvideo = _DVDSettings.LoadPreset();
             if (formatVideo != null && fvideo.Video != null)
             {
                 int aspectX = 1;

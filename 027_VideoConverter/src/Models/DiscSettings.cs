@@ -129,7 +129,8 @@ namespace VideoConverter.Models
             Good,
             Econom,
             Bad,
-            CanNotWrite
+            CanNotWrite,
+            Perfect = Good
         }
 
         public enum DiscSizes

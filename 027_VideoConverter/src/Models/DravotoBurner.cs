@@ -16,6 +16,14 @@ namespace VideoConverter.Models
     /// </summary>
     public class DravotoBurner
     {
+        public enum FormatDiscResult
+        {
+            OK,
+            Cancel,
+            Cannot,
+            Error
+        }
+
         public enum BurnProjectType
         {
             DVD,
@@ -181,13 +189,15 @@ namespace VideoConverter.Models
         /// <summary>
         /// A disc that needs formatting is formatted by a full erase.
         /// </summary>
-        public void FormatDisc()
+        public FormatDiscResult FormatDisc()
         {
             FoxBurner.EraseDoneEvent += OnEraseDoneEvent;
             _cancelled = false;
             _progress = 0;
             EraseState = OperationState.Working;
             FoxBurner.Erase(false, false);
+            return EraseState == OperationState.Finished ? FormatDiscResult.OK
+                : EraseState == OperationState.Cancelled ? FormatDiscResult.Cancel : FormatDiscResult.Error;
         }
 
         public void Cancel()

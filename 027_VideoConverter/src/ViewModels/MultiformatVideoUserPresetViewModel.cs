@@ -4,13 +4,12 @@ using System.Windows.Controls;
 using Common;
 using Common.Presets;
 using ConverterCommon.Models;
-using ConverterCommon.Models.Presets;
+using static ConverterCommon.Models.Presets;
 using GAnalytics;
-using GoCart.Monad;
 
 namespace VideoConverter.ViewModels
 {
-    internal class MultiformatVideoUserPresetViewModel : VideoUserPresetViewModel
+    internal partial class MultiformatVideoUserPresetViewModel : VideoUserPresetViewModel
     {
         public MultiformatVideoUserPresetViewModel(bool isEdit, bool formatByExtension, AnalyticsCollectorBase presetAnalyticsCollector, IOptions options, Common.Services.INavigator navigator)
             : base(isEdit, formatByExtension, presetAnalyticsCollector, options, navigator)

@@ -77,6 +77,8 @@ namespace ConverterCommon.Models
 
         public int TrackCount { get; set; }
 
+        public SlideShowTrack SlideShowTrack { get; set; }
+
         public OperationState State { get; protected set; }
 
         public ErrorType Error { get; set; }
@@ -179,6 +181,17 @@ namespace ConverterCommon.Models
             _converter = new ValviNia.VideoConverter();
             CurrentTrackIndex = -1;
             State = OperationState.Wait;
+            return true;
+        }
+
+        /// <summary>
+        /// Prepares the job and fills the source queue; sizeInBytes is the estimated output size.
+        /// </summary>
+        public bool PrepareToConvert(int trackCount, ref long sizeInBytes)
+        {
+            if (!PrepareToConvert(trackCount))
+                return false;
+            sizeInBytes = (long)CreateSourceQueue();
             return true;
         }
 
@@ -436,6 +449,18 @@ namespace ConverterCommon.Models
             _timer.Stop();
             CloseSource();
             _converter?.Close();
+        }
+
+        /// <summary>
+        /// Copies a folder with its subfolders; used where a move across drives fails.
+        /// </summary>
+        public static void CopyFolder(string sourceFolder, string destinationFolder)
+        {
+            Directory.CreateDirectory(destinationFolder);
+            foreach (var file in Directory.GetFiles(sourceFolder))
+                File.Copy(file, Path.Combine(destinationFolder, Path.GetFileName(file)), true);
+            foreach (var folder in Directory.GetDirectories(sourceFolder))
+                CopyFolder(folder, Path.Combine(destinationFolder, Path.GetFileName(folder)));
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ namespace ConverterCommon.Models
         FailOutputDirectory,
         ConversionError,
         NoSpaceOnTargetDisk,
-        NoSpaceOnTempDisk
+        NoSpaceOnTempDisk,
+        CanNotCreateOutputDirectory = FailOutputDirectory, CantCreateFiles = FailOutputDirectory
     }
 }

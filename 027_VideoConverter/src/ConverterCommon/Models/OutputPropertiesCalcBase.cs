@@ -88,6 +88,21 @@ namespace ConverterCommon.Models
         {
         }
 
+        /// <summary>
+        /// Caps the video bitrate at maxVideoBitrate (the preset maximum when 0); returns the bitrate, 0 without video.
+        /// </summary>
+        public static int CorrectVideoBitrate(Preset preset, FormatCodecVideo outputFormatVideo, FormatCodecAudio outputFormatAudio, TimeSpan duration,
+            SizeEstimator estimator, bool useCuda, int maxVideoBitrate = 0)
+        {
+            if (outputFormatVideo == null)
+                return 0;
+            if (maxVideoBitrate == 0)
+                maxVideoBitrate = preset.Video.Bitrate.Max;
+            if (maxVideoBitrate > 0 && outputFormatVideo.Bitrate > maxVideoBitrate)
+                outputFormatVideo.Bitrate = maxVideoBitrate;
+            return outputFormatVideo.Bitrate;
+        }
+
         public static int MinVideoBitrate(int width, int height, double framerate)
         {
             const double x1 = 0.000994186435778;
@@ -102,6 +117,45 @@ namespace ConverterCommon.Models
             else if (framerate > 30)
                 res = (int)((1 + Math.Pow((framerate - 30) / 30, 2)) * br);
             return res;
+        }
+
+        /// <summary>
+        /// The allowed rate closest to origValue within [minValue, maxValue] (an exact match first); none allowed keeps origValue.
+        /// </summary>
+        public static FrameRateStruct OutputFrameRate(List<FrameRateStruct> possibleValues, FrameRateStruct origValue, double minValue = 0, double maxValue = 0)
+        {
+            if (possibleValues == null || possibleValues.Count == 0)
+                return origValue;
+
+            var ratesList = new List<FrameRateStruct>(possibleValues);
+            ratesList.Sort();
+            var resFrameRate = ratesList[0];
+            for (int i = 0; i < ratesList.Count; i++)
+            {
+                if (ratesList[i].Quotient < minValue)
+                {
+                    resFrameRate = origValue;
+                }
+                else
+                {
+                    if (ratesList[i].Quotient > maxValue && maxValue > 0)
+                        break;
+
+                    resFrameRate = ratesList[i];
+                    if (ratesList[i].TimeDen == origValue.TimeDen && ratesList[i].TimeNum == origValue.TimeNum)
+                        break;
+                    // the first rate above the original ends the search; the lower neighbour wins when closer
+                    if (ratesList[i].Quotient > origValue.Quotient)
+                    {
+                        if (i > 0 && ratesList[i].Quotient - origValue.Quotient > origValue.Quotient - ratesList[i - 1].Quotient
+                            && minValue < ratesList[i - 1].Quotient)
+                            resFrameRate = ratesList[i - 1];
+                        break;
+                    }
+                }
+            }
+
+            return resFrameRate;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Common.CodecProfiles;
 using Common.Presets;
 
 namespace ConverterCommon.Models
@@ -9,6 +10,36 @@ namespace ConverterCommon.Models
     /// </summary>
     public static class Presets
     {
+        /// <summary>
+        /// The codec's name as the rows show it, e.g. "ac3" -> "AC3".
+        /// </summary>
+        public static string AudioCodecToString(string codec)
+        {
+            return codec?.ToUpperInvariant();
+        }
+
+        /// <summary>
+        /// The encoders' limits; no codec table is in the tree, so the preset editor keeps its own (null).
+        /// </summary>
+        public static VideoCodecManager VideoCodecManager { get; set; }
+
+        /// <summary>
+        /// The codecs the presets name (H264: the MP4 presets' codec).
+        /// </summary>
+        public static Dictionary<string, CodecProfile> CodecProfiles { get; } = new Dictionary<string, CodecProfile>
+        {
+            { "H264", new CodecProfile { CUID = "H264", CodecSTR = "libx264" } }
+        };
+
+        public static GroupProfileCollection GroupProfiles { get; } = new GroupProfileCollection(new List<GroupProfile>
+        {
+            new GroupProfile
+            {
+                Name = "MP4",
+                CodecProfiles = { new CodecProfileInGroup { CUID = "H264", Name = "H.264", Extension = "mp4", UserPresetEnable = true } }
+            }
+        });
+
         private static readonly List<Preset> _presets = new List<Preset>
         {
             Mp4Preset("MP4 HD 720p", 1280, 720, 2500000),

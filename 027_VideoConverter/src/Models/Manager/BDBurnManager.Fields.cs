@@ -9,5 +9,7 @@ namespace VideoConverter.Models.Manager
         public BDConverter Converter { get; set; }
 
         public bool DiscIsInput { get; set; }
+
+        public ViewModels.SettingsViewModels.BDPropertiesViewModel ConvertPropertiesViewModel { get; set; }
     }
 }

@@ -17,6 +17,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using VideoConverter.Models.ConvertSettings;
+using VideoConverter.Models.Converter;
 using VideoConverter.Models.DownloadURL;
 using static VideoConverter.Models.DravotoBurner;
 using VideoConverter.Views;
@@ -740,9 +741,6 @@ namespace VideoConverter.Models.Manager
             _logger.Debug("BurnFinishedHandler");
             switch (Burner.BurnState)
             {
-                case OperationState.Completed:
-                    TrackManagers.Last().State = ProcessState.Burned;
-                    break;
                 case OperationState.Finished:
                     TrackManagers.Last().State = (_BDSettings.BurnAction == BurnActionEnum.Burn) ? ProcessState.Finalizing : ProcessState.Saved;
                     break;
@@ -765,7 +763,6 @@ namespace VideoConverter.Models.Manager
             // unchanged.
             switch (Converter.SourceQueue[sourceIndex].State)
             {
-                case OperationState.Completed: MoveFinishedTrack(converterIndex); return;
                 case OperationState.Finished: break;
                 default: TrackManagers[converterIndex].FileName = Converter.SourceQueue[sourceIndex].OutputPath; return;
             }
@@ -823,7 +820,7 @@ namespace VideoConverter.Models.Manager
             {
                 _logger.Info("Disc is input");
                 if (_dravotoDialog != null) _dravotoDialog.SetDialogResult(DravotoDialogResult.Yes);
-                _dravotoDialog = new DravotoDialog(QuavaLia.MsgTitleConversionIsComplete, string.Format(QuavaLia.MsgTextInsertWritableDVD, "Blu-ray"), DravotoDialogButton.Yes_No, true);
+                _dravotoDialog = new DravotoDialog(QuavaLia.MsgTitleConversionIsComplete, string.Format(QuavaLia.MsgTextInsertWritableDVD, "Blu-ray"), DravotoDialogButton.Yes_No);
                 MainView._MainView.DiscArrival += DeviceArrival;
                 Burner.LockMedium(false);
                 Burner.FoxBurner.EjectDevice();

@@ -314,7 +314,7 @@ namespace VideoConverter.Models.Manager
                     long outPos = 0L;
                     // The track's index in Track.Tracks is passed along with it; outPos is not
                     // read afterwards.
-                    this.BaseConverter.AddURLTrack(this.Downloader.DownloadSourceQueue[sourceIndex].Track, ConverterCommon.Models.Tracks.Track.Tracks.IndexOf(this.Downloader.DownloadSourceQueue[sourceIndex].Track), ref outPos);
+                    this.BaseConverter.AddURLTrack(this.Downloader.DownloadSourceQueue[sourceIndex].Track, ConverterCommon.Models.Tracks.Track.Tracks.IndexOf(this.Downloader.DownloadSourceQueue[sourceIndex].Track), out outPos);
 
                     if (ConverterCommon.Models.ConvertSettings.JoinSettings.Join && ConverterCommon.Models.Tracks.Track.Tracks.Count > 1)
                     {
@@ -668,7 +668,7 @@ namespace VideoConverter.Models.Manager
             // as ErrorConvert.
             if (ConverterCommon.Models.ConvertSettings.JoinSettings.Join && ConverterCommon.Models.Tracks.Track.Tracks.Count > 1)
             {
-                downloadTrackManagerList = this.CreateDownloadTrackManagersList(ref urlTracks);
+                downloadTrackManagerList = this.CreateDownloadTrackManagersList(out urlTracks);
                 this.TrackManagers.AddRange(downloadTrackManagerList);
 
                 for (int i = 0; i < ConverterCommon.Models.Tracks.Track.Tracks.Count; i++)
@@ -842,7 +842,7 @@ namespace VideoConverter.Models.Manager
                     return false;
                 }
 
-                if (this._convertProperties.Format == "BD" && DiscSettings.BurnAction == VideoConverter.Models.ConvertSettings.BurnActionEnum.SaveISO)
+                if (this.ConvertProperties.Format == "BD" && DiscSettings.BurnAction == VideoConverter.Models.ConvertSettings.BurnActionEnum.SaveISO)
                 {
                     // Blu-ray image limit: 17·1024³ = 18,253,611,008 bytes.
                     if (needFreeSpase > 17L * 1024 * 1024 * 1024)

@@ -7,5 +7,7 @@ namespace VideoConverter.Models.Manager
         public DVDConverter Converter { get; set; }
 
         public bool DiscIsInput { get; set; }
+
+        public ViewModels.DVDPropertiesViewModel ConvertPropertiesViewModel { get; set; }
     }
 }

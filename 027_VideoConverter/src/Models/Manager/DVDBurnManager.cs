@@ -962,7 +962,7 @@ _analogWaiting.InitializeStyle();
                         _logger.Info("Disc is input");
                         if (_dravotoDialog != null)
                             _dravotoDialog.SetDialogResult(DravotoDialogResult.Refresh);
-                        _dravotoDialog = new DravotoDialog(QuavaLia.MsgTitleConversionIsComplete, string.Format(QuavaLia.MsgTextInsertWritableDVD, "DVD"), DravotoDialogButton.TryAgain_Cancel, true);
+                        _dravotoDialog = new DravotoDialog(QuavaLia.MsgTitleConversionIsComplete, string.Format(QuavaLia.MsgTextInsertWritableDVD, "DVD"), DravotoDialogButton.TryAgain_Cancel);
                         MainView._MainView.DiscArrival += DeviceArrival;
                         Burner.LockMedium(false);
                         Burner.FoxBurner.EjectDevice();

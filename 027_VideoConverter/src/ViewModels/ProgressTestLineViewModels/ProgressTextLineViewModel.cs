@@ -221,7 +221,7 @@ namespace VideoConverter.ViewModels.ProgressTestLineViewModels
 			// instead, so the file does not just come back into the app.
 			if (prog.Contains("MiroVia") || prog.Contains("DravotoVC"))
 			{
-				OpenWithDialog.ShowDialog(FileName);
+				OpenAsDialog.ShowDialog(FileName);
 			}
 			else
 			{

@@ -10,7 +10,6 @@ using Common.Tools;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
-using ConverterCommon.Models.SpecialConfigSettings;
 using ConverterCommon.Services;
 using ConverterCommon.ViewModels;
 using WelroTo;

@@ -42,9 +42,9 @@ namespace ConverterCommon.Models.Manager
         /// <summary>
         /// The waiting dialog; kept untyped underneath so a manager loads where WPF is missing (tests under Mono).
         /// </summary>
-        protected Window _analogWaiting
+        protected Dravoto.CustomControls.AnalogWaitingInstance _analogWaiting
         {
-            get { return (Window)_analogWaitingWindow; }
+            get { return (Dravoto.CustomControls.AnalogWaitingInstance)_analogWaitingWindow; }
             set { _analogWaitingWindow = value; }
         }
         protected bool _analogWaitingOpened;
@@ -54,6 +54,7 @@ namespace ConverterCommon.Models.Manager
         protected ProcessManagerBase(ISettings settings, IOptions options, DownloaderBase downloader = null)
         {
             _options = options;
+            ConvertProperties = settings;
             Downloader = downloader;
             Estimator = new SizeEstimator();
         }
@@ -80,6 +81,13 @@ namespace ConverterCommon.Models.Manager
         {
             get { return 0; }
         }
+
+        public double DoubleProgress
+        {
+            get { return Progress; }
+        }
+
+        public ISettings ConvertProperties { get; protected set; }
 
         public int DownloadsCount { get; set; }
 
@@ -336,6 +344,22 @@ namespace ConverterCommon.Models.Manager
             FormatCodecAudio formatAudio;
             FormatProperties(qInfo, preset, duration, out formatVideo, out formatAudio);
             return FormatProperties(formatVideo, formatAudio, duration);
+        }
+
+        /// <summary>
+        /// Later repeats of a name, and names already in the folder, get " (1)", " (2)", ... before the extension.
+        /// </summary>
+        public static List<string> UniqueFileNames(List<string> fileNames, string outputFolder)
+        {
+            var result = new List<string>();
+            foreach (var name in fileNames)
+            {
+                string candidate = name;
+                for (int i = 1; result.Contains(candidate) || (!string.IsNullOrEmpty(outputFolder) && System.IO.File.Exists(System.IO.Path.Combine(outputFolder, candidate))); i++)
+                    candidate = System.IO.Path.GetFileNameWithoutExtension(name) + " (" + i + ")" + System.IO.Path.GetExtension(name);
+                result.Add(candidate);
+            }
+            return result;
         }
 
         public virtual void Dispose()

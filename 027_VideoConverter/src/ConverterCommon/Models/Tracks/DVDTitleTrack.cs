@@ -5,5 +5,6 @@ namespace ConverterCommon.Models.Tracks
     /// </summary>
     public class DVDTitleTrack : VideoTrack
     {
+        public string DVDFolder { get; set; }
     }
 }

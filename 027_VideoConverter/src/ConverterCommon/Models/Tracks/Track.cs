@@ -17,6 +17,8 @@ namespace ConverterCommon.Models.Tracks
 
         public string OutputFileName { get; set; }
 
+        public bool HasNewCodec { get; set; }
+
         public virtual FormatCodecVideo VideoFormat { get; set; }
 
         public virtual FormatCodecAudio AudioFormat { get; set; }

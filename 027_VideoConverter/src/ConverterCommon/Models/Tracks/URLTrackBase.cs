@@ -65,8 +65,6 @@ namespace ConverterCommon.Models.Tracks
 
         public bool IsAdultVideo { get; set; }
 
-        public bool HasNewCodec { get; set; }
-
         public virtual bool IsPlaylistTrack
         {
             get { return false; }

@@ -1,0 +1,9 @@
+namespace ConverterCommon.Services
+{
+    /// <summary>
+    /// The program's player, handed to the progress lines.
+    /// </summary>
+    public interface IDravotoPlayer
+    {
+    }
+}
