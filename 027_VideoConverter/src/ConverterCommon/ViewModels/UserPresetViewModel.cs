@@ -28,8 +28,6 @@ namespace ConverterCommon.ViewModels
         protected const string StretchVideoButtonContentString = "StretchVideoButtonContent";
         protected const string DropOutStretchVisibleString = "DropOutStretchVisible";
 
-        protected readonly AnalyticsCollectorBase _presetAnalyticsCollector;
-        protected readonly INavigator _navigator;
         protected bool _isEdit;
         protected bool _formatByExtension;
         protected Models.IOptions _options;
@@ -54,8 +52,6 @@ namespace ConverterCommon.ViewModels
         {
             _isEdit = isEdit;
             _formatByExtension = formatByExtension;
-            _presetAnalyticsCollector = presetAnalyticsCollector;
-            _navigator = navigator;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
