@@ -46,7 +46,7 @@ namespace VideoConverter.Tests.Helpers
                 TcpClient client;
                 try { client = _listener.AcceptTcpClient(); }
                 catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }
 

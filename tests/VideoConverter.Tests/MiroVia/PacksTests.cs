@@ -19,6 +19,7 @@ using Xunit;
 
 namespace VideoConverter.Tests.MiroVia
 {
+    [Collection("Serial")]
     public class PacksTests
     {
         [Fact]
@@ -78,7 +79,7 @@ namespace VideoConverter.Tests.MiroVia
         {
             int? price = null;
             var done = new ManualResetEventSlim();
-            var loader = new PackPriceLoader(uri, 2);
+            var loader = new PackPriceLoader(uri, 10);
             loader.PriceLoaded += (s, e) => { price = e.Price; done.Set(); };
             loader.ErrorOccured += (s, e) => done.Set();
             loader.LoadPriceAsync();
