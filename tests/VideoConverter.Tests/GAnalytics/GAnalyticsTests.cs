@@ -25,10 +25,12 @@ namespace VideoConverter.Tests.GAnalytics
                 collector.Send(new EventHit("Sales Pipeline", "third"));
                 collector.WaitWorkCompleted();
 
-                Assert.All(server.Requests, r => Assert.EndsWith("/collect", r.Url));
+                // Other tests' hits may pass through the proxy meanwhile: only this collector's count.
+                var hits = server.Requests.Where(r => r.Body.Contains("tid=UA-12345-1&cid=client")).ToList();
+                Assert.All(hits, r => Assert.EndsWith("/collect", r.Url));
                 Assert.Equal(new[] { "first", "second", "third" },
-                    server.Requests.Select(r => r.Body.Split('&').Single(p => p.StartsWith("ea=")).Substring(3)));
-                Assert.StartsWith("v=1&tid=UA-12345-1&cid=client", server.Requests[0].Body);
+                    hits.Select(r => r.Body.Split('&').Single(p => p.StartsWith("ea=")).Substring(3)));
+                Assert.StartsWith("v=1&tid=UA-12345-1&cid=client", hits[0].Body);
             }
         }
 
