@@ -7,5 +7,7 @@ namespace Toggling
 #else
         public bool IsEnabled => false;
 #endif
+
+        public static bool IsEnabledStatic => Configuration.IsEnabled<FoundlingBuildConfigToggle>();
     }
 }

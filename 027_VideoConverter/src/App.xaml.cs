@@ -4,8 +4,14 @@ using System.Windows.Threading;
 using Common.Services;
 using GAnalytics.GAnalytics;
 using Common.Tools;
+using Common.Tools.LicenseValidation;
+using VideoConverter.Tools.WorkingProject;
 using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.ProgressViewModels;
+using VideoConverter.ViewModels.SettingsViewModels;
+using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Views;
+using VideoConverter.Views.Popups;
 
 namespace VideoConverter
 {
@@ -40,13 +46,27 @@ namespace VideoConverter
             _services = new AppServices(new Regedit(AppServices.RegistryPath));
             TrackerApplication.Init(_services.Analytics);
             _navigator = new Navigator();
+            _navigator.Register<CellPhonePropertiesViewModel>(() => new HTML5SettingsView());
+            _navigator.Register<HTML5SettingsViewModel>(() => new HTML5SettingsView());
+            _navigator.Register<ChooseFormatPropertiesViewModel>(() => new MP4PropertiesView());
+            _navigator.Register<BDPropertiesViewModel>(() => new BDPropertiesView());
+            _navigator.Register<ConversionSuperSpeedPackProgressViewModel>(() => new ConversionProgressView());
+            _navigator.Register<LoginOnStartViewModel>(() => new LoginView());
+            ValidatorsFactory.GoldPackLicenseChecker = _services.CreateLicenseChecker("GoldPack");
+            ValidatorsFactory.SuperSalePackLicenseChecker = _services.CreateLicenseChecker("SuperSalePack");
 
             var updatePage = new UpdatePageViewModel(_services.Options, _services.Regedit, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
                 _services.ApplicationSettings, new GAnalyticsCollector(GATrackingBuckets.RealUpdateTrackingID, _services.ApplicationSettings.UserID.ToString()), null);
-            var mainViewModel = new MainViewModel(_services.Regedit, AppServices.CreateSettingsList(), updatePage, null, null, null);
+            var mainViewModel = new MainViewModel(_services.Regedit, AppServices.CreateSettingsList(), updatePage, null, null, null,
+                new TrackViewModelFactory(_services.EnvironmentProvider, _services.ApplicationSettings, _services.Analytics))
+            {
+                PropertiesViewModelFactory = new PropertiesViewModelFactory(_services, _navigator)
+            };
             var mainView = new MainView { DataContext = mainViewModel };
             MainWindow = mainView;
             mainView.Show();
+            if (WorkingProject.HasTerminatedProject)
+                WorkingProject.LoadProject();
             mainViewModel.CheckForUpdateAsync();
         }
 

@@ -90,11 +90,12 @@ namespace VideoConverter
                 { "DVD", new DVDSettings() },
                 { "BD", new BDSettings() },
                 { "Apple", new FormatMP4Settings() },
-                { "HTML5", new HTML5Settings("HTML5") }
+                { "HTML5", new HTML5Settings("HTML5") },
+                { "Youtube", new Models.ConvertSettings.YouTubeSettings() }
             };
             foreach (var format in MainViewModel.FormatNames)
             {
-                if (!settingsList.ContainsKey(format) && format != "Youtube")
+                if (!settingsList.ContainsKey(format))
                 {
                     settingsList.Add(format, new FormatSettings(format));
                 }

@@ -28,7 +28,7 @@ namespace FMMediaSourceLib
     }
 
     [ComImport, Guid("D277BB23-C17D-49C3-9991-052911DBF47A"), CoClass(typeof(MediaSourceFileClass))]
-    public interface MediaSourceFile : MediaSource { }
+    public interface MediaSourceFile : MediaSourceStreams { }
 
     [ComImport, Guid("A1E0C3F1-0000-4000-8000-000000000003"), CoClass(typeof(MediaSourceImageClass))]
     public interface MediaSourceImage : MediaSource
@@ -47,13 +47,18 @@ namespace FMMediaSourceLib
     }
 
     [ComImport, Guid("A1E0C3F1-0000-4000-8000-000000000005"), CoClass(typeof(MediaSourceSyncReaderClass))]
-    public interface MediaSourceSyncReader : MediaSource, IMediaSourceSyncReader
+    public interface MediaSourceSyncReader : MediaSourceStreams, IMediaSourceSyncReader
     {
         void RemoveTrack(int trackType, int trackNumber);
     }
 
     [ComImport, Guid("A1E0C3F1-0000-4000-8000-000000000006"), CoClass(typeof(MediaSourceStreamsClass))]
-    public interface MediaSourceStreams : MediaSource { }
+    public interface MediaSourceStreams : MediaSource
+    {
+        void Lock();
+        void Unlock();
+        void Update();
+    }
 
     [ComImport, Guid("A1E0C3F1-0000-4000-8000-000000000007"), CoClass(typeof(MediaSourceAudioSilenceClass))]
     public interface MediaSourceAudioSilence : MediaSource, IMediaSourceAudioSilence { }
@@ -78,6 +83,7 @@ namespace FMMediaSourceLib
         long Source2Result(long time);
         long Result2Source(long time);
         int UndoCount();
+        void GetIntervals(out int count, System.IntPtr isExcept, System.IntPtr beginTimes, System.IntPtr endTimes);
     }
 
     public class MediaSourceClass : MediaSourceBase, MediaSource { }

@@ -31,6 +31,14 @@ namespace FMMediaSourceLib
         public virtual void Close() { }
         public void ReleaseInternalData() { }
 
+        /// <summary>
+        /// A reader's tracks are changed between Lock and Unlock; Update makes it read them again. The stand-in reads
+        /// nothing ahead, so there is nothing to hold or refresh.
+        /// </summary>
+        public void Lock() { }
+        public void Unlock() { }
+        public void Update() { }
+
         public virtual object GetTrackCodecFormat(int trackType, int trackIndex)
         {
             object format;

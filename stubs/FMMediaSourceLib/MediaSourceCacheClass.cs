@@ -1,7 +1,7 @@
 // Stand-in for the engine's FMMediaSourceLib COM library: a read-ahead cache over one source; reads straight through.
 namespace FMMediaSourceLib
 {
-    public class MediaSourceCacheClass : MediaSourceBase, MediaSourceCache
+    public class MediaSourceCacheClass : MediaSourceBase, MediaSourceCache, MediaSourceStreams
     {
         MediaSource _source;
 

@@ -1,4 +1,4 @@
-// Stand-in for the FoxSDK disc burning library: keeps the project it is given; with no drive attached every job ends with an error.
+// Stand-in for the FoxSDK disc burning library: keeps the project and the disc (Medium) it is given; with no drive attached every job ends with an error.
 using System;
 using System.Collections.Generic;
 
@@ -31,7 +31,8 @@ namespace FoxSDK
         }
 
         public string GetLastError() { return "No burning device"; }
-        public MediumInfo GetMediumInfo() { return null; }
+        public MediumInfo Medium { get; set; }
+        public MediumInfo GetMediumInfo() { return Medium; }
         public bool LockMedium(bool lockValue) { return false; }
         public void EjectDevice() { }
         public bool Prepare() { return true; }
@@ -89,5 +90,5 @@ namespace FoxSDK
     public enum ASPIInterface { Internal, ASPI }
     public enum ProjectType { DVD, DVDV, BluRay }
     public enum SavePathOption { NoPath, FullPath }
-    public enum MediumType { Unknown, DVDPlusR, DVDPlusRW, DVDRam, DVDRWIncRestricted, DVDRWSeqRestricted, DVDRWovr, DVDPlusRDL, DVDPlusRWDL, DVDMinusRDL }
+    public enum MediumType { Unknown, DVDPlusR, DVDPlusRW, DVDRam, DVDRWIncRestricted, DVDRWSeqRestricted, DVDRWovr, DVDPlusRDL, DVDPlusRWDL, DVDMinusRDL, BDR, BDRDL }
 }

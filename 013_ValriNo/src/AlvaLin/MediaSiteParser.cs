@@ -18,7 +18,15 @@ namespace AlvaLin
             Success,
             InternetProblems,
             NoLinks,
-            ParseError
+            ParseError,
+            Failed = ParseError,
+            AnotherSite,
+            InvalidRegionError,
+            CancelParsing,
+            YtdlpIssue,
+            YtdlpParsingIssue,
+            YtdlpDownloadIssue,
+            YtdlpNotfoundIssue
         }
 
         public enum OperationType
@@ -40,12 +48,20 @@ namespace AlvaLin
         public MediaSiteParser(string url)
             : this(UrlFile.IsMediaAddress(url) ? new FileParser(url, url) : (ISiteParser)new SnifferSiteParser(url))
         {
+            Url = url;
         }
 
         public MediaSiteParser(ISiteParser parameters)
         {
             _parameters = parameters;
         }
+
+        /// <summary>
+        /// Raised on a pool thread when DetectUrlAsync has finished, with LastError.
+        /// </summary>
+        public event EventHandler<ParsingResult> DetectedUrl;
+
+        public string Url { get; private set; }
 
         public AbstractInfo MediaInfo { get; private set; }
 
@@ -69,6 +85,16 @@ namespace AlvaLin
         {
             _isCompleted = false;
             ThreadPool.QueueUserWorkItem(_ => Parse());
+        }
+
+        public void DetectUrlAsync()
+        {
+            _isCompleted = false;
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                Parse();
+                DetectedUrl?.Invoke(this, LastError);
+            });
         }
 
         public void Cancel()

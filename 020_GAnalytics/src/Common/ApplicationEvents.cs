@@ -159,6 +159,11 @@ namespace GAnalytics.Common
         /// </summary>
         MT_start,
         MT_success,
-        MT_fail
+        MT_fail,
+        ShowSubtitlesInstallationFormSales,
+        ActivateSubtitlesSales,
+        ActivateSubtitlesByCardSales,
+        PURCHASE_SUCCESS,
+        MegaPackClickFromHelpPanel
     }
 }

@@ -8,6 +8,7 @@ namespace Monetization.Payments
         BannerOffer,
         ChooseFormatStartConvertWithAudioFeature,
         DVDMenuButton,
-        DvdConverterButton
+        DvdConverterButton,
+        HelpMenu
     }
 }

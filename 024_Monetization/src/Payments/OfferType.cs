@@ -17,12 +17,10 @@ namespace Monetization.Payments
         LifeTime,
         Lifetime,
         LimitedAvailabilityOneTimePayment,
-        Month,
         Monthly,
         Offerwall,
         OneTimeMultiDevice,
         OneTimePayment,
-        OneYear,
         SixMonth,
         SixMonths,
         SmartTrial,
@@ -31,8 +29,6 @@ namespace Monetization.Payments
         Trial,
         TrialWithRetryingPayment,
         TrialWithoutRetryingPayment,
-        Unlimited,
-        Week,
         Weekly,
         Yearly
     }

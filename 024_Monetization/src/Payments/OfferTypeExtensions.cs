@@ -14,7 +14,6 @@ namespace Monetization.Payments
                 case OfferType.AutoRebillingSubscriptionIntroductionPriceNotMatching:
                 case OfferType.DiscountSubscription:
                 case OfferType.FlashSubscription:
-                case OfferType.Month:
                 case OfferType.Monthly:
                 case OfferType.SixMonth:
                 case OfferType.SixMonths:
@@ -23,7 +22,6 @@ namespace Monetization.Payments
                 case OfferType.Trial:
                 case OfferType.TrialWithRetryingPayment:
                 case OfferType.TrialWithoutRetryingPayment:
-                case OfferType.Week:
                 case OfferType.Weekly:
                 case OfferType.Yearly:
                     return true;

@@ -85,8 +85,8 @@ namespace Monetization.ViewModels
             DescriptionLabelText = formsTextProvider.PurchaseBodyDescriptionText;
             AdditionalDescriptionLabelText = formsTextProvider.PurchaseBodyAdditionalDescriptionText;
             Offers = offersArray;
-            // Null when no Unlimited offer exists; SelectedOfferType would then throw on read.
-            SelectedOffer = Offers.FirstOrDefault(o => o.Type == OfferType.Unlimited);
+            // Null when no LifeTime offer exists; SelectedOfferType would then throw on read.
+            SelectedOffer = Offers.FirstOrDefault(o => o.Type == OfferType.LifeTime);
             PayPalButtonText = formsTextProvider.PayPalButtonText;
             PayWithCardButtonText = formsTextProvider.PayWithCardButtonText;
             PackFeatures = offerFeatureProvider.Provide(OfferType.Offerwall, _offerwallTunnel);
@@ -100,8 +100,8 @@ namespace Monetization.ViewModels
             IsFSExperimentEnabled = true;
           
 
-            // Must run last: the IsVisible setter selects Unlimited, which reads the text provider
-            // and Offers, so both have to be assigned first. If no offer has type Unlimited, First
+            // Must run last: the IsVisible setter selects LifeTime, which reads the text provider
+            // and Offers, so both have to be assigned first. If no offer has type LifeTime, First
             // throws here and construction fails.
             IsVisible = true;
         }
@@ -200,7 +200,7 @@ namespace Monetization.ViewModels
         }
 
         /// <summary>
-        /// Becoming visible always resets the selection to Unlimited; becoming hidden clears the
+        /// Becoming visible always resets the selection to LifeTime; becoming hidden clears the
         /// busy flag so a reopened window does not start busy.
         /// </summary>
         public bool IsVisible
@@ -210,7 +210,7 @@ namespace Monetization.ViewModels
             set
             {
                 _isVisible = value;
-                if (_isVisible) SelectedOfferType = OfferType.Unlimited;
+                if (_isVisible) SelectedOfferType = OfferType.LifeTime;
                 if(!_isVisible) IsBusy = false;
                 OnPropertyChanged(nameof(IsVisible));
                 OnPropertyChanged(nameof(OfferPricesViewType));
@@ -351,7 +351,7 @@ namespace Monetization.ViewModels
         }
 
         /// <summary>
-        /// Unlimited splits its text into a red part with a trailing space and a black part; the
+        /// LifeTime splits its text into a red part with a trailing space and a black part; the
         /// other listed types show no red part. For unlisted types only the main text changes and
         /// the red and black parts keep their previous values.
         /// </summary>
@@ -359,22 +359,22 @@ namespace Monetization.ViewModels
         {
             switch (type)
             {
-                case OfferType.Unlimited:
+                case OfferType.LifeTime:
                     DescriptionLabelText = _formsTextProvider.DescriptionTextForUnlimitedOffer;
                     DescriptionLabelTextRedPart = _formsTextProvider.DescriptionTextForUnlimitedOfferRedPart + " ";
                     DescriptionLabelTextBlackPart = _formsTextProvider.DescriptionTextForUnlimitedOfferBlackPart;
                     break;
-                case OfferType.Week:
+                case OfferType.Weekly:
                     DescriptionLabelText = _formsTextProvider.DescriptionTextForWeekSubscriptionOffer;
                     DescriptionLabelTextRedPart = string.Empty;
                     DescriptionLabelTextBlackPart = _formsTextProvider.DescriptionTextForWeekSubscriptionOffer;
                     break;
-                case OfferType.Month:
+                case OfferType.Monthly:
                     DescriptionLabelText = _formsTextProvider.DescriptionTextForMonthSubscriptionOffer;
                     DescriptionLabelTextRedPart = string.Empty;
                     DescriptionLabelTextBlackPart = _formsTextProvider.DescriptionTextForMonthSubscriptionOffer;
                     break;
-                case OfferType.OneYear:
+                case OfferType.Yearly:
                     DescriptionLabelText = _formsTextProvider.DescriptionTextForOneYearOffer;
                     DescriptionLabelTextRedPart = string.Empty;
                     DescriptionLabelTextBlackPart = _formsTextProvider.DescriptionTextForOneYearOffer;

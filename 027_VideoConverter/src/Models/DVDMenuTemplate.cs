@@ -29,6 +29,9 @@ namespace VideoConverter.Models
         public string BackgroundImagePath4To3 { get; set; }
         public bool UserBackgroundEnable { get; set; }
         public string UserBackgroungImagePath { get; set; }
+        public bool IsDemoVersion { get; set; }
+        [XmlIgnore]
+        public DVDMenuTitle Title { get; set; } = new DVDMenuTitle();
 
         public static List<DVDMenuTemplate> LoadDVDMenuTemplates()
         {

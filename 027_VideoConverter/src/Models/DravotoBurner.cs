@@ -243,6 +243,14 @@ namespace VideoConverter.Models
                     CurrentDiscType = DiscType.DVD;
                     DiscSize = DiscSettings.DiscSizes.DVDDoubleLayer;
                     break;
+                case MediumType.BDR:
+                    CurrentDiscType = DiscType.BluRay;
+                    DiscSize = DiscSettings.DiscSizes.BDStandard;
+                    break;
+                case MediumType.BDRDL:
+                    CurrentDiscType = DiscType.BluRay;
+                    DiscSize = DiscSettings.DiscSizes.BDDoubleLayer;
+                    break;
                 default:
                     CurrentDiscType = DiscType.None;
                     CurrentDiscState = DiscState.NoDisc;
@@ -252,7 +260,7 @@ namespace VideoConverter.Models
             if (info.UsedSize == 0)
                 CurrentDiscState = DiscState.Empty;
             else if (info.TypeCode == MediumType.DVDPlusR || info.TypeCode == MediumType.DVDRam || info.TypeCode == MediumType.DVDPlusRDL
-                     || info.TypeCode == MediumType.DVDMinusRDL)
+                     || info.TypeCode == MediumType.DVDMinusRDL || info.TypeCode == MediumType.BDR || info.TypeCode == MediumType.BDRDL)
                 CurrentDiscState = DiscState.FullR;
             else
                 CurrentDiscState = DiscState.FullRW;

@@ -90,7 +90,7 @@ namespace VideoConverter.Models
         /// </summary>
         public string OutputDirectoryWithSubDir
         {
-            get { return Path.Combine(this.OutputDirectory,_subDir); }
+            get { return Path.Combine(OutputDirectory,_subDir); }
         }
 
         /// <summary>
@@ -130,9 +130,9 @@ namespace VideoConverter.Models
             IsGroupChosen.Add("OGG", true);
 
             HTML5Presets = new Dictionary<string, List<Preset>>();
-            HTML5Presets.Add("HTML5", Presets.PresetsByGroup("HTML5"));
-            HTML5Presets.Add("WebM", Presets.PresetsByGroup("WebM"));
-            HTML5Presets.Add("OGG", Presets.PresetsByGroup("OGG"));
+            HTML5Presets.Add("HTML5", ConverterCommon.Models.Presets.PresetsByGroup("HTML5"));
+            HTML5Presets.Add("WebM", ConverterCommon.Models.Presets.PresetsByGroup("WebM"));
+            HTML5Presets.Add("OGG", ConverterCommon.Models.Presets.PresetsByGroup("OGG"));
 
             ReadFromRegistry();
         }

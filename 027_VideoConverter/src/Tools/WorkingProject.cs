@@ -9,15 +9,14 @@ using System.Xml.Serialization;
 using VideoConverter.Models;
 using ConverterCommon;
 using NLog;
+using Common;
 using VideoConverter.ViewModels;
-using ConverterCommon.Commands;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Tracks;
 using VideoConverter.Models.ConvertSettings;
-using VideoConverter.Processing.HistoryProcessors.TrackHistoryProcess;
 
-namespace VideoConverter.Tools
+namespace VideoConverter.Tools.WorkingProject
 {
     /// <summary>
     /// Keeps the current session in a static list and writes it to and reads it from XML files
@@ -219,9 +218,7 @@ namespace VideoConverter.Tools
         public static bool HasTerminatedProject { get { return !string.IsNullOrEmpty(_terminatedProjectName); } }
 
         /// <summary>
-        /// This runs once, on first use of the class. The main view model is captured only if the
-        /// main view already exists at that point. Otherwise _mainViewModel stays null and every
-        /// load or save step that uses it throws. The startup scan also runs here, so
+        /// This runs once, on first use of the class. The startup scan also runs here, so
         /// HasTerminatedProject is settled before its first query.
         /// </summary>
         static WorkingProject()
@@ -230,12 +227,30 @@ namespace VideoConverter.Tools
 
             _myDocumentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
-            if (Views.MainView._MainView != null)
-            {
-                _mainViewModel = Views.MainView._MainView.DataContext as MainViewModel;
-            }
-
             CheckForTerminatedProjects();
+        }
+
+        /// <summary>
+        /// The main view model creates the project it saves and restores; the settings dialogs are handed this instance.
+        /// </summary>
+        public WorkingProject(MainViewModel mainViewModel)
+        {
+            _mainViewModel = mainViewModel;
+        }
+
+        /// <summary>
+        /// Saves as SaveProject does; a failure is logged and does not stop the caller's conversion.
+        /// </summary>
+        public void SafeSaveProject(string projectName)
+        {
+            try
+            {
+                SaveProject(projectName);
+            }
+            catch (Exception ex)
+            {
+                Logger.ErrorException("Exception on SaveProject", ex);
+            }
         }
 
         // ReSharper disable once UnusedMember.Global
@@ -795,12 +810,9 @@ namespace VideoConverter.Tools
                 if (track.DeleteInterval != null)
                 {
                     int intervalCount;
-                    int* ArrIsExcept;
-                    long* ArrBeginTimes;
-                    long* ArrEndTimes;
-                    ArrIsExcept = stackalloc int[1];
-                    ArrBeginTimes = stackalloc long[1];
-                    ArrEndTimes = stackalloc long[1];
+                    int* ArrIsExcept = stackalloc int[1];
+                    long* ArrBeginTimes = stackalloc long[1];
+                    long* ArrEndTimes = stackalloc long[1];
                     track.DeleteInterval.GetIntervals(out intervalCount, (IntPtr) (&ArrIsExcept),
                         (IntPtr) (&ArrBeginTimes), (IntPtr) (&ArrEndTimes));
 
@@ -930,11 +942,8 @@ namespace VideoConverter.Tools
             unsafe
             {
                 int intervalCount;
-                int *ArrIsExcept;
-                long *ArrBeginTimes, ArrEndTimes;
-                ArrIsExcept = stackalloc int[1];
-                ArrBeginTimes = stackalloc long[1];
-                ArrEndTimes = stackalloc long[1];
+                int *ArrIsExcept = stackalloc int[1];
+                long *ArrBeginTimes = stackalloc long[1], ArrEndTimes = stackalloc long[1];
                 track.DeleteInterval.GetIntervals(out intervalCount, (IntPtr)(&ArrIsExcept), (IntPtr)(&ArrBeginTimes), (IntPtr)(&ArrEndTimes));
                 
                 dvdTrack.DeleteInterval = new List<DeleteIntervalProject>();

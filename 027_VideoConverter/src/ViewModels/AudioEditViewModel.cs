@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models;
+using ConverterCommon.Models.Tracks;
 using ConverterCommon.Tools;
 using WelroTo;
 using FMMediaSourceLib;
@@ -21,6 +22,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using PlayerLib;
 using Application = System.Windows.Application;
+using StatisticKeys = VideoConverter.Tools.StatisticKeys;
 
 namespace VideoConverter.ViewModels
 {

@@ -5,15 +5,26 @@ using System.IO;
 using System.Windows;
 using System.Windows.Input;
 using Common;
+using Common.Services;
+using Common.Tools;
+using Common.Tools.License;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Tracks;
+using ConverterCommon.Models.RemoveBranding;
+using ConverterCommon.Services;
 using ConverterCommon.Tools;
 using ConverterCommon.Tools.Mediator;
 using ConverterCommon.ViewModels;
 using Dravoto.Themes;
+using Monetization.Wizards;
 using VideoConverter.Commands;
 using VideoConverter.Models;
+using VideoConverter.Models.DownloadURL;
+using VideoConverter.Models.Manager;
 using VideoConverter.Tools;
+using VideoConverter.Tools.WorkingProject;
 using VideoConverter.Views;
 using StatisticKeys = ConverterCommon.Tools.StatisticKeys;
 
@@ -71,8 +82,8 @@ namespace VideoConverter.ViewModels
 
         #region Initialization
 
-        public DVDPropertiesViewModel(DVDSettings cProp, DVDBurnManager manager, Regedit regedit)
-            : base(cProp, manager, regedit)
+        public DVDPropertiesViewModel(DVDSettings cProp, DVDBurnManager manager, IConversionProgressUiService progressViewModel, IRegedit regedit, IRemoveBrandingVisibilityProvider removeBrandingVisibilityProvider, IUrlTracksResolutionStatisticsManager urlTracksResolutionStatisticsManager, IOptions options, ITempFolderManager tempFolderManager, INavigator navigator, Analytics.IAnalytics analytics, ISellingWizardsManager sellingWizardsManager, ILicenseManager goldPackLicenseManager, IFileCountSurveyDetector fileCountSurveyDetector, IPrefixProvider prefixProvider, ILicenseValidator megaPackLicenseValidator)
+            : base(cProp, manager, progressViewModel, regedit, removeBrandingVisibilityProvider, urlTracksResolutionStatisticsManager, options, tempFolderManager, navigator, analytics, sellingWizardsManager, goldPackLicenseManager, fileCountSurveyDetector, prefixProvider, megaPackLicenseValidator)
         {
             _settings = cProp;
             _manager = manager;
@@ -521,7 +532,7 @@ namespace VideoConverter.ViewModels
 
             Mediator.Instance.NotifyColleagues(ViewModelMessage.DVDConverterStarted, _manager);
 
-            ProgressClosed(null);
+            StartProcessInternal();
         }
 
         /// <summary>
@@ -562,7 +573,7 @@ namespace VideoConverter.ViewModels
 
             // Without a valid licence, steps back to the nearest earlier non-demo template;
             // running past index 0 throws.
-            while (SelectedTemplate.IsDemoVersion && !LicenseChecker.IsLicenseValid())
+            while (SelectedTemplate.IsDemoVersion && !_goldPackLicenseManager.EnsureLicenseIsValid())
             {
                 _settings.MenuTemplateIndex--;
                 if (_settings.MenuTemplateIndex < 0)

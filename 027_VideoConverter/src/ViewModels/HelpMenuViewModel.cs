@@ -17,11 +17,11 @@ using Common.ViewModels;
 using ConverterCommon.Models;
 using ConverterCommon.Tools.Mediator;
 using ElnoRia;
-using DravotoDialogs.Wizards.VimeoAuthAdding.ViewModels;
 using GAnalytics.Common;
 using Monetization.Packs;
+using Monetization.Payments;
 using Monetization.Services;
-using Monetization.Wizards;
+using Monetization.Wizards.Mega;
 using NLog;
 using VideoConverter.Commands;
 using VideoConverter.Models;
@@ -38,6 +38,7 @@ namespace VideoConverter.ViewModels
         /// </summary>
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private readonly IMainModel _mainModel;
+        private readonly IOptions _options;
         private readonly AnalyticsCollectorsProvider _analyticsCollectorsProvider;
         private readonly IKeyActivatedPresenterFactory _keyActivatedPresenterFactory;
         private readonly IPackFactoriesProvider _packFactoriesProvider;
@@ -296,7 +297,7 @@ namespace VideoConverter.ViewModels
             // Analytics are sent on every click, before knowing whether the key window or the
             // install runs.
             _analyticsCollectorsProvider.RemoveBrandingAnalyticsCollectorProvider.GetInstance()
-                .Send(ApplicationEvents.HelpMenuClickAppliedFromHelpMenu);
+                .Send(ApplicationEvents.FVC_RemoveBrandingFromHelpClicked);
 
             // The condition and the alternative are lambdas. RemoveBrandingActivated is read, and
             // the pack created, only when ShowIfNeeded invokes them, not when the chain is built.
@@ -327,14 +328,11 @@ namespace VideoConverter.ViewModels
             _analyticsCollectorsProvider.MegaPackAnalyticsCollectorProvider.GetInstance().Send(
                     ApplicationEvents.MegaPackClickFromHelpPanel, "help");
 
-            IMegaPackSellingWizard megaPackSellingWizard = _megaPackSellingWizardFactory.CreateInstance();
-                        
-            // Installation state is read at click time. An installed mega pack gets the key view
+            IMegaPackSellingWizard megaPackSellingWizard = _megaPackSellingWizardFactory.CreateInstance(MegaPackPurchaseFormSource.HelpMenu);
+
+            // Installation state is read at click time: Start shows an installed mega pack's key
             // instead of the purchase flow.
-            if (_packRegistry.GetPack<MegaPack>().IsInstalled)
-                megaPackSellingWizard.ShowEnterKeyInstalled();
-            else
-                megaPackSellingWizard.Start();
+            megaPackSellingWizard.Start();
 
         }
 

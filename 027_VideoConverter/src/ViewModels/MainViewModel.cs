@@ -1,10 +1,15 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Threading.Tasks;
 using Common.Advertising.Pages.ViewModel;
 using Common.Models.Packs;
 using Common.Tools;
 using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Tracks;
+using VideoConverter.Tools;
+using VideoConverter.Tools.WorkingProject;
+using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Views;
 
 namespace VideoConverter.ViewModels
@@ -34,10 +39,12 @@ namespace VideoConverter.ViewModels
         private readonly IPack _subtitlesPack;
         private readonly IPack _superSpeedPack;
         private bool _isUpdatePageVisible;
+        private readonly TrackViewModelFactory _trackViewModelFactory;
 
         public MainViewModel(IRegedit regedit, Dictionary<string, SettingsBase> settingsList, IAdvertisingPage updatePage, IPack goldPack,
-            IPack subtitlesPack, IPack superSpeedPack)
+            IPack subtitlesPack, IPack superSpeedPack, TrackViewModelFactory trackViewModelFactory = null)
         {
+            _trackViewModelFactory = trackViewModelFactory;
             Regedit = regedit;
             SettingsList = settingsList;
             UpdatePage = updatePage;
@@ -48,11 +55,82 @@ namespace VideoConverter.ViewModels
             Regedit.Open(false);
             ReadFromRegistryFavouriteButton(Regedit);
             Regedit.Close();
+            WorkingProject = new WorkingProject(this);
         }
 
         public IRegedit Regedit { get; }
 
         public ObservableCollection<object> Tracks { get; } = new ObservableCollection<object>();
+
+        /// <summary>
+        /// The session saved after each change and restored after a crash; the settings dialogs are handed it.
+        /// </summary>
+        public WorkingProject WorkingProject { get; }
+
+        /// <summary>
+        /// Parses the addresses added to the list.
+        /// </summary>
+        public ParseManager ParseManager { get; } = new ParseManager();
+
+        /// <summary>
+        /// A file was opened as a video or audio track: it joins the list and the converter's tracks.
+        /// </summary>
+        public void TrackOpenedEvent(Track track)
+        {
+            var row = _trackViewModelFactory.Create(track);
+            row.Deleted += (sender, e) => Tracks.Remove(row);
+            Tracks.Add(row);
+            Track.Tracks.Add(track);
+        }
+
+        public void PhotoProjectOpenedEvent(SlideShowTrack track)
+        {
+            TrackOpenedEvent(track);
+        }
+
+        public void DVDProjectOpenedEvent(DVDTitleTrack track)
+        {
+            TrackOpenedEvent(track);
+        }
+
+        public void URLOpenedEvent(URLTrackBase track)
+        {
+            TrackOpenedEvent(track);
+        }
+
+        /// <summary>
+        /// Hands the list's tracks, in the list's order, to the converter (Track.Tracks) before a conversion or a save reads them.
+        /// </summary>
+        public void AddTracksToConverter()
+        {
+            var tracks = Tracks.OfType<TrackViewModel>().Select(row => row.Track).ToList();
+            Track.Tracks.Clear();
+            Track.Tracks.AddRange(tracks);
+        }
+
+        /// <summary>
+        /// The settings of the chosen format (null for a format without an entry in SettingsList).
+        /// </summary>
+        public SettingsBase CurrentSettings { get; private set; }
+
+        /// <summary>
+        /// A format button was chosen: the format becomes SettingsBase.CurrentFormat, which the conversion and the project read, and its settings dialog opens.
+        /// </summary>
+        public void ChooseFormat(string format)
+        {
+            SettingsBase.CurrentFormat = format;
+            SettingsBase settings;
+            SettingsList.TryGetValue(format, out settings);
+            CurrentSettings = settings;
+            OnPropertyChanged("CurrentSettings");
+            if (settings != null)
+                PropertiesViewModelFactory?.Create(format, SettingsList, this, WorkingProject)?.ShowProperties();
+        }
+
+        /// <summary>
+        /// Creates the chosen format's settings dialog; the start sets it.
+        /// </summary>
+        public PropertiesViewModelFactory PropertiesViewModelFactory { get; set; }
 
         /// <summary>
         /// The settings of each output, keyed "DVD", "BD", "Apple" (also MP3's presets) and the format names.
@@ -63,6 +141,11 @@ namespace VideoConverter.ViewModels
         /// The new-version banner, shown when the update server has a newer version.
         /// </summary>
         public IAdvertisingPage UpdatePage { get; }
+
+        /// <summary>
+        /// The Help menu; it takes this model, so the start sets it after creating both.
+        /// </summary>
+        public HelpMenuViewModel HelpMenu { get; set; }
 
         public bool IsUpdatePageVisible
         {

@@ -1,4 +1,5 @@
 using System.Windows;
+using VideoConverter.ViewModels;
 
 
 
@@ -28,6 +29,13 @@ namespace VideoConverter.Views
                 Left = topLeftPointTranslated.X;
                 Top = topLeftPointTranslated.Y;
             }
+        }
+
+        // A format button ("btn" + the format's name) chooses that format; its settings dialog opens over the main window.
+        private void FormatButtonClick(object sender, RoutedEventArgs e)
+        {
+            Close();
+            ((MainViewModel)MainView._MainView.DataContext).ChooseFormat(((FrameworkElement)e.OriginalSource).Name.Substring(3));
         }
     }
 }

@@ -19,5 +19,11 @@ namespace VideoConverter.Views
       InitializeComponent();
     }
 
+    // A format entry ("to" + the format's name) chooses that format.
+    private void FormatItemClick(object sender, RoutedEventArgs e)
+    {
+      ((MainViewModel)MainView._MainView.DataContext).ChooseFormat(((FrameworkElement)e.OriginalSource).Name.Substring(2));
+    }
+
   }
 }

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Common;
 using Dravoto.CustomControls;
-using Dravoto.Effects;
 
 using FMMediaSourceLib;
 using VideoConverter.Commands;
@@ -18,6 +17,7 @@ using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using KeyEventHandler = System.Windows.Input.KeyEventHandler;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.EditViewModels;
 using Common.Data;
 using VideoConverter.Tools;
 
@@ -617,6 +617,18 @@ namespace VideoConverter.Views
 		{
 			_logger.Debug("OpenPlayer");
 			OpenPlayer(source, TimeSpan.Zero);
+		}
+
+		/// <summary>
+		/// Opens the source at startTime; the player then reports Loaded. A source it refuses ends the editor as a player error.
+		/// </summary>
+		public void OpenPlayer(MediaSource source, TimeSpan startTime)
+		{
+			_logger.Debug("OpenPlayer at " + startTime);
+			if (!player.Open(source, startTime.Ticks / 10))
+			{
+				PlayerError(QuavaLia.MsgTitlePlayerOpenSourceError);
+			}
 		}
 
 		private void btnPlay_Click(object sender, RoutedEventArgs e)

@@ -1,7 +1,9 @@
 using System.Windows.Input;
 using System.Diagnostics;
 using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Tools;
+using VideoConverter.Tools.WorkingProject;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

@@ -534,6 +534,18 @@ namespace VideoConverter.Views
             OpenPlayer(source, TimeSpan.Zero);
         }
 
+        /// <summary>
+        /// Opens the source at startTime; the player then reports Loaded. A source it refuses ends the editor as a player error.
+        /// </summary>
+        public void OpenPlayer(MediaSource source, TimeSpan startTime)
+        {
+            _logger.Debug("OpenPlayer at " + startTime);
+            if (!player.Open(source, startTime.Ticks / 10))
+            {
+                PlayerError(QuavaLia.MsgTitlePlayerOpenSourceError);
+            }
+        }
+
         private void btnPlay_Click(object sender, RoutedEventArgs e)
         {
             // While a scene search runs, Play acts as Pause. This stops the search-driven playback

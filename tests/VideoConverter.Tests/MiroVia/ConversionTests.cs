@@ -51,7 +51,8 @@ namespace VideoConverter.Tests.MiroVia
 
         private ConvertManager Manager(Func<bool> needToAddBranding)
         {
-            var settings = new FormatMP4Settings { OutputDirectory = Path.Combine(_dir, "out") };
+            FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
+            var settings = new FormatMP4Settings();
             return new ConvertManager(settings, _options, needToAddBranding, null, new LogoJoiner(_logo), new WatermarkService("MiroVia"),
                 null, null, false, null, null);
         }

@@ -67,7 +67,7 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Empty(dvd.Drives);
             Assert.Equal("E:", bd.CurrentDrive);
             Assert.Equal("F:", dvd.CurrentDrive);
-            Assert.Empty(dvd.MenuTemplateList);
+            Assert.Equal(DVDMenuTemplateType.No, Assert.Single(dvd.MenuTemplateList).Type);
         }
     }
 }

@@ -55,7 +55,8 @@ namespace VideoConverter.Tests.MiroVia
         // an unlicensed (branded) job over the engine stand-in, in the conversion window with the Super Speed offer
         private ConversionSuperSpeedPackProgressViewModel StartWindow(out ConvertManager manager, out SuperSpeedPackProgressViewModel offer)
         {
-            var settings = new FormatMP4Settings { OutputDirectory = Path.Combine(_dir, "out") };
+            FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
+            var settings = new FormatMP4Settings();
             manager = new ConvertManager(settings, _options, () => true, null, new LogoJoiner(_logo), new WatermarkService("MiroVia"),
                 null, null, false, null, null);
             offer = new SuperSpeedPackProgressViewModel(() => _installs++);

@@ -1,12 +1,19 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Threading.Tasks;
 using Common;
+using Common.Services;
 using Common.Tools;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Tracks;
 using Regedit = Common.Tools.Regedit;
 using ConverterCommon.Models;
 using Microsoft.Win32;
 using VideoConverter.Tests.Helpers;
 using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.SettingsViewModels;
+using WelroTo;
 using Xunit;
 
 namespace VideoConverter.Tests.MiroVia
@@ -89,6 +96,58 @@ namespace VideoConverter.Tests.MiroVia
 
                 Assert.False(mainViewModel.IsUpdatePageVisible);
                 Assert.Equal(0, services.ApplicationSettings.UpdateAlreadyShownTimes);
+            }
+        }
+
+        private class RecordingNavigator : INavigator
+        {
+            public readonly List<object> Shown = new List<object>();
+#pragma warning disable 67
+            public event Action<object> WindowShown;
+#pragma warning restore 67
+            public void NavigateTo(object viewModel) => Shown.Add(viewModel);
+            public void CloseByInstance(object viewModel) { }
+            public void Close(object viewModel) { }
+        }
+
+        [Fact]
+        public void ChoosingAFormatOpensItsSettingsDialogThroughTheNavigator()
+        {
+            var services = new AppServices(new Regedit(_path));
+            var navigator = new RecordingNavigator();
+            var mainViewModel = new MainViewModel(services.Regedit, AppServices.CreateSettingsList(), null, null, null, null)
+            {
+                PropertiesViewModelFactory = new PropertiesViewModelFactory(services, navigator)
+            };
+            string folder = Path.GetTempPath();
+            FormatSettings.OutputPathCollection.Clear();
+            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, folder));
+            Track.Tracks.Clear();
+            Track.Tracks.Add(new VideoTrack
+            {
+                FileName = "clip.avi", Title = "clip", Duration = TimeSpan.FromSeconds(10),
+                VideoFormat = new FormatCodecVideo { Width = 1920, Height = 1080, Bitrate = 8000000, FrameRate = 25 },
+                AudioFormat = new FormatCodecAudio { Bitrate = 192000, SampleRate = 48000, Channels = 2 }
+            });
+            try
+            {
+                mainViewModel.ChooseFormat("Apple");
+                mainViewModel.ChooseFormat("MP4");
+                mainViewModel.ChooseFormat("Youtube");
+
+                Assert.Equal(2, navigator.Shown.Count);
+                var device = Assert.IsType<CellPhonePropertiesViewModel>(navigator.Shown[0]);
+                Assert.Equal(Path.Combine(folder, "clip.mp4"), device.OutputPathCurrent);
+                var chooser = Assert.IsType<ChooseFormatPropertiesViewModel>(navigator.Shown[1]);
+                Assert.Equal("MP4", chooser.SelectedFormat);
+                Assert.NotEmpty(chooser.PresetList);
+                Assert.Equal("Youtube", SettingsBase.CurrentFormat);
+            }
+            finally
+            {
+                Track.Tracks.Clear();
+                FormatSettings.OutputPathCollection.Clear();
+                services.Options.DeleteTempFolder();
             }
         }
     }

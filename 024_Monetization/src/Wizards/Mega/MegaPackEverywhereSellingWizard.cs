@@ -488,10 +488,10 @@ namespace Monetization.Wizards.Mega
         {
             switch (offerAcceptedEventArgs.Offer.Type)
             {
-                case OfferType.OneYear:
+                case OfferType.Yearly:
                     _analytics.HandleEvent(new Analytics.Events.FVC.MegaPackPayPalOneYearClickEvent(_wizardSessionId));
                     break;
-                case OfferType.Unlimited:
+                case OfferType.LifeTime:
                     _analytics.HandleEvent(new Analytics.Events.FVC.MegaPackPayPalUnlimitedClickEvent(_wizardSessionId));
                     break;
             }
@@ -509,10 +509,10 @@ namespace Monetization.Wizards.Mega
         {
             switch (offerAcceptedEventArgs.Offer.Type)
             {
-                case OfferType.OneYear:
+                case OfferType.Yearly:
                     _analytics.HandleEvent(new Analytics.Events.FVC.MegaPackFastSpringOneYearClickEvent(_wizardSessionId));
                     break;
-                case OfferType.Unlimited:
+                case OfferType.LifeTime:
                     _analytics.HandleEvent(new Analytics.Events.FVC.MegaPackFastSpringUnlimitedClickEvent(_wizardSessionId));
                     break;
             }

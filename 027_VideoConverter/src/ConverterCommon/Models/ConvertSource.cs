@@ -34,6 +34,11 @@ namespace ConverterCommon.Models
 
         public DeleteInterval DelInterval { get; set; }
 
+        /// <summary>
+        /// The playlist a part of a split or joined video is uploaded to; null for a whole video.
+        /// </summary>
+        public string Playlist { get; set; }
+
         public object MediaSourceJoin { get; set; }
 
         public DateTime ConversionStartTime { get; set; }

@@ -23,7 +23,7 @@ namespace ConverterCommon.Models
     /// -1 means it is idle, and a source is done when its output file exists. Sources wait (Wait),
     /// run (Running) and end Finished, Error or Cancelled.
     /// </summary>
-    public abstract class ConverterBase : IDisposable
+    public abstract partial class ConverterBase : IDisposable
     {
         public const int HDWidth = 1280;
 

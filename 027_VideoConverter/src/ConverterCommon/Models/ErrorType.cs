@@ -12,6 +12,6 @@ namespace ConverterCommon.Models
         ConversionError,
         NoSpaceOnTargetDisk,
         NoSpaceOnTempDisk,
-        CanNotCreateOutputDirectory = FailOutputDirectory, CantCreateFiles = FailOutputDirectory
+        CanNotCreateOutputDirectory = FailOutputDirectory, CantCreateFiles = FailOutputDirectory, FailedToCreateTempFolder = FailOutputDirectory
     }
 }

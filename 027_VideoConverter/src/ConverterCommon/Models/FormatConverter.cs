@@ -62,7 +62,7 @@ namespace ConverterCommon.Models
         /// </summary>
         public virtual VideoCodecPreset LoadCodecPreset(FormatSettings settings)
         {
-            return LoadCodecPreset();
+            return base.LoadCodecPreset();
         }
 
         /// <summary>

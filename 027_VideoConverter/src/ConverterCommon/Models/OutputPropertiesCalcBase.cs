@@ -61,6 +61,11 @@ namespace ConverterCommon.Models
 
         public string AudioProperties { get; protected set; }
 
+        /// <summary>
+        /// A calculation runs, or waits on its timer to run.
+        /// </summary>
+        public bool IsBusy => _calculator.IsBusy || (_calcTimer != null && _calcTimer.IsEnabled);
+
         public void CancelCalculation()
         {
             if (!_calculator.IsBusy)
@@ -229,6 +234,19 @@ namespace ConverterCommon.Models
                 frameRate = preset.Video.FrameRate.Max;
             format.FrameRate = frameRate;
             return format;
+        }
+
+        /// <summary>
+        /// The preset's video with its codec options (pass count); none for audio-only output (MP3).
+        /// </summary>
+        public static FormatCodecVideo OutputFormatVideo(Preset preset, VideoCodecPreset codecPreset, FormatCodecVideo sourceFormat, string format, bool useCuda)
+        {
+            if (format == "MP3")
+                return null;
+            FormatCodecVideo video = OutputFormatVideo(preset, sourceFormat);
+            if (codecPreset != null && codecPreset.PassCount > 0)
+                video.PassCount = codecPreset.PassCount;
+            return video;
         }
 
         public static FormatCodecAudio OutputFormatAudio(Preset preset, FormatCodecAudio sourceFormat)

@@ -43,7 +43,8 @@ namespace ConverterCommon.Models
         private static readonly List<Preset> _presets = new List<Preset>
         {
             Mp4Preset("MP4 HD 720p", 1280, 720, 2500000),
-            Mp4Preset("MP4 480p", 854, 480, 1200000)
+            Mp4Preset("MP4 480p", 854, 480, 1200000),
+            Mp4Preset("YouTube HD 720p", 1280, 720, 2500000, "Youtube")
         };
 
         public static List<Preset> PresetsByGroup(string groupName)
@@ -54,9 +55,9 @@ namespace ConverterCommon.Models
         /// <summary>
         /// H.264/AAC in MP4, the source's size kept within width x height.
         /// </summary>
-        private static Preset Mp4Preset(string name, int width, int height, int videoBitrate)
+        private static Preset Mp4Preset(string name, int width, int height, int videoBitrate, string groupName = "MP4")
         {
-            var preset = new Preset { Name = name, GroupName = "MP4" };
+            var preset = new Preset { Name = name, GroupName = groupName };
             preset.FormatFile.Format = "mp4";
             preset.FormatFile.Extension = "mp4";
             preset.Video.CodecProfile = "H264";

@@ -26,6 +26,12 @@ namespace ConverterCommon.Statistics
             return this;
         }
 
+        public FvcStatisticsCollectorBuilder SetGoldPackActivationThroughDonate(string key, double price)
+        {
+            _message = key + ": " + price.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            return this;
+        }
+
         public FvcStatisticsCollectorBuilder GetCollector()
         {
             return this;

@@ -7,6 +7,19 @@ namespace ConverterCommon.Statistics
     {
         public static StatisticsSenders Instance { get; } = new StatisticsSenders();
 
+        public StatisticsSenders()
+        {
+        }
+
+        /// <summary>
+        /// The channels are the same in every environment.
+        /// </summary>
+        public StatisticsSenders(Common.Tools.IEnvironmentProvider environmentProvider)
+        {
+        }
+
         public string Conversion { get; } = "Conversion";
+
+        public string GoldPack { get; } = "GoldPack";
     }
 }

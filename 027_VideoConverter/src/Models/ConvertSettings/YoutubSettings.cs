@@ -6,19 +6,12 @@ using System.Text;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using Common.Presets;
-using ConverterCommon.Models.Converter;
-using ConverterCommon.Models.Custom;
-using ConverterCommon.Models.Package;
-using ConverterCommon.Models.TargetFormats;
-using Core.ConvertSettings;
-using Core.Package;
-using Core.Shutdown;
 using AlvaLin;
 using NLog;
 
 namespace VideoConverter.Models.ConvertSettings
 {
-    public class YoutubSettings : FormatSettings
+    public class YouTubeSettings : FormatSettings
     {
         public const string RememberLoginPasswordString = @"RememberLoginPassword";
         public const string ExportToiTunesString = @"ExportToiTunes";
@@ -38,7 +31,7 @@ namespace VideoConverter.Models.ConvertSettings
             set
             {
                 // Out-of-range values are ignored, so the previous index stays in effect.
-                if (0 <= value && value < ConverterOptions.Instance.GetAccounts(SiteID.YouTube).Count)
+                if (0 <= value && value < ConverterOptions.Instance.GetAccounts(SiteID.YOUTUBE_COM).Count)
                 {
                     _currentYoutubeAccountIndex = value;
                 }
@@ -47,13 +40,13 @@ namespace VideoConverter.Models.ConvertSettings
 
         public bool ExportToiTunes { get; set; }
 
-        public YoutubSettings() : base("Youtube")
+        public YouTubeSettings() : base("Youtube")
         {
             YoutubeIsPrivate = false;
             ReadFromRegistry();
         }
 
-        ~YoutubSettings()
+        ~YouTubeSettings()
         {
             // Settings are saved only when the finalizer runs, so when this happens depends on
             // garbage collection.
@@ -86,9 +79,9 @@ namespace VideoConverter.Models.ConvertSettings
         {
             get
             {
-                if (0 <= CurrentYoutubeAccountIndex && CurrentYoutubeAccountIndex < ConverterOptions.Instance.GetAccounts(SiteID.YouTube).Count)
+                if (0 <= CurrentYoutubeAccountIndex && CurrentYoutubeAccountIndex < ConverterOptions.Instance.GetAccounts(SiteID.YOUTUBE_COM).Count)
                 {
-                    return ConverterOptions.Instance.GetAccounts(SiteID.YouTube)[CurrentYoutubeAccountIndex];
+                    return ConverterOptions.Instance.GetAccounts(SiteID.YOUTUBE_COM)[CurrentYoutubeAccountIndex];
                 }
                 // Out of range yields a fresh, unstored Account rather than null, so callers must
                 // not expect edits to it to persist.
@@ -96,16 +89,16 @@ namespace VideoConverter.Models.ConvertSettings
             }
             set
             {
-                if (0 <= CurrentYoutubeAccountIndex && CurrentYoutubeAccountIndex < ConverterOptions.Instance.GetAccounts(SiteID.YouTube).Count)
+                if (0 <= CurrentYoutubeAccountIndex && CurrentYoutubeAccountIndex < ConverterOptions.Instance.GetAccounts(SiteID.YOUTUBE_COM).Count)
                 {
-                    ConverterOptions.Instance.GetAccounts(SiteID.YouTube)[CurrentYoutubeAccountIndex] = value;
+                    ConverterOptions.Instance.GetAccounts(SiteID.YOUTUBE_COM)[CurrentYoutubeAccountIndex] = value;
                 }
                 else
                 {
-                    ConverterOptions.Instance.GetAccounts(SiteID.YouTube).Add(value);
+                    ConverterOptions.Instance.GetAccounts(SiteID.YOUTUBE_COM).Add(value);
                     // The new account is appended and selected; with two accounts present it gets
                     // index 2.
-                    _currentYoutubeAccountIndex = ConverterOptions.Instance.GetAccounts(SiteID.YouTube).Count - 1;
+                    _currentYoutubeAccountIndex = ConverterOptions.Instance.GetAccounts(SiteID.YOUTUBE_COM).Count - 1;
                 }
             }
         }
@@ -159,7 +152,7 @@ namespace VideoConverter.Models.ConvertSettings
         {
             _logger.Debug(@"LoadPreset function");
 
-            List<Preset> list = Presets.PresetsByGroup(@"Youtube");
+            List<Preset> list = ConverterCommon.Models.Presets.PresetsByGroup(@"Youtube");
             if (list != null && list.Count > 0)
             {
                 return list.First();
@@ -170,7 +163,7 @@ namespace VideoConverter.Models.ConvertSettings
                 {
                     // Falls back to the first preset of the first group; an empty group list
                     // throws here and ends in a default Preset.
-                    return Presets.PresetsByGroup(Presets.PresetGroupNames().First()).First();
+                    return ConverterCommon.Models.Presets.PresetsByGroup(ConverterCommon.Models.Presets.PresetGroupNames().First()).First();
                 }
                 catch
                 {

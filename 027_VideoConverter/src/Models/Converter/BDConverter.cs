@@ -19,6 +19,7 @@ namespace VideoConverter.Models.Converter
     public class BDConverter : ConverterBase
     {
         private readonly BDSettings _BDSettings;
+        private BDWriter.BDStructureManager _bdStructure;
 
         public BDConverter(BDSettings settings, IOptions options, Func<bool> needToAddBranding, ITempFolderManager tempFolderManager,
             LogoJoiner logoJoiner, WatermarkService watermarkService, IEnvironmentProvider environmentProvider, ApplicationSettings applicationSettings)
@@ -35,6 +36,58 @@ namespace VideoConverter.Models.Converter
         public override string OutputFolder
         {
             get { return Path.Combine(_BDSettings.OutputDirectory, _BDSettings.DiscName ?? string.Empty); }
+        }
+
+        /// <summary>
+        /// Also makes the disc folder; the job fails (CanNotCreateOutputDirectory) when it can't be made.
+        /// </summary>
+        public override bool PrepareToConvert(int trackCount)
+        {
+            if (!base.PrepareToConvert(trackCount))
+                return false;
+            try
+            {
+                Directory.CreateDirectory(OutputFolder);
+                return true;
+            }
+            catch (Exception)
+            {
+                State = OperationState.Error;
+                Error = ErrorType.CanNotCreateOutputDirectory;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// While the stream is remuxed into the disc folder the source is still running.
+        /// </summary>
+        public override int ConvertProgress
+        {
+            get { return _bdStructure == null ? base.ConvertProgress : _bdStructure.getProgress(); }
+        }
+
+        /// <summary>
+        /// The engine's stream is remuxed into the Blu-ray folder (OutputFolder/BDMV) before the source is done;
+        /// the stream is then removed and the source's output is the folder's clip.
+        /// </summary>
+        public override void HandleFinishedConversion()
+        {
+            ConvertSource current = SourceQueue[CurrentTrackIndex];
+            if (_bdStructure == null && File.Exists(current.OutputPath))
+            {
+                _bdStructure = new BDWriter.BDStructureManager(current.OutputPath, null, 0, OutputFolder,
+                    (int)Math.Round(current.VideoFormat?.FrameRate ?? 0), (uint)(current.Duration / 1000000));
+                return;
+            }
+            if (_bdStructure != null)
+            {
+                bool authored = _bdStructure.getError() == BDWriter.BDState.FM_OK;
+                _bdStructure = null;
+                File.Delete(current.OutputPath);
+                if (authored)
+                    current.OutputPath = Path.Combine(OutputFolder, "BDMV", "STREAM", "00000.m2ts");
+            }
+            base.HandleFinishedConversion();
         }
 
         public Preset LoadPreset()

@@ -28,7 +28,7 @@ namespace VideoConverter.Models.Converter
     /// <summary>
     ///     YouTube converter
     /// </summary>
-    public partial class YoutubeConverter : ConverterBase
+    public partial class YoutubeConverter : FormatConverter
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
@@ -294,7 +294,7 @@ namespace VideoConverter.Models.Converter
                         // skipped. If none are left, the index goes back to -1.
                         while (CurrentTrackIndex < SourceQueue.Count)
                         {
-                            if (SourceQueue[CurrentTrackIndex].State == OperationState.Ready)
+                            if (SourceQueue[CurrentTrackIndex].State == OperationState.Wait)
                             {
                                 SourceQueue[CurrentTrackIndex].State = OperationState.Converting;
                                 _logger.Info("ConvertTrack");
@@ -367,7 +367,7 @@ namespace VideoConverter.Models.Converter
                             CurrentTrackIndex++;
                             while (CurrentTrackIndex < SourceQueue.Count)
                             {
-                                if (SourceQueue[CurrentTrackIndex].State == OperationState.Ready)
+                                if (SourceQueue[CurrentTrackIndex].State == OperationState.Wait)
                                 {
                                     SourceQueue[CurrentTrackIndex].State = OperationState.Converting;
                                     StateChangedCall(CurrentTrackIndex);
@@ -485,7 +485,7 @@ namespace VideoConverter.Models.Converter
             return _sizeInBytes;
         }
 
-        private void CreateYoutubeSource(ITrack track)
+        private void CreateYoutubeSource(Track track)
         {
             ConvertSource source;
             // Tracks shorter than the limit become one source with no deletion interval. A track
@@ -684,7 +684,7 @@ namespace VideoConverter.Models.Converter
             FormatCodecVideo resultVideoFormat = null;
             FormatCodecAudio resultAudioFormat = null;
 
-            TrackIndexForJoin(ref resultVideoFormat, ref resultAudioFormat);
+            TrackIndexForJoin(out resultVideoFormat, out resultAudioFormat);
             resultVideoFormat = OutputPropertiesCalcBase.OutputFormatVideo(preset, videoCodecPreset, resultVideoFormat,
               _youTubeSettings.Format, _options.UseCUDA);
 

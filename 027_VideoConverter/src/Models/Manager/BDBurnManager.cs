@@ -100,7 +100,7 @@ namespace VideoConverter.Models.Manager
                 case CheckDiscResult.Empty:
                     {
                         Burner.Init(Burner.ProjectType, _BDSettings.CurrentDrive,false);
-                        Burner.Burn(Converter.SourceQueue.Last().OutputPath, _BDSettings.DiscName);
+                        Burner.Burn(Converter.OutputFolder, _BDSettings.DiscName);
                         TrackManagers.Last().State = ProcessState.Burning;
                         // Copies after the first one get a copy number, which is BurnedDiscCount +
                         // 1.
@@ -855,7 +855,7 @@ namespace VideoConverter.Models.Manager
             }
             else
             {
-                Burner.Burn(Converter.SourceQueue[sourceIndex].OutputPath, _BDSettings.DiscName);
+                Burner.Burn(Converter.OutputFolder, _BDSettings.DiscName);
                 // Only real burning changes the last entry to Burning. For ISO the last entry is
                 // the conversion entry itself, and its state comes from the burner.
                 if (_BDSettings.BurnAction == BurnActionEnum.Burn)

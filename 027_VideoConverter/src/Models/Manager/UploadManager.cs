@@ -13,7 +13,7 @@ using ConverterCommon;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
-using ConverterCommon.Models.DownloaderBase;
+using static ConverterCommon.Models.DownloaderBase;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
@@ -752,7 +752,7 @@ namespace VideoConverter.Models.Manager
                             }
 
                             // open file to see if if is valid or no
-                            var src = (MediaSourceFile)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("D277BB23-C17D-49C3-9991-052911DBF47A")));
+                            var src = new MediaSourceFile();
                             int res = src.Open(Downloader.DownloadSourceQueue[sourceIndex].OutputPath);
                             if (res == 0)
                             {
@@ -1008,7 +1008,7 @@ namespace VideoConverter.Models.Manager
 
             if (JoinSettings.Join && Track.Tracks.Count > 1)
             {
-                List<TrackManager> downloadTrackManagers = CreateDownloadTrackManagersList(ref urlTracks);
+                List<TrackManager> downloadTrackManagers = CreateDownloadTrackManagersList(out urlTracks);
                 TrackManagers.AddRange(downloadTrackManagers);
 
                 // Joining: one root row, which becomes a playlist header with numbered parts when
@@ -1495,7 +1495,7 @@ namespace VideoConverter.Models.Manager
             List<URLTrackBase> urlTracks = new List<URLTrackBase>();
             if (JoinSettings.Join && Track.Tracks.Count > 1)
             {
-                downloadTrackManagers = CreateDownloadTrackManagersList(ref urlTracks);
+                downloadTrackManagers = CreateDownloadTrackManagersList(out urlTracks);
                 TrackManagers.AddRange(downloadTrackManagers);
                 
                 for (int j = 0; j < Track.Tracks.Count; j++)
@@ -1704,11 +1704,11 @@ namespace VideoConverter.Models.Manager
         {
             Converter.SlideShowTrack = SlideShowTrack;
 
-            long tempFreeSpaceRequired;
+            long tempFreeSpaceRequired = 0;
             bool existDownloadTrack = Track.Tracks.OfType<URLTrack>().Any();
             if (existDownloadTrack && JoinSettings.Join && Track.Tracks.Count > 1)
             {
-                if (!Converter.PrepareToConvert(trackCount, out tempFreeSpaceRequired))
+                if (!Converter.PrepareToConvert(trackCount, ref tempFreeSpaceRequired))
                 {
                     if (Converter.State == OperationState.Error && Converter.Error == ErrorType.FailedToCreateTempFolder)
                     {
@@ -1720,7 +1720,7 @@ namespace VideoConverter.Models.Manager
             }
             else
             {
-                if (!Converter.PrepareToConvert(trackCount, out tempFreeSpaceRequired))
+                if (!Converter.PrepareToConvert(trackCount, ref tempFreeSpaceRequired))
                 {
                     if (Converter.State == OperationState.Error && Converter.Error == ErrorType.FailedToCreateTempFolder)
                     {

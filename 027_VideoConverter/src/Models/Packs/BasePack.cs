@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using Common.Models.Packs;
-using Common.ViewModels;
+using VideoConverter.ViewModels;
 using NLog;
 using VideoConverter.ViewModels.Packs.Install;
 using VideoConverter.ViewModels.Packs.Install.Wizard;

@@ -14,6 +14,8 @@ using VideoConverter.Monetization;
 using VideoConverter.Services;
 using VideoConverter.Tools;
 using VideoConverter.ViewModels.Packs.Install;
+using VideoConverter.ViewModels.GoldPackActivationViewModels;
+using VideoConverter.Views;
 using ValidatorsFactory = Common.Tools.LicenseValidation.ValidatorsFactory;
 
 namespace VideoConverter.Models.Packs
@@ -99,7 +101,7 @@ namespace VideoConverter.Models.Packs
             InstallInternal(viewModelsFactory, owner);
         }
 
-        protected override System.Func<System.Action<Common.ViewModels.ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(string eventSource)
+        protected override System.Func<System.Action<ViewModels.ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(string eventSource)
         {
             var notifyDialogShower = new CommonNotifyDialogShower(
                 new NotifyGoldPackDialogShower(),

@@ -3,7 +3,7 @@ using System.Globalization;
 using Common.Features;
 using Common.Models;
 using Common.Monetization;
-using Common.ViewModels;
+using VideoConverter.ViewModels;
 using Common.Services;
 using Common.Tools;
 using Common.Tools.LicenseValidation;
@@ -19,6 +19,7 @@ using VideoConverter.Tools;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using VideoConverter.ViewModels.Packs.Install;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
+using VideoConverter.Views;
 
 namespace VideoConverter.Models.Packs
 {

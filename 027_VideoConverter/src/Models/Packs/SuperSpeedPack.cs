@@ -4,7 +4,7 @@ using Common.Models;
 using Common.Models.Packs;
 using Common.Monetization;
 using Common.Services;
-using Common.ViewModels;
+using VideoConverter.ViewModels;
 using Monetization.Payments;
 using VideoConverter.Monetization;
 using VideoConverter.Services;
@@ -12,10 +12,9 @@ using VideoConverter.Tools;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using VideoConverter.ViewModels.Packs.Install;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
-using VideoConverter.ViewModels.Packs.Install.Wizard.WizardView;
+using Common.Tools;
 using VideoConverter.ViewModels.SuperSaleActivationViewModels;
 using VideoConverter.Views;
-using VideoConverter.Views.Frames.Packs.GoldPack;
 
 namespace VideoConverter.Models.Packs
 {

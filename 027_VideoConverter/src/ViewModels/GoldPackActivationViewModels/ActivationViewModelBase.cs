@@ -23,6 +23,11 @@ namespace VideoConverter.ViewModels.GoldPackActivationViewModels
       }
     }
 
+    /// <summary>
+    /// The payment of the offer the user chose; the offer screens set it before Activate.
+    /// </summary>
+    public IWebPayment WebPayment { get; set; }
+
     public abstract void Activate();
     public abstract void AcceptLicence();
 

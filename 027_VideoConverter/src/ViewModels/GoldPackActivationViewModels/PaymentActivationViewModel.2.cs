@@ -8,8 +8,8 @@ namespace VideoConverter.ViewModels.GoldPackActivationViewModels
   using Common.Tools.Web;
 
   /// <summary>
-  /// Base for the pack key screens of the two-price offers: the offer screen sets the price and opens the payment, this
-  /// screen checks the entered key through the pack's payment checker, stores an accepted key and reports it.
+  /// Base for the pack key screens of the two-price offers: the offer screen sets the price and the payment, which this
+  /// screen opens; it checks the entered key through the pack's payment checker, stores an accepted key and reports it.
   /// </summary>
   public abstract class PaymentActivationViewModel : ActivationViewModelBase
   {
@@ -73,11 +73,14 @@ namespace VideoConverter.ViewModels.GoldPackActivationViewModels
     }
 
     /// <summary>
-    /// The payment itself is opened by the offer screen; here activating means accepting the entered key.
+    /// Opens the payment the offer screen chose; the key is entered on the next step.
     /// </summary>
     public override void Activate()
     {
-      AcceptLicence();
+      if (WebPayment != null)
+      {
+        _urlOpener.OpenUrl(new Uri(WebPayment.GenerateLink()));
+      }
     }
 
     /// <summary>

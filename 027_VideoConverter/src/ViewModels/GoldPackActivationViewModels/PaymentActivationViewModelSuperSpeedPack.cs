@@ -3,9 +3,8 @@ using Common.Tools.LicenseValidation;
 using Common.Tools.Web;
 using ConverterCommon.Statistics;
 using Common.Models;
-using Common.MiddlewareController;
+using Common.DravotoDialogs;
 using VideoConverter.Tools;
-using VideoConverter.Monetization.Activation;
 using Common.Services;
 
 namespace VideoConverter.ViewModels.GoldPackActivationViewModels

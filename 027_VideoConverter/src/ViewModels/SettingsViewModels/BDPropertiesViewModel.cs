@@ -17,12 +17,14 @@ using ConverterCommon.Services;
 using AlvaLin;
 using Monetization.Wizards;
 using Toggling;
+using VideoConverter.Models;
 using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.DownloadURL;
 using VideoConverter.Models.Manager;
 using VideoConverter.Services;
 using VideoConverter.Tools;
 using VideoConverter.Tools.WorkingProject;
+using StatisticKeys = VideoConverter.Tools.StatisticKeys;
 
 namespace VideoConverter.ViewModels.SettingsViewModels
 {
@@ -30,7 +32,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
     /// View model for the Blu-ray burn dialog: maps disc size and menu type to list indexes,
     /// estimates output quality and prepares the burn.
     /// </summary>
-    public class BDPropertiesViewModel : BurnPropertiesViewModel
+    public partial class BDPropertiesViewModel : BurnPropertiesViewModel
     {
         #region Properties
 

@@ -19,12 +19,10 @@ using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services;
 using ConverterCommon.Tools;
 using ConverterCommon.ViewModels;
-using ConverterCommon.ViewModels.NotWpfViewModels;
 using GAnalytics;
 using Monetization.Wizards;
 using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.DownloadURL;
-using VideoConverter.Models.FileFormat.WithMenu.DVD;
 using VideoConverter.Tools.WorkingProject;
 
 namespace VideoConverter.ViewModels.SettingsViewModels

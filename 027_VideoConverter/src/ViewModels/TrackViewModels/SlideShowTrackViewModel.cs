@@ -11,6 +11,8 @@ using Common.Tools;
 using ConverterCommon.Models;
 using ConverterCommon.Models.Tracks;
 using ConverterCommon.Tools;
+using VideoConverter.Tools;
+using StatisticKeys = VideoConverter.Tools.StatisticKeys;
 using ConverterCommon.ViewModels;
 using WelroTo;
 using FMMediaSourceLib;
@@ -31,7 +33,7 @@ namespace VideoConverter.ViewModels.TrackViewModels
         private static readonly AudioPropsViewModel NoAudioAudioProps = new AudioPropsViewModel(QuavaLia.NoAudio, null, false, false);
 
         public SlideShowTrackViewModel(SlideShowTrack track, bool join, GAnalytics.Common.IAnalyticsCollectorProvider collectorProvider, IEnvironmentProvider environmentProvider,
-            ApplicationSettings applicationSettings, Analytics.IAnalytics analytics, Monetization.Wizards.ISellingWizardsManager sellingWizardsManager,
+            ApplicationSettings applicationSettings, Analytics.IAnalytics analytics, global::Monetization.Wizards.ISellingWizardsManager sellingWizardsManager,
             ILicenseValidator megaPackLicenseValidator)
             : base(track, join, collectorProvider, environmentProvider, null, null, applicationSettings, analytics, sellingWizardsManager, megaPackLicenseValidator)
         {

@@ -9,6 +9,8 @@ namespace ConverterCommon.Models.ConvertSettings
     {
         public abstract Preset Preset { get; }
 
+        public virtual int PresetIndex { get; set; }
+
         public override Preset LoadPreset()
         {
             return Preset;

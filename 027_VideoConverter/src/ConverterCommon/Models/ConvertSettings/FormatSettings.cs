@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
+using Common;
 using Common.Presets;
 
 namespace ConverterCommon.Models.ConvertSettings
@@ -9,33 +11,54 @@ namespace ConverterCommon.Models.ConvertSettings
     /// </summary>
     public class FormatSettings : ConvertSettings
     {
-        private string _outputDirectory;
+        private static string _outputDirectory;
+        private static readonly Dictionary<string, FormatSettings> ByFormat = new Dictionary<string, FormatSettings>();
 
         public FormatSettings(string groupName)
         {
             GroupName = groupName;
             Format = groupName;
-            CorrectnessFileSizeFactor = 1;
-            OutputPathCurrentIndex = -1;
+            ByFormat[groupName] = this;
         }
 
         public string GroupName { get; }
 
-        public virtual int PresetIndex { get; set; }
+        public override int PresetIndex { get; set; }
+
+        /// <summary>
+        /// The preset index of the settings of SettingsBase.CurrentFormat (0 while no such settings exist).
+        /// </summary>
+        public static int PresetIndexCurrentFormat
+        {
+            get
+            {
+                FormatSettings settings;
+                return ByFormat.TryGetValue(CurrentFormat ?? string.Empty, out settings) ? settings.PresetIndex : 0;
+            }
+        }
 
         public override Preset Preset
         {
             get
             {
-                List<Preset> presets = Presets.PresetsByGroup(GroupName);
+                List<Preset> presets = Presets;
                 return PresetIndex >= 0 && PresetIndex < presets.Count ? presets[PresetIndex] : new Preset();
             }
         }
 
         /// <summary>
+        /// The presets of the format's group.
+        /// </summary>
+        public List<Preset> Presets
+        {
+            get { return Models.Presets.PresetsByGroup(GroupName); }
+        }
+
+        /// <summary>
+        /// The output folder, file name and the dialogs' recent folders are the same for every format.
         /// A new folder clears the overwrite flag; setting the same folder again keeps it.
         /// </summary>
-        public string OutputDirectory
+        public static string OutputDirectory
         {
             get { return _outputDirectory; }
             set
@@ -47,15 +70,17 @@ namespace ConverterCommon.Models.ConvertSettings
             }
         }
 
-        public string OutputFileName { get; set; }
+        public static string OutputFileName { get; set; }
+
+        public static ObservableCollection<OutputPathViewModel> OutputPathCollection { get; } = new ObservableCollection<OutputPathViewModel>();
 
         public virtual string OutputPath
         {
             get { return Path.Combine(OutputDirectory, OutputFileName); }
         }
 
-        public int OutputPathCurrentIndex { get; set; }
+        public static int OutputPathCurrentIndex { get; set; } = -1;
 
-        public double CorrectnessFileSizeFactor { get; set; }
+        public static double CorrectnessFileSizeFactor { get; set; } = 1;
     }
 }

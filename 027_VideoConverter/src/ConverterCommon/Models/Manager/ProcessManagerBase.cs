@@ -227,6 +227,11 @@ namespace ConverterCommon.Models.Manager
             return TrackManagers.FindIndex(t => t.IndexInUploader == indexInUploader);
         }
 
+        public bool IsTrackManagerStateChangedNotNull()
+        {
+            return TrackManagerStateChanged != null;
+        }
+
         public void TrackManagerStateChangedCall(int index)
         {
             TrackManagerStateChanged?.Invoke(index);

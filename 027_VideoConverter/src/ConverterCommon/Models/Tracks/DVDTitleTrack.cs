@@ -6,5 +6,7 @@ namespace ConverterCommon.Models.Tracks
     public class DVDTitleTrack : VideoTrack
     {
         public string DVDFolder { get; set; }
+
+        public int TitleID { get; set; }
     }
 }

@@ -1,3 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using ConverterCommon.Models.Subtitles;
+using FMMediaSourceLib;
+using FMTransformBaseLib;
+
 namespace ConverterCommon.Models.Tracks
 {
     /// <summary>
@@ -6,5 +13,32 @@ namespace ConverterCommon.Models.Tracks
     public class VideoTrack : Track, IVideoTrack
     {
         public string FileName { get; set; }
+
+        /// <summary>
+        /// The file's own length; Duration is the length left after the cuts.
+        /// </summary>
+        public TimeSpan OriginalDuration { get; set; }
+
+        /// <summary>
+        /// The file's audio tracks (their formats), one entry each.
+        /// </summary>
+        public List<object> CollectionAudioProps { get; } = new List<object>();
+
+        public int CurrentAudioIndex { get; set; }
+
+        public FM_TRANSFORM_ROTATE RotateMode { get; set; }
+
+        public TrackSubtitles Subtitles { get; } = new TrackSubtitles();
+
+        public Rect FrameCrop { get; set; } = Rect.Empty;
+
+        public bool IsFrameCropped { get; set; }
+
+        public bool IsFrameCroppedManually { get; set; }
+
+        /// <summary>
+        /// The cuts, in the file's time.
+        /// </summary>
+        public DeleteInterval DeleteInterval { get; set; }
     }
 }

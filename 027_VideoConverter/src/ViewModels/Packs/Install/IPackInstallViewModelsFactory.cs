@@ -14,8 +14,6 @@ namespace VideoConverter.ViewModels.Packs.Install
         /// </summary>
         ViewModelBase CreateStartingViewModel();
 
-        ViewModelBase CreateWaitingViewModel();
-
         ViewModelBase CreateEnterKeyViewModel();
 
         /// <summary>

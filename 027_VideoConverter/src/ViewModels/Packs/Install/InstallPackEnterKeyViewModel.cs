@@ -1,12 +1,14 @@
 namespace VideoConverter.ViewModels.Packs.Install
 {
   using System;
-  using Common.Statistics;
+  using System.Globalization;
   using Common.Tools;
-  using ConverterCommon.Models;
   using System.Windows.Input;
   using Common.Commands;
+  using GAnalytics;
   using GAnalytics.Parameters.Events;
+  using global::Monetization.Services.ReactivateKey;
+  using VideoConverter.ViewModels.Packs.Install.Wizard;
 
   /// <summary>
   /// Key entry screen. It uses the shared activation view model, offers a free key for blacklisted
@@ -17,19 +19,33 @@ namespace VideoConverter.ViewModels.Packs.Install
     private const string FreeKeyPageUrlBase = @"http://www.videotools.example/{0}/refer_friend/";
     private readonly IProcessStarter _processStarter;
     private readonly IPackInstallViewModelsFactory _viewModelFactory;
+    private readonly ILegacyPackWizard _legacyPackWizard;
     private readonly Action<ViewModelBase> _changeViewModel;
-    private readonly GAnalytics.GAnalytics.IGAnalyticsCollector _statisticsCollector;
+    private readonly AnalyticsCollectorBase _statisticsCollector;
+    private readonly CultureInfo _cultureInfo;
+    private readonly IReactivateKeyService _reactivateKeyService;
     private ICommand _closeCommand;
     private ICommand _getKeyCommand;
     private ICommand _getFreeKeyCommand;
     private bool _getFreeKeyVisibility;
+    protected bool _referralSystemIsEnabled;
 
-    public InstallPackEnterKeyViewModel(IPackInstallViewModelsFactory viewModelFactory, Action<ViewModelBase> changeViewModel, IProcessStarter processStarter, GAnalytics.GAnalytics.IGAnalyticsCollector statisticsCollector)
+    public InstallPackEnterKeyViewModel(IPackInstallViewModelsFactory viewModelFactory, Action<ViewModelBase> changeViewModel, IProcessStarter processStarter,
+      AnalyticsCollectorBase statisticsCollector, CultureInfo cultureInfo, IReactivateKeyService reactivateKeyService)
+      : this(viewModelFactory, (ILegacyPackWizard)null, processStarter, statisticsCollector, cultureInfo, reactivateKeyService)
+    {
+      _changeViewModel = changeViewModel;
+    }
+
+    public InstallPackEnterKeyViewModel(IPackInstallViewModelsFactory viewModelFactory, ILegacyPackWizard legacyPackWizard, IProcessStarter processStarter,
+      AnalyticsCollectorBase statisticsCollector, CultureInfo cultureInfo, IReactivateKeyService reactivateKeyService)
     {
       _processStarter = processStarter;
       _viewModelFactory = viewModelFactory;
-      _changeViewModel = changeViewModel;
+      _legacyPackWizard = legacyPackWizard;
       _statisticsCollector = statisticsCollector;
+      _cultureInfo = cultureInfo;
+      _reactivateKeyService = reactivateKeyService;
       // The handler is not detached here, so each screen built from the factory stays attached to
       // the shared activation view model.
       _viewModelFactory.ActivationViewModel.PropertyChanged += ActivationViewModelOnPropertyChanged;
@@ -39,6 +55,10 @@ namespace VideoConverter.ViewModels.Packs.Install
     {
       // Reacts only when blacklist status changes. A second blacklisted key right after another
       // sends no new event, because the setter skips equal values.
+      if (propertyChangedEventArgs.PropertyName == "Key")
+      {
+        _reactivateKeyService.HandleKeyValidationResult(ActivationViewModel.KeyValidationResult);
+      }
       if (propertyChangedEventArgs.PropertyName == "IsKeyBlackListed")
       {
         UpdateGetFreeKeyVisibility();
@@ -49,7 +69,7 @@ namespace VideoConverter.ViewModels.Packs.Install
     private void UpdateGetFreeKeyVisibility()
     {
       // Reads the stored result, which the Key setter assigns before raising IsKeyBlackListed.
-      GetFreeKeyVisibility = ActivationViewModel.KeyValidationResult.IsKeyBlackListed;
+      GetFreeKeyVisibility = _referralSystemIsEnabled && ActivationViewModel.KeyValidationResult.IsKeyBlackListed;
     }
 
     private void SendBannedKeyEnteredEvent()
@@ -68,7 +88,7 @@ namespace VideoConverter.ViewModels.Packs.Install
 
     #region Properties
 
-    public string Title { get; set; }
+    public string PackTitle { get; set; }
 
     public bool GetFreeKeyVisibility
     {
@@ -104,7 +124,7 @@ namespace VideoConverter.ViewModels.Packs.Install
       SendGetFreeKeyButtonPressedEvent();
       try
       {
-        var locale = Options.Instance.CultureInfo.TwoLetterISOLanguageName;
+        var locale = _cultureInfo.TwoLetterISOLanguageName;
         // "ja" becomes "jp" in the page path. Other languages use their two-letter code, for
         // example "de".
         locale = ((locale == "ja") ? "jp" : locale);
@@ -124,7 +144,14 @@ namespace VideoConverter.ViewModels.Packs.Install
 
     private void GetKey()
     {
-      _changeViewModel(_viewModelFactory.CreateStartingViewModel());
+      if (_legacyPackWizard != null)
+      {
+        _legacyPackWizard.HandleGetKeyPressed();
+      }
+      else
+      {
+        _changeViewModel(_viewModelFactory.CreateStartingViewModel());
+      }
     }
 
     private void Close()

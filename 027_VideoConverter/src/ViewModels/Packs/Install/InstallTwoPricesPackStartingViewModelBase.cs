@@ -24,7 +24,7 @@ namespace VideoConverter.ViewModels.Packs.Install
 
         protected InstallTwoPricesPackStartingViewModelBase(
             IPackInstallViewModelsFactory viewModelFactory, 
-            Action<Common.ViewModels.ViewModelBase> changeViewModel,
+            Action<ViewModelBase> changeViewModel,
             AnalyticsCollectorBase analyticsCollector, 
             IPackTwoPricesProvider packPricesProvider,
             IOfferCurrencyProvider offerCurrencyProvider,

@@ -1,14 +1,8 @@
 using System;
-using System.Windows.Controls;
 using Analytics;
-using Common.Currency;
-using Common.Settings;
 using Common.Tools;
 using GAnalytics;
-using Monetization.Coupon;
-using Monetization.Main;
 using Monetization.Payments;
-using Monetization.Services.Discounts.Categories;
 using Monetization.Services.ReactivateKey;
 
 namespace VideoConverter.ViewModels.Packs.Install
@@ -26,7 +20,7 @@ namespace VideoConverter.ViewModels.Packs.Install
         private readonly IAnalytics _analytics;
 
         public TwoPricesGoldPackViewModelsFactory(GoldPackActivationViewModels.ActivationViewModelBase activationViewModel,
-            Action<Common.ViewModels.ViewModelBase> changeViewModel, AnalyticsCollectorBase salesPipelineAnalyticsCollector,
+            Action<ViewModelBase> changeViewModel, AnalyticsCollectorBase salesPipelineAnalyticsCollector,
             string eventSource, IPackTwoPricesProvider packPricesProvider,
             IOfferCurrencyProvider offerCurrencyProvider, IProcessStarter processStarter,
             AnalyticsCollectorBase bannedKeysAnalyticsCollector, IWebPayment unlimitedPayPalWebPayment,
@@ -41,7 +35,7 @@ namespace VideoConverter.ViewModels.Packs.Install
             CommonTitle = commonTitle;
         }
 
-        public override Common.ViewModels.ViewModelBase CreateStartingViewModel()
+        public override ViewModelBase CreateStartingViewModel()
         {
             // Each call builds a new screen. The screen gets both payment pairs, unlimited first
             // and then one-year, plus the event source and IAnalytics alongside the sales

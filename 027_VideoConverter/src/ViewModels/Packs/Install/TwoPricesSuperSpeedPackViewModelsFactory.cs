@@ -1,23 +1,12 @@
 using System.Windows.Controls;
-using Common.Currency;
 using Common.Tools;
-using Common.Settings;
-using Common.Settings.Partners;
-using Common.Settings.Packs;
 using Common.ViewModels;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
 using GAnalytics;
 using GAnalytics.Common;
-using Monetization.Coupon;
-using Monetization.Main;
 using Monetization.Payments;
-using Monetization.Services.Banlist;
-using Monetization.Services.Discounts.Categories;
 using Monetization.Services.ReactivateKey;
-using VideoConverter.ViewModels.Converter;
-using VideoConverter.ViewModels.List;
-using VideoConverter.ViewModels.Packs.SpecialPacks;
 
 namespace VideoConverter.ViewModels.Packs.Install
 {

@@ -1,0 +1,9 @@
+namespace Common.HowToDeserializer
+{
+    public class HowToItem
+    {
+        public string Name { get; set; }
+
+        public string Url { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ConverterCommon.Models.Tracks
+{
+    public enum ThumbnailKind
+    {
+        Default,
+        Preview,
+        Letter = Preview
+    }
+}

@@ -1,0 +1,10 @@
+namespace ConverterCommon.Services
+{
+    /// <summary>
+    /// Shows the progress window of the job a settings dialog has just started.
+    /// </summary>
+    public interface IConversionProgressUiService
+    {
+        void ShowProgress();
+    }
+}

@@ -1,0 +1,10 @@
+namespace ConverterCommon.Services
+{
+    /// <summary>
+    /// The prefix put before the names of the files and discs the program makes.
+    /// </summary>
+    public interface IPrefixProvider
+    {
+        string GetFileNamePrefix();
+    }
+}

@@ -1,0 +1,7 @@
+namespace VideoConverter.Models
+{
+    public class DVDMenuTextRect
+    {
+        public DVDMenuFont Font { get; set; } = new DVDMenuFont();
+    }
+}

@@ -1,0 +1,9 @@
+namespace VideoConverter.Models.Manager.YouTubeUploader
+{
+    public enum YouTubeLoginResult
+    {
+        OK,
+        Failed,
+        DVDFailed
+    }
+}

@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using Common;
+using ConverterCommon.DataConverters;
+using ConverterCommon.Models.Tracks;
+using FMMediaSourceLib;
+using NLog;
+using VideoConverter.Commands;
+using VideoConverter.Views;
+
+namespace VideoConverter.ViewModels.EditViewModels
+{
+	/// <summary>
+	/// View model for the slideshow edit dialog: it plays the slideshow as it will be converted (the photos
+	/// joined with fades, and the chosen soundtrack) and lets the photos be put in another order in its photo
+	/// list. OK gives the track the new order; Cancel leaves the track as it was.
+	/// </summary>
+	public class SlideShowEditViewModel : EditViewModel
+	{
+		private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+
+		private const string DOPhotoVisibleString = "DOPhotoVisible";
+
+		private SlideShowTrack _track;
+		private SlideShowEditView _slideShowEditView;
+		private MediaSourceSyncReader _syncReader;
+		private MediaSourceCache _pCache;
+		private MediaSourceFile _audioMediaSource;
+		private DelegateCommand _openPhotosCommand;
+
+		public ObservableCollection<SlideShowPhotoItemViewModel> Photos { get; } = new ObservableCollection<SlideShowPhotoItemViewModel>();
+
+		public string Title { get; private set; }
+
+		public bool DOPhotoVisible { get; private set; }
+
+		public ICommand OpenPhotosCommand
+		{
+			get { return _openPhotosCommand ?? (_openPhotosCommand = new DelegateCommand(() => SetDropOutSSOpen(!DOPhotoVisible))); }
+		}
+
+		public void SetDropOutSSOpen(bool isOpen)
+		{
+			DOPhotoVisible = isOpen;
+			OnPropertyChanged(DOPhotoVisibleString);
+		}
+
+		/// <summary>
+		/// Runs the dialog modally. True when OK gave the track another photo order; false on Cancel or when
+		/// nothing changed. After an unexpected error it is true, so the caller refreshes.
+		/// </summary>
+		public bool Edit(SlideShowTrack track)
+		{
+			try
+			{
+				_track = track;
+				foreach (var fileName in track.ImageFileNameList)
+				{
+					Photos.Add(new SlideShowPhotoItemViewModel(fileName));
+				}
+
+				_syncReader = new MediaSourceSyncReader();
+				_syncReader.AddTrack((int)FM_MEDIA_TYPE.FM_MEDIA_VIDEO, 0, CreatePhotoJoin(), 0);
+				if (track.IsAudio && File.Exists(track.AudioFileName))
+				{
+					_audioMediaSource = new MediaSourceFile();
+					if (_audioMediaSource.Open(track.AudioFileName) == (int)FM_ERR.FM_ERR_OK)
+					{
+						_syncReader.AddTrack((int)FM_MEDIA_TYPE.FM_MEDIA_AUDIO, 0, _audioMediaSource, 0);
+					}
+				}
+
+				_pCache = new MediaSourceCache();
+				_pCache.SetSource(_syncReader);
+				_pCache.ThreadStart();
+				PMsStreams = (MediaSourceStreams)_pCache;
+				Photos.CollectionChanged += Photos_CollectionChanged;
+
+				CreateWindow();
+				try
+				{
+					_slideShowEditView.ShowDialog();
+				}
+				catch (Exception ex)
+				{
+					DravotoDialog.Show(QuavaLia.MsgTitlePlayerError, QuavaLia.MsgTextPlayerWillBeClosed);
+					_logger.ErrorException("Edit() exception: ", ex);
+				}
+
+				SaveWindowParams();
+				bool ok = _slideShowEditView.DialogResult == true;
+				if (ok && _slideShowEditView.player != null)
+				{
+					CurrentTime = _slideShowEditView.player.CurrentTime;
+				}
+				_slideShowEditView = null;
+				if (!ok)
+				{
+					return false;
+				}
+				return ApplyPhotoOrder();
+			}
+			catch (Exception ex)
+			{
+				_logger.ErrorException("", ex);
+				DravotoDialog.Show(QuavaLia.MsgTitlePlayerError, QuavaLia.MsgTextPlayerWillBeClosed);
+				return true;
+			}
+		}
+
+		public override bool SetSize(int width, int height)
+		{
+			PlayerWidth = width;
+			PlayerHeight = height;
+			if (PMsStreams == null)
+				return false;
+			PMsStreams.Lock();
+			foreach (var source in _track.MediaSources)
+			{
+				source.SetSizeBySampleAspect(width, height, 1, 1);
+			}
+			PMsStreams.Update();
+			PMsStreams.Unlock();
+			return true;
+		}
+
+		public override void Dispose()
+		{
+			Photos.CollectionChanged -= Photos_CollectionChanged;
+			if (_pCache != null)
+			{
+				_pCache.Close();
+			}
+			if (_syncReader != null)
+			{
+				_syncReader.ReleaseInternalData();
+			}
+			if (_audioMediaSource != null)
+			{
+				_audioMediaSource.Close();
+			}
+			PMsStreams = null;
+			_track = null;
+		}
+
+		protected override void Ok()
+		{
+			_slideShowEditView.Focus();
+			_slideShowEditView.DialogResult = true;
+		}
+
+		protected override void Cancel()
+		{
+			_slideShowEditView.Focus();
+			_slideShowEditView.RealCancel = true;
+			_slideShowEditView.DialogResult = false;
+		}
+
+		/// <summary>
+		/// The photos in the list's order, each shown for the interval plus its share of the fades, as the
+		/// converter joins them.
+		/// </summary>
+		private MediaSourceJoin CreatePhotoJoin()
+		{
+			var join = new MediaSourceJoin();
+			var sources = PhotoSources();
+			long transition = _track.TransitionTimeMillisec * 1000;
+			for (int i = 0; i < sources.Count; i++)
+			{
+				bool end = i == 0 || i == sources.Count - 1;
+				sources[i].DurationOriginal = TimeSpanToMicroSecsConverter.Convert(_track.Interval) + (end ? transition / 2 : transition);
+				sources[i].SetSizeBySampleAspect(PlayerWidth, PlayerHeight, 1, 1);
+				if (i < sources.Count - 1)
+					join.Add(sources[i], FM_TRANSITION.FM_TRANSITION_FADE, transition);
+				else
+					join.Add(sources[i], FM_TRANSITION.FM_TRANSITION_NONE, 0);
+			}
+			return join;
+		}
+
+		/// <summary>
+		/// The track's photo sources (parallel to its ImageFileNameList) in the order of the photo list.
+		/// </summary>
+		private List<MediaSourceImage> PhotoSources()
+		{
+			var left = _track.MediaSources.ToList();
+			var sources = new List<MediaSourceImage>();
+			foreach (var photo in Photos)
+			{
+				var source = left.FirstOrDefault(s => s.FileName == photo.FileName);
+				if (source != null)
+				{
+					sources.Add(source);
+					left.Remove(source);
+				}
+			}
+			return sources;
+		}
+
+		private void Photos_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			PMsStreams.Lock();
+			_syncReader.RemoveTrack((int)FM_MEDIA_TYPE.FM_MEDIA_VIDEO, 0);
+			_syncReader.AddTrack((int)FM_MEDIA_TYPE.FM_MEDIA_VIDEO, 0, CreatePhotoJoin(), 0);
+			PMsStreams.Update();
+			PMsStreams.Unlock();
+			if (_slideShowEditView != null && _slideShowEditView.player != null)
+			{
+				_slideShowEditView.player.SeekTo(_slideShowEditView.player.CurrentTime);
+			}
+		}
+
+		/// <summary>
+		/// Gives the track the list's order; the first photo is the track's picture, so a new first photo
+		/// needs a new thumbnail.
+		/// </summary>
+		private bool ApplyPhotoOrder()
+		{
+			var order = Photos.Select(p => p.FileName).ToList();
+			if (order.SequenceEqual(_track.ImageFileNameList))
+			{
+				return false;
+			}
+			MustUpdateImage = order[0] != _track.ImageFileNameList[0];
+			var sources = PhotoSources();
+			_track.ImageFileNameList.Clear();
+			_track.ImageFileNameList.AddRange(order);
+			_track.MediaSources.Clear();
+			_track.MediaSources.AddRange(sources);
+			if (sources.Count > 0)
+			{
+				_track.MediaSource = sources[0];
+			}
+			return true;
+		}
+
+		private void CreateWindow()
+		{
+			_slideShowEditView = new SlideShowEditView();
+			_slideShowEditView.Owner = MainView._MainView;
+			_slideShowEditView.StartTime = CurrentTime;
+			_slideShowEditView.DataContext = this;
+			_slideShowEditView.Source = (MediaSource)PMsStreams;
+			_slideShowEditView.Volume = Volume;
+			_slideShowEditView.Mute = Mute;
+			_slideShowEditView.Width = Width;
+			_slideShowEditView.Height = Height;
+			_slideShowEditView.MinWidth = MinWidth;
+			_slideShowEditView.MinHeight = MinHeight;
+			if (Top != -1 && Left != -1)
+			{
+				_slideShowEditView.Top = Top;
+				_slideShowEditView.Left = Left;
+			}
+			else
+			{
+				_slideShowEditView.Top = MainView._MainView.Top + 50;
+				_slideShowEditView.Left = MainView._MainView.Left + 50;
+			}
+			_slideShowEditView.WindowState = Maximized ? WindowState.Maximized : WindowState.Normal;
+			Title = _track.Title;
+		}
+
+		/// <summary>
+		/// Keeps the window's bounds (the restored ones when maximized) and the player's volume for the next
+		/// editor.
+		/// </summary>
+		private void SaveWindowParams()
+		{
+			Maximized = _slideShowEditView.WindowState == WindowState.Maximized;
+			Width = Maximized ? _slideShowEditView.LastRestoredWidth : (int)_slideShowEditView.Width;
+			Height = Maximized ? _slideShowEditView.LastRestoredHeight : (int)_slideShowEditView.Height;
+			Top = Maximized ? _slideShowEditView.LastRestoredTop : (int)_slideShowEditView.Top;
+			Left = Maximized ? _slideShowEditView.LastRestoredLeft : (int)_slideShowEditView.Left;
+			Volume = _slideShowEditView.Volume;
+			Mute = _slideShowEditView.Mute;
+		}
+	}
+}

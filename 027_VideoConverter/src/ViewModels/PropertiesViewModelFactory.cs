@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using System.Linq;
+using Common.Experiments.Tools;
+using Common.Services;
+using ConverterCommon.Models;
+using ConverterCommon.Models.ConversionEstimation;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.RemoveBranding;
+using ConverterCommon.Services;
+using VideoConverter.Models;
+using VideoConverter.Models.ConvertSettings;
+using VideoConverter.Models.Manager;
+using VideoConverter.Services;
+using VideoConverter.ViewModels.ProgressViewModels;
+using VideoConverter.ViewModels.SettingsViewModels;
+using VideoConverter.ViewModels.SuperSpeedPack;
+using VideoConverter.Tools.WorkingProject;
+
+namespace VideoConverter.ViewModels
+{
+    /// <summary>
+    /// The settings dialog of a chosen format over the program's services: its job's manager, its progress window and the dialog itself.
+    /// </summary>
+    public class PropertiesViewModelFactory
+    {
+        private static readonly string[] CellPhoneFormats = { "Sony", "Xbox", "Samsung", "Android", "Apple", "Nokia", "BlackBerry" };
+
+        private readonly AppServices _services;
+        private readonly INavigator _navigator;
+        private readonly IPrefixProvider _prefixProvider = new PrefixProvider();
+
+        public PropertiesViewModelFactory(AppServices services, INavigator navigator)
+        {
+            _services = services;
+            _navigator = navigator;
+        }
+
+        /// <summary>
+        /// The format's dialog, or null for a format without one (Youtube: the upload has no settings dialog in the tree).
+        /// </summary>
+        public ConvertPropertiesViewModel Create(string format, Dictionary<string, SettingsBase> settingsList, IMainModel mainModel, WorkingProject workingProject)
+        {
+            switch (settingsList[format])
+            {
+                case DVDSettings dvd:
+                    return CreateDVD(dvd, mainModel);
+                case BDSettings bd:
+                    return CreateBD(bd, mainModel, workingProject);
+                case HTML5Settings html5:
+                    return CreateHTML5(html5, mainModel, workingProject);
+                case YouTubeSettings _:
+                    return null;
+                case FormatSettings settings:
+                    return CellPhoneFormats.Contains(format)
+                        ? CreateCellPhone(settings, mainModel, workingProject)
+                        : CreateChooseFormat(format, settings, new SettingsProvider(settingsList), mainModel, workingProject);
+                default:
+                    return null;
+            }
+        }
+
+        private ConvertPropertiesViewModel CreateDVD(DVDSettings settings, IMainModel mainModel)
+        {
+            var manager = new DVDBurnManager(settings, _services.Options, NeedToAddBranding, TempFolderManager, null, null, _services.EnvironmentProvider,
+                _services.ApplicationSettings);
+            return new DVDPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null,
+                _services.Options, TempFolderManager, _navigator, _services.Analytics, null, GoldPack, null, _prefixProvider, null);
+        }
+
+        private ConvertPropertiesViewModel CreateBD(BDSettings settings, IMainModel mainModel, WorkingProject workingProject)
+        {
+            var manager = new BDBurnManager(settings, _services.Options, NeedToAddBranding, TempFolderManager, null, null, _services.EnvironmentProvider,
+                _services.ApplicationSettings);
+            return new BDPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, workingProject,
+                _services.Options, TempFolderManager, _navigator, _services.Analytics, null, GoldPack, null, _prefixProvider, null);
+        }
+
+        private ConvertPropertiesViewModel CreateHTML5(HTML5Settings settings, IMainModel mainModel, WorkingProject workingProject)
+        {
+            var manager = new HTML5Manager(settings, _services.Options, NeedToAddBranding, TempFolderManager, null, null, _services.EnvironmentProvider,
+                _services.ApplicationSettings, IsBusiness, null, _services.DialogShower);
+            return new HTML5SettingsViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
+                workingProject, _services.Options, TempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                _prefixProvider, null);
+        }
+
+        private ConvertPropertiesViewModel CreateCellPhone(FormatSettings settings, IMainModel mainModel, WorkingProject workingProject)
+        {
+            var manager = CreateConvertManager(settings);
+            return new CellPhonePropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
+                workingProject, _services.Options, TempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                _prefixProvider, null);
+        }
+
+        private ConvertPropertiesViewModel CreateChooseFormat(string format, FormatSettings settings, SettingsProvider settingsProvider, IMainModel mainModel,
+            WorkingProject workingProject)
+        {
+            var manager = CreateConvertManager(settings);
+            return new ChooseFormatPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
+                workingProject, _services.Options, TempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                settingsProvider) { SelectedFormat = format };
+        }
+
+        private ConvertManager CreateConvertManager(FormatSettings settings)
+        {
+            return new ConvertManager(settings, _services.Options, NeedToAddBranding, TempFolderManager, null, null, _services.EnvironmentProvider,
+                _services.ApplicationSettings, IsBusiness, null, _services.DialogShower);
+        }
+
+        // the progress window of the dialog's job
+        private IConversionProgressUiService Progress(ProcessManagerBase manager, SettingsBase settings, IMainModel mainModel)
+        {
+            return new ConversionProgressUiService(() => new ConversionSuperSpeedPackProgressViewModel(manager, _services.Options,
+                new SuperSpeedPackProgressViewModel(mainModel.InstallSuperSpeedPack), settings, _services.DialogShower, new PaymentParametersBuilder(), null,
+                _services.Analytics, _navigator, null, _services.Options.CultureInfo, null, null, null, null) { ConversionTimeEstimator = new ConversionTimeEstimator() });
+        }
+
+        private bool NeedToAddBranding()
+        {
+            return !_services.LicenseManagers.RemoveBrandingLicenseManager.EnsureLicenseIsValid();
+        }
+
+        private bool IsBusiness => _services.BusinessLicenseManager.EnsureLicenseIsValid();
+
+        private TempFolderManager TempFolderManager => new TempFolderManager(_services.Options);
+
+        private RemoveBrandingVisibilityProvider RemoveBranding => new RemoveBrandingVisibilityProvider(NeedToAddBranding);
+
+        private Common.Tools.License.ILicenseManager GoldPack => _services.LicenseManagers.GoldPackLicenseManager;
+    }
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using Analytics.Events.FVC;
+using Common.Experiments.Tools;
+using Common.Services;
+using Common.Tools;
+using Common.Tools.HashCalculators;
+using Common.Tools.License;
+using Common.Tools.Web;
+using Monetization.Packs;
+using Monetization.Payments;
+using Monetization.Payments.PriceProvidersInterfaces;
+using Monetization.Services;
+using Monetization.Services.KeyAutoActivation;
+using Monetization.Services.ReactivateKey;
+using Monetization.Services.TextProviders;
+using Monetization.Services.TextProviders.PackFeatures;
+using Monetization.ViewModels;
+using Monetization.Wizards.Mega;
+using SplitTesting;
+using Toggling.Experiments;
+using VideoConverter.Services.EmailGathering;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.Tests.Monetization;
+using VideoConverter.Tests.Toggling;
+using VideoConverter.ViewModels;
+using Xunit;
+using WebClient = Common.Tools.WebClient;
+
+namespace VideoConverter.Tests.MiroVia
+{
+    /// <summary>
+    /// HelpMenuViewModel itself does not load under Mono (a WPF Visibility field); its mega pack entry creates the wizard for the
+    /// HelpMenu source and starts it, which these tests do through the program's factory.
+    /// </summary>
+    [Collection("Serial")]
+    public class HelpMenuTests
+    {
+        [Fact]
+        public void MegaPackFromTheHelpMenu_KeyRefusedByTheLicenceServerInstallsNothing()
+        {
+            var splitTests = new SplitTestingService(new TogglingTests.MemoryStorage(), new NoExperiments(), new TogglingTests.FixedRandom());
+            splitTests.Initialize();
+            SplitTests.Clear();
+            SplitTests.InitWith(splitTests);
+            try
+            {
+                using (var server = new LicenseServer.LicenseServer())
+                {
+                    var checker = new LicenseChecker("MegaPack", new WebClient(), new SoftwareHashCalculator(), server.Address);
+                    var storage = new MemoryLicenseStorage();
+                    var megaPack = new MegaPack(storage, checker);
+                    var navigator = new RecordingNavigator();
+                    var analytics = new RecordingAnalytics();
+                    var wizards = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, new Prices(), new OfferCurrencyProvider("US"),
+                        new KeyValidationTextProvider("valid"), checker, null, new SyncExecutor(), null, analytics, null, null, null,
+                        new ReactivateKeyService(null, null, null, null, analytics), null, new PackOffersFactory(new OfferCurrencyProvider("US")),
+                        null, new PaymentParametersBuilder(), null, new AutoActivationService(new LicenseKeyReceiver(new ProductionEnvironment(), null)),
+                        null, null, null, new OfferwallTunnelMap(), null, new NoFeatures());
+
+                    wizards.CreateInstance(MegaPackPurchaseFormSource.HelpMenu).Start();
+                    var wizard = Assert.IsAssignableFrom<IPackStateViewModel>(Assert.Single(navigator.Shown));
+                    Assert.Equal(OfferType.LifeTime, wizard.OfferViewModel.SelectedOfferType);
+                    wizard.OfferViewModel.AlreadyHaveKeyCommand.Execute(null);
+                    wizard.EnterKeyViewModel.Key = "AAAA-BBBB-CCCC-DDDD";
+
+                    Assert.Contains(analytics.Events, e => e is ShowPackOfferEvent);
+                    Assert.False(wizard.EnterKeyViewModel.KeyValidationResult.IsKeyValid);
+                    Assert.False(wizard.EnterKeyViewModel.EnterKeyCommand.CanExecute(null));
+                    Assert.False(megaPack.IsInstalled);
+                    Assert.Null(storage.Key);
+                }
+            }
+            finally
+            {
+                SplitTests.Clear();
+            }
+        }
+
+        [Fact]
+        public void LoginOnStart_SendsAValidAddressToTheContactsService_AndRefusesAnInvalidOne()
+        {
+            using (var server = new LocalHttpServer(r => (200, string.Empty)))
+            {
+                var model = new LoginOnStartViewModel(new EmailGatheringService(new StagingEnvironment(), new ProxiedHttpClient(server.Address)), "user-1", "DE");
+                var invalid = 0;
+                var valid = 0;
+                model.InvalidEmailEntered += (s, e) => invalid++;
+                model.ContinueWithValidEmail += (s, e) => valid++;
+
+                model.Email = "not an address";
+                model.ContinueCommand.Execute(null);
+                model.Email = "user@example.com";
+                model.IsUserAllowToEmailReceived = false;
+                model.ContinueCommand.Execute(null);
+
+                Assert.True(SpinWait.SpinUntil(() => server.Requests.Count > 0, 10000));
+                var request = Assert.Single(server.Requests);
+                Assert.Contains("staging-contacts.example/api/v1.0/Contacts", request.Url);
+                Assert.Equal("{\"email\":\"user@example.com\",\"userIdentifier\":\"user-1\",\"allowToSendInfo\":false,\"country\":\"DE\",\"source\":\"FVC_startup\"}", request.Body);
+                Assert.Equal(1, invalid);
+                Assert.Equal(1, valid);
+            }
+        }
+
+        private class ProxiedHttpClient : IHttpClient
+        {
+            private readonly HttpClient _client;
+
+            public ProxiedHttpClient(string proxy) => _client = new HttpClient(new HttpClientHandler { Proxy = new WebProxy(proxy) });
+
+            public Task<HttpResponseMessage> PostAsync(Uri uri, HttpContent content) => _client.PostAsync(uri, content);
+        }
+
+        private class RecordingNavigator : INavigator
+        {
+            public readonly List<object> Shown = new List<object>();
+            public event Action<object> WindowShown;
+            public void NavigateTo(object viewModel) { Shown.Add(viewModel); WindowShown?.Invoke(viewModel); }
+            public void CloseByInstance(object viewModel) { }
+            public void Close(object viewModel) { }
+        }
+
+        /// <summary>
+        /// 024's OfferViewModel asks features for OfferType.Offerwall, which neither of 024's feature providers gives (see mega notes).
+        /// </summary>
+        private class NoFeatures : IOfferFeatureProvider
+        {
+            public List<PackFeature> Provide(OfferType offerType, OfferwallTunnel offerwallTunnel) => new List<PackFeature>();
+        }
+
+        private class StagingEnvironment : IEnvironmentProvider
+        {
+            public ApplicationEnvironment GetEnvironment() => ApplicationEnvironment.Staging;
+        }
+
+        private class NoExperiments : IRemoteExperimentsProvider<IExperimentVariantsData>
+        {
+            public IEnumerable<IExperimentDistributionData<IExperimentVariantsData>> GetDistributions(string[] experimentNames) =>
+                new IExperimentDistributionData<IExperimentVariantsData>[0];
+        }
+
+        private class Prices : ISubscriptionPricesProvider, ICrossedOutSubscriptionPricesProvider, IDiscountPriceProvider
+        {
+            public decimal GetShortPeriodPrice() => 9.95m;
+            public decimal GetLongPeriodPrice() => 29.95m;
+            public decimal GetUnlimitedPeriodPrice() => 59m;
+            public decimal GetInitialShortPeriodPrice() => 0.95m;
+            public decimal GetInitialLongPeriodPrice() => 19.95m;
+            public int GetShortPeriodLength() => 1;
+            public int GetLongPeriodLength() => 1;
+            public string GetShortPeriodUnit() => "W";
+            public string GetLongPeriodUnit() => "M";
+            public decimal GetOneYearPrice() => 39m;
+            public decimal GetCrossedOutShortPeriodPrice() => 19m;
+            public decimal GetCrossedOutLongPeriodPrice() => 49m;
+            public decimal GetCrossedOutUnlimitedPeriodPrice() => 99m;
+            public decimal GetDiscountPrice() => 29m;
+            public int GetDiscount() => 50;
+        }
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Analytics;
+using Common;
+using Regedit = Common.Tools.Regedit;
+using ConverterCommon.Models;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
+using ConverterCommon.Services.Watermark;
+using FMMediaSourceLib;
+using FMTransformBaseLib;
+using Google.Apis.Auth.OAuth2;
+using Google.Apis.Util.Store;
+using Microsoft.Win32;
+using VideoConverter.Models.ConvertSettings;
+using VideoConverter.Models.DownloadURL;
+using VideoConverter.Models.Manager;
+using VideoConverter.Models.Manager.YouTubeUploader;
+using Xunit;
+
+namespace VideoConverter.Tests.MiroVia
+{
+    [Collection("Serial")]
+    public class UploadTests : IDisposable
+    {
+        private readonly string _path = @"Software\VideoConverter.Tests.MiroVia.Upload." + Guid.NewGuid().ToString("N");
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "upload-" + Guid.NewGuid().ToString("N"));
+        private readonly string _oldData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        private readonly Regedit _regedit;
+        private readonly Options _options;
+        private readonly string _clip;
+        private readonly List<UploadManager> _managers = new List<UploadManager>();
+
+        /// <summary>
+        /// A throwaway key, and "user" signed in to YouTube as the broker keeps it (a fresh token), so no sign-in page opens.
+        /// </summary>
+        public UploadTests()
+        {
+            Directory.CreateDirectory(_dir);
+            _regedit = new Regedit(_path);
+            SettingsBase.Regedit = _regedit;
+            _options = new Options(_regedit);
+            global::GlobalSettings.GlobalSettings.Init(new global::GlobalSettings.GlobalInfo());
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_dir, "data"));
+            string store = new FileDataStore(GoogleWebAuthorizationBroker.Folder).FolderPath;
+            File.WriteAllText(Path.Combine(store, "Google.Apis.Auth.OAuth2.Responses.TokenResponse-user"),
+                "{\"access_token\":\"token\",\"token_type\":\"Bearer\",\"expires_in\":3600,\"refresh_token\":\"refresh\",\"Issued\":\""
+                + DateTime.Now.ToString("o") + "\",\"IssuedUtc\":\"" + DateTime.UtcNow.ToString("o") + "\"}");
+            _clip = Path.Combine(_dir, "clip.avi");
+            File.WriteAllBytes(_clip, new byte[16]);
+            JoinSettings.Join = false;
+            Track.Tracks.Clear();
+        }
+
+        public void Dispose()
+        {
+            // the converters' polling timers stop with the test
+            _managers.ForEach(m => m.Converter.Close());
+            Track.Tracks.Clear();
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldData);
+            Registry.CurrentUser.DeleteSubKeyTree(_path, false);
+            Directory.Delete(_dir, true);
+        }
+
+        /// <summary>
+        /// The program's manager; only the temp folder's failure dialog is left out: its owner window (WPF) does not load under Mono.
+        /// </summary>
+        private class MonoUploadManager : UploadManager
+        {
+            public MonoUploadManager(YouTubeSettings settings, IOptions options, Downloader downloader)
+                : base(settings, new LogoJoiner(null), new WatermarkService("MiroVia"), options, () => false, new TempFolderManager(options),
+                    null, new ApplicationSettings(SettingsBase.Regedit), downloader)
+            {
+            }
+
+            public override bool CreateTempFolder(long sizeInBytes)
+            {
+                return _tempFolderManager.CreateTempFolder(sizeInBytes, true) != null;
+            }
+        }
+
+        private UploadManager StartUpload(VideoTrack track)
+        {
+            Track.Tracks.Add(track);
+            var settings = new YouTubeSettings();
+            var downloader = new Downloader(settings, _options, new ApplicationSettings(_regedit), new global::Analytics.Analytics(true, new IAnalyticsSender[0], null));
+            var manager = new MonoUploadManager(settings, _options, downloader);
+            Assert.True(manager.Upload());
+            _managers.Add(manager);
+            return manager;
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 300 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void AnEditedVideoIsConvertedForYouTubeThenUploadedAndItsTempFileDeleted()
+        {
+            var track = new VideoTrack { FileName = _clip, Title = "clip", Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(2) };
+            UploadManager manager = StartUpload(track);
+
+            ConvertSource source = manager.Converter.SourceQueue.Single();
+            Assert.Equal(ProcessState.Converting, manager.TrackManagers[0].State);
+            Assert.Equal(_options.TempFolder, Path.GetDirectoryName(source.OutputPath));
+            Assert.Equal("mp4", source.FormatFile.FormatBSTR);
+
+            // The engine stand-in writes no file: the output is written where the engine would, and the converter reports the source done.
+            File.WriteAllBytes(source.OutputPath, new byte[4 * 262144]);
+            source.State = OperationState.Finished;
+            manager.Converter.ConvertFinishedCall(0);
+
+            WaitFor(() => manager.Uploader.State == OperationState.Done);
+            Assert.Equal(ProcessState.Uploaded, manager.TrackManagers[0].State);
+            Assert.StartsWith("http://www.youtube.com/watch?v=", manager.TrackManagers[0].FileName);
+            Assert.Equal(100, manager.Uploader.Progress);
+            Assert.False(File.Exists(source.OutputPath));
+        }
+
+        [Fact]
+        public void AVideoLongerThanYouTubeTakesIsSplitIntoPartsOfOnePlaylist()
+        {
+            MediaSource media = new MediaSourceFile();
+            media.Open(_clip);
+            media.DurationOriginal = TimeSpan.FromHours(25).Ticks / 10;
+            var track = new VideoTrack { FileName = _clip, Title = "long", Duration = TimeSpan.FromHours(25), OriginalDuration = TimeSpan.FromHours(25), MediaSource = media };
+            UploadManager manager = StartUpload(track);
+
+            Assert.Equal(new[] { "long", "Part 1", "Part 2", "Part 3" }, manager.TrackManagers.Select(t => t.Name));
+            Assert.True(manager.TrackManagers[0].IsPlayList);
+            Assert.Equal(TimeSpan.FromHours(5), manager.TrackManagers[3].Duration);
+            var parts = manager.Converter.SourceQueue;
+            Assert.Equal(new[] { 10L, 10L, 5L }, parts.Select(s => s.Duration / 3600000000L));
+            Assert.All(parts, s => Assert.Equal("long", s.Playlist));
+            // Part 2 keeps hours 10 to 20 of the file.
+            Assert.Equal(0, parts[1].DelInterval.Source2Result(TimeSpan.FromHours(10).Ticks / 10));
+            Assert.Equal(TimeSpan.FromHours(10).Ticks / 10, parts[1].DelInterval.Source2Result(TimeSpan.FromHours(25).Ticks / 10));
+        }
+
+        [Fact]
+        public void TheLoginIsRefusedForADvdAndAMissingFileIsNotUploaded()
+        {
+            var track = new VideoTrack { FileName = _clip, Title = "clip", Duration = TimeSpan.FromMinutes(1), RotateMode = FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_90_DEG };
+            UploadManager manager = StartUpload(track);
+
+            Track.Tracks.Add(new DVDTitleTrack { Title = "title 1" });
+            Assert.Equal(YouTubeLoginResult.DVDFailed, manager.NewYoutubeLogin());
+
+            manager.Converter.SourceQueue[0].State = OperationState.Finished;
+            manager.Converter.ConvertFinishedCall(0);
+            Assert.Equal(ProcessState.ErrorUpload, manager.TrackManagers[0].State);
+            Assert.Equal(OperationState.Error, manager.Uploader.State);
+        }
+    }
+}
