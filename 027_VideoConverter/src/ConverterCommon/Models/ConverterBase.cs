@@ -172,7 +172,8 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
-        /// A fresh engine and state before a job of trackCount tracks; false when the job can't start.
+        /// A fresh engine and state before a job of trackCount tracks, and the output folder made when the converter has one;
+        /// false when the job can't start (FailOutputDirectory: the folder can't be made).
         /// </summary>
         public virtual bool PrepareToConvert(int trackCount)
         {
@@ -181,7 +182,19 @@ namespace ConverterCommon.Models
             _converter = new ValviNia.VideoConverter();
             CurrentTrackIndex = -1;
             State = OperationState.Wait;
-            return true;
+            if (OutputFolder == null)
+                return true;
+            try
+            {
+                Directory.CreateDirectory(OutputFolder);
+                return true;
+            }
+            catch (Exception)
+            {
+                State = OperationState.Error;
+                Error = ErrorType.FailOutputDirectory;
+                return false;
+            }
         }
 
         /// <summary>

@@ -38,26 +38,6 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
-        /// Also makes the output folder; the job fails (FailOutputDirectory) when it can't be made.
-        /// </summary>
-        public override bool PrepareToConvert(int trackCount)
-        {
-            if (!base.PrepareToConvert(trackCount))
-                return false;
-            try
-            {
-                Directory.CreateDirectory(OutputFolder);
-                return true;
-            }
-            catch (Exception)
-            {
-                State = OperationState.Error;
-                Error = ErrorType.FailOutputDirectory;
-                return false;
-            }
-        }
-
-        /// <summary>
         /// The codec options of the settings' preset (its codec profile); none for a preset without one.
         /// </summary>
         public virtual VideoCodecPreset LoadCodecPreset(FormatSettings settings)

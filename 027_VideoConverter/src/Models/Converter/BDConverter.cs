@@ -39,26 +39,6 @@ namespace VideoConverter.Models.Converter
         }
 
         /// <summary>
-        /// Also makes the disc folder; the job fails (CanNotCreateOutputDirectory) when it can't be made.
-        /// </summary>
-        public override bool PrepareToConvert(int trackCount)
-        {
-            if (!base.PrepareToConvert(trackCount))
-                return false;
-            try
-            {
-                Directory.CreateDirectory(OutputFolder);
-                return true;
-            }
-            catch (Exception)
-            {
-                State = OperationState.Error;
-                Error = ErrorType.CanNotCreateOutputDirectory;
-                return false;
-            }
-        }
-
-        /// <summary>
         /// While the stream is remuxed into the disc folder the source is still running.
         /// </summary>
         public override int ConvertProgress
