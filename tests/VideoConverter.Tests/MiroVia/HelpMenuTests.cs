@@ -43,7 +43,7 @@ namespace VideoConverter.Tests.MiroVia
         [Fact]
         public void MegaPackFromTheHelpMenu_KeyRefusedByTheLicenceServerInstallsNothing()
         {
-            var splitTests = new SplitTestingService(new TogglingTests.MemoryStorage(), new NoExperiments(), new TogglingTests.FixedRandom());
+            var splitTests = new SplitTestingService(new TogglingTests.MemoryStorage(), new SellingTests.NoExperiments(), new TogglingTests.FixedRandom());
             splitTests.Initialize();
             SplitTests.Clear();
             SplitTests.InitWith(splitTests);
@@ -56,7 +56,7 @@ namespace VideoConverter.Tests.MiroVia
                     var megaPack = new MegaPack(storage, checker);
                     var navigator = new RecordingNavigator();
                     var analytics = new RecordingAnalytics();
-                    var wizards = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, new Prices(), new OfferCurrencyProvider("US"),
+                    var wizards = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, new SellingTests.Prices(), new OfferCurrencyProvider("US"),
                         new KeyValidationTextProvider("valid"), checker, null, new SyncExecutor(), null, analytics, null, null, null,
                         new ReactivateKeyService(null, null, null, null, analytics), null, new PackOffersFactory(new OfferCurrencyProvider("US")),
                         null, new PaymentParametersBuilder(), null, new AutoActivationService(new LicenseKeyReceiver(new ProductionEnvironment(), null)),
@@ -136,31 +136,6 @@ namespace VideoConverter.Tests.MiroVia
         private class StagingEnvironment : IEnvironmentProvider
         {
             public ApplicationEnvironment GetEnvironment() => ApplicationEnvironment.Staging;
-        }
-
-        private class NoExperiments : IRemoteExperimentsProvider<IExperimentVariantsData>
-        {
-            public IEnumerable<IExperimentDistributionData<IExperimentVariantsData>> GetDistributions(string[] experimentNames) =>
-                new IExperimentDistributionData<IExperimentVariantsData>[0];
-        }
-
-        private class Prices : ISubscriptionPricesProvider, ICrossedOutSubscriptionPricesProvider, IDiscountPriceProvider
-        {
-            public decimal GetShortPeriodPrice() => 9.95m;
-            public decimal GetLongPeriodPrice() => 29.95m;
-            public decimal GetUnlimitedPeriodPrice() => 59m;
-            public decimal GetInitialShortPeriodPrice() => 0.95m;
-            public decimal GetInitialLongPeriodPrice() => 19.95m;
-            public int GetShortPeriodLength() => 1;
-            public int GetLongPeriodLength() => 1;
-            public string GetShortPeriodUnit() => "W";
-            public string GetLongPeriodUnit() => "M";
-            public decimal GetOneYearPrice() => 39m;
-            public decimal GetCrossedOutShortPeriodPrice() => 19m;
-            public decimal GetCrossedOutLongPeriodPrice() => 49m;
-            public decimal GetCrossedOutUnlimitedPeriodPrice() => 99m;
-            public decimal GetDiscountPrice() => 29m;
-            public int GetDiscount() => 50;
         }
     }
 }

@@ -18,7 +18,7 @@ namespace VideoConverter.Tests.Monetization
     [Collection("Serial")]
     public class SellingTests
     {
-        private class Prices : ISubscriptionPricesProvider
+        internal class Prices : ISubscriptionPricesProvider, ICrossedOutSubscriptionPricesProvider, IDiscountPriceProvider
         {
             public decimal GetShortPeriodPrice() => 9.95m;
             public decimal GetLongPeriodPrice() => 29.95m;
@@ -30,9 +30,14 @@ namespace VideoConverter.Tests.Monetization
             public string GetShortPeriodUnit() => "W";
             public string GetLongPeriodUnit() => "M";
             public decimal GetOneYearPrice() => 39m;
+            public decimal GetCrossedOutShortPeriodPrice() => 19m;
+            public decimal GetCrossedOutLongPeriodPrice() => 49m;
+            public decimal GetCrossedOutUnlimitedPeriodPrice() => 99m;
+            public decimal GetDiscountPrice() => 29m;
+            public int GetDiscount() => 50;
         }
 
-        private class NoExperiments : IRemoteExperimentsProvider<IExperimentVariantsData>
+        internal class NoExperiments : IRemoteExperimentsProvider<IExperimentVariantsData>
         {
             public IEnumerable<IExperimentDistributionData<IExperimentVariantsData>> GetDistributions(string[] experimentNames) =>
                 new IExperimentDistributionData<IExperimentVariantsData>[0];
