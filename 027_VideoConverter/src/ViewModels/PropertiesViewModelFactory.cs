@@ -29,11 +29,13 @@ namespace VideoConverter.ViewModels
         private readonly AppServices _services;
         private readonly INavigator _navigator;
         private readonly IPrefixProvider _prefixProvider = new PrefixProvider();
+        private readonly TempFolderManager _tempFolderManager;
 
         public PropertiesViewModelFactory(AppServices services, INavigator navigator)
         {
             _services = services;
             _navigator = navigator;
+            _tempFolderManager = new TempFolderManager(services.Options);
         }
 
         /// <summary>
@@ -62,26 +64,26 @@ namespace VideoConverter.ViewModels
 
         private ConvertPropertiesViewModel CreateDVD(DVDSettings settings, IMainModel mainModel)
         {
-            var manager = new DVDBurnManager(settings, _services.Options, NeedToAddBranding, TempFolderManager, null, null, _services.EnvironmentProvider,
+            var manager = new DVDBurnManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
                 _services.ApplicationSettings);
             return new DVDPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null,
-                _services.Options, TempFolderManager, _navigator, _services.Analytics, null, GoldPack, null, _prefixProvider, null);
+                _services.Options, _tempFolderManager, _navigator, _services.Analytics, null, GoldPack, null, _prefixProvider, null);
         }
 
         private ConvertPropertiesViewModel CreateBD(BDSettings settings, IMainModel mainModel, WorkingProject workingProject)
         {
-            var manager = new BDBurnManager(settings, _services.Options, NeedToAddBranding, TempFolderManager, null, null, _services.EnvironmentProvider,
+            var manager = new BDBurnManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
                 _services.ApplicationSettings);
             return new BDPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, workingProject,
-                _services.Options, TempFolderManager, _navigator, _services.Analytics, null, GoldPack, null, _prefixProvider, null);
+                _services.Options, _tempFolderManager, _navigator, _services.Analytics, null, GoldPack, null, _prefixProvider, null);
         }
 
         private ConvertPropertiesViewModel CreateHTML5(HTML5Settings settings, IMainModel mainModel, WorkingProject workingProject)
         {
-            var manager = new HTML5Manager(settings, _services.Options, NeedToAddBranding, TempFolderManager, null, null, _services.EnvironmentProvider,
+            var manager = new HTML5Manager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
                 _services.ApplicationSettings, IsBusiness, null, _services.DialogShower);
             return new HTML5SettingsViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
-                workingProject, _services.Options, TempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
                 _prefixProvider, null);
         }
 
@@ -89,7 +91,7 @@ namespace VideoConverter.ViewModels
         {
             var manager = CreateConvertManager(settings);
             return new CellPhonePropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
-                workingProject, _services.Options, TempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
                 _prefixProvider, null);
         }
 
@@ -98,13 +100,13 @@ namespace VideoConverter.ViewModels
         {
             var manager = CreateConvertManager(settings);
             return new ChooseFormatPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
-                workingProject, _services.Options, TempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
                 settingsProvider) { SelectedFormat = format };
         }
 
         private ConvertManager CreateConvertManager(FormatSettings settings)
         {
-            return new ConvertManager(settings, _services.Options, NeedToAddBranding, TempFolderManager, null, null, _services.EnvironmentProvider,
+            return new ConvertManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
                 _services.ApplicationSettings, IsBusiness, null, _services.DialogShower);
         }
 
@@ -122,8 +124,6 @@ namespace VideoConverter.ViewModels
         }
 
         private bool IsBusiness => _services.BusinessLicenseManager.EnsureLicenseIsValid();
-
-        private TempFolderManager TempFolderManager => new TempFolderManager(_services.Options);
 
         private RemoveBrandingVisibilityProvider RemoveBranding => new RemoveBrandingVisibilityProvider(NeedToAddBranding);
 
