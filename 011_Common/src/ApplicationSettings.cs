@@ -12,6 +12,7 @@ namespace Common
     {
         private const string UpdateAlreadyShownTimesString = "UpdateAlreadyShownTimes";
         private const string IsSurveyAlreadyShownString = "IsSurveyAlreadyShown";
+        private const string IsStatisticsInstalledString = "IsStatisticsInstalled";
         private readonly IRegedit _regedit;
 
         public ApplicationSettings(IRegedit regedit)
@@ -39,7 +40,11 @@ namespace Common
 
         public string ChangelogURL { get; set; }
 
-        public bool IsStatisticsInstalled { get; set; }
+        public bool IsStatisticsInstalled
+        {
+            get => _regedit.GetValue(IsStatisticsInstalledString, false);
+            set => _regedit.SetValue(IsStatisticsInstalledString, value);
+        }
 
         public int SegmentsCount { get; set; } = 1;
 

@@ -5,6 +5,8 @@ using Common.Services;
 using GAnalytics.GAnalytics;
 using Common.Tools;
 using Common.Tools.LicenseValidation;
+using Common.HowToDeserializer;
+using VideoConverter.Models;
 using VideoConverter.Tools.WorkingProject;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.ProgressViewModels;
@@ -12,6 +14,7 @@ using VideoConverter.ViewModels.SettingsViewModels;
 using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Views;
 using VideoConverter.Views.Popups;
+using VideoConverter.Views.Packs.Install;
 
 namespace VideoConverter
 {
@@ -52,17 +55,24 @@ namespace VideoConverter
             _navigator.Register<BDPropertiesViewModel>(() => new BDPropertiesView());
             _navigator.Register<ConversionSuperSpeedPackProgressViewModel>(() => new ConversionProgressView());
             _navigator.Register<LoginOnStartViewModel>(() => new LoginView());
+            _navigator.Register<global::Monetization.ViewModels.IPackStateViewModel>(() => new global::Monetization.Views.InstallPackWideMainView());
             ValidatorsFactory.GoldPackLicenseChecker = _services.CreateLicenseChecker("GoldPack");
             ValidatorsFactory.SuperSalePackLicenseChecker = _services.CreateLicenseChecker("SuperSalePack");
+            _services.CreateSellingWizards(_navigator);
 
             var updatePage = new UpdatePageViewModel(_services.Options, _services.Regedit, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
                 _services.ApplicationSettings, new GAnalyticsCollector(GATrackingBuckets.RealUpdateTrackingID, _services.ApplicationSettings.UserID.ToString()), null);
-            var mainViewModel = new MainViewModel(_services.Regedit, AppServices.CreateSettingsList(), updatePage, null, null, null,
+            _services.CreatePacks(new InstallPackMainViewFactory(new InstallPackMainViewWindowFactory()));
+            var mainViewModel = new MainViewModel(_services.Regedit, AppServices.CreateSettingsList(), updatePage, _services.GoldPack,
+                _services.SubtitlesPack, _services.SuperSpeedPack,
                 new TrackViewModelFactory(_services.EnvironmentProvider, _services.ApplicationSettings, _services.Analytics))
             {
                 PropertiesViewModelFactory = new PropertiesViewModelFactory(_services, _navigator)
             };
             var mainView = new MainView { DataContext = mainViewModel };
+            mainViewModel.HelpMenu = new HelpMenuViewModel(mainViewModel, _services.AnalyticsCollectorsProvider, new ActivatedKeyWindowPresenterFactory(mainView),
+                _services.Options, _services.PackFactoriesProvider, _services.LicenseManagers, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
+                _services.PaymentParametersBuilder, _services.PackRegistry, _services.MegaPackSellingWizardFactory, new HowToDeserializer());
             MainWindow = mainView;
             mainView.Show();
             if (WorkingProject.HasTerminatedProject)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Net.Http;
@@ -12,11 +13,37 @@ using Common.DravotoDialogs;
 using Common.Tools;
 using Common.Tools.HashCalculators;
 using Common.Tools.License;
+using Common.Monetization;
+using Common.Experiments.Tools;
+using Common.Services;
+using Common.Tools.Web;
+using GAnalytics.Common;
+using GAnalytics.GAnalytics;
+using AsyncExecutor = Monetization.Packs.AsyncExecutor;
+using MegaPack = Monetization.Packs.MegaPack;
+using Monetization.Payments;
+using Monetization.Payments.DefaultPaymentUriProviders;
+using Monetization.Services;
+using Monetization.Services.AnalyticsSenders;
+using Monetization.Services.KeyAutoActivation;
+using Monetization.Services.ReactivateKey;
+using Monetization.Services.TextProviders;
+using Monetization.Services.TextProviders.PackFeatures;
+using Monetization.Services.TextProviders.PackInstalled;
+using Monetization.Wizards;
+using Monetization.Wizards.Mega;
+using VideoConverter.Features;
+using VideoConverter.Services;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using VideoConverter.Models;
+using VideoConverter.Models.Packs;
+using VideoConverter.Monetization;
+using VideoConverter.Services.LicenseKeySetters;
 using VideoConverter.Tools.LicenseManagers;
 using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.Packs.Install.Wizard;
+using VideoConverter.Views;
 
 namespace VideoConverter
 {
@@ -28,6 +55,24 @@ namespace VideoConverter
         public const string RegistryPath = @"Software\Dravoto\DravotoVideoConverter";
         private const string ApplicationName = "DravotoVideoConverter";
         private const string ApplicationShortName = "FVC";
+
+        // Placeholders: the vendor's PayPal product ids and FastSpring product names of the packs are not in the tree.
+        private const string GoldPackOneYearPayPalId = "<PAYPAL_PRODUCT_ID_GOLD_PACK_ONE_YEAR>";
+        private const string GoldPackOneYearFastSpringName = "<FASTSPRING_PRODUCT_GOLD_PACK_ONE_YEAR>";
+        private const string GoldPackUnlimitedPayPalId = "<PAYPAL_PRODUCT_ID_GOLD_PACK_UNLIMITED>";
+        private const string GoldPackUnlimitedFastSpringName = "<FASTSPRING_PRODUCT_GOLD_PACK_UNLIMITED>";
+        private const string SubtitlesPackOneYearPayPalId = "<PAYPAL_PRODUCT_ID_SUBTITLES_PACK_ONE_YEAR>";
+        private const string SubtitlesPackOneYearFastSpringName = "<FASTSPRING_PRODUCT_SUBTITLES_PACK_ONE_YEAR>";
+        private const string SubtitlesPackUnlimitedPayPalId = "<PAYPAL_PRODUCT_ID_SUBTITLES_PACK_UNLIMITED>";
+        private const string SubtitlesPackUnlimitedFastSpringName = "<FASTSPRING_PRODUCT_SUBTITLES_PACK_UNLIMITED>";
+        private const string SuperSpeedPackOneYearPayPalId = "<PAYPAL_PRODUCT_ID_SUPER_SPEED_PACK_ONE_YEAR>";
+        private const string SuperSpeedPackOneYearFastSpringName = "<FASTSPRING_PRODUCT_SUPER_SPEED_PACK_ONE_YEAR>";
+        private const string SuperSpeedPackUnlimitedPayPalId = "<PAYPAL_PRODUCT_ID_SUPER_SPEED_PACK_UNLIMITED>";
+        private const string SuperSpeedPackUnlimitedFastSpringName = "<FASTSPRING_PRODUCT_SUPER_SPEED_PACK_UNLIMITED>";
+        private const string RemoveBrandingOneYearPayPalId = "<PAYPAL_PRODUCT_ID_REMOVE_BRANDING_ONE_YEAR>";
+        private const string RemoveBrandingOneYearFastSpringName = "<FASTSPRING_PRODUCT_REMOVE_BRANDING_ONE_YEAR>";
+        private const string RemoveBrandingUnlimitedPayPalId = "<PAYPAL_PRODUCT_ID_REMOVE_BRANDING_UNLIMITED>";
+        private const string RemoveBrandingUnlimitedFastSpringName = "<FASTSPRING_PRODUCT_REMOVE_BRANDING_UNLIMITED>";
 
         private readonly GoogleAnalyticsSender _googleAnalyticsSender;
 
@@ -69,6 +114,15 @@ namespace VideoConverter
                 new SuperSalePackLicenseManager(Options, CreateLicenseChecker("SuperSalePack")),
                 new SuperSpeedPackLicenseManager(Options, CreateLicenseChecker("SuperSpeedPack")),
                 new WebPackLicenseManager(Options, CreateLicenseChecker("WebPack")));
+
+            PackRegistry = new PackRegistry();
+            PackRegistry.AddPack(new MegaPack(new LicenseStorage(regedit, "MegaPackLicenseKey"), CreateLicenseChecker("MegaPack")));
+            PaymentParametersBuilder = new PaymentParametersBuilder();
+            AnalyticsCollectorsProvider = new AnalyticsCollectorsProvider(null, null, null, null,
+                new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Remove Branding", () => ApplicationSettings.IsStatisticsInstalled),
+                null, null, null, null, null, null, null,
+                new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Mega Pack", () => ApplicationSettings.IsStatisticsInstalled), null);
+            PackFactoriesProvider = new PackFactoriesProvider(() => RemoveBrandingPack, () => SuperSpeedPack);
         }
 
         public IRegedit Regedit { get; }
@@ -79,6 +133,16 @@ namespace VideoConverter
         public IDravotoDialogShower DialogShower { get; }
         public BusinessLicenseManager BusinessLicenseManager { get; }
         public ILicenseManagers LicenseManagers { get; }
+        public GoldPack GoldPack { get; private set; }
+        public SubtitlesPack SubtitlesPack { get; private set; }
+        public SuperSpeedPack SuperSpeedPack { get; private set; }
+        public RemoveBrandingPack RemoveBrandingPack { get; private set; }
+        public IPackRegistry PackRegistry { get; }
+        public PaymentParametersBuilder PaymentParametersBuilder { get; }
+        public AnalyticsCollectorsProvider AnalyticsCollectorsProvider { get; }
+        public Common.Models.Packs.IPackFactoriesProvider PackFactoriesProvider { get; }
+        public IMegaPackSellingWizardFactory MegaPackSellingWizardFactory { get; private set; }
+        public ISellingWizardsManager SellingWizardsManager { get; private set; }
 
         /// <summary>
         /// The settings of each output, read from the program's key; Apple's (FormatMP4Settings) also holds MP3's preset.
@@ -109,6 +173,100 @@ namespace VideoConverter
         public ILicenseChecker CreateLicenseChecker(string productId)
         {
             return new LicenseChecker(productId, new WebClient(), new SoftwareHashCalculator(), EnvironmentProvider);
+        }
+
+        /// <summary>
+        /// The Mega Pack's selling wizards, which show their steps through App's navigator. Its prices are a placeholder (vendor data not in
+        /// the tree); nothing in the program starts the gold exit offer or the already-have-a-key wizard, so the manager gets neither factory.
+        /// </summary>
+        public void CreateSellingWizards(INavigator navigator)
+        {
+            var megaPack = PackRegistry.GetPack<MegaPack>();
+            var country = RegionInfo.CurrentRegion.TwoLetterISORegionName;
+            var currency = new OfferCurrencyProvider(country);
+            var prices = new SubscriptionPricesPlaceholder();
+            var executor = new AsyncExecutor();
+            var httpClient = new HttpClient();
+            var reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
+                new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
+            MegaPackSellingWizardFactory = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, prices, currency,
+                new KeyValidationTextProvider(global::Monetization.Resources.Monetization.FVCMegaPackInstalledWindowText), CreateLicenseChecker("MegaPack"),
+                new PackActivationNotifyDialogShower(new MegaPackInstalledTextProvider()), executor,
+                new KeyActivationStatisticsSender(Analytics, ApplicationShortName), Analytics,
+                new PayPalSystem(executor, new UrlOpener(), new PayPalLinkGenerator(EnvironmentProvider, Analytics, httpClient, Options.CultureInfo.Name, prices), null),
+                new PayPalSystem(executor, new UrlOpener(), new FvcFastSpringLinkGenerator(country, null, new DirectContextualCommerceUriProvider(EnvironmentProvider)), null),
+                new PayPalSystem(executor, new UrlOpener(), new PaddleLinkGenerator(country, null, EnvironmentProvider, Analytics, httpClient, prices), null),
+                reactivateKeyService, new GiraffeDisplayCondition(() => megaPack.IsInstalled), new PackOffersFactory(currency), PackAnalyticsSender.Create(),
+                PaymentParametersBuilder, PackAnalyticsSender.Create(), new AutoActivationService(new LicenseKeyReceiver(EnvironmentProvider, new HttpClientFactory())),
+                ApplicationSettings, null, null, new OfferwallTunnelMap(), null, new OfferFeatureProvider(null));
+            SellingWizardsManager = new SellingWizardsManager(MegaPackSellingWizardFactory, null, null);
+        }
+
+        /// <summary>
+        /// The three packs the main window installs and the remove-branding pack the Help menu installs, at the prices of the pack price table; each shows its offer through the given view factory.
+        /// </summary>
+        public void CreatePacks(IPackOfferViewFactory packOfferViewFactory)
+        {
+            var userId = ApplicationSettings.UserID.ToString();
+            var culture = CultureInfo.CurrentUICulture;
+            Func<bool> statisticsAllowed = () => ApplicationSettings.IsStatisticsInstalled;
+            var currency = new OfferCurrencyProvider(RegionInfo.CurrentRegion.TwoLetterISORegionName);
+            var prices = new PackPricesProviderFactory(new DefaultPackPricesProvider());
+            var bannedKeys = new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackBannedKeysTrackingID, userId, "FVC PacksBans", statisticsAllowed).GetInstance();
+            var keySender = new KeyActivationStatisticsSender(Analytics, ApplicationShortName);
+            var reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
+                new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
+
+            var goldPrices = prices.GetGoldPackPricesProvider();
+            GoldPack = new GoldPack(null,
+                CreatePaymentFactory(GoldPackOneYearPayPalId, GoldPackOneYearFastSpringName, goldPrices.GetOneYearPrice(), currency),
+                CreatePaymentFactory(GoldPackUnlimitedPayPalId, GoldPackUnlimitedFastSpringName, goldPrices.GetUnlimitedPrice(), currency),
+                CreatePaymentCheckerFactory("GoldPack"), goldPrices, currency, Analytics,
+                new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Sales Pipeline", statisticsAllowed), bannedKeys,
+                new GoldPackLicenseKeySetter(Options, LicenseManagers.GoldPackLicenseManager), EnvironmentProvider, culture, keySender,
+                packOfferViewFactory, reactivateKeyService);
+
+            var subtitlesPrices = prices.GetSubtitlesPackPricesProvider();
+            SubtitlesPack = new SubtitlesPack(
+                CreatePaymentFactory(SubtitlesPackOneYearPayPalId, SubtitlesPackOneYearFastSpringName, subtitlesPrices.GetOneYearPrice(), currency),
+                CreatePaymentFactory(SubtitlesPackUnlimitedPayPalId, SubtitlesPackUnlimitedFastSpringName, subtitlesPrices.GetUnlimitedPrice(), currency),
+                CreatePaymentCheckerFactory("SubtitlesPack"), subtitlesPrices, currency,
+                new SubtitlesPackLicenseKeySetter(Options, LicenseManagers.SubtitlePackLicenseManager),
+                new AnalyticsCollectorProvider(GATrackingBuckets.FVCSubtitlesPackTrackingID, userId, "Subtitles Pack", statisticsAllowed), bannedKeys,
+                EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), reactivateKeyService, new UrlOpener());
+
+            var superSpeedPrices = prices.GetSuperSpeedPricesProvider();
+            SuperSpeedPack = new SuperSpeedPack(
+                CreatePaymentFactory(SuperSpeedPackOneYearPayPalId, SuperSpeedPackOneYearFastSpringName, superSpeedPrices.GetOneYearPrice(), currency),
+                CreatePaymentFactory(SuperSpeedPackUnlimitedPayPalId, SuperSpeedPackUnlimitedFastSpringName, superSpeedPrices.GetUnlimitedPrice(), currency),
+                CreatePaymentCheckerFactory("SuperSpeedPack"), superSpeedPrices, currency,
+                new SuperSpeedPackLicenseKeySetter(Options, LicenseManagers.SuperSpeedPackLicenseManager),
+                new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Speed Pack", statisticsAllowed), bannedKeys,
+                EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), reactivateKeyService, new UrlOpener());
+
+            var removeBrandingPrices = prices.GetRemoveBrandingPricesProvider();
+            RemoveBrandingPack = new RemoveBrandingPack(null,
+                CreatePaymentFactory(RemoveBrandingOneYearPayPalId, RemoveBrandingOneYearFastSpringName, removeBrandingPrices.GetOneYearPrice(), currency),
+                CreatePaymentFactory(RemoveBrandingUnlimitedPayPalId, RemoveBrandingUnlimitedFastSpringName, removeBrandingPrices.GetUnlimitedPrice(), currency),
+                CreatePaymentCheckerFactory("RemoveBranding"), removeBrandingPrices, currency, Analytics,
+                AnalyticsCollectorsProvider.RemoveBrandingAnalyticsCollectorProvider.GetInstance(), AnalyticsCollectorsProvider.RemoveBrandingAnalyticsCollectorProvider,
+                bannedKeys, new RemoveBrandingLicenseKeySetter(Options, LicenseManagers.RemoveBrandingLicenseManager), EnvironmentProvider, culture, keySender,
+                packOfferViewFactory, reactivateKeyService);
+        }
+
+        private IPaymentFactory CreatePaymentFactory(string payPalProductId, string fastSpringProductName, double price, IOfferCurrencyProvider currency)
+        {
+            return new PaymentFactory(payPalProductId, fastSpringProductName, EnvironmentProvider, price, ApplicationSettings.Culture,
+                ApplicationSettings.UserID, null, currency, Analytics, new HttpClient());
+        }
+
+        /// <summary>
+        /// A key typed in a pack's key screen is checked by the licence server for that pack (the installation date is not in the tree).
+        /// </summary>
+        private PaymentCheckerFactory CreatePaymentCheckerFactory(string productId)
+        {
+            return new PaymentCheckerFactory(CreateLicenseChecker(productId), productId, EnvironmentProvider, DateTime.MinValue,
+                ApplicationSettings.Version, new SoftwareHashCalculator());
         }
 
         /// <summary>

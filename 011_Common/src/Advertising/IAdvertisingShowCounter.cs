@@ -7,6 +7,8 @@ namespace Common.Advertising
     {
         bool IsShowsLessThan(int count);
 
+        void Increment();
+
         void Delete();
     }
 }

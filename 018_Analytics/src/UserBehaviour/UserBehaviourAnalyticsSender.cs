@@ -50,6 +50,15 @@ namespace Analytics.UserBehaviour
                 case GoldPackPayPalOneYearClickEvent _:
                     SendUserBehaviourEvent(new UserBehaviourEvent(_userId, _sessionId, "Go to the payment system", _userCountry));
                     break;
+                case OpenWindowEvent e:
+                    SendUserBehaviourEvent(new UserBehaviourEvent(_userId, _sessionId, "Open window", e.WindowName, _userCountry));
+                    break;
+                case CloseWindowEvent e:
+                    SendUserBehaviourEvent(new UserBehaviourEvent(_userId, _sessionId, "Close window", e.WindowName, _userCountry));
+                    break;
+                case CommandExecutionStartedEvent e:
+                    SendUserBehaviourEvent(new UserBehaviourEvent(_userId, _sessionId, "Execute command", e.CommandName, _userCountry));
+                    break;
                 default:
                     return false;
             }

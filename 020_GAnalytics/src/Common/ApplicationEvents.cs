@@ -164,6 +164,11 @@ namespace GAnalytics.Common
         ActivateSubtitlesSales,
         ActivateSubtitlesByCardSales,
         PURCHASE_SUCCESS,
-        MegaPackClickFromHelpPanel
+        MegaPackClickFromHelpPanel,
+        REMOVE_BRANDING_SHOW_THE_FORM,
+        REMOVE_BRANDING_BUY_PACK_FINISH_UNLIMITED,
+        REMOVE_BRANDING_BUY_PACK_FINISH_ONE_YEAR,
+        REMOVE_BRANDING_BUY_PACK_FINISH_BY_CARD_UNLIMITED,
+        REMOVE_BRANDING_BUY_PACK_FINISH_BY_CARD_ONE_YEAR
     }
 }

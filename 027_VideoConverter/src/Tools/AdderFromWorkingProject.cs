@@ -93,21 +93,29 @@ namespace VideoConverter.Tools.WorkingProject
             MediaSource source = new MediaSourceFile();
             if (string.IsNullOrEmpty(fileName) || source.Open(fileName) != 0)
                 return false;
+            SetMediaSource(track, source);
+            return true;
+        }
+
+        /// <summary>
+        /// Gives the track its opened file: duration, formats and, for a video, the file's audio tracks.
+        /// </summary>
+        internal static void SetMediaSource(Track track, MediaSource source)
+        {
             track.MediaSource = source;
             track.Duration = ((IMediaSourceStreams)source).Duration.Convert();
             track.VideoFormat = source.GetTrackCodecFormat(FM_TRACK_TYPE.FM_TRACK_VIDEO, 0) as WelroTo.FormatCodecVideo;
             track.AudioFormat = source.GetTrackCodecFormat(FM_TRACK_TYPE.FM_TRACK_AUDIO, 0) as WelroTo.FormatCodecAudio;
-            return true;
+            if (track is VideoTrack video)
+            {
+                for (int i = 0; i < source.GetTrackCount(FM_TRACK_TYPE.FM_TRACK_AUDIO); i++)
+                    video.CollectionAudioProps.Add(source.GetTrackCodecFormat(FM_TRACK_TYPE.FM_TRACK_AUDIO, i));
+            }
         }
 
         private static void RestoreVideoTrack(VideoTrack track, WorkingProject.VideoTrackProject project)
         {
             track.Title = project.Title;
-            if (track.MediaSource != null)
-            {
-                for (int i = 0; i < track.MediaSource.GetTrackCount(FM_TRACK_TYPE.FM_TRACK_AUDIO); i++)
-                    track.CollectionAudioProps.Add(track.MediaSource.GetTrackCodecFormat(FM_TRACK_TYPE.FM_TRACK_AUDIO, i));
-            }
             foreach (var audioPath in project.AudioCollection ?? Enumerable.Empty<string>())
             {
                 MediaSource audio = new MediaSourceFile();

@@ -40,6 +40,7 @@ namespace VideoConverter.ViewModels
         private readonly IPack _superSpeedPack;
         private bool _isUpdatePageVisible;
         private readonly TrackViewModelFactory _trackViewModelFactory;
+        private HelpMenuViewModel _helpMenu;
 
         public MainViewModel(IRegedit regedit, Dictionary<string, SettingsBase> settingsList, IAdvertisingPage updatePage, IPack goldPack,
             IPack subtitlesPack, IPack superSpeedPack, TrackViewModelFactory trackViewModelFactory = null)
@@ -99,6 +100,23 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
+        /// Files or addresses dropped on the window or pasted (Edit > Paste) join the list by their kind.
+        /// </summary>
+        public void AddFiles(IEnumerable<string> paths)
+        {
+            new AdderFromFiles().AddFiles(paths, TrackOpenedEvent, PhotoProjectOpenedEvent, URLOpenedEvent, ParseManager);
+        }
+
+        /// <summary>
+        /// Edit > Remove all: each row deletes its track.
+        /// </summary>
+        public void RemoveAllTracks()
+        {
+            foreach (var row in Tracks.OfType<TrackViewModel>().ToList())
+                row.DeleteCommand.Execute(null);
+        }
+
+        /// <summary>
         /// Hands the list's tracks, in the list's order, to the converter (Track.Tracks) before a conversion or a save reads them.
         /// </summary>
         public void AddTracksToConverter()
@@ -145,7 +163,15 @@ namespace VideoConverter.ViewModels
         /// <summary>
         /// The Help menu; it takes this model, so the start sets it after creating both.
         /// </summary>
-        public HelpMenuViewModel HelpMenu { get; set; }
+        public HelpMenuViewModel HelpMenu
+        {
+            get { return _helpMenu; }
+            set
+            {
+                _helpMenu = value;
+                OnPropertyChanged("HelpMenu");
+            }
+        }
 
         public bool IsUpdatePageVisible
         {

@@ -67,7 +67,7 @@ namespace VideoConverter.ViewModels
             var manager = new DVDBurnManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
                 _services.ApplicationSettings);
             return new DVDPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null,
-                _services.Options, _tempFolderManager, _navigator, _services.Analytics, null, GoldPack, null, _prefixProvider, null);
+                _services.Options, _tempFolderManager, _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null, _prefixProvider, null);
         }
 
         private ConvertPropertiesViewModel CreateBD(BDSettings settings, IMainModel mainModel, WorkingProject workingProject)
@@ -75,7 +75,7 @@ namespace VideoConverter.ViewModels
             var manager = new BDBurnManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
                 _services.ApplicationSettings);
             return new BDPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, workingProject,
-                _services.Options, _tempFolderManager, _navigator, _services.Analytics, null, GoldPack, null, _prefixProvider, null);
+                _services.Options, _tempFolderManager, _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null, _prefixProvider, null);
         }
 
         private ConvertPropertiesViewModel CreateHTML5(HTML5Settings settings, IMainModel mainModel, WorkingProject workingProject)
@@ -83,7 +83,7 @@ namespace VideoConverter.ViewModels
             var manager = new HTML5Manager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
                 _services.ApplicationSettings, IsBusiness, null, _services.DialogShower);
             return new HTML5SettingsViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
-                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null,
                 _prefixProvider, null);
         }
 
@@ -91,7 +91,7 @@ namespace VideoConverter.ViewModels
         {
             var manager = CreateConvertManager(settings);
             return new CellPhonePropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
-                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null,
                 _prefixProvider, null);
         }
 
@@ -100,7 +100,7 @@ namespace VideoConverter.ViewModels
         {
             var manager = CreateConvertManager(settings);
             return new ChooseFormatPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
-                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, null, GoldPack, null,
+                workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null,
                 settingsProvider) { SelectedFormat = format };
         }
 
@@ -115,7 +115,7 @@ namespace VideoConverter.ViewModels
         {
             return new ConversionProgressUiService(() => new ConversionSuperSpeedPackProgressViewModel(manager, _services.Options,
                 new SuperSpeedPackProgressViewModel(mainModel.InstallSuperSpeedPack), settings, _services.DialogShower, new PaymentParametersBuilder(), null,
-                _services.Analytics, _navigator, null, _services.Options.CultureInfo, null, null, null, null) { ConversionTimeEstimator = new ConversionTimeEstimator() });
+                _services.Analytics, _navigator, _services.SellingWizardsManager, _services.Options.CultureInfo, null, null, null, _services.PackRegistry) { ConversionTimeEstimator = new ConversionTimeEstimator() });
         }
 
         private bool NeedToAddBranding()

@@ -2,7 +2,9 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
+using System.Windows.Media;
 using VideoConverter.ViewModels;
 
 namespace VideoConverter.Views
@@ -27,6 +29,11 @@ namespace VideoConverter.Views
             _MainView = this;
             Style = (Style)TryFindResource("MyWindowStyle");
             SourceInitialized += (s, e) => HwndSource.FromHwnd(new WindowInteropHelper(this).Handle)?.AddHook(WndProc);
+            DataContextChanged += (s, e) => ((MainViewModel)e.NewValue).PropertyChanged += (model, args) =>
+            {
+                if (args.PropertyName == "HelpMenu")
+                    ShowHowTo(((MainViewModel)model).HelpMenu);
+            };
         }
 
         /// <summary>
@@ -37,6 +44,34 @@ namespace VideoConverter.Views
         public void UpdateJoinProperties()
         {
             (DataContext as MainViewModel)?.UpdateJoinProperties();
+        }
+
+        /// <summary>
+        /// Opens the selected row's title for editing, as the row's pencil button does.
+        /// </summary>
+        internal void RenameSelectedTrack()
+        {
+            DependencyObject element = lstTracks.ItemContainerGenerator.ContainerFromItem(lstTracks.SelectedItem);
+            while (element != null && !(element is TrackListBoxItem))
+                element = VisualTreeHelper.GetChildrenCount(element) > 0 ? VisualTreeHelper.GetChild(element, 0) : null;
+            var row = element as TrackListBoxItem;
+            if (row != null && row.pencil.IsVisible)
+                row.pencil.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+        }
+
+        // Dropped files, or a dropped address, join the list.
+        private void OnDrop(object sender, DragEventArgs e)
+        {
+            var paths = e.Data.GetData(DataFormats.FileDrop) as string[] ?? new[] { e.Data.GetData(DataFormats.Text) as string };
+            ((MainViewModel)DataContext).AddFiles(paths);
+        }
+
+        // The how-to categories are read in the background; the menu shows them once they are in.
+        private void ShowHowTo(HelpMenuViewModel helpMenu)
+        {
+            helpMenu.HowToMenuItemsLoaded += menu => Dispatcher.BeginInvoke(new Action(() => mnHowTo.ItemsSource = menu.HowToCategories));
+            if (helpMenu.IsHowToLoaded)
+                mnHowTo.ItemsSource = helpMenu.HowToCategories;
         }
 
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)

@@ -20,7 +20,9 @@ using Monetization.Services.ReactivateKey;
 using Monetization.Services.TextProviders;
 using Monetization.Services.TextProviders.PackFeatures;
 using Monetization.ViewModels;
+using Monetization.Wizards;
 using Monetization.Wizards.Mega;
+using Microsoft.Win32;
 using SplitTesting;
 using Toggling.Experiments;
 using VideoConverter.Services.EmailGathering;
@@ -28,6 +30,8 @@ using VideoConverter.Tests.Helpers;
 using VideoConverter.Tests.Monetization;
 using VideoConverter.Tests.Toggling;
 using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.Packs.Install;
+using VideoConverter.Views;
 using Xunit;
 using WebClient = Common.Tools.WebClient;
 
@@ -82,6 +86,37 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
+        public void TheStartJoinsTheHelpMenusPacks_RemoveBrandingOpensItsOwnTwoPriceOffer()
+        {
+            var path = @"Software\VideoConverter.Tests.Help." + Guid.NewGuid().ToString("N");
+            try
+            {
+                var services = new AppServices(new Regedit(path));
+                var offers = new RecordingOfferView();
+                services.CreatePacks(offers);
+                services.CreateSellingWizards(new RecordingNavigator());
+
+                Assert.False(Assert.IsType<MegaPack>(services.PackRegistry.GetPack<MegaPack>()).IsInstalled);
+                Assert.IsType<MegaPackEverywhereSellingWizardFactory>(services.MegaPackSellingWizardFactory);
+                Assert.Same(services.SuperSpeedPack, services.PackFactoriesProvider.SuperSpeedPackFactory.CreatePack());
+
+                var failed = false;
+                var removeBranding = services.PackFactoriesProvider.RemoveBrandingPackFactory.CreatePack();
+                removeBranding.InstallFailed += () => failed = true;
+                removeBranding.Install("; From menu");
+
+                var offer = Assert.IsType<InstallTwoPricesRemoveBrandingStartingViewModel>(Assert.Single(offers.Shown));
+                Assert.Equal(global::VideoConverter.MiroVia.WndNameInstallRemoveBranding, offer.PackTitle);
+                Assert.Equal("19.99", offer.UnlimitedPrice);
+                Assert.False(failed);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(path, false);
+            }
+        }
+
+        [Fact]
         public void LoginOnStart_SendsAValidAddressToTheContactsService_AndRefusesAnInvalidOne()
         {
             using (var server = new LocalHttpServer(r => (200, string.Empty)))
@@ -131,6 +166,17 @@ namespace VideoConverter.Tests.MiroVia
         private class NoFeatures : IOfferFeatureProvider
         {
             public List<PackFeature> Provide(OfferType offerType, OfferwallTunnel offerwallTunnel) => new List<PackFeature>();
+        }
+
+        private class RecordingOfferView : IPackOfferViewFactory, IPackOfferView
+        {
+            public readonly List<object> Shown = new List<object>();
+            private InstallPackMainViewModel _main;
+            public event EventHandler DragMoveStartedEvent;
+            public event EventHandler DragMoveFinishedEvent;
+            public IPackOfferView Create(object ownerWindow, object dataContext) { _main = (InstallPackMainViewModel)dataContext; return this; }
+            public void CloseWindow(object sender = null, EventArgs args = null) { }
+            public bool? ShowDialog() { Shown.Add(_main.Current); return false; }
         }
 
         private class StagingEnvironment : IEnvironmentProvider

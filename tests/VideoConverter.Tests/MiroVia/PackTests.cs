@@ -104,6 +104,27 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(new[] { "failed", "complete" }, events);
         }
 
+        [Fact]
+        public void ThePacksTheStartCreatesOpenTheirOffersAtThePriceTablesPrices()
+        {
+            var services = new AppServices(new Regedit(_path));
+            var offers = new List<InstallTwoPricesPackStartingViewModelBase>();
+            services.CreatePacks(new ScriptedOfferView { Script = main => offers.Add((InstallTwoPricesPackStartingViewModelBase)main.Current) });
+            var failed = false;
+
+            foreach (var pack in new BasePack[] { services.GoldPack, services.SubtitlesPack, services.SuperSpeedPack })
+            {
+                pack.InstallFailed += () => failed = true;
+                pack.Install("From menu");
+            }
+
+            Assert.False(failed);
+            Assert.IsType<InstallTwoPricesGoldPackStartingViewModel>(offers[0]);
+            Assert.IsType<InstallTwoPricesSubtitlesPackStartingViewModel>(offers[1]);
+            Assert.IsType<InstallTwoPricesSuperSpeedPackStartingViewModel>(offers[2]);
+            Assert.Equal(new[] { "19.99", "19.99", "9" }, offers.ConvertAll(offer => offer.UnlimitedPrice));
+        }
+
         private static SubtitlesPack CreateSubtitlesPack(AppServices services, Uri licenceServer, IPackOfferViewFactory view, IAnalytics analytics,
             IUrlOpener urlOpener)
         {

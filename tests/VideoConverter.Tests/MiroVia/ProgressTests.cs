@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
+using System.Threading;
+using Common.Advertising.GAnalytics;
+using Common.Advertising.ViewModel;
 using Common.Experiments.Tools;
 using Common.Tools;
 using ConverterCommon.Models;
@@ -12,7 +16,11 @@ using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
 using ConverterCommon.ViewModels;
+using GAnalytics.GAnalytics;
+using GAnalytics.Parameters;
 using Microsoft.Win32;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.ViewModels.Packs.Advertising;
 using VideoConverter.ViewModels.ProgressTestLineViewModels;
 using VideoConverter.ViewModels.ProgressViewModels;
 using VideoConverter.ViewModels.SuperSpeedPack;
@@ -131,6 +139,60 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(ProcessState.Error, window.State);
             Assert.True(window.IsCompleted);
             Assert.Equal(1, _updates);
+        }
+
+        [Fact]
+        public void PlainWindowShowsTheAnnouncedPackBannerWhileFollowingTheConversion()
+        {
+            using (var server = new LocalHttpServer(request => (200, request.Body.Contains("gold_pack") ? "version=2\nshow_count=3" : "version=0\nshow_count=3")))
+            {
+                Common.AdvertisingPostRequester.Url = server.Address + "advertising";
+                var services = new AppServices(new Regedit(_path));
+                FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
+                var settings = new FormatMP4Settings();
+                var manager = new ConvertManager(settings, _options, () => false, null, null, null, null, null, false, null, null);
+                var hits = new Hits();
+                var window = new ConversionProgressViewModel(manager, _options, services.LicenseManagers, new AdvertisingGAnalyticsCollector(hits), false,
+                    settings, null, () => _updates++, null, null, null, null, "DE", "FVC", null, null);
+                Assert.True(manager.Convert());
+                window.ShowProgress();
+
+                // the unlicensed Gold Pack's banner shows once the server announces a new version of it; the Subtitles Pack's version is not new
+                var pages = Assert.IsType<OrderedAdvertisingPageViewModel>(window.ExternalAdvertisingMainPageViewModel);
+                for (int i = 0; i < 100 && !(pages.CurrentPage is GoldPackAdvertisingOnConversionViewModel); i++)
+                    Thread.Sleep(50);
+                Assert.IsType<GoldPackAdvertisingOnConversionViewModel>(pages.CurrentPage);
+                Assert.Contains(server.Requests, r => r.Body.Contains("adv_name=gold_pack_conversion_window") && r.Body.Contains("lng=DE"));
+                Assert.False(_options.GoldPackOnConversionWindowShowCounter.IsShowsLessThan(1));
+
+                var line = Assert.IsType<ProgressTextLineViewModel>(Assert.Single(window.TextLines));
+                Assert.False(line.IsSuperSpeedPackFormVisible);
+                File.WriteAllBytes(Path.Combine(_dir, "out", "clip.mp4"), new byte[1]);
+                Poll(manager, 8);
+                window.CheckProgress(null, EventArgs.Empty);
+                Assert.Equal(ProcessState.Finished, line.ProcessState);
+                Assert.True(window.IsCompleted);
+                Assert.Equal(1, _updates);
+                Assert.NotNull(window.ProgressTime);
+
+                // closing sends the banner's showing
+                window.Close();
+                for (int i = 0; i < 100 && hits.Count == 0; i++)
+                    Thread.Sleep(50);
+                Assert.Equal(1, hits.Count);
+            }
+        }
+
+        private sealed class Hits : IGAnalyticsCollector
+        {
+            private readonly List<IParameter> _sent = new List<IParameter>();
+
+            public int Count { get { lock (_sent) return _sent.Count; } }
+
+            public void Send(IParameter parameter)
+            {
+                lock (_sent) _sent.Add(parameter);
+            }
         }
     }
 }

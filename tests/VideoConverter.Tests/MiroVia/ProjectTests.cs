@@ -185,6 +185,40 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
+        public void DroppedFilesAndAnAddressJoinTheListByTheirKind_AndRemoveAllEmptiesIt()
+        {
+            var mainViewModel = NewMainViewModel();
+            var pictures = new[] { "1.png", "2.JPG" }.Select(name => Path.Combine(_folder, name)).ToList();
+            foreach (var picture in pictures)
+            {
+                using (var bitmap = new System.Drawing.Bitmap(4, 3))
+                    bitmap.Save(picture);
+            }
+
+            using (var server = new LocalHttpServer(r => (200, "media")))
+            {
+                var url = server.Address + "video/clip.mp4";
+                mainViewModel.AddFiles(new[] { pictures[0], NewFile("song.mp3"), url, pictures[1], Path.Combine(_folder, "gone.avi"), null });
+                WaitForTracks(mainViewModel, 3);
+
+                var tracks = mainViewModel.Tracks.Cast<TrackViewModel>().Select(row => row.Track).ToList();
+                Assert.Equal(3, tracks.Count);
+                Assert.Equal(tracks, Track.Tracks);
+                // The engine stand-in reports no video stream, so the file opens as an audio track.
+                var song = tracks.OfType<AudioTrack>().Single();
+                Assert.Equal(Path.Combine(_folder, "song.mp3"), song.FileName);
+                Assert.Equal("song", song.Title);
+                Assert.NotNull(song.MediaSource);
+                Assert.Equal(pictures, tracks.OfType<SlideShowTrack>().Single().ImageFileNameList);
+                Assert.Equal(url, tracks.OfType<URLTrackBase>().Single().URLPath);
+            }
+
+            mainViewModel.RemoveAllTracks();
+            Assert.Empty(mainViewModel.Tracks);
+            Assert.Empty(Track.Tracks);
+        }
+
+        [Fact]
         public void ATrackWhoseFileIsGoneIsLeftOutAndABrokenFileGivesAnEmptySession()
         {
             var mainViewModel = NewMainViewModel();

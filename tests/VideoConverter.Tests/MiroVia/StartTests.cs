@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using Analytics.Events.FVC;
 using Common;
 using Common.Services;
 using Common.Tools;
@@ -40,6 +43,36 @@ namespace VideoConverter.Tests.MiroVia
             Assert.NotNull(services.Analytics);
             Assert.NotNull(services.DialogShower);
             Assert.NotNull(services.LicenseManagers.GoldPackLicenseManager);
+        }
+
+        /// <summary>Mono's HttpClient takes its proxy from http_proxy, not from WebRequest.DefaultWebProxy as .NET Framework's does.</summary>
+        [Fact]
+        public void WithStatisticsOnTheStartsAnalyticsPostsWindowsAndCommands()
+        {
+            new ApplicationSettings(new Regedit(_path)) { IsStatisticsInstalled = true };
+            var httpProxy = Environment.GetEnvironmentVariable("http_proxy");
+            using (var server = new LocalHttpServer(request => (200, "")))
+            using (server.AsDefaultProxy())
+            {
+                Environment.SetEnvironmentVariable("http_proxy", server.Address);
+                try
+                {
+                    var services = new AppServices(new Regedit(_path));
+
+                    services.Analytics.HandleEvent(new OpenWindowEvent("VideoConverter.Views.MainView"));
+                    services.Analytics.HandleEvent(new CommandExecutionStartedEvent("AddVideo"));
+
+                    Func<string[]> posted = () => { lock (server.Requests) return server.Requests.Where(r => r.Url == "http://staging-analytic-users.example/events_receiver.php").Select(r => r.Body).ToArray(); };
+                    Assert.True(SpinWait.SpinUntil(() => posted().Length == 2, 10000));
+                    var bodies = string.Join("\n", posted());
+                    Assert.Contains("\"EventName\":\"Open window\",\"EventLabel\":\"VideoConverter.Views.MainView\"", bodies);
+                    Assert.Contains("\"EventName\":\"Execute command\",\"EventLabel\":\"AddVideo\"", bodies);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("http_proxy", httpProxy);
+                }
+            }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Globalization;
+using Common.Advertising;
 
 namespace ConverterCommon.Models
 {
@@ -30,6 +31,10 @@ namespace ConverterCommon.Models
         int SubtitlesPackAlreadyShownTimes { get; set; }
         int SuperSaleAlreadyShownTimes { get; set; }
         int FeedbackAlreadyShownTimes { get; set; }
+        IAdvertisingShowCounter GoldPackOnConversionWindowShowCounter { get; }
+        IAdvertisingVersionProvider GoldPackOnConversionWindowVersionProvider { get; }
+        IAdvertisingShowCounter SubtitlesPackOnConversionWindowShowCounter { get; }
+        IAdvertisingVersionProvider SubtitlesPackOnConversionWindowVersionProvider { get; }
         void WriteToRegistry();
         void DeleteTempFolder();
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using Common.Advertising;
 using Common.Tools;
 using NLog;
 
@@ -50,6 +51,10 @@ namespace ConverterCommon.Models
         public int SubtitlesPackAlreadyShownTimes { get; set; }
         public int SuperSaleAlreadyShownTimes { get; set; }
         public int FeedbackAlreadyShownTimes { get; set; }
+        public IAdvertisingShowCounter GoldPackOnConversionWindowShowCounter => new AdvertisingShowCounter(_regedit, nameof(GoldPackOnConversionWindowShowCounter));
+        public IAdvertisingVersionProvider GoldPackOnConversionWindowVersionProvider => new AdvertisingVersionProvider(_regedit, nameof(GoldPackOnConversionWindowVersionProvider));
+        public IAdvertisingShowCounter SubtitlesPackOnConversionWindowShowCounter => new AdvertisingShowCounter(_regedit, nameof(SubtitlesPackOnConversionWindowShowCounter));
+        public IAdvertisingVersionProvider SubtitlesPackOnConversionWindowVersionProvider => new AdvertisingVersionProvider(_regedit, nameof(SubtitlesPackOnConversionWindowVersionProvider));
 
         private void ReadFromRegistry()
         {

@@ -10,7 +10,7 @@ using Common.Services;
 using Common.Tools;
 using Common.Tools.LicenseValidation;
 using Common.Tools.Web;
-using Common.ViewModels;
+using ViewModelBase = VideoConverter.ViewModels.ViewModelBase;
 using GAnalytics;
 using GAnalytics.Common;
 using Monetization.Payments;
@@ -21,6 +21,7 @@ using VideoConverter.Tools;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using VideoConverter.ViewModels.Packs.Install;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
+using VideoConverter.Views;
 
 namespace VideoConverter.Models.Packs
 {

@@ -12,7 +12,6 @@ using Common.Tools;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Services;
-using ConverterCommon.Services.Runtime.Dialog;
 using ConverterCommon.ViewModels;
 using GoCartMonad;
 using Monetization.Wizards;

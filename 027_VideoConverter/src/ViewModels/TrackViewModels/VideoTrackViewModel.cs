@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Analytics;
@@ -8,7 +9,9 @@ using ConverterCommon.Models.Tracks;
 using FMMediaSourceLib;
 using GAnalytics.Common;
 using Monetization.Wizards;
+using NLog;
 using VideoConverter.Tools;
+using VideoConverter.ViewModels.EditViewModels;
 using VideoConverter.Views.TrackClientWatermark;
 using WelroTo;
 
@@ -19,6 +22,8 @@ namespace VideoConverter.ViewModels.TrackViewModels
     /// </summary>
     public class VideoTrackViewModel : TrackViewModel
     {
+        private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
+
         private readonly ThumbnailMaker _thumbnailMaker = new ThumbnailMaker();
 
         public VideoTrackViewModel(VideoTrack track, bool join, IAnalyticsCollectorProvider collectorProvider, IEnvironmentProvider environmentProvider,
@@ -96,10 +101,21 @@ namespace VideoConverter.ViewModels.TrackViewModels
         }
 
         /// <summary>
-        /// No video editor is in the program: the edit button does nothing for a video row.
+        /// Plays the file in the video editor; the row keeps the position the editor reached on OK.
         /// </summary>
         protected override void Edit()
         {
+            var editor = new VideoEditViewModel { CurrentTime = CurrentTime };
+
+            _logger.Info("Open player");
+            Guid guid = StatisticLog.LogTaskStart(StatisticKeys.VideoEditorSession);
+            StatisticLog.LogValues(StatisticKeys.VideoEdited, editor.Edit((VideoTrack)_track));
+            StatisticLog.LogValues(StatisticKeys.SearchSceneCount, editor.SearchCount);
+            editor.Dispose();
+            StatisticLog.LogTaskEnd(guid);
+            _logger.Info("Player closed");
+
+            CurrentTime = editor.CurrentTime;
         }
     }
 }

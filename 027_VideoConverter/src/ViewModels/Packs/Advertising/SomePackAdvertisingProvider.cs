@@ -4,18 +4,20 @@ namespace VideoConverter.ViewModels.Packs.Advertising
   using Common;
   using Common.Advertising;
 
-  public class SomePackAdvertisingProvider<T> : IAdvertisingProvider where T : IRequester<T>
+  public class SomePackAdvertisingProvider : IAdvertisingProvider
   {
-    private readonly T _requester;
+    private readonly IRequester<AdvertisingPostRequester> _requester;
     private readonly IAdvertisingVersionProvider _versionProvider;
     private readonly IAdvertisingShowCounter _showCounter;
+    private readonly string _country;
 
-    public SomePackAdvertisingProvider(IAdvertisingVersionProvider versionProvider, T requester,
-                                       IAdvertisingShowCounter showCounter)
+    public SomePackAdvertisingProvider(IAdvertisingVersionProvider versionProvider, IRequester<AdvertisingPostRequester> requester,
+                                       IAdvertisingShowCounter showCounter, string country)
     {
       _versionProvider = versionProvider;
       _requester = requester;
       _showCounter = showCounter;
+      _country = country;
     }
 
     /// <summary>
@@ -25,7 +27,7 @@ namespace VideoConverter.ViewModels.Packs.Advertising
     public bool CheckShow()
     {
       var splittedStrings = _requester
-        .AddParameter("lng", new GetRequester("http://203.0.113.10/geoip.php").GetResult())
+        .AddParameter("lng", _country)
         .GetSplittedResult();
       var version = GetVersionFromParameters(splittedStrings);
       var isNewVersionTime = _versionProvider.IsLess(version);

@@ -5,10 +5,6 @@ using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using GAnalytics;
 using GAnalytics.Common;
 using Monetization.Payments;
-using Monetization.Services.Banlist;
-using Monetization.Services.Discounts.Categories;
-using Monetization.Services.Discounts.Categories.TwoPrices;
-using Monetization.Services.Discounts.Enums;
 using Monetization.Services.ReactivateKey;
 
 namespace VideoConverter.ViewModels.Packs.Install
