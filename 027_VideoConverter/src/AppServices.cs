@@ -36,6 +36,10 @@ using VideoConverter.Features;
 using VideoConverter.Services;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
+using ExperimentsServer;
+using SplitTesting;
+using SplitTesting.Tests;
+using Toggling.Experiments;
 using VideoConverter.Models;
 using VideoConverter.Models.Packs;
 using VideoConverter.Monetization;
@@ -91,6 +95,7 @@ namespace VideoConverter
             Options = new Options(regedit);
             SettingsBase.Regedit = regedit;
             EnvironmentProvider = new EnvironmentProvider(regedit);
+            SplitTests.InitWith(CreateSplitTestingService(regedit));
 
             var httpClient = new HttpClient();
             var userId = ApplicationSettings.UserID.ToString();
@@ -165,6 +170,21 @@ namespace VideoConverter
                 }
             }
             return settingsList;
+        }
+
+        /// <summary>
+        /// The split tests the program reads, each group rolled once (no remote distributions: the experiments server is a stand-in) and kept in the program's key.
+        /// </summary>
+        private static ISplitTestingService CreateSplitTestingService(IRegedit regedit)
+        {
+            var service = new SplitTestingService(new RegistryBasedVariantStorage(regedit), new RemoteExperimentsProvider(), new OrdinaryRandom());
+            service.AddSplitTest<FVCImprovedOffersWS608SplitTest>();
+            service.AddSplitTest<StayOpenThreePriceOfferV2SplitTest>();
+            service.AddSplitTest<UnlimInsteadOfTrialSplitTest>();
+            service.AddSplitTest<GtrNoAudioSplitTest>();
+            service.AddSplitTest<FileCountSurveySplitTest>();
+            service.Initialize();
+            return service;
         }
 
         /// <summary>

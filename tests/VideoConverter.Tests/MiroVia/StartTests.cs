@@ -13,6 +13,8 @@ using ConverterCommon.Models.Tracks;
 using Regedit = Common.Tools.Regedit;
 using ConverterCommon.Models;
 using Microsoft.Win32;
+using SplitTesting;
+using SplitTesting.Tests;
 using VideoConverter.Tests.Helpers;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.SettingsViewModels;
@@ -29,6 +31,7 @@ namespace VideoConverter.Tests.MiroVia
         public void Dispose()
         {
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
+            SplitTests.Clear();
         }
 
         [Fact]
@@ -43,6 +46,32 @@ namespace VideoConverter.Tests.MiroVia
             Assert.NotNull(services.Analytics);
             Assert.NotNull(services.DialogShower);
             Assert.NotNull(services.LicenseManagers.GoldPackLicenseManager);
+        }
+
+        [Fact]
+        public void TheStartRollsTheSplitTestsOnceAndKeepsTheirGroupsInTheRegistry()
+        {
+            SplitTests.Clear();
+            new AppServices(new Regedit(_path));
+            var group = SplitTests.GetSplitTestGroupFor<FVCImprovedOffersWS608SplitTest>();
+            var saved = SavedSplitTestGroups();
+
+            Assert.Equal(group == FVCImprovedOffersWS608SplitTest.Groups.Enabled, ImprovedOffers.IsEnabled);
+            Assert.Equal(group.GroupName, saved["fvcImprovedOffersWS608"]);
+            Assert.DoesNotContain(null, saved.Values);
+
+            SplitTests.Clear();
+            new AppServices(new Regedit(_path));
+
+            Assert.Same(group, SplitTests.GetSplitTestGroupFor<FVCImprovedOffersWS608SplitTest>());
+            Assert.Equal(saved, SavedSplitTestGroups());
+        }
+
+        private Dictionary<string, string> SavedSplitTestGroups()
+        {
+            using (var key = Registry.CurrentUser.OpenSubKey(_path))
+                return new ISplitTest[] { new FVCImprovedOffersWS608SplitTest(), new StayOpenThreePriceOfferV2SplitTest(), new UnlimInsteadOfTrialSplitTest(),
+                    new GtrNoAudioSplitTest(), new FileCountSurveySplitTest() }.ToDictionary(t => t.StorageKey, t => key.GetValue(t.StorageKey) as string);
         }
 
         /// <summary>Mono's HttpClient takes its proxy from http_proxy, not from WebRequest.DefaultWebProxy as .NET Framework's does.</summary>
