@@ -109,6 +109,7 @@ namespace ElnoRia
 
                     var sr = new StreamReader(responseStream);
                     manifest = sr.ReadToEnd().Trim();
+                    response.Close();
                 }
                 else
                 {

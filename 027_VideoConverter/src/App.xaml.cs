@@ -6,6 +6,8 @@ using GAnalytics.GAnalytics;
 using Common.Tools;
 using Common.Tools.LicenseValidation;
 using Common.HowToDeserializer;
+using Feedback.ViewModels;
+using Feedback.Views;
 using VideoConverter.Models;
 using VideoConverter.Tools.WorkingProject;
 using VideoConverter.ViewModels;
@@ -55,6 +57,7 @@ namespace VideoConverter
             _navigator.Register<BDPropertiesViewModel>(() => new BDPropertiesView());
             _navigator.Register<ConversionSuperSpeedPackProgressViewModel>(() => new ConversionProgressView());
             _navigator.Register<LoginOnStartViewModel>(() => new LoginView());
+            _navigator.Register<FeedbackViewModel>(() => new FeedbackView());
             _navigator.Register<global::Monetization.ViewModels.IPackStateViewModel>(() => new global::Monetization.Views.InstallPackWideMainView());
             ValidatorsFactory.GoldPackLicenseChecker = _services.CreateLicenseChecker("GoldPack");
             ValidatorsFactory.SuperSalePackLicenseChecker = _services.CreateLicenseChecker("SuperSalePack");
@@ -63,7 +66,7 @@ namespace VideoConverter
             var updatePage = new UpdatePageViewModel(_services.Options, _services.Regedit, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
                 _services.ApplicationSettings, new GAnalyticsCollector(GATrackingBuckets.RealUpdateTrackingID, _services.ApplicationSettings.UserID.ToString()), null);
             _services.CreatePacks(new InstallPackMainViewFactory(new InstallPackMainViewWindowFactory()));
-            var mainViewModel = new MainViewModel(_services.Regedit, AppServices.CreateSettingsList(), updatePage, _services.GoldPack,
+            var mainViewModel = new MainViewModel(_services.Regedit, AppServices.CreateSettingsList(), _services.CreateMainWindowPages(updatePage), _services.GoldPack,
                 _services.SubtitlesPack, _services.SuperSpeedPack,
                 new TrackViewModelFactory(_services.EnvironmentProvider, _services.ApplicationSettings, _services.Analytics))
             {
@@ -74,6 +77,12 @@ namespace VideoConverter
                 _services.Options, _services.PackFactoriesProvider, _services.LicenseManagers, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
                 _services.PaymentParametersBuilder, _services.PackRegistry, _services.MegaPackSellingWizardFactory, new HowToDeserializer());
             MainWindow = mainView;
+            // at the session's end: feedback once per version, after a conversion started in this session
+            mainView.Closing += (s, a) =>
+            {
+                if (_services.FeedbackDisplayCondition.IsNeedToShow())
+                    _navigator.NavigateTo(_services.CreateFeedback(_navigator));
+            };
             mainView.Show();
             if (WorkingProject.HasTerminatedProject)
                 WorkingProject.LoadProject();

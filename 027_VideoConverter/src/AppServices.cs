@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Net.Http;
 using System.Reflection;
 using Analytics;
@@ -17,6 +18,10 @@ using Common.Monetization;
 using Common.Experiments.Tools;
 using Common.Services;
 using Common.Tools.Web;
+using Feedback;
+using Feedback.Models;
+using Feedback.Services;
+using Feedback.ViewModels;
 using GAnalytics.Common;
 using GAnalytics.GAnalytics;
 using AsyncExecutor = Monetization.Packs.AsyncExecutor;
@@ -47,6 +52,9 @@ using VideoConverter.Services.LicenseKeySetters;
 using VideoConverter.Tools.LicenseManagers;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
+using VideoConverter.ViewModels.Packs.Advertising;
+using Common.Advertising.Pages.ViewModel;
+using Common.Advertising.ViewModel;
 using VideoConverter.Views;
 
 namespace VideoConverter
@@ -57,6 +65,12 @@ namespace VideoConverter
     public class AppServices
     {
         public const string RegistryPath = @"Software\Dravoto\DravotoVideoConverter";
+
+        /// <summary>
+        /// How many times a pack's banner on the main window is shown (the older pages' own cap).
+        /// </summary>
+        private const int MaxShowCountForPacks = 2;
+
         private const string ApplicationName = "DravotoVideoConverter";
         private const string ApplicationShortName = "FVC";
 
@@ -128,6 +142,8 @@ namespace VideoConverter
                 null, null, null, null, null, null, null,
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Mega Pack", () => ApplicationSettings.IsStatisticsInstalled), null);
             PackFactoriesProvider = new PackFactoriesProvider(() => RemoveBrandingPack, () => SuperSpeedPack);
+            FeedbackDisplayCondition = new FeedbackDisplayCondition(new FirstLaunchAfterUpdateDetector(regedit, version), Options,
+                new FeedbackConfigProvider(ReadFeedbackConfig()));
         }
 
         public IRegedit Regedit { get; }
@@ -148,6 +164,7 @@ namespace VideoConverter
         public Common.Models.Packs.IPackFactoriesProvider PackFactoriesProvider { get; }
         public IMegaPackSellingWizardFactory MegaPackSellingWizardFactory { get; private set; }
         public ISellingWizardsManager SellingWizardsManager { get; private set; }
+        public FeedbackDisplayCondition FeedbackDisplayCondition { get; }
 
         /// <summary>
         /// The settings of each output, read from the program's key; Apple's (FormatMP4Settings) also holds MP3's preset.
@@ -193,6 +210,26 @@ namespace VideoConverter
         public ILicenseChecker CreateLicenseChecker(string productId)
         {
             return new LicenseChecker(productId, new WebClient(), new SoftwareHashCalculator(), EnvironmentProvider);
+        }
+
+        /// <summary>
+        /// The feedback switch shipped beside the program (FeedbackConfig.json); without the file feedback is off.
+        /// </summary>
+        private static string ReadFeedbackConfig()
+        {
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FeedbackConfig.json");
+            return File.Exists(path) ? File.ReadAllText(path) : "null";
+        }
+
+        /// <summary>
+        /// The feedback window's view model: the rating goes to the feedback server the environment names.
+        /// </summary>
+        public FeedbackViewModel CreateFeedback(INavigator navigator)
+        {
+            var messageBuilder = new FeedbackMessageBuilder(ApplicationSettings.UserID, ApplicationSettings.CurrentApplication, ApplicationSettings.Version,
+                new Dictionary<string, string>());
+            return new FeedbackViewModel(new FeedbackModel(new WebClient(), Options, messageBuilder, Analytics, EnvironmentProvider), navigator,
+                new CommentHintProvider(DravotoFeedback.FeedbackWindowTextboxHint123, DravotoFeedback.FeedbackWindowTextboxHint, DravotoFeedback.FeedbackWindowTextboxHint5));
         }
 
         /// <summary>
@@ -274,6 +311,24 @@ namespace VideoConverter
                 packOfferViewFactory, reactivateKeyService);
         }
 
+        /// <summary>
+        /// The main window's banner pages in their order: the new-version banner, then the Subtitles Pack's banner (for the start's pack);
+        /// when a page asks to be shown again, the page is chosen anew.
+        /// </summary>
+        public OrderedAdvertisingPageViewModel CreateMainWindowPages(IAdvertisingPage updatePage)
+        {
+            var pages = new OrderedAdvertisingPageViewModel(new List<IAdvertisingPage>
+            {
+                updatePage,
+                new SubtitlesPackPageViewModel(MaxShowCountForPacks, new PackFactoriesProvider.PackFactory(() => SubtitlesPack),
+                    new AnalyticsCollectorProvider(GATrackingBuckets.FVCSubtitlesPackTrackingID, ApplicationSettings.UserID.ToString(), "Subtitles Pack",
+                        () => ApplicationSettings.IsStatisticsInstalled),
+                    Options, LicenseManagers, EnvironmentProvider, null, ApplicationSettings, BusinessLicenseManager.EnsureLicenseIsValid())
+            });
+            pages.UpdateAdvertising += (sender, args) => pages.Show();
+            return pages;
+        }
+
         private IPaymentFactory CreatePaymentFactory(string payPalProductId, string fastSpringProductName, double price, IOfferCurrencyProvider currency)
         {
             return new PaymentFactory(payPalProductId, fastSpringProductName, EnvironmentProvider, price, ApplicationSettings.Culture,
@@ -290,10 +345,11 @@ namespace VideoConverter
         }
 
         /// <summary>
-        /// Sends what the analytics still hold; called once when the program ends.
+        /// Saves the options the session changed (such as the shown counters) and sends what the analytics still hold; called once when the program ends.
         /// </summary>
         public void Shutdown()
         {
+            Options.WriteToRegistry();
             _googleAnalyticsSender.HandleApplicationShutdown();
             GAnalytics.GAnalytics.GAnalyticsWaiter.Instance.WaitWorkCompleted();
         }

@@ -169,6 +169,8 @@ namespace GAnalytics.Common
         REMOVE_BRANDING_BUY_PACK_FINISH_UNLIMITED,
         REMOVE_BRANDING_BUY_PACK_FINISH_ONE_YEAR,
         REMOVE_BRANDING_BUY_PACK_FINISH_BY_CARD_UNLIMITED,
-        REMOVE_BRANDING_BUY_PACK_FINISH_BY_CARD_ONE_YEAR
+        REMOVE_BRANDING_BUY_PACK_FINISH_BY_CARD_ONE_YEAR,
+        SubtitlesPack_First_Displayed_On_Splash,
+        SubtitlesPack_First_Installed_On_Splash
     }
 }

@@ -18,7 +18,7 @@ namespace VideoConverter.Services
 
         public IPackFactory SuperSpeedPackFactory { get; }
 
-        private class PackFactory : IPackFactory
+        public class PackFactory : IPackFactory
         {
             private readonly Func<IPack> _createPack;
 

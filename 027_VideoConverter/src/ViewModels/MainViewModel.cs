@@ -156,7 +156,7 @@ namespace VideoConverter.ViewModels
         public Dictionary<string, SettingsBase> SettingsList { get; }
 
         /// <summary>
-        /// The new-version banner, shown when the update server has a newer version.
+        /// The banner pages: the new-version banner, shown when the update server has a newer version, then the packs' banners.
         /// </summary>
         public IAdvertisingPage UpdatePage { get; }
 
@@ -209,7 +209,7 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
-        /// Asks the update server off the UI thread and shows the banner when there is a newer version.
+        /// Asks off the UI thread whether a banner page needs showing (the update server first) and shows the first that does.
         /// </summary>
         public async Task CheckForUpdateAsync()
         {

@@ -110,9 +110,10 @@ namespace VideoConverter.ViewModels
                 _services.ApplicationSettings, IsBusiness, null, _services.DialogShower);
         }
 
-        // the progress window of the dialog's job
+        // the progress window of the dialog's job; the feedback condition hears the job's start
         private IConversionProgressUiService Progress(ProcessManagerBase manager, SettingsBase settings, IMainModel mainModel)
         {
+            new ConvertManagerEventsHandler(manager, _services.FeedbackDisplayCondition).Subscribe();
             return new ConversionProgressUiService(() => new ConversionSuperSpeedPackProgressViewModel(manager, _services.Options,
                 new SuperSpeedPackProgressViewModel(mainModel.InstallSuperSpeedPack), settings, _services.DialogShower, new PaymentParametersBuilder(), null,
                 _services.Analytics, _navigator, _services.SellingWizardsManager, _services.Options.CultureInfo, null, null, null, _services.PackRegistry) { ConversionTimeEstimator = new ConversionTimeEstimator() });

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Threading.Tasks;
 using Analytics;
 using Analytics.Events;
 using Common.Monetization;
@@ -18,6 +19,9 @@ using VideoConverter.Models.Packs;
 using VideoConverter.Monetization;
 using VideoConverter.Services;
 using VideoConverter.Services.LicenseKeySetters;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.Packs.Advertising;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using VideoConverter.ViewModels.Packs.Install;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
@@ -123,6 +127,33 @@ namespace VideoConverter.Tests.MiroVia
             Assert.IsType<InstallTwoPricesSubtitlesPackStartingViewModel>(offers[1]);
             Assert.IsType<InstallTwoPricesSuperSpeedPackStartingViewModel>(offers[2]);
             Assert.Equal(new[] { "19.99", "19.99", "9" }, offers.ConvertAll(offer => offer.UnlimitedPrice));
+        }
+
+        [Fact]
+        public async Task WithNoNewVersionAnnounced_TheMainWindowShowsTheUnlicensedSubtitlesPacksBanner_AndItsInstallOpensThePacksOffer()
+        {
+            var current = typeof(UpdatePageViewModel).Assembly.GetName().Version;
+            using (var server = new LocalHttpServer(request => (200, "<UpdateInfo><AppVersion>" + current + "</AppVersion><DownloadURL>http://127.0.0.1/setup.exe</DownloadURL></UpdateInfo>")))
+            using (server.AsDefaultProxy())
+            {
+                var services = new AppServices(new Regedit(_path));
+                object offer = null;
+                services.CreatePacks(new ScriptedOfferView { Script = main => offer = main.Current });
+                var pages = services.CreateMainWindowPages(new UpdatePageViewModel(services.Options, services.Regedit, false, services.ApplicationSettings, null, null));
+                var mainViewModel = new MainViewModel(services.Regedit, null, pages, services.GoldPack, services.SubtitlesPack, services.SuperSpeedPack);
+
+                await mainViewModel.CheckForUpdateAsync();
+
+                Assert.True(mainViewModel.IsUpdatePageVisible);
+                Assert.Contains(server.Requests, r => r.Url.Contains("/update?"));
+                var banner = Assert.IsType<SubtitlesPackPageViewModel>(pages.CurrentPage);
+                Assert.Equal(1, services.Options.SubtitlesPackAlreadyShownTimes);
+                Assert.Equal(0, services.ApplicationSettings.UpdateAlreadyShownTimes);
+
+                banner.InstallCommand.Execute(null);
+
+                Assert.IsType<InstallTwoPricesSubtitlesPackStartingViewModel>(offer);
+            }
         }
 
         private static SubtitlesPack CreateSubtitlesPack(AppServices services, Uri licenceServer, IPackOfferViewFactory view, IAnalytics analytics,

@@ -9,6 +9,7 @@ using Common;
 using Common.Services;
 using Common.Tools;
 using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using Regedit = Common.Tools.Regedit;
 using ConverterCommon.Models;
@@ -17,6 +18,7 @@ using SplitTesting;
 using SplitTesting.Tests;
 using VideoConverter.Tests.Helpers;
 using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.ProgressViewModels;
 using VideoConverter.ViewModels.SettingsViewModels;
 using WelroTo;
 using Xunit;
@@ -164,10 +166,15 @@ namespace VideoConverter.Tests.MiroVia
         private class RecordingNavigator : INavigator
         {
             public readonly List<object> Shown = new List<object>();
+            public Action<object> User = shown => { };
 #pragma warning disable 67
             public event Action<object> WindowShown;
 #pragma warning restore 67
-            public void NavigateTo(object viewModel) => Shown.Add(viewModel);
+            public void NavigateTo(object viewModel)
+            {
+                Shown.Add(viewModel);
+                User(viewModel);
+            }
             public void CloseByInstance(object viewModel) { }
             public void Close(object viewModel) { }
         }
@@ -210,6 +217,47 @@ namespace VideoConverter.Tests.MiroVia
                 Track.Tracks.Clear();
                 FormatSettings.OutputPathCollection.Clear();
                 services.Options.DeleteTempFolder();
+            }
+        }
+
+        [Fact]
+        public void AConversionStartedFromAFormatDialogMakesTheStartAskForFeedback()
+        {
+            var services = new AppServices(new Regedit(_path));
+            var navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
+            var mainViewModel = new MainViewModel(services.Regedit, AppServices.CreateSettingsList(), null, null, null, null)
+            {
+                PropertiesViewModelFactory = new PropertiesViewModelFactory(services, navigator)
+            };
+            string folder = Path.Combine(Path.GetTempPath(), "feedback-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "clip.avi"), new byte[16]);
+            FormatSettings.OutputPathCollection.Clear();
+            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, folder));
+            Track.Tracks.Clear();
+            Track.Tracks.Add(new VideoTrack
+            {
+                FileName = Path.Combine(folder, "clip.avi"), Title = "clip", Duration = TimeSpan.FromSeconds(10),
+                VideoFormat = new FormatCodecVideo { Width = 1920, Height = 1080, Bitrate = 8000000, FrameRate = 25 },
+                AudioFormat = new FormatCodecAudio { Bitrate = 192000, SampleRate = 48000, Channels = 2 }
+            });
+            try
+            {
+                Assert.False(services.FeedbackDisplayCondition.IsNeedToShow());
+
+                mainViewModel.ChooseFormat("MP4");
+
+                var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown[1]);
+                Assert.True(services.FeedbackDisplayCondition.IsNeedToShow());
+                window.Close();
+                ((ConvertManager)window.Manager).Converter.Close();
+            }
+            finally
+            {
+                Track.Tracks.Clear();
+                FormatSettings.OutputPathCollection.Clear();
+                services.Options.DeleteTempFolder();
+                Directory.Delete(folder, true);
             }
         }
     }

@@ -4,7 +4,6 @@ namespace VideoConverter.ViewModels.Packs.Advertising
     using System.Collections.Generic;
     using System.Windows;
 
-    using Analytics.Statistics.UserId;
     using Common;
     using Common.Models.Packs;
     using Common.Statistics;
@@ -15,7 +14,6 @@ namespace VideoConverter.ViewModels.Packs.Advertising
 
     using ConverterCommon.Models;
 
-    using MiroVia.Properties;
 
     using GAnalytics.Common;
 
@@ -38,10 +36,10 @@ namespace VideoConverter.ViewModels.Packs.Advertising
             : base(
                 new List<string>
                     {
-                        Resources.MsgTextEditSubtitlesEasyWay, 
-                        Resources.MsgTextEditSubtitlesSizeAndFont
+                        MiroVia.MsgTextEditSubtitlesEasyWay, 
+                        MiroVia.MsgTextEditSubtitlesSizeAndFont
                     }, 
-                Resources.MsgTextMoreCoolFeatures)
+                MiroVia.MsgTextMoreCoolFeatures)
         {
             this._licenseManagers = licenseManagers;
             // A license change makes the advertising be re-evaluated, so the page can drop out
