@@ -72,6 +72,7 @@ namespace VideoConverter
             {
                 PropertiesViewModelFactory = new PropertiesViewModelFactory(_services, _navigator)
             };
+            mainViewModel.UpdatePage.UpdateAdvertising += async (s, a) => await mainViewModel.CheckForUpdateAsync();
             var mainView = new MainView { DataContext = mainViewModel };
             mainViewModel.HelpMenu = new HelpMenuViewModel(mainViewModel, _services.AnalyticsCollectorsProvider, new ActivatedKeyWindowPresenterFactory(mainView),
                 _services.Options, _services.PackFactoriesProvider, _services.LicenseManagers, _services.BusinessLicenseManager.EnsureLicenseIsValid(),

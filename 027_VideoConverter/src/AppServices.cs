@@ -313,11 +313,11 @@ namespace VideoConverter
 
         /// <summary>
         /// The main window's banner pages in their order: the new-version banner, then the Subtitles Pack's banner (for the start's pack);
-        /// when a page asks to be shown again, the page is chosen anew.
+        /// when a page asks to be shown again, the main window chooses anew.
         /// </summary>
         public OrderedAdvertisingPageViewModel CreateMainWindowPages(IAdvertisingPage updatePage)
         {
-            var pages = new OrderedAdvertisingPageViewModel(new List<IAdvertisingPage>
+            return new OrderedAdvertisingPageViewModel(new List<IAdvertisingPage>
             {
                 updatePage,
                 new SubtitlesPackPageViewModel(MaxShowCountForPacks, new PackFactoriesProvider.PackFactory(() => SubtitlesPack),
@@ -325,8 +325,6 @@ namespace VideoConverter
                         () => ApplicationSettings.IsStatisticsInstalled),
                     Options, LicenseManagers, EnvironmentProvider, null, ApplicationSettings, BusinessLicenseManager.EnsureLicenseIsValid())
             });
-            pages.UpdateAdvertising += (sender, args) => pages.Show();
-            return pages;
         }
 
         private IPaymentFactory CreatePaymentFactory(string payPalProductId, string fastSpringProductName, double price, IOfferCurrencyProvider currency)

@@ -13,7 +13,8 @@ namespace VideoConverter.Tools
 {
 	/// <summary>
 	/// Adds the files and addresses the user drops or pastes: the pictures as one slideshow, an address as a URL track,
-	/// any other file as a video track, or as an audio track when it has no video. Files that don't open are skipped.
+	/// any other file as a video track, or as an audio track when it has no video. Text is taken a line at a time, quotes
+	/// around a path dropped; what is no path or doesn't open is skipped.
 	/// </summary>
 	public class AdderFromFiles : AdderBase
 	{
@@ -21,12 +22,16 @@ namespace VideoConverter.Tools
 			Action<URLTrackBase> urlOpened, ParseManager parseManager)
 		{
 			var photos = new List<string>();
-			foreach (var path in paths.Where(p => !string.IsNullOrWhiteSpace(p)).Select(p => p.Trim()))
+			foreach (var path in paths.Where(p => p != null).SelectMany(p => p.Split('\r', '\n')).Select(p => p.Trim().Trim('"')).Where(p => p.Length > 0))
 			{
 				Uri uri;
 				if (Uri.TryCreate(path, UriKind.Absolute, out uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps))
 				{
 					parseManager.Parse(path, Options.Instance.UseCUDA, urlOpened);
+				}
+				else if (path.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
+				{
+					continue;
 				}
 				else if (MainViewModel.PhotoExtensions.Contains(Path.GetExtension(path).TrimStart('.').ToUpperInvariant()))
 				{

@@ -209,7 +209,8 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
-        /// Asks off the UI thread whether a banner page needs showing (the update server first) and shows the first that does.
+        /// Asks off the UI thread whether a banner page needs showing (the update server first) and shows the first that does;
+        /// a page asking to be shown again (a licence changed) is chosen the same way, and the banner hides when none is left.
         /// </summary>
         public async Task CheckForUpdateAsync()
         {
@@ -217,6 +218,11 @@ namespace VideoConverter.ViewModels
             {
                 UpdatePage.Show();
                 IsUpdatePageVisible = true;
+            }
+            else if (IsUpdatePageVisible)
+            {
+                UpdatePage.UnShow();
+                IsUpdatePageVisible = false;
             }
         }
 

@@ -198,7 +198,8 @@ namespace VideoConverter.Tests.MiroVia
             using (var server = new LocalHttpServer(r => (200, "media")))
             {
                 var url = server.Address + "video/clip.mp4";
-                mainViewModel.AddFiles(new[] { pictures[0], NewFile("song.mp3"), url, pictures[1], Path.Combine(_folder, "gone.avi"), null });
+                // Pasted text: a quoted path and an address on two lines, and a line that is no path.
+                mainViewModel.AddFiles(new[] { pictures[0], "\"" + NewFile("song.mp3") + "\"\r\n" + url + "\n<no path>", pictures[1], Path.Combine(_folder, "gone.avi"), null });
                 WaitForTracks(mainViewModel, 3);
 
                 var tracks = mainViewModel.Tracks.Cast<TrackViewModel>().Select(row => row.Track).ToList();

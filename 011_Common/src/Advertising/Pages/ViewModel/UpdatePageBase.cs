@@ -19,6 +19,7 @@ namespace Common.Advertising.Pages.ViewModel
         protected readonly AnalyticsCollectorBase _analyticsCollector;
         private readonly Action _runOnlineInstaller;
         private ICommand _downloadCommand;
+        private UpdateStatus? _updateStatus;
 
         protected UpdatePageBase(ApplicationSettings applicationSettings, AnalyticsCollectorBase analyticsCollector, Action runOnlineInstaller = null)
         {
@@ -37,9 +38,14 @@ namespace Common.Advertising.Pages.ViewModel
 
         public ICommand DownloadCommand => _downloadCommand ?? (_downloadCommand = new DelegateCommand(DownloadLatestVersion));
 
+        /// <summary>
+        /// The update server is asked once; the banner chosen again later answers from its first reply.
+        /// </summary>
         public bool NeedToShow()
         {
-            return GetUpdateStatus(new CultureInfo(_applicationSettings.Culture)) == UpdateStatus.NewVersion;
+            if (_updateStatus == null)
+                _updateStatus = GetUpdateStatus(new CultureInfo(_applicationSettings.Culture));
+            return _updateStatus == UpdateStatus.NewVersion;
         }
 
         /// <summary>
