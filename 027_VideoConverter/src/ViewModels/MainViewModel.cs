@@ -209,6 +209,19 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
+        /// A format button's star was toggled: the favourites are saved at once.
+        /// </summary>
+        public void SetFavourite(string format, bool isFavourite)
+        {
+            FavouriteFormats.Remove(format);
+            if (isFavourite)
+                FavouriteFormats.Add(format);
+            Regedit.Open(true);
+            WriteToRegistryFavouriteButton(Regedit);
+            Regedit.Close();
+        }
+
+        /// <summary>
         /// Asks off the UI thread whether a banner page needs showing (the update server first) and shows the first that does;
         /// a page asking to be shown again (a licence changed) is chosen the same way, and the banner hides when none is left.
         /// </summary>

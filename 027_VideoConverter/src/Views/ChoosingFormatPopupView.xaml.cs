@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Windows;
+using Dravoto.CustomControls;
 using VideoConverter.ViewModels;
 
 
@@ -14,6 +16,10 @@ namespace VideoConverter.Views
 
             Style = (Style)TryFindResource("MyWindowStyle");
             Loaded += WindowLoadedHandle;
+            var mainViewModel = (MainViewModel)MainView._MainView.DataContext;
+            foreach (var button in ContentPanel.Children.OfType<FavouritesButton>())
+                button.IsFavourite = mainViewModel.FavouriteFormats.Contains(button.Name.Substring(3));
+            ContentPanel.AddHandler(FavouritesButton.IsFavouritePropertyEvent, new RoutedEventHandler(FavouriteChanged));
         }
 
         private void WindowLoadedHandle(object sender, RoutedEventArgs e)
@@ -36,6 +42,13 @@ namespace VideoConverter.Views
         {
             Close();
             ((MainViewModel)MainView._MainView.DataContext).ChooseFormat(((FrameworkElement)e.OriginalSource).Name.Substring(3));
+        }
+
+        // A format button's star marks or unmarks the format as a favourite.
+        private void FavouriteChanged(object sender, RoutedEventArgs e)
+        {
+            var button = (FavouritesButton)e.OriginalSource;
+            ((MainViewModel)MainView._MainView.DataContext).SetFavourite(button.Name.Substring(3), button.IsFavourite);
         }
     }
 }

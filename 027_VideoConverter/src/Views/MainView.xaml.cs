@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Windows.Media;
+using Dravoto.CustomControls;
 using VideoConverter.ViewModels;
 
 namespace VideoConverter.Views
@@ -64,6 +65,24 @@ namespace VideoConverter.Views
         {
             var paths = e.Data.GetData(DataFormats.FileDrop) as string[] ?? new[] { e.Data.GetData(DataFormats.Text) as string };
             ((MainViewModel)DataContext).AddFiles(paths);
+        }
+
+        // The favourites bar: a format button chooses its format, as the format chooser does; its star marks the format as a favourite.
+        private void FavouriteFormatLoaded(object sender, RoutedEventArgs e)
+        {
+            var button = (FavouritesButton)sender;
+            button.IsFavourite = ((MainViewModel)DataContext).FavouriteFormats.Contains((string)button.Content);
+        }
+
+        private void FavouriteFormatClick(object sender, RoutedEventArgs e)
+        {
+            ((MainViewModel)DataContext).ChooseFormat((string)((FavouritesButton)sender).Content);
+        }
+
+        private void FavouriteFormatChanged(object sender, RoutedEventArgs e)
+        {
+            var button = (FavouritesButton)sender;
+            ((MainViewModel)DataContext).SetFavourite((string)button.Content, button.IsFavourite);
         }
 
         // The how-to categories are read in the background; the menu shows them once they are in.

@@ -109,13 +109,11 @@ namespace VideoConverter.Tests.MiroVia
         [Fact]
         public void FavouriteFormatsSurviveARestart()
         {
-            var regedit = new Regedit(_path);
-            var mainViewModel = new MainViewModel(regedit, null, null, null, null, null);
-            mainViewModel.FavouriteFormats.Add("MP4");
-            mainViewModel.FavouriteFormats.Add("DVD");
-            regedit.Open(true);
-            mainViewModel.WriteToRegistryFavouriteButton(regedit);
-            regedit.Close();
+            var mainViewModel = new MainViewModel(new Regedit(_path), null, null, null, null, null);
+            mainViewModel.SetFavourite("MP4", true);
+            mainViewModel.SetFavourite("AVI", true);
+            mainViewModel.SetFavourite("DVD", true);
+            mainViewModel.SetFavourite("AVI", false);
 
             var restarted = new MainViewModel(new Regedit(_path), null, null, null, null, null);
 
