@@ -72,11 +72,12 @@ namespace VideoConverter
             {
                 PropertiesViewModelFactory = new PropertiesViewModelFactory(_services, _navigator)
             };
-            mainViewModel.UpdatePage.UpdateAdvertising += async (s, a) => await mainViewModel.CheckForUpdateAsync();
             var mainView = new MainView { DataContext = mainViewModel };
             mainViewModel.HelpMenu = new HelpMenuViewModel(mainViewModel, _services.AnalyticsCollectorsProvider, new ActivatedKeyWindowPresenterFactory(mainView),
                 _services.Options, _services.PackFactoriesProvider, _services.LicenseManagers, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
                 _services.PaymentParametersBuilder, _services.PackRegistry, _services.MegaPackSellingWizardFactory, new HowToDeserializer());
+            // after the Help menu's first licence reads, so the start checks the banner once
+            mainViewModel.UpdatePage.UpdateAdvertising += async (s, a) => await mainViewModel.CheckForUpdateAsync();
             MainWindow = mainView;
             // at the session's end: feedback once per version, after a conversion started in this session
             mainView.Closing += (s, a) =>
