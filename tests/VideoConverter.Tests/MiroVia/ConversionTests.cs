@@ -1,6 +1,4 @@
 using System;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using Common.Tools;
 using Common.Tools.HashCalculators;
@@ -8,53 +6,27 @@ using Common.Tools.License;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
-using ConverterCommon.Models.Tracks;
-using ConverterCommon.Services.Watermark;
 using FMMediaSourceLib;
 using FMTransformBaseLib;
-using Microsoft.Win32;
 using VideoConverter.Tools.LicenseManagers;
 using Xunit;
 
 namespace VideoConverter.Tests.MiroVia
 {
     [Collection("Serial")]
-    public class ConversionTests : IDisposable
+    public class ConversionTests : OneClipJobTestBase
     {
-        private readonly string _path = @"Software\VideoConverter.Tests.MiroVia." + Guid.NewGuid().ToString("N");
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "conv-" + Guid.NewGuid().ToString("N"));
-        private readonly Options _options;
         private readonly LicenseServer.LicenseServer _server = new LicenseServer.LicenseServer();
-        private readonly string _logo;
 
-        public ConversionTests()
+        public override void Dispose()
         {
-            Directory.CreateDirectory(_dir);
-            _options = new Options(new Regedit(_path));
-            _logo = Path.Combine(_dir, "logo.png");
-            using (var bitmap = new Bitmap(16, 8))
-                bitmap.Save(_logo, ImageFormat.Png);
-            string clip = Path.Combine(_dir, "clip.avi");
-            File.WriteAllBytes(clip, new byte[16]);
-            JoinSettings.Join = false;
-            Track.Tracks.Clear();
-            Track.Tracks.Add(new VideoTrack { FileName = clip, Title = "clip", Duration = TimeSpan.FromSeconds(10) });
-        }
-
-        public void Dispose()
-        {
-            Track.Tracks.Clear();
             _server.Dispose();
-            Registry.CurrentUser.DeleteSubKeyTree(_path, false);
-            Directory.Delete(_dir, true);
+            base.Dispose();
         }
 
         private ConvertManager Manager(Func<bool> needToAddBranding)
         {
-            FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
-            var settings = new FormatMP4Settings();
-            return new ConvertManager(settings, _options, needToAddBranding, null, new LogoJoiner(_logo), new WatermarkService("MiroVia"),
-                null, null, false, null, null);
+            return NewManager(new FormatMP4Settings(), needToAddBranding);
         }
 
         private static void Poll(ConvertManager manager, int times = 1)

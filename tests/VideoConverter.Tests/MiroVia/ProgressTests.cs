@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
-using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -13,12 +11,9 @@ using ConverterCommon.Models;
 using ConverterCommon.Models.ConversionEstimation;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
-using ConverterCommon.Models.Tracks;
-using ConverterCommon.Services.Watermark;
 using ConverterCommon.ViewModels;
 using GAnalytics.GAnalytics;
 using GAnalytics.Parameters;
-using Microsoft.Win32;
 using VideoConverter.Tests.Helpers;
 using VideoConverter.ViewModels.Packs.Advertising;
 using VideoConverter.ViewModels.ProgressTestLineViewModels;
@@ -29,44 +24,17 @@ using Xunit;
 namespace VideoConverter.Tests.MiroVia
 {
     [Collection("Serial")]
-    public class ProgressTests : IDisposable
+    public class ProgressTests : OneClipJobTestBase
     {
-        private readonly string _path = @"Software\VideoConverter.Tests.MiroVia." + Guid.NewGuid().ToString("N");
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "prog-" + Guid.NewGuid().ToString("N"));
-        private readonly string _logo;
-        private readonly Options _options;
         private readonly PaymentParametersBuilder _payment = new PaymentParametersBuilder();
         private int _installs;
         private int _updates;
 
-        public ProgressTests()
-        {
-            Directory.CreateDirectory(_dir);
-            _options = new Options(new Regedit(_path));
-            _logo = Path.Combine(_dir, "logo.png");
-            using (var bitmap = new Bitmap(16, 8))
-                bitmap.Save(_logo, ImageFormat.Png);
-            string clip = Path.Combine(_dir, "clip.avi");
-            File.WriteAllBytes(clip, new byte[16]);
-            JoinSettings.Join = false;
-            Track.Tracks.Clear();
-            Track.Tracks.Add(new VideoTrack { FileName = clip, Title = "clip", Duration = TimeSpan.FromSeconds(10) });
-        }
-
-        public void Dispose()
-        {
-            Track.Tracks.Clear();
-            Registry.CurrentUser.DeleteSubKeyTree(_path, false);
-            Directory.Delete(_dir, true);
-        }
-
         // an unlicensed (branded) job over the engine stand-in, in the conversion window with the Super Speed offer
         private ConversionSuperSpeedPackProgressViewModel StartWindow(out ConvertManager manager, out SuperSpeedPackProgressViewModel offer)
         {
-            FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
             var settings = new FormatMP4Settings();
-            manager = new ConvertManager(settings, _options, () => true, null, new LogoJoiner(_logo), new WatermarkService("MiroVia"),
-                null, null, false, null, null);
+            manager = NewManager(settings, () => true);
             offer = new SuperSpeedPackProgressViewModel(() => _installs++);
             var window = new ConversionSuperSpeedPackProgressViewModel(manager, _options, offer, settings, null, _payment, () => _updates++,
                 null, null, null, new CultureInfo("de-DE"), null, null, null, null) { ConversionTimeEstimator = new ConversionTimeEstimator() };
