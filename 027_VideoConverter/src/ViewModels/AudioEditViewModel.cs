@@ -422,18 +422,7 @@ namespace VideoConverter.ViewModels
 				// produced through it.
 				PMsStreams.SetTrackTransform((int)FM_MEDIA_TYPE.FM_MEDIA_VIDEO, 0, multiThread);
 				CreateWindow();
-				// A failure inside the dialog is shown and logged, but it still goes on to the
-				// cancel or OK handling below, so the window settings and track are put back in a
-				// consistent state.
-				try
-				{
-					_audioEditView.ShowDialog();
-				}
-				catch (Exception ex)
-				{
-					DravotoDialog.Show(QuavaLia.MsgTitlePlayerError, QuavaLia.MsgTextPlayerWillBeClosed);
-					_logger.ErrorException("Edit() exception: ", ex);
-				}
+				ShowWindow(_audioEditView, _logger);
 				RestoreWindowParams();
                 // A null DialogResult, as when the window is closed with the system button, counts
                 // as Cancel.
@@ -471,55 +460,14 @@ namespace VideoConverter.ViewModels
 		private void CreateWindow()
 		{
             _audioEditView = new AudioEditView();
-			_audioEditView.Owner = MainView._MainView;
-			_audioEditView.StartTime = CurrentTime;
-			_audioEditView.DataContext = this;
-			
-			_audioEditView.Source = (MediaSource)PMsStreams;
-			_audioEditView.Volume = Volume;
-			_audioEditView.Mute = Mute;
-			_audioEditView.Width = Width;
-			_audioEditView.Height = Height;
-			_audioEditView.MinWidth = MinWidth;
-			_audioEditView.MinHeight = MinHeight;
+			PlaceWindow(_audioEditView, (MediaSource)PMsStreams);
 			_audioEditView.CheckIfStateStart += CheckIfFirstState;
-
-			if (Top != -1 && Left != -1)
-			{
-				_audioEditView.Top = Top;
-				_audioEditView.Left = Left;
-			}
-			else
-			{
-				_audioEditView.Top = MainView._MainView.Top + 50;
-				_audioEditView.Left = MainView._MainView.Left + 50;
-
-			}
-			_audioEditView.WindowState = Maximized ? WindowState.Maximized : WindowState.Normal;
 			this.Title = _track.Title;
 		}
 
-		/// <summary>
-		/// When the window is maximized, the restored bounds are saved instead of the maximized
-		/// ones, so that the next open in normal state gets a usable size.
-		/// </summary>
 		private void RestoreWindowParams()
 		{
-			if (_audioEditView.WindowState == WindowState.Maximized)
-			{
-				Width = _audioEditView.LastRestoredWidth;
-				Height = _audioEditView.LastRestoredHeight;
-				Top = _audioEditView.LastRestoredTop;
-				Left = _audioEditView.LastRestoredLeft;
-			}
-			else
-			{
-				Width = (int)_audioEditView.Width;
-				Height = (int)_audioEditView.Height;
-				Top = (int)_audioEditView.Top;
-				Left = (int)_audioEditView.Left;
-			}
-			Maximized = _audioEditView.WindowState == WindowState.Maximized;
+			SaveWindowBounds(_audioEditView);
 			// This is set to true here and cleared later when nothing changed or the edit was
 			// cancelled.
 			MustUpdateImage = true;
@@ -1245,15 +1193,12 @@ namespace VideoConverter.ViewModels
 					IsDravotoVisualisation = true;
 				}
 			}
-			_audioEditView.Focus();
-			_audioEditView.DialogResult = true;
+			CloseWindow(_audioEditView, true);
 		}
 
 		protected override void Cancel()
 		{
-			_audioEditView.Focus();
-			_audioEditView.RealCancel = true;
-			_audioEditView.DialogResult = false;
+			CloseWindow(_audioEditView, false);
 		}
 
 		#endregion

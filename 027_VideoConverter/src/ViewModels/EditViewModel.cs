@@ -1,8 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Windows;
 using System.Windows.Input;
+using Common;
 using FMMediaSourceLib;
+using NLog;
 using VideoConverter.Commands;
+using VideoConverter.Views;
 
 namespace VideoConverter.ViewModels
 {
@@ -67,5 +71,77 @@ namespace VideoConverter.ViewModels
 		public abstract bool SetSize(int width, int height);
 
 		public abstract void Dispose();
+
+		/// <summary>
+		/// Sets up the editor's host window over the main window as the last editor was left: the player's
+		/// volume, the bounds (50 pixels in from the main window the first time) and the maximized state.
+		/// </summary>
+		protected void PlaceWindow(EditView view, MediaSource source)
+		{
+			view.Owner = MainView._MainView;
+			view.StartTime = CurrentTime;
+			view.DataContext = this;
+			view.Source = source;
+			view.Volume = Volume;
+			view.Mute = Mute;
+			view.Width = Width;
+			view.Height = Height;
+			view.MinWidth = MinWidth;
+			view.MinHeight = MinHeight;
+			if (Top != -1 && Left != -1)
+			{
+				view.Top = Top;
+				view.Left = Left;
+			}
+			else
+			{
+				view.Top = MainView._MainView.Top + 50;
+				view.Left = MainView._MainView.Left + 50;
+			}
+			view.WindowState = Maximized ? WindowState.Maximized : WindowState.Normal;
+		}
+
+		/// <summary>
+		/// Shows the editor; a failure inside it is shown and logged, and the caller goes on to its OK or
+		/// cancel handling, so the window settings and track are put back in a consistent state.
+		/// </summary>
+		protected static void ShowWindow(EditView view, Logger logger)
+		{
+			try
+			{
+				view.ShowDialog();
+			}
+			catch (Exception ex)
+			{
+				DravotoDialog.Show(QuavaLia.MsgTitlePlayerError, QuavaLia.MsgTextPlayerWillBeClosed);
+				logger.ErrorException("Edit() exception: ", ex);
+			}
+		}
+
+		/// <summary>
+		/// Keeps the window's bounds for the next editor: when it is maximized, the restored ones, so that the
+		/// next open in normal state gets a usable size.
+		/// </summary>
+		protected static void SaveWindowBounds(EditView view)
+		{
+			Maximized = view.WindowState == WindowState.Maximized;
+			Width = Maximized ? view.LastRestoredWidth : (int)view.Width;
+			Height = Maximized ? view.LastRestoredHeight : (int)view.Height;
+			Top = Maximized ? view.LastRestoredTop : (int)view.Top;
+			Left = Maximized ? view.LastRestoredLeft : (int)view.Left;
+		}
+
+		/// <summary>
+		/// OK and Cancel close the host window with their result.
+		/// </summary>
+		protected static void CloseWindow(EditView view, bool ok)
+		{
+			view.Focus();
+			if (!ok)
+			{
+				view.RealCancel = true;
+			}
+			view.DialogResult = ok;
+		}
 	}
 }

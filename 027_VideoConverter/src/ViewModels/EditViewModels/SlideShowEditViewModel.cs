@@ -83,15 +83,7 @@ namespace VideoConverter.ViewModels.EditViewModels
 				Photos.CollectionChanged += Photos_CollectionChanged;
 
 				CreateWindow();
-				try
-				{
-					_slideShowEditView.ShowDialog();
-				}
-				catch (Exception ex)
-				{
-					DravotoDialog.Show(QuavaLia.MsgTitlePlayerError, QuavaLia.MsgTextPlayerWillBeClosed);
-					_logger.ErrorException("Edit() exception: ", ex);
-				}
+				ShowWindow(_slideShowEditView, _logger);
 
 				SaveWindowParams();
 				bool ok = _slideShowEditView.DialogResult == true;
@@ -151,15 +143,12 @@ namespace VideoConverter.ViewModels.EditViewModels
 
 		protected override void Ok()
 		{
-			_slideShowEditView.Focus();
-			_slideShowEditView.DialogResult = true;
+			CloseWindow(_slideShowEditView, true);
 		}
 
 		protected override void Cancel()
 		{
-			_slideShowEditView.Focus();
-			_slideShowEditView.RealCancel = true;
-			_slideShowEditView.DialogResult = false;
+			CloseWindow(_slideShowEditView, false);
 		}
 
 		/// <summary>
@@ -243,27 +232,7 @@ namespace VideoConverter.ViewModels.EditViewModels
 		private void CreateWindow()
 		{
 			_slideShowEditView = new SlideShowEditView();
-			_slideShowEditView.Owner = MainView._MainView;
-			_slideShowEditView.StartTime = CurrentTime;
-			_slideShowEditView.DataContext = this;
-			_slideShowEditView.Source = (MediaSource)PMsStreams;
-			_slideShowEditView.Volume = Volume;
-			_slideShowEditView.Mute = Mute;
-			_slideShowEditView.Width = Width;
-			_slideShowEditView.Height = Height;
-			_slideShowEditView.MinWidth = MinWidth;
-			_slideShowEditView.MinHeight = MinHeight;
-			if (Top != -1 && Left != -1)
-			{
-				_slideShowEditView.Top = Top;
-				_slideShowEditView.Left = Left;
-			}
-			else
-			{
-				_slideShowEditView.Top = MainView._MainView.Top + 50;
-				_slideShowEditView.Left = MainView._MainView.Left + 50;
-			}
-			_slideShowEditView.WindowState = Maximized ? WindowState.Maximized : WindowState.Normal;
+			PlaceWindow(_slideShowEditView, (MediaSource)PMsStreams);
 			Title = _track.Title;
 		}
 
@@ -273,11 +242,7 @@ namespace VideoConverter.ViewModels.EditViewModels
 		/// </summary>
 		private void SaveWindowParams()
 		{
-			Maximized = _slideShowEditView.WindowState == WindowState.Maximized;
-			Width = Maximized ? _slideShowEditView.LastRestoredWidth : (int)_slideShowEditView.Width;
-			Height = Maximized ? _slideShowEditView.LastRestoredHeight : (int)_slideShowEditView.Height;
-			Top = Maximized ? _slideShowEditView.LastRestoredTop : (int)_slideShowEditView.Top;
-			Left = Maximized ? _slideShowEditView.LastRestoredLeft : (int)_slideShowEditView.Left;
+			SaveWindowBounds(_slideShowEditView);
 			Volume = _slideShowEditView.Volume;
 			Mute = _slideShowEditView.Mute;
 		}

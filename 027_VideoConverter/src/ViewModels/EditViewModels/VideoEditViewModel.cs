@@ -42,15 +42,7 @@ namespace VideoConverter.ViewModels.EditViewModels
 			_track = track;
 			CreateWindow();
 			_videoEditView._viewEditViewManage.IsSourceReadyToOpen = true;
-			try
-			{
-				_videoEditView.ShowDialog();
-			}
-			catch (Exception ex)
-			{
-				DravotoDialog.Show(QuavaLia.MsgTitlePlayerError, QuavaLia.MsgTextPlayerWillBeClosed);
-				_logger.ErrorException("Edit() exception: ", ex);
-			}
+			ShowWindow(_videoEditView, _logger);
 
 			SaveWindowParams();
 			SearchCount = _videoEditView._viewEditViewManage.SearchCount;
@@ -78,45 +70,22 @@ namespace VideoConverter.ViewModels.EditViewModels
 
 		protected override void Ok()
 		{
-			_videoEditView.Focus();
-			_videoEditView.DialogResult = true;
+			CloseWindow(_videoEditView, true);
 		}
 
 		protected override void Cancel()
 		{
-			_videoEditView.Focus();
-			_videoEditView.RealCancel = true;
-			_videoEditView.DialogResult = false;
+			CloseWindow(_videoEditView, false);
 		}
 
 		private void CreateWindow()
 		{
 			Title = _track.Title;
 			_videoEditView = new VideoEditView();
-			_videoEditView.Owner = MainView._MainView;
-			_videoEditView.StartTime = CurrentTime;
-			_videoEditView.DataContext = this;
-			_videoEditView.Source = _track.MediaSource;
+			PlaceWindow(_videoEditView, _track.MediaSource);
 			// The player's audio index counts the file's own audio tracks, which come first in the track's list;
 			// an added audio file or "no audio" leaves the file's default track playing.
 			_videoEditView.AudioIndex = _track.CollectionAudioProps.ElementAtOrDefault(_track.CurrentAudioIndex) is FormatCodecAudio ? _track.CurrentAudioIndex : -1;
-			_videoEditView.Volume = Volume;
-			_videoEditView.Mute = Mute;
-			_videoEditView.Width = Width;
-			_videoEditView.Height = Height;
-			_videoEditView.MinWidth = MinWidth;
-			_videoEditView.MinHeight = MinHeight;
-			if (Top != -1 && Left != -1)
-			{
-				_videoEditView.Top = Top;
-				_videoEditView.Left = Left;
-			}
-			else
-			{
-				_videoEditView.Top = MainView._MainView.Top + 50;
-				_videoEditView.Left = MainView._MainView.Left + 50;
-			}
-			_videoEditView.WindowState = Maximized ? WindowState.Maximized : WindowState.Normal;
 		}
 
 		/// <summary>
@@ -125,11 +94,7 @@ namespace VideoConverter.ViewModels.EditViewModels
 		/// </summary>
 		private void SaveWindowParams()
 		{
-			Maximized = _videoEditView.WindowState == WindowState.Maximized;
-			Width = Maximized ? _videoEditView.LastRestoredWidth : (int)_videoEditView.Width;
-			Height = Maximized ? _videoEditView.LastRestoredHeight : (int)_videoEditView.Height;
-			Top = Maximized ? _videoEditView.LastRestoredTop : (int)_videoEditView.Top;
-			Left = Maximized ? _videoEditView.LastRestoredLeft : (int)_videoEditView.Left;
+			SaveWindowBounds(_videoEditView);
 			Volume = _videoEditView.Volume;
 			Mute = _videoEditView.Mute;
 		}
