@@ -66,12 +66,7 @@ namespace VideoConverter
             var updatePage = new UpdatePageViewModel(_services.Options, _services.Regedit, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
                 _services.ApplicationSettings, new GAnalyticsCollector(GATrackingBuckets.RealUpdateTrackingID, _services.ApplicationSettings.UserID.ToString()), null);
             _services.CreatePacks(new InstallPackMainViewFactory(new InstallPackMainViewWindowFactory()));
-            var mainViewModel = new MainViewModel(_services.Regedit, AppServices.CreateSettingsList(), _services.CreateMainWindowPages(updatePage), _services.GoldPack,
-                _services.SubtitlesPack, _services.SuperSpeedPack,
-                new TrackViewModelFactory(_services.EnvironmentProvider, _services.ApplicationSettings, _services.Analytics))
-            {
-                PropertiesViewModelFactory = new PropertiesViewModelFactory(_services, _navigator)
-            };
+            var mainViewModel = _services.CreateMainViewModel(_navigator, _services.CreateMainWindowPages(updatePage));
             var mainView = new MainView { DataContext = mainViewModel };
             mainViewModel.HelpMenu = new HelpMenuViewModel(mainViewModel, _services.AnalyticsCollectorsProvider, new ActivatedKeyWindowPresenterFactory(mainView),
                 _services.Options, _services.PackFactoriesProvider, _services.LicenseManagers, _services.BusinessLicenseManager.EnsureLicenseIsValid(),

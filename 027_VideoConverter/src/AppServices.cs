@@ -46,6 +46,9 @@ using SplitTesting;
 using SplitTesting.Tests;
 using Toggling.Experiments;
 using VideoConverter.Models;
+using VideoConverter.Models.DownloadURL;
+using ConverterCommon.Services.Watermark;
+using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Models.Packs;
 using VideoConverter.Monetization;
 using VideoConverter.Services.LicenseKeySetters;
@@ -110,6 +113,7 @@ namespace VideoConverter
             SettingsBase.Regedit = regedit;
             EnvironmentProvider = new EnvironmentProvider(regedit);
             SplitTests.InitWith(CreateSplitTestingService(regedit));
+            AssignGlobalSettings.SetDefaultGlobalSettings();
 
             var httpClient = new HttpClient();
             var userId = ApplicationSettings.UserID.ToString();
@@ -142,6 +146,8 @@ namespace VideoConverter
                 null, null, null, null, null, null, null,
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Mega Pack", () => ApplicationSettings.IsStatisticsInstalled), null);
             PackFactoriesProvider = new PackFactoriesProvider(() => RemoveBrandingPack, () => SuperSpeedPack);
+            LogoJoiner = new LogoJoiner(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logo.png"));
+            WatermarkService = new WatermarkService(ApplicationName);
             FeedbackDisplayCondition = new FeedbackDisplayCondition(new FirstLaunchAfterUpdateDetector(regedit, version), Options,
                 new FeedbackConfigProvider(ReadFeedbackConfig()));
         }
@@ -167,6 +173,12 @@ namespace VideoConverter
         public FeedbackDisplayCondition FeedbackDisplayCondition { get; }
 
         /// <summary>
+        /// The logo and the watermark every job of an unlicensed copy is branded with.
+        /// </summary>
+        public LogoJoiner LogoJoiner { get; }
+        public WatermarkService WatermarkService { get; }
+
+        /// <summary>
         /// The settings of each output, read from the program's key; Apple's (FormatMP4Settings) also holds MP3's preset.
         /// </summary>
         public static Dictionary<string, SettingsBase> CreateSettingsList()
@@ -187,6 +199,26 @@ namespace VideoConverter
                 }
             }
             return settingsList;
+        }
+
+        /// <summary>
+        /// The main window's model over the packs, the track rows and the format dialogs, which show through the navigator.
+        /// </summary>
+        public MainViewModel CreateMainViewModel(INavigator navigator, IAdvertisingPage mainWindowPages)
+        {
+            return new MainViewModel(Regedit, CreateSettingsList(), mainWindowPages, GoldPack, SubtitlesPack, SuperSpeedPack,
+                new TrackViewModelFactory(EnvironmentProvider, ApplicationSettings, Analytics))
+            {
+                PropertiesViewModelFactory = new PropertiesViewModelFactory(this, navigator)
+            };
+        }
+
+        /// <summary>
+        /// The downloader of a job's web tracks, for the job's settings.
+        /// </summary>
+        public Downloader CreateDownloader(SettingsBase settings)
+        {
+            return new Downloader(settings, Options, ApplicationSettings, Analytics);
         }
 
         /// <summary>

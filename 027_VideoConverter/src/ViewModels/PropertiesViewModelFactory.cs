@@ -64,24 +64,24 @@ namespace VideoConverter.ViewModels
 
         private ConvertPropertiesViewModel CreateDVD(DVDSettings settings, IMainModel mainModel)
         {
-            var manager = new DVDBurnManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
-                _services.ApplicationSettings);
+            var manager = new DVDBurnManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, _services.LogoJoiner, _services.WatermarkService,
+                _services.EnvironmentProvider, _services.ApplicationSettings, _services.CreateDownloader(settings));
             return new DVDPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null,
                 _services.Options, _tempFolderManager, _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null, _prefixProvider, null);
         }
 
         private ConvertPropertiesViewModel CreateBD(BDSettings settings, IMainModel mainModel, WorkingProject workingProject)
         {
-            var manager = new BDBurnManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
-                _services.ApplicationSettings);
+            var manager = new BDBurnManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, _services.LogoJoiner, _services.WatermarkService,
+                _services.EnvironmentProvider, _services.ApplicationSettings, _services.CreateDownloader(settings));
             return new BDPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, workingProject,
                 _services.Options, _tempFolderManager, _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null, _prefixProvider, null);
         }
 
         private ConvertPropertiesViewModel CreateHTML5(HTML5Settings settings, IMainModel mainModel, WorkingProject workingProject)
         {
-            var manager = new HTML5Manager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
-                _services.ApplicationSettings, IsBusiness, null, _services.DialogShower);
+            var manager = new HTML5Manager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, _services.LogoJoiner, _services.WatermarkService,
+                _services.EnvironmentProvider, _services.ApplicationSettings, IsBusiness, null, _services.DialogShower, _services.CreateDownloader(settings));
             return new HTML5SettingsViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
                 workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null,
                 _prefixProvider, null);
@@ -106,8 +106,8 @@ namespace VideoConverter.ViewModels
 
         private ConvertManager CreateConvertManager(FormatSettings settings)
         {
-            return new ConvertManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, null, null, _services.EnvironmentProvider,
-                _services.ApplicationSettings, IsBusiness, null, _services.DialogShower);
+            return new ConvertManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, _services.LogoJoiner, _services.WatermarkService,
+                _services.EnvironmentProvider, _services.ApplicationSettings, IsBusiness, null, _services.DialogShower, _services.CreateDownloader(settings));
         }
 
         // the progress window of the dialog's job; the feedback condition hears the job's start
