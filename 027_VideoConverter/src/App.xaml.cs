@@ -81,6 +81,7 @@ namespace VideoConverter
                     _navigator.NavigateTo(_services.CreateFeedback(_navigator));
             };
             mainView.Show();
+            ConverterCommon.Models.Manager.ProcessManagerBase.HasTaskbarButton = true;
             if (WorkingProject.HasTerminatedProject)
                 WorkingProject.LoadProject();
             mainViewModel.CheckForUpdateAsync();

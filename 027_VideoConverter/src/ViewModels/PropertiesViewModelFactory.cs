@@ -11,6 +11,7 @@ using ConverterCommon.Services;
 using VideoConverter.Models;
 using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.Manager;
+using VideoConverter.Models.Manager.YouTubeUploader;
 using VideoConverter.Services;
 using VideoConverter.ViewModels.ProgressViewModels;
 using VideoConverter.ViewModels.SettingsViewModels;
@@ -39,7 +40,7 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
-        /// The format's dialog, or null for a format without one (Youtube: the upload has no settings dialog in the tree).
+        /// The format's dialog, or null for a format without one (Youtube: the upload has no settings dialog in the tree, so choosing it uploads).
         /// </summary>
         public ConvertPropertiesViewModel Create(string format, Dictionary<string, SettingsBase> settingsList, IMainModel mainModel, WorkingProject workingProject)
         {
@@ -51,7 +52,8 @@ namespace VideoConverter.ViewModels
                     return CreateBD(bd, mainModel, workingProject);
                 case HTML5Settings html5:
                     return CreateHTML5(html5, mainModel, workingProject);
-                case YouTubeSettings _:
+                case YouTubeSettings youTube:
+                    Upload(youTube, mainModel);
                     return null;
                 case FormatSettings settings:
                     return CellPhoneFormats.Contains(format)
@@ -102,6 +104,21 @@ namespace VideoConverter.ViewModels
             return new ChooseFormatPropertiesViewModel(settings, manager, Progress(manager, settings, mainModel), _services.Regedit, RemoveBranding, null, null,
                 workingProject, _services.Options, _tempFolderManager, new ConversionTimeEstimator(), _navigator, _services.Analytics, _services.SellingWizardsManager, GoldPack, null,
                 settingsProvider) { SelectedFormat = format };
+        }
+
+        /// <summary>
+        /// Signs in to YouTube, uploads the list and shows the job's progress window.
+        /// </summary>
+        private void Upload(YouTubeSettings settings, IMainModel mainModel)
+        {
+            var manager = new UploadManager(settings, _services.LogoJoiner, _services.WatermarkService, _services.Options, NeedToAddBranding, _tempFolderManager,
+                _services.EnvironmentProvider, _services.ApplicationSettings, _services.CreateDownloader(settings));
+            if (manager.NewYoutubeLogin() != YouTubeLoginResult.OK || !manager.Upload())
+            {
+                _tempFolderManager.DeleteTempFolder();
+                return;
+            }
+            Progress(manager, settings, mainModel).ShowProgress();
         }
 
         private ConvertManager CreateConvertManager(FormatSettings settings)

@@ -20,6 +20,8 @@ using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.DownloadURL;
 using VideoConverter.Models.Manager;
 using VideoConverter.Models.Manager.YouTubeUploader;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.ViewModels.ProgressViewModels;
 using Xunit;
 
 namespace VideoConverter.Tests.MiroVia
@@ -66,29 +68,13 @@ namespace VideoConverter.Tests.MiroVia
             Directory.Delete(_dir, true);
         }
 
-        /// <summary>
-        /// The program's manager; only the temp folder's failure dialog is left out: its owner window (WPF) does not load under Mono.
-        /// </summary>
-        private class MonoUploadManager : UploadManager
-        {
-            public MonoUploadManager(YouTubeSettings settings, IOptions options, Downloader downloader)
-                : base(settings, new LogoJoiner(null), new WatermarkService("MiroVia"), options, () => false, new TempFolderManager(options),
-                    null, new ApplicationSettings(SettingsBase.Regedit), downloader)
-            {
-            }
-
-            public override bool CreateTempFolder(long sizeInBytes)
-            {
-                return _tempFolderManager.CreateTempFolder(sizeInBytes, true) != null;
-            }
-        }
-
         private UploadManager StartUpload(VideoTrack track)
         {
             Track.Tracks.Add(track);
             var settings = new YouTubeSettings();
             var downloader = new Downloader(settings, _options, new ApplicationSettings(_regedit), new global::Analytics.Analytics(true, new IAnalyticsSender[0], null));
-            var manager = new MonoUploadManager(settings, _options, downloader);
+            var manager = new UploadManager(settings, new LogoJoiner(null), new WatermarkService("MiroVia"), _options, () => false, new TempFolderManager(_options),
+                null, new ApplicationSettings(_regedit), downloader);
             Assert.True(manager.Upload());
             _managers.Add(manager);
             return manager;
@@ -157,6 +143,47 @@ namespace VideoConverter.Tests.MiroVia
             manager.Converter.ConvertFinishedCall(0);
             Assert.Equal(ProcessState.ErrorUpload, manager.TrackManagers[0].State);
             Assert.Equal(OperationState.Error, manager.Uploader.State);
+        }
+
+        private ConversionSuperSpeedPackProgressViewModel UploadFromTheYoutubeEntry(params string[] titles)
+        {
+            var navigator = new RecordingNavigator();
+            var mainViewModel = new AppServices(_regedit).CreateMainViewModel(navigator, null);
+            foreach (var title in titles)
+            {
+                string file = Path.Combine(_dir, title + ".avi");
+                File.Copy(_clip, file);
+                Track.Tracks.Add(new VideoTrack { FileName = file, Title = title, Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(1) });
+            }
+            File.Delete(Path.Combine(_dir, "gone.avi"));
+
+            mainViewModel.ChooseFormat("Youtube");
+
+            var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown.Single());
+            _managers.Add((UploadManager)window.Manager);
+            WaitFor(() => { window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
+            return window;
+        }
+
+        [Fact]
+        public void TheYoutubeEntrySignsInAndUploadsEachFileToItsOwnVideo()
+        {
+            var window = UploadFromTheYoutubeEntry("first", "second");
+
+            Assert.Equal(ProcessState.Uploaded, window.Manager.State);
+            var links = window.Manager.TrackManagers.Select(t => t.FileName).ToList();
+            Assert.All(links, link => Assert.StartsWith("http://www.youtube.com/watch?v=", link));
+            Assert.Equal(2, links.Distinct().Count());
+        }
+
+        [Fact]
+        public void AFileGoneBeforeTheUploadEndsItsRowInErrorAndTheWindowEnds()
+        {
+            var window = UploadFromTheYoutubeEntry("first", "gone");
+
+            var rows = window.Manager.TrackManagers;
+            Assert.Equal(ProcessState.ErrorUpload, rows.Single(row => row.Name == "gone").State);
+            Assert.StartsWith("http://www.youtube.com/watch?v=", rows.Single(row => row.Name == "first").FileName);
         }
     }
 }

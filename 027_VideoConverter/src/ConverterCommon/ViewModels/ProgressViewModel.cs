@@ -184,6 +184,8 @@ namespace ConverterCommon.ViewModels
                 case ProcessState.Finished:
                 case ProcessState.Error:
                 case ProcessState.Cancelled:
+                case ProcessState.Uploaded:
+                case ProcessState.ErrorUpload:
                     Complete();
                     break;
             }

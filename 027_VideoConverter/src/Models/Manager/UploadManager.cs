@@ -88,22 +88,28 @@ namespace VideoConverter.Models.Manager
             {
                 if (_tempFolderManager.CreateTempFolder(sizeInBytes, true) == null)
                 {
-                    // For a slideshow the size figure is left out of the message; other jobs show
-                    // the required space in megabytes, e.g. 524288000 bytes shows as 500.
-                    if (Converter.SlideShowTrack != null)
-                    {
-                        DravotoDialog.Show(MainView._MainView, QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory);
-                    }
-                    else
-                    {
-                        DravotoDialog.Show(MainView._MainView, QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + 
-                                                  string.Format(QuavaLia.MsgTextRequiredFreeSpace, sizeInBytes / 1024 / 1024));
-                    }
+                    ShowTempFolderFailed(sizeInBytes);
                     return false;
                 }
             }
 
             return true;
+        }
+
+        // The main window owns the message; it is a method of its own so the check runs where the window's type can't load (the tests under Mono).
+        private void ShowTempFolderFailed(long sizeInBytes)
+        {
+            // For a slideshow the size figure is left out of the message; other jobs show
+            // the required space in megabytes, e.g. 524288000 bytes shows as 500.
+            if (Converter.SlideShowTrack != null)
+            {
+                DravotoDialog.Show(MainView._MainView, QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory);
+            }
+            else
+            {
+                DravotoDialog.Show(MainView._MainView, QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + 
+                                          string.Format(QuavaLia.MsgTextRequiredFreeSpace, sizeInBytes / 1024 / 1024));
+            }
         }
 
         #endregion

@@ -106,9 +106,20 @@ namespace ConverterCommon.Models.Manager
         }
 
         /// <summary>
+        /// Set by the program's start once its main window is shown: only then has a job a taskbar button to show its progress on.
+        /// </summary>
+        public static bool HasTaskbarButton { get; set; }
+
+        /// <summary>
         /// Shows the job's progress (0..100) on the main window's taskbar button.
         /// </summary>
         public static void UpdateWindows7Bar(double progress, ProcessState state)
+        {
+            if (HasTaskbarButton)
+                ShowOnTaskbarButton(progress, state);
+        }
+
+        private static void ShowOnTaskbarButton(double progress, ProcessState state)
         {
             var application = Application.Current;
             if (application == null)
