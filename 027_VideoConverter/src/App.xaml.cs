@@ -61,7 +61,7 @@ namespace VideoConverter
             _navigator.Register<global::Monetization.ViewModels.IPackStateViewModel>(() => new global::Monetization.Views.InstallPackWideMainView());
             ValidatorsFactory.GoldPackLicenseChecker = _services.CreateLicenseChecker("GoldPack");
             ValidatorsFactory.SuperSalePackLicenseChecker = _services.CreateLicenseChecker("SuperSalePack");
-            _services.CreateSellingWizards(_navigator);
+            _services.CreateSellingWizards(_navigator, new global::Monetization.Packs.AsyncExecutor());
 
             var updatePage = new UpdatePageViewModel(_services.Options, _services.Regedit, _services.BusinessLicenseManager.EnsureLicenseIsValid(),
                 _services.ApplicationSettings, new GAnalyticsCollector(GATrackingBuckets.RealUpdateTrackingID, _services.ApplicationSettings.UserID.ToString()), null);

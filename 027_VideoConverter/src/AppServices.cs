@@ -24,7 +24,7 @@ using Feedback.Services;
 using Feedback.ViewModels;
 using GAnalytics.Common;
 using GAnalytics.GAnalytics;
-using AsyncExecutor = Monetization.Packs.AsyncExecutor;
+using IExecutor = Monetization.Packs.IExecutor;
 using MegaPack = Monetization.Packs.MegaPack;
 using Monetization.Payments;
 using Monetization.Payments.DefaultPaymentUriProviders;
@@ -141,7 +141,6 @@ namespace VideoConverter
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Remove Branding", () => ApplicationSettings.IsStatisticsInstalled),
                 null, null, null, null, null, null, null,
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Mega Pack", () => ApplicationSettings.IsStatisticsInstalled), null);
-            PackFactoriesProvider = new PackFactoriesProvider(() => RemoveBrandingPack, () => SuperSpeedPack);
             FeedbackDisplayCondition = new FeedbackDisplayCondition(new FirstLaunchAfterUpdateDetector(regedit, version), Options,
                 new FeedbackConfigProvider(ReadFeedbackConfig()));
         }
@@ -161,7 +160,7 @@ namespace VideoConverter
         public IPackRegistry PackRegistry { get; }
         public PaymentParametersBuilder PaymentParametersBuilder { get; }
         public AnalyticsCollectorsProvider AnalyticsCollectorsProvider { get; }
-        public Common.Models.Packs.IPackFactoriesProvider PackFactoriesProvider { get; }
+        public Common.Models.Packs.IPackFactoriesProvider PackFactoriesProvider { get; private set; }
         public IMegaPackSellingWizardFactory MegaPackSellingWizardFactory { get; private set; }
         public ISellingWizardsManager SellingWizardsManager { get; private set; }
         public FeedbackDisplayCondition FeedbackDisplayCondition { get; }
@@ -233,17 +232,19 @@ namespace VideoConverter
         }
 
         /// <summary>
-        /// The Mega Pack's selling wizards, which show their steps through App's navigator. Its prices are a placeholder (vendor data not in
-        /// the tree); nothing in the program starts the gold exit offer or the already-have-a-key wizard, so the manager gets neither factory.
+        /// The Mega Pack's selling wizards, which show their steps through App's navigator and run them on App's executor. Its prices are a
+        /// placeholder (vendor data not in the tree); nothing in the program starts the gold exit offer or the already-have-a-key wizard, so the
+        /// manager gets neither factory. The offer wall's features are the lists of the wizard's tunnel.
         /// </summary>
-        public void CreateSellingWizards(INavigator navigator)
+        public void CreateSellingWizards(INavigator navigator, IExecutor executor)
         {
             var megaPack = PackRegistry.GetPack<MegaPack>();
             var country = RegionInfo.CurrentRegion.TwoLetterISORegionName;
             var currency = new OfferCurrencyProvider(country);
             var prices = new SubscriptionPricesPlaceholder();
-            var executor = new AsyncExecutor();
             var httpClient = new HttpClient();
+            var offerwallTunnelMap = new OfferwallTunnelMap();
+            var fileCountSurveyDetector = new FileCountSurveyDetector();
             var reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
                 new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
             MegaPackSellingWizardFactory = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, prices, currency,
@@ -255,12 +256,14 @@ namespace VideoConverter
                 new PayPalSystem(executor, new UrlOpener(), new PaddleLinkGenerator(country, null, EnvironmentProvider, Analytics, httpClient, prices), null),
                 reactivateKeyService, new GiraffeDisplayCondition(() => megaPack.IsInstalled), new PackOffersFactory(currency), PackAnalyticsSender.Create(),
                 PaymentParametersBuilder, PackAnalyticsSender.Create(), new AutoActivationService(new LicenseKeyReceiver(EnvironmentProvider, new HttpClientFactory())),
-                ApplicationSettings, null, null, new OfferwallTunnelMap(), null, new OfferFeatureProvider(null));
+                ApplicationSettings, null, new SucceededPurchaseObserver(), offerwallTunnelMap, null,
+                new OfferFeatureProvider(fileCountSurveyDetector, new MegaPackEverywhereTextProvidersFactory(offerwallTunnelMap, fileCountSurveyDetector)));
             SellingWizardsManager = new SellingWizardsManager(MegaPackSellingWizardFactory, null, null);
         }
 
         /// <summary>
         /// The three packs the main window installs and the remove-branding pack the Help menu installs, at the prices of the pack price table; each shows its offer through the given view factory.
+        /// The Help menu's pack factories build a new Remove Branding or Super Speed pack for each install.
         /// </summary>
         public void CreatePacks(IPackOfferViewFactory packOfferViewFactory)
         {
@@ -293,7 +296,7 @@ namespace VideoConverter
                 EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), reactivateKeyService, new UrlOpener());
 
             var superSpeedPrices = prices.GetSuperSpeedPricesProvider();
-            SuperSpeedPack = new SuperSpeedPack(
+            SuperSpeedPack NewSuperSpeedPack() => new SuperSpeedPack(
                 CreatePaymentFactory(SuperSpeedPackOneYearPayPalId, SuperSpeedPackOneYearFastSpringName, superSpeedPrices.GetOneYearPrice(), currency),
                 CreatePaymentFactory(SuperSpeedPackUnlimitedPayPalId, SuperSpeedPackUnlimitedFastSpringName, superSpeedPrices.GetUnlimitedPrice(), currency),
                 CreatePaymentCheckerFactory("SuperSpeedPack"), superSpeedPrices, currency,
@@ -302,13 +305,17 @@ namespace VideoConverter
                 EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), reactivateKeyService, new UrlOpener());
 
             var removeBrandingPrices = prices.GetRemoveBrandingPricesProvider();
-            RemoveBrandingPack = new RemoveBrandingPack(null,
+            RemoveBrandingPack NewRemoveBrandingPack() => new RemoveBrandingPack(null,
                 CreatePaymentFactory(RemoveBrandingOneYearPayPalId, RemoveBrandingOneYearFastSpringName, removeBrandingPrices.GetOneYearPrice(), currency),
                 CreatePaymentFactory(RemoveBrandingUnlimitedPayPalId, RemoveBrandingUnlimitedFastSpringName, removeBrandingPrices.GetUnlimitedPrice(), currency),
                 CreatePaymentCheckerFactory("RemoveBranding"), removeBrandingPrices, currency, Analytics,
                 AnalyticsCollectorsProvider.RemoveBrandingAnalyticsCollectorProvider.GetInstance(), AnalyticsCollectorsProvider.RemoveBrandingAnalyticsCollectorProvider,
                 bannedKeys, new RemoveBrandingLicenseKeySetter(Options, LicenseManagers.RemoveBrandingLicenseManager), EnvironmentProvider, culture, keySender,
                 packOfferViewFactory, reactivateKeyService);
+
+            SuperSpeedPack = NewSuperSpeedPack();
+            RemoveBrandingPack = NewRemoveBrandingPack();
+            PackFactoriesProvider = new PackFactoriesProvider(NewRemoveBrandingPack, NewSuperSpeedPack);
         }
 
         /// <summary>

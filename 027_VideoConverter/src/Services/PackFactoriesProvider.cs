@@ -4,7 +4,7 @@ using Common.Models.Packs;
 namespace VideoConverter.Services
 {
     /// <summary>
-    /// The factories of the packs the Help menu and the dialogs install: each gives the pack the start created.
+    /// The factories of the packs the Help menu and the dialogs install: each call gives the pack its function makes, a new one for the start's.
     /// </summary>
     public class PackFactoriesProvider : IPackFactoriesProvider
     {

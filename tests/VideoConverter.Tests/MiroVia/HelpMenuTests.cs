@@ -1,117 +1,98 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Analytics.Events.FVC;
-using Common.Experiments.Tools;
+using Common.Models.Packs;
 using Common.Services;
 using Common.Tools;
-using Common.Tools.HashCalculators;
-using Common.Tools.License;
 using Common.Tools.Web;
 using Monetization.Packs;
 using Monetization.Payments;
-using Monetization.Payments.PriceProvidersInterfaces;
 using Monetization.Services;
-using Monetization.Services.KeyAutoActivation;
-using Monetization.Services.ReactivateKey;
-using Monetization.Services.TextProviders;
 using Monetization.Services.TextProviders.PackFeatures;
 using Monetization.ViewModels;
-using Monetization.Wizards;
 using Monetization.Wizards.Mega;
 using Microsoft.Win32;
 using SplitTesting;
-using Toggling.Experiments;
 using VideoConverter.Services.EmailGathering;
 using VideoConverter.Tests.Helpers;
 using VideoConverter.Tests.Monetization;
-using VideoConverter.Tests.Toggling;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.Packs.Install;
 using VideoConverter.Views;
 using Xunit;
-using WebClient = Common.Tools.WebClient;
 
 namespace VideoConverter.Tests.MiroVia
 {
     /// <summary>
     /// HelpMenuViewModel itself does not load under Mono (a WPF Visibility field); its mega pack entry creates the wizard for the
-    /// HelpMenu source and starts it, which these tests do through the program's factory.
+    /// HelpMenu source and starts it, its remove branding entry installs a pack from the pack factory that opens the pack's site when
+    /// the install fails; these tests do both through the start's services.
     /// </summary>
     [Collection("Serial")]
     public class HelpMenuTests
     {
         [Fact]
-        public void MegaPackFromTheHelpMenu_KeyRefusedByTheLicenceServerInstallsNothing()
+        public void MegaPackFromTheHelpMenu_OffersTheHelpTunnelsFeaturesAndTheLicenceServerDoesNotPassATypedKey()
         {
-            var splitTests = new SplitTestingService(new TogglingTests.MemoryStorage(), new SellingTests.NoExperiments(), new TogglingTests.FixedRandom());
-            splitTests.Initialize();
-            SplitTests.Clear();
-            SplitTests.InitWith(splitTests);
-            try
+            var path = @"Software\VideoConverter.Tests.Help." + Guid.NewGuid().ToString("N");
+            using (var proxy = new LocalHttpServer(r => (502, string.Empty)))
+            using (proxy.AsDefaultProxy())
             {
-                using (var server = new LicenseServer.LicenseServer())
+                try
                 {
-                    var checker = new LicenseChecker("MegaPack", new WebClient(), new SoftwareHashCalculator(), server.Address);
-                    var storage = new MemoryLicenseStorage();
-                    var megaPack = new MegaPack(storage, checker);
+                    var services = new AppServices(new Regedit(path));
                     var navigator = new RecordingNavigator();
-                    var analytics = new RecordingAnalytics();
-                    var wizards = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, new SellingTests.Prices(), new OfferCurrencyProvider("US"),
-                        new KeyValidationTextProvider("valid"), checker, null, new SyncExecutor(), null, analytics, null, null, null,
-                        new ReactivateKeyService(null, null, null, null, analytics), null, new PackOffersFactory(new OfferCurrencyProvider("US")),
-                        null, new PaymentParametersBuilder(), null, new AutoActivationService(new LicenseKeyReceiver(new ProductionEnvironment(), null)),
-                        null, null, null, new OfferwallTunnelMap(), null, new NoFeatures());
+                    services.CreateSellingWizards(navigator, new SyncExecutor());
 
-                    wizards.CreateInstance(MegaPackPurchaseFormSource.HelpMenu).Start();
+                    services.MegaPackSellingWizardFactory.CreateInstance(MegaPackPurchaseFormSource.HelpMenu).Start();
                     var wizard = Assert.IsAssignableFrom<IPackStateViewModel>(Assert.Single(navigator.Shown));
-                    Assert.Equal(OfferType.LifeTime, wizard.OfferViewModel.SelectedOfferType);
+                    Assert.Equal(new MegaPackEverywhereTrialFeaturesTextProvider(null).PackFeatures.Select(f => f.FeatureText),
+                        wizard.OfferViewModel.PackFeatures.Select(f => f.FeatureText));
                     wizard.OfferViewModel.AlreadyHaveKeyCommand.Execute(null);
                     wizard.EnterKeyViewModel.Key = "AAAA-BBBB-CCCC-DDDD";
 
-                    Assert.Contains(analytics.Events, e => e is ShowPackOfferEvent);
+                    Assert.Contains(proxy.Requests, r => r.Method == "CONNECT" && r.Url == "activation.licensing.example:443");
                     Assert.False(wizard.EnterKeyViewModel.KeyValidationResult.IsKeyValid);
                     Assert.False(wizard.EnterKeyViewModel.EnterKeyCommand.CanExecute(null));
-                    Assert.False(megaPack.IsInstalled);
-                    Assert.Null(storage.Key);
+                    Assert.False(services.PackRegistry.GetPack<MegaPack>().IsInstalled);
                 }
-            }
-            finally
-            {
-                SplitTests.Clear();
+                finally
+                {
+                    SplitTests.Clear();
+                    Registry.CurrentUser.DeleteSubKeyTree(path, false);
+                }
             }
         }
 
         [Fact]
-        public void TheStartJoinsTheHelpMenusPacks_RemoveBrandingOpensItsOwnTwoPriceOffer()
+        public void EachRemoveBrandingClickRunsItsOwnInstall_ARefusedOneOpensThePlaceholderSite()
         {
             var path = @"Software\VideoConverter.Tests.Help." + Guid.NewGuid().ToString("N");
             try
             {
                 var services = new AppServices(new Regedit(path));
                 var offers = new RecordingOfferView();
+                var opener = new RecordingUrlOpener();
                 services.CreatePacks(offers);
-                services.CreateSellingWizards(new RecordingNavigator());
 
-                Assert.False(Assert.IsType<MegaPack>(services.PackRegistry.GetPack<MegaPack>()).IsInstalled);
-                Assert.IsType<MegaPackEverywhereSellingWizardFactory>(services.MegaPackSellingWizardFactory);
-                Assert.Same(services.SuperSpeedPack, services.PackFactoriesProvider.SuperSpeedPackFactory.CreatePack());
+                for (var click = 0; click < 2; click++)
+                    services.PackFactoriesProvider.RemoveBrandingPackFactory.CreatePack().WithInstallFailedUrlOpenerHandler(opener).Install("; From menu");
 
-                var failed = false;
-                var removeBranding = services.PackFactoriesProvider.RemoveBrandingPackFactory.CreatePack();
-                removeBranding.InstallFailed += () => failed = true;
-                removeBranding.Install("; From menu");
-
-                var offer = Assert.IsType<InstallTwoPricesRemoveBrandingStartingViewModel>(Assert.Single(offers.Shown));
+                Assert.Equal(2, offers.Shown.Count);
+                var offer = Assert.IsType<InstallTwoPricesRemoveBrandingStartingViewModel>(offers.Shown[1]);
                 Assert.Equal(global::VideoConverter.MiroVia.WndNameInstallRemoveBranding, offer.PackTitle);
                 Assert.Equal("19.99", offer.UnlimitedPrice);
-                Assert.False(failed);
+                Assert.Equal(new[] { "http://www.example.com/GoldPackSiteUrl", "http://www.example.com/GoldPackSiteUrl" },
+                    opener.Opened.Select(u => u.AbsoluteUri));
             }
             finally
             {
+                SplitTests.Clear();
                 Registry.CurrentUser.DeleteSubKeyTree(path, false);
             }
         }
@@ -160,14 +141,6 @@ namespace VideoConverter.Tests.MiroVia
             public void Close(object viewModel) { }
         }
 
-        /// <summary>
-        /// 024's OfferViewModel asks features for OfferType.Offerwall, which neither of 024's feature providers gives (see mega notes).
-        /// </summary>
-        private class NoFeatures : IOfferFeatureProvider
-        {
-            public List<PackFeature> Provide(OfferType offerType, OfferwallTunnel offerwallTunnel) => new List<PackFeature>();
-        }
-
         private class RecordingOfferView : IPackOfferViewFactory, IPackOfferView
         {
             public readonly List<object> Shown = new List<object>();
@@ -176,7 +149,7 @@ namespace VideoConverter.Tests.MiroVia
             public event EventHandler DragMoveFinishedEvent;
             public IPackOfferView Create(object ownerWindow, object dataContext) { _main = (InstallPackMainViewModel)dataContext; return this; }
             public void CloseWindow(object sender = null, EventArgs args = null) { }
-            public bool? ShowDialog() { Shown.Add(_main.Current); return false; }
+            public bool? ShowDialog() { Shown.Add(_main.Current); throw new InvalidOperationException("the offer window is refused"); }
         }
 
         private class StagingEnvironment : IEnvironmentProvider

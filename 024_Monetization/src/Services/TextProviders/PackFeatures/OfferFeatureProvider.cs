@@ -15,14 +15,17 @@ namespace Monetization.Services.TextProviders.PackFeatures
     public class OfferFeatureProvider : IOfferFeatureProvider
     {
         private readonly IFileCountSurveyDetector _fileCountSurveyDetector;
+        private readonly MegaPackEverywhereTextProvidersFactory _offerwallTextProvidersFactory;
 
         /// <summary>
         /// The detector is not checked for null. It is used only in Provide, and only when the
-        /// Foundling toggle is off, so a null detector fails there rather than here.
+        /// Foundling toggle is off, so a null detector fails there rather than here. The offer
+        /// wall's lists come from the text providers factory, which picks them by its own tunnel map.
         /// </summary>
-        public OfferFeatureProvider(IFileCountSurveyDetector fileCountSurveyDetector)
+        public OfferFeatureProvider(IFileCountSurveyDetector fileCountSurveyDetector, MegaPackEverywhereTextProvidersFactory offerwallTextProvidersFactory)
         {
             _fileCountSurveyDetector = fileCountSurveyDetector;
+            _offerwallTextProvidersFactory = offerwallTextProvidersFactory;
         }
 
         /// <summary>
@@ -48,6 +51,9 @@ namespace Monetization.Services.TextProviders.PackFeatures
                 case OfferType.Lifetime:
                 case OfferType.FlashLifetime:
                     features = ProvideLifetimeFeatures(offerwallTunnel);
+                    break;
+                case OfferType.Offerwall:
+                    features = _offerwallTextProvidersFactory.CreatePackFeaturesTextProvider().PackFeatures;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(offerType), offerType, null);
