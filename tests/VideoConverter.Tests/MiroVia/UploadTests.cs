@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -145,6 +146,16 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(OperationState.Error, manager.Uploader.State);
         }
 
+        /// <summary>
+        /// The UI thread's queue, as the program's dispatcher keeps it: the uploader posts its callbacks to it, and they run when the test thread drains it.
+        /// </summary>
+        private class UiThread : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
+            public override void Post(SendOrPostCallback callback, object state) => _posted.Enqueue(() => callback(state));
+            public void Run() { while (_posted.TryDequeue(out var action)) action(); }
+        }
+
         private ConversionSuperSpeedPackProgressViewModel UploadFromTheYoutubeEntry(params string[] titles)
         {
             var navigator = new RecordingNavigator();
@@ -156,12 +167,20 @@ namespace VideoConverter.Tests.MiroVia
                 Track.Tracks.Add(new VideoTrack { FileName = file, Title = title, Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(1) });
             }
             File.Delete(Path.Combine(_dir, "gone.avi"));
-
-            mainViewModel.ChooseFormat("Youtube");
+            var ui = new UiThread();
+            SynchronizationContext.SetSynchronizationContext(ui);
+            try
+            {
+                mainViewModel.ChooseFormat("Youtube");
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(null);
+            }
 
             var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown.Single());
             _managers.Add((UploadManager)window.Manager);
-            WaitFor(() => { window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
+            WaitFor(() => { ui.Run(); window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
             return window;
         }
 
