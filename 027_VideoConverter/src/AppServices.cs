@@ -93,6 +93,9 @@ namespace VideoConverter
         private const string RemoveBrandingUnlimitedFastSpringName = "<FASTSPRING_PRODUCT_REMOVE_BRANDING_UNLIMITED>";
 
         private readonly GoogleAnalyticsSender _googleAnalyticsSender;
+        private readonly OfferCurrencyProvider _currency;
+        private readonly ReactivateKeyService _reactivateKeyService;
+        private readonly AnalyticsCollectorProvider _subtitlesPackAnalyticsCollectorProvider;
 
         public AppServices(IRegedit regedit)
         {
@@ -125,6 +128,11 @@ namespace VideoConverter
             }, new ElapsedTimer());
 
             DialogShower = new DravotoDialogShower();
+            _currency = new OfferCurrencyProvider(country);
+            _reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
+                new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
+            _subtitlesPackAnalyticsCollectorProvider = new AnalyticsCollectorProvider(GATrackingBuckets.FVCSubtitlesPackTrackingID, userId, "Subtitles Pack",
+                () => ApplicationSettings.IsStatisticsInstalled);
             BusinessLicenseManager = new BusinessLicenseManager(Options, CreateLicenseChecker("Business"));
             LicenseManagers = new LicenseManagerCollection(
                 new GoldPackLicenseManager(Options, CreateLicenseChecker("GoldPack")),
@@ -240,20 +248,17 @@ namespace VideoConverter
         {
             var megaPack = PackRegistry.GetPack<MegaPack>();
             var country = RegionInfo.CurrentRegion.TwoLetterISORegionName;
-            var currency = new OfferCurrencyProvider(country);
             var prices = new SubscriptionPricesPlaceholder();
             var executor = new AsyncExecutor();
             var httpClient = new HttpClient();
-            var reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
-                new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
-            MegaPackSellingWizardFactory = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, prices, currency,
+            MegaPackSellingWizardFactory = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, prices, _currency,
                 new KeyValidationTextProvider(global::Monetization.Resources.Monetization.FVCMegaPackInstalledWindowText), CreateLicenseChecker("MegaPack"),
                 new PackActivationNotifyDialogShower(new MegaPackInstalledTextProvider()), executor,
                 new KeyActivationStatisticsSender(Analytics, ApplicationShortName), Analytics,
                 new PayPalSystem(executor, new UrlOpener(), new PayPalLinkGenerator(EnvironmentProvider, Analytics, httpClient, Options.CultureInfo.Name, prices), null),
                 new PayPalSystem(executor, new UrlOpener(), new FvcFastSpringLinkGenerator(country, null, new DirectContextualCommerceUriProvider(EnvironmentProvider)), null),
                 new PayPalSystem(executor, new UrlOpener(), new PaddleLinkGenerator(country, null, EnvironmentProvider, Analytics, httpClient, prices), null),
-                reactivateKeyService, new GiraffeDisplayCondition(() => megaPack.IsInstalled), new PackOffersFactory(currency), PackAnalyticsSender.Create(),
+                _reactivateKeyService, new GiraffeDisplayCondition(() => megaPack.IsInstalled), new PackOffersFactory(_currency), PackAnalyticsSender.Create(),
                 PaymentParametersBuilder, PackAnalyticsSender.Create(), new AutoActivationService(new LicenseKeyReceiver(EnvironmentProvider, new HttpClientFactory())),
                 ApplicationSettings, null, null, new OfferwallTunnelMap(), null, new OfferFeatureProvider(null));
             SellingWizardsManager = new SellingWizardsManager(MegaPackSellingWizardFactory, null, null);
@@ -267,12 +272,11 @@ namespace VideoConverter
             var userId = ApplicationSettings.UserID.ToString();
             var culture = CultureInfo.CurrentUICulture;
             Func<bool> statisticsAllowed = () => ApplicationSettings.IsStatisticsInstalled;
-            var currency = new OfferCurrencyProvider(RegionInfo.CurrentRegion.TwoLetterISORegionName);
+            var currency = _currency;
             var prices = new PackPricesProviderFactory(new DefaultPackPricesProvider());
             var bannedKeys = new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackBannedKeysTrackingID, userId, "FVC PacksBans", statisticsAllowed).GetInstance();
             var keySender = new KeyActivationStatisticsSender(Analytics, ApplicationShortName);
-            var reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
-                new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
+            var reactivateKeyService = _reactivateKeyService;
 
             var goldPrices = prices.GetGoldPackPricesProvider();
             GoldPack = new GoldPack(null,
@@ -289,7 +293,7 @@ namespace VideoConverter
                 CreatePaymentFactory(SubtitlesPackUnlimitedPayPalId, SubtitlesPackUnlimitedFastSpringName, subtitlesPrices.GetUnlimitedPrice(), currency),
                 CreatePaymentCheckerFactory("SubtitlesPack"), subtitlesPrices, currency,
                 new SubtitlesPackLicenseKeySetter(Options, LicenseManagers.SubtitlePackLicenseManager),
-                new AnalyticsCollectorProvider(GATrackingBuckets.FVCSubtitlesPackTrackingID, userId, "Subtitles Pack", statisticsAllowed), bannedKeys,
+                _subtitlesPackAnalyticsCollectorProvider, bannedKeys,
                 EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), reactivateKeyService, new UrlOpener());
 
             var superSpeedPrices = prices.GetSuperSpeedPricesProvider();
@@ -321,9 +325,7 @@ namespace VideoConverter
             {
                 updatePage,
                 new SubtitlesPackPageViewModel(MaxShowCountForPacks, new PackFactoriesProvider.PackFactory(() => SubtitlesPack),
-                    new AnalyticsCollectorProvider(GATrackingBuckets.FVCSubtitlesPackTrackingID, ApplicationSettings.UserID.ToString(), "Subtitles Pack",
-                        () => ApplicationSettings.IsStatisticsInstalled),
-                    Options, LicenseManagers, EnvironmentProvider, null, ApplicationSettings, BusinessLicenseManager.EnsureLicenseIsValid())
+                    _subtitlesPackAnalyticsCollectorProvider, Options, LicenseManagers, EnvironmentProvider, null, ApplicationSettings, BusinessLicenseManager.EnsureLicenseIsValid())
             });
         }
 

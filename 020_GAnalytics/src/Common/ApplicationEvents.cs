@@ -171,6 +171,23 @@ namespace GAnalytics.Common
         REMOVE_BRANDING_BUY_PACK_FINISH_BY_CARD_UNLIMITED,
         REMOVE_BRANDING_BUY_PACK_FINISH_BY_CARD_ONE_YEAR,
         SubtitlesPack_First_Displayed_On_Splash,
-        SubtitlesPack_First_Installed_On_Splash
+        SubtitlesPack_First_Installed_On_Splash,
+        KL_PACK_BUY_PACK_START,
+        KL_PACK_BUY_PACK_START_BY_CARD,
+        KL_PACK_BUY_PACK_AFTER_CLOSE,
+        VC_MP3_UNLOCK_PACK_SHOW_THE_FORM,
+        VC_MP3_UNLOCK_PACK_BUY_PACK_START,
+        VC_MP3_UNLOCK_PACK_BUY_PACK_START_BY_CARD,
+        VC_MP3_UNLOCK_PACK_BUY_PACK_FINISH,
+        VC_MP3_UNLOCK_PACK_BUY_PACK_FINISH_BY_CARD,
+        VIDEO_SUPER_SALE_PACK_BUY_PACK_START,
+        VIDEO_SUPER_SALE_PACK_BUY_PACK_START_BY_CARD,
+        WEB_PACK_SHOW_THE_FORM,
+        WEB_PACK_BUY_PACK_FINISH,
+        WEB_PACK_BUY_PACK_FINISH_BY_CARD,
+        OnExitKingLevelDonationLoaded,
+        UnblockMp3DonationLinkOpened,
+        SuperSalePackAdvertisingShow,
+        SuperSalePackAdvertisingOnInstallationScreen
     }
 }

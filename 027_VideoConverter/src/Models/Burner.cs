@@ -6,8 +6,6 @@ using FoxSDK;
 using System.Diagnostics;
 using System.IO;
 
-using VideoConverter.ViewModel;
-
 namespace VideoConverter.Models
 {
     /// <summary>

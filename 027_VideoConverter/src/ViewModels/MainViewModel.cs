@@ -127,11 +127,6 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
-        /// The settings of the chosen format (null for a format without an entry in SettingsList).
-        /// </summary>
-        public SettingsBase CurrentSettings { get; private set; }
-
-        /// <summary>
         /// A format button was chosen: the format becomes SettingsBase.CurrentFormat, which the conversion and the project read, and its settings dialog opens.
         /// </summary>
         public void ChooseFormat(string format)
@@ -139,8 +134,6 @@ namespace VideoConverter.ViewModels
             SettingsBase.CurrentFormat = format;
             SettingsBase settings;
             SettingsList.TryGetValue(format, out settings);
-            CurrentSettings = settings;
-            OnPropertyChanged("CurrentSettings");
             if (settings != null)
                 PropertiesViewModelFactory?.Create(format, SettingsList, this, WorkingProject)?.ShowProperties();
         }

@@ -130,7 +130,7 @@ namespace VideoConverter.Tests.MiroVia
             mainViewModel.DVDProjectOpenedEvent(dvd);
 
             mainViewModel.ChooseFormat("MP4");
-            ((FormatSettings)mainViewModel.CurrentSettings).PresetIndex = 2;
+            ((FormatSettings)mainViewModel.SettingsList["MP4"]).PresetIndex = 2;
             ConverterOptions.Instance.ProxyEnabled = true;
             ConverterOptions.Instance.Proxy = new Proxy("127.0.0.1", 3128) { AuthorizationRequired = true, Login = "me" };
             JoinSettings.Join = true;

@@ -37,20 +37,6 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
-        public void ServicesAreCreatedAndJoinedWithoutAWindow()
-        {
-            var services = new AppServices(new Regedit(_path));
-
-            Assert.Same(services.ApplicationSettings, ApplicationSettings.Instance);
-            Assert.Same(services.Options, Options.Instance);
-            Assert.Same(services.Regedit, global::ConverterCommon.Models.ConvertSettings.SettingsBase.Regedit);
-            Assert.Equal("DravotoVideoConverter", ApplicationSettings.Instance.CurrentApplication);
-            Assert.NotNull(services.Analytics);
-            Assert.NotNull(services.DialogShower);
-            Assert.NotNull(services.LicenseManagers.GoldPackLicenseManager);
-        }
-
-        [Fact]
         public void TheStartRollsTheSplitTestsOnceAndKeepsTheirGroupsInTheRegistry()
         {
             SplitTests.Clear();

@@ -7,10 +7,12 @@ using Common.Tools.LicenseValidation;
 using Common.Tools.Web;
 using GAnalytics;
 using GAnalytics.Common;
+using Monetization.Payments;
 using Monetization.Services.ReactivateKey;
 using VideoConverter.Monetization;
 using VideoConverter.Services;
 using VideoConverter.Tools;
+using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using VideoConverter.ViewModels.Packs.Install;
 using VideoConverter.Views;
 using ValidatorsFactory = Common.Tools.LicenseValidation.ValidatorsFactory;
@@ -87,7 +89,7 @@ namespace VideoConverter.Models.Packs
 		/// Must stay overridden, because the GoldPack version dereferences the term factories this
 		/// class sets to null.
 		/// </summary>
-		protected override Func<Action<Common.ViewModels.ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(string eventSource)
+		protected override Func<Action<ViewModels.ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(string eventSource)
 		{
 			// Fetched once and shared by every factory the returned delegate creates.
 			var goldpack2PackPayPal = PaymentFactory.GetPayPalPayment();

@@ -1,7 +1,7 @@
 namespace VideoConverter.Models.Packs
 {
     /// <summary>
-    /// The packs a price entry of CountryPacksPrices is kept for.
+    /// The packs a price entry of CountryPacksPrices is kept for, and the up-sale dialog's packs.
     /// </summary>
     public enum Packs
     {
@@ -10,6 +10,8 @@ namespace VideoConverter.Models.Packs
         UnblockMp3,
         Subtitles,
         SuperSpeed,
-        Web
+        Web,
+        Mega,
+        SuperSale
     }
 }

@@ -9,6 +9,7 @@ using Common.Tools.LicenseValidation;
 using Common.Tools.Web;
 using Common.ViewModels;
 using GAnalytics;
+using Monetization.Model.FVC;
 using Monetization.Payments;
 using Monetization.Services.ReactivateKey;
 using VideoConverter.Tools;
@@ -81,7 +82,7 @@ namespace VideoConverter.Models.Packs
             InstallInternal(viewModelsFactoryCreator, owner);
         }
 
-        protected override Func<Action<ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(string eventSource)
+        protected override Func<Action<ViewModels.ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(string eventSource)
         {
             var defaultWebPayment = _paymentFactory.GetPayPalPayment();
             var cardWebPayment = _paymentFactory.GetCardWebPayment();

@@ -17,6 +17,7 @@ using VideoConverter.Services;
 using VideoConverter.Tools;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using VideoConverter.ViewModels.Packs.Install;
+using VideoConverter.Views;
 
 namespace VideoConverter.Models.Packs
 {
@@ -54,7 +55,7 @@ namespace VideoConverter.Models.Packs
             _keyActivationStatisticsSender = keyActivationStatisticsSender;
         }
 
-        protected override Func<Action<ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(string eventSource)
+        protected override Func<Action<ViewModels.ViewModelBase>, IPackInstallViewModelsFactory> CreateInstallViewModelsFactory(string eventSource)
         {
             // Uses the gold-pack notify dialog, while the other packs pass their own pack-specific
             // dialog here.
@@ -80,7 +81,7 @@ namespace VideoConverter.Models.Packs
         /// </summary>
         public override void Install(string eventSource, object owner = null)
         {
-            Func<Action<ViewModelBase>, IPackInstallViewModelsFactory> packInstallViewModelsFactory =
+            Func<Action<ViewModels.ViewModelBase>, IPackInstallViewModelsFactory> packInstallViewModelsFactory =
                 CreateInstallViewModelsFactory(eventSource);
 
             InstallInternal(packInstallViewModelsFactory, owner);

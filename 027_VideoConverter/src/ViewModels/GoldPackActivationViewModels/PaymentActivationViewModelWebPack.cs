@@ -3,7 +3,7 @@ using Common.Tools.Web;
 using Common.Models;
 using GAnalytics;
 using VideoConverter.Tools;
-using VideoConverter.Monetization.Activation;
+using Common.DravotoDialogs;
 using ConverterCommon.Statistics;
 using Common.Services;
 

@@ -12,7 +12,6 @@ using Common.Models.Packs;
 using Monetization.Wizards;
 using ConverterCommon.Models;
 using VideoConverter.Models.Packs;
-using VideoConverter.Models.Packs.SpecPacks;
 using VideoConverter.Tools.LicenseManagers;
 using global::Monetization.Services;
 

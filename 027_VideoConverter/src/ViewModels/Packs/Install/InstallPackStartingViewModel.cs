@@ -8,6 +8,7 @@ using VideoConverter.ViewModels.GoldPackActivationViewModels;
 
 namespace VideoConverter.ViewModels.Packs.Install
 {
+#if false
 	/// <summary>
 	/// Shared first step of a pack dialog: one command starts buying, the other goes straight to
 	/// key entry. Subclasses choose which analytics hits the clicks send.
@@ -126,6 +127,7 @@ namespace VideoConverter.ViewModels.Packs.Install
 		{
 		}
 	}
+#endif
 
 
 	public class InstallPackWaitViewModel : ViewModelBase

@@ -7,6 +7,7 @@ using VideoConverter.Models.Packs;
 
 using Monetization;
 using Common.Tools;
+using Monetization.Model.FVC;
 using Monetization.Payments;
 using System;
 

@@ -1,6 +1,7 @@
 using Analytics;
 using Analytics.Events.FVC;
 using GAnalytics;
+using GAnalytics.Common;
 using Common.ViewModels;
 using Common.Tools;
 

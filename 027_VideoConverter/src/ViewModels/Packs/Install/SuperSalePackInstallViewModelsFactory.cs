@@ -1,19 +1,13 @@
 using System;
 using System.Windows.Controls;
-using Common.Settings;
 using Common.Tools;
 using Common.ViewModels;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using GAnalytics;
-using Monetization.Coupon;
-using Monetization.Coupon.Limited.Interfaces;
-using Monetization.Coupon.Unlimited.Interfaces;
+using Monetization.Model.FVC;
 using Monetization.Payments;
-using Monetization.Services.Discounts.Categories;
-using Monetization.Services.Discounts.Enums;
 using Monetization.Services.ReactivateKey;
 using VideoConverter.Models.Packs;
-using VideoConverter.ViewModels.Automator.ResourceModels;
 
 namespace VideoConverter.ViewModels.Packs.Install
 {

@@ -4,7 +4,6 @@ using Common.ViewModels;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using GAnalytics;
 using Monetization.Payments;
-using Monetization.Services.Banlist;
 using Monetization.Services.ReactivateKey;
 
 namespace VideoConverter.ViewModels.Packs.Install

@@ -1,17 +1,11 @@
 using System.Windows.Controls;
 using Common.Tools;
-using Common.Settings;
-using Common.Settings.Partners;
 using Common.ViewModels;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
 using GAnalytics;
 using GAnalytics.Common;
-using Monetization.Coupon;
-using Monetization.Main;
 using Monetization.Payments;
-using Monetization.Services.Banlist;
-using Monetization.Services.Discounts.Categories;
 using Monetization.Services.ReactivateKey;
 
 namespace VideoConverter.ViewModels.Packs.Install

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Controls;
-using Common.Settings;
 using Common.Tools;
 using Common.ViewModels;
 using VideoConverter.ViewModels.GoldPackActivationViewModels;
