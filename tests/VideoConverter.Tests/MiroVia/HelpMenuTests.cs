@@ -56,7 +56,7 @@ namespace VideoConverter.Tests.MiroVia
                     wizard.OfferViewModel.AlreadyHaveKeyCommand.Execute(null);
                     wizard.EnterKeyViewModel.Key = "AAAA-BBBB-CCCC-DDDD";
 
-                    Assert.Contains(proxy.Requests, r => r.Method == "CONNECT" && r.Url == "activation.licensing.example:443");
+                    Assert.True(SpinWait.SpinUntil(() => { lock (proxy.Requests) return proxy.Requests.Any(r => r.Method == "CONNECT" && r.Url == "activation.licensing.example:443"); }, 10000));
                     Assert.False(wizard.EnterKeyViewModel.KeyValidationResult.IsKeyValid);
                     Assert.False(wizard.EnterKeyViewModel.EnterKeyCommand.CanExecute(null));
                     Assert.False(services.PackRegistry.GetPack<MegaPack>().IsInstalled);
