@@ -21,18 +21,22 @@ namespace VideoConverter.Models
         }
 
         /// <summary>
-        /// Gives the menu every track (branded when the licence asks for it), the DVD formats and the
-        /// menu wizard, and starts writing the disc; a path with non-ASCII characters is built in the temp folder.
+        /// Gives the menu every track (a video resized to the DVD frame at the DVD frame rate, branded when the licence
+        /// asks for it), the DVD formats and the menu wizard, and starts writing the disc; a path with non-ASCII
+        /// characters is built in the temp folder.
         /// </summary>
         private void CreateDVD()
         {
             Preset preset = _DVDSettings.LoadPreset();
+            var transforms = new DVDTransformQueueGenerator(_DVDSettings);
             foreach (var track in Tracks)
             {
                 var source = new ConvertSource { Track = track, Name = track.Title };
                 MediaSource media = track is SlideShowTrack ? (MediaSource)OpenEditedSource((SlideShowTrack)track, preset) : OpenSource(source);
                 if (track.MediaSource == null)
                     _openedSources.Add(media);
+                if (track is IVideoTrack video)
+                    transforms.SetTransforms(media, video);
                 _DVDMenu.AddSource(AddBranding(source, media), track.Title);
             }
             _DVDMenu.SetTempDirectory(_tmpDVDPath);

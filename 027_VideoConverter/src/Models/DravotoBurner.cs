@@ -160,6 +160,7 @@ namespace VideoConverter.Models
                 | FoxSDK.FileAttributes.Archive | FoxSDK.FileAttributes.Offline | FoxSDK.FileAttributes.Temporary, true, SavePathOption.NoPath))
             {
                 BurnState = OperationState.Error;
+                BurnFinished?.Invoke();
                 return;
             }
             FoxBurner.Options.VolumeLabel = volumeLabel;

@@ -98,13 +98,15 @@ namespace VideoConverter.Tools.WorkingProject
         }
 
         /// <summary>
-        /// Gives the track its opened file: duration, formats and, for a video, the file's audio tracks.
+        /// Gives the track its opened file: duration, formats (the file's video format keeps its sample aspect) and, for a
+        /// video, the file's audio tracks.
         /// </summary>
         internal static void SetMediaSource(Track track, MediaSource source)
         {
             track.MediaSource = source;
             track.Duration = ((IMediaSourceStreams)source).Duration.Convert();
             track.VideoFormat = source.GetTrackCodecFormat(FM_TRACK_TYPE.FM_TRACK_VIDEO, 0) as WelroTo.FormatCodecVideo;
+            track.VideoFormatWithAspect = track.VideoFormat;
             track.AudioFormat = source.GetTrackCodecFormat(FM_TRACK_TYPE.FM_TRACK_AUDIO, 0) as WelroTo.FormatCodecAudio;
             if (track is VideoTrack video)
             {

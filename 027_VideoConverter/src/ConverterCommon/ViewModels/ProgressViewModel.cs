@@ -174,7 +174,8 @@ namespace ConverterCommon.ViewModels
         }
 
         /// <summary>
-        /// The timer's tick: the job's time and progress, and its end once the manager has one.
+        /// The timer's tick: the job's time and progress, and its end once the manager has one (a disc job's save ends
+        /// Converted or Finalizing, its burn Burned).
         /// </summary>
         public void CheckProgress(object sender, EventArgs e)
         {
@@ -186,6 +187,9 @@ namespace ConverterCommon.ViewModels
                 case ProcessState.Cancelled:
                 case ProcessState.Uploaded:
                 case ProcessState.ErrorUpload:
+                case ProcessState.Converted:
+                case ProcessState.Finalizing:
+                case ProcessState.Burned:
                     Complete();
                     break;
             }

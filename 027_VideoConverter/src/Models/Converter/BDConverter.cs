@@ -47,15 +47,15 @@ namespace VideoConverter.Models.Converter
         }
 
         /// <summary>
-        /// The engine's stream is remuxed into the Blu-ray folder (OutputFolder/BDMV) before the source is done;
-        /// the stream is then removed and the source's output is the folder's clip.
+        /// The engine's stream is remuxed into the Blu-ray folder (OutputFolder/BDMV, the source's clip numbered by its
+        /// place in the queue) before the source is done; the stream is then removed and the source's output is the clip.
         /// </summary>
         public override void HandleFinishedConversion()
         {
             ConvertSource current = SourceQueue[CurrentTrackIndex];
             if (_bdStructure == null && File.Exists(current.OutputPath))
             {
-                _bdStructure = new BDWriter.BDStructureManager(current.OutputPath, null, 0, OutputFolder,
+                _bdStructure = new BDWriter.BDStructureManager(current.OutputPath, null, CurrentTrackIndex, OutputFolder,
                     (int)Math.Round(current.VideoFormat?.FrameRate ?? 0), (uint)(current.Duration / 1000000));
                 return;
             }
@@ -65,7 +65,7 @@ namespace VideoConverter.Models.Converter
                 _bdStructure = null;
                 File.Delete(current.OutputPath);
                 if (authored)
-                    current.OutputPath = Path.Combine(OutputFolder, "BDMV", "STREAM", "00000.m2ts");
+                    current.OutputPath = Path.Combine(OutputFolder, "BDMV", "STREAM", CurrentTrackIndex.ToString("00000") + ".m2ts");
             }
             base.HandleFinishedConversion();
         }
@@ -76,34 +76,32 @@ namespace VideoConverter.Models.Converter
         }
 
         /// <summary>
-        /// The disc is one source (the manager's conversion row is source 0): the tracks' titles in the disc
-        /// folder, sized and timed as all tracks together.
+        /// A source per track (the manager's conversion row, source 0's, follows them all): its stream in the disc folder,
+        /// in the formats the dialog's calculation gave the track, else the preset's for the track's own.
         /// </summary>
         public override double CreateSourceQueue()
         {
             SourceQueue.Clear();
             _sizeInBytes = 0;
             TotalDuration = 0;
-            if (Tracks.Count == 0)
-                return 0;
             Preset preset = LoadPreset();
-            var source = new ConvertSource
+            for (int i = 0; i < Tracks.Count; i++)
             {
-                Track = Tracks[0],
-                Name = _BDSettings.DiscName,
-                State = OperationState.Wait,
-                OutputPath = Path.Combine(OutputFolder, (_BDSettings.DiscName ?? string.Empty) + ".m2ts"),
-                FormatFile = new FormatFile { FormatBSTR = preset.FormatFile.Format },
-                VideoFormat = OutputPropertiesCalcBase.OutputFormatVideo(preset, Tracks[0].VideoFormat),
-                AudioFormat = OutputPropertiesCalcBase.OutputFormatAudio(preset, Tracks[0].AudioFormat)
-            };
-            foreach (var track in Tracks)
-            {
-                TotalDuration += TimeSpanToMicroSecsConverter.Convert(track.Duration);
-                _sizeInBytes += SettingsBase.FileSize(source.AudioFormat, source.VideoFormat?.Bitrate ?? 0, track.Duration);
+                var source = new ConvertSource
+                {
+                    Track = Tracks[i],
+                    Name = Tracks[i].Title,
+                    State = OperationState.Wait,
+                    Duration = TimeSpanToMicroSecsConverter.Convert(Tracks[i].Duration),
+                    OutputPath = Path.Combine(OutputFolder, i.ToString("00000") + ".m2ts"),
+                    FormatFile = new FormatFile { FormatBSTR = preset.FormatFile.Format },
+                    VideoFormat = Tracks[i].OutputVideoFormat ?? OutputPropertiesCalcBase.OutputFormatVideo(preset, Tracks[i].VideoFormat),
+                    AudioFormat = Tracks[i].OutputAudioFormat ?? OutputPropertiesCalcBase.OutputFormatAudio(preset, Tracks[i].AudioFormat)
+                };
+                TotalDuration += source.Duration;
+                _sizeInBytes += SettingsBase.FileSize(source.AudioFormat, source.VideoFormat?.Bitrate ?? 0, Tracks[i].Duration);
+                SourceQueue.Add(source);
             }
-            source.Duration = TotalDuration;
-            SourceQueue.Add(source);
             TrackCount = Tracks.Count;
             return _sizeInBytes;
         }

@@ -757,13 +757,13 @@ namespace VideoConverter.Models.Manager
         public override void ConvertTrackManageFinishedHandler(int sourceIndex)
         {
             ConvertTrackStateChangedHandler(sourceIndex);
-            int converterIndex = TrackManagerIndexByIndexInConverter(sourceIndex);
-            // Completed means the source is done without a disc step. Finished means it is ready
-            // for the disc step. Any other state only records the output path and leaves the flow
-            // unchanged.
+            // The one conversion row (source 0's) follows every source.
+            int converterIndex = TrackManagerIndexByIndexInConverter(0);
+            // Once every source is Finished the disc folder is ready for the disc step. Any other
+            // state only records the output path and leaves the flow unchanged.
             switch (Converter.SourceQueue[sourceIndex].State)
             {
-                case OperationState.Finished: break;
+                case OperationState.Finished when Converter.SourceQueue.All(s => s.State == OperationState.Finished): break;
                 default: TrackManagers[converterIndex].FileName = Converter.SourceQueue[sourceIndex].OutputPath; return;
             }
 

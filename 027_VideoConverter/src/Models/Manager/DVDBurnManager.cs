@@ -890,7 +890,7 @@ _analogWaiting.InitializeStyle();
         }
 
         /// <summary>
-        /// The state is refreshed before the Converting case runs, so the row already shows the
+        /// The state is refreshed before the Finished case runs, so the row already shows the
         /// converter's state when the burn step takes over.
         /// </summary>
         public override void ConvertTrackManageFinishedHandler(int sourceIndex)
@@ -899,12 +899,8 @@ _analogWaiting.InitializeStyle();
             var trackManagerIndex = TrackManagerIndexByIndexInConverter(sourceIndex);
             switch (Converter.SourceQueue[sourceIndex].State)
             {
+                // The written disc folder is ready for the burn or save step.
                 case OperationState.Finished:
-                    MoveFinishedTrack(trackManagerIndex);
-                    break;
-                // For this project Converting marks the point where conversion output is ready for
-                // the burn or save step.
-                case OperationState.Converting:
                     _logger.Debug("Burning BD/DVD state");
                     switch (_DVDSettings.BurnAction)
                     {
