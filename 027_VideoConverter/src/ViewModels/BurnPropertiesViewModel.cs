@@ -122,6 +122,7 @@ namespace VideoConverter.ViewModels
             set
             {
                 _discSettings.DiscName = value;
+                SetOutputFileName();
                 OnPropertyChanged(DiscNameString);
             }
         }
@@ -173,6 +174,18 @@ namespace VideoConverter.ViewModels
             _discSettings.BurnAction = _destinationType == BurnActionEnum.Burn && (Drives == null || Drives.Count == 0)
                 ? BurnActionEnum.SaveFolder
                 : _destinationType;
+            SetOutputFileName();
+        }
+
+        /// <summary>
+        /// The disc folder, or its image (.iso), in the output directory is named after the disc; a disc without a name
+        /// takes its format's name.
+        /// </summary>
+        private void SetOutputFileName()
+        {
+            if (string.IsNullOrWhiteSpace(_discSettings.DiscName))
+                _discSettings.DiscName = Format;
+            _discSettings.OutputFileName = _discSettings.DiscName + (_discSettings.BurnAction == BurnActionEnum.SaveISO ? ".iso" : string.Empty);
         }
 
         /// <summary>

@@ -494,7 +494,7 @@ namespace VideoConverter.ViewModels
 
             if (ConverterBase.ContainsUnwantedSymbols(ref tmpStr))
             {
-                _settings.DiscName = tmpStr;
+                DiscName = tmpStr;
             }
 
             _settings.UpdateDiscFormats();

@@ -275,7 +275,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             var EditedName = ConverterBase.ContainsUnwantedSymbols(ref discName);
             if (EditedName)
             {
-                _settings.DiscName = discName;
+                DiscName = discName;
             }
 
             _settings.UpdateDiscFormats();
