@@ -1,5 +1,8 @@
-// Stand-in for the engine's FMDVDMenuLib COM library: the DVD authoring coclass keeps its titles and settings and simulates a run; it writes no disc image.
+// Stand-in for the engine's FMDVDMenuLib COM library: the DVD authoring coclass keeps its titles and settings and simulates a run that writes
+// the disc folder (VIDEO_TS: the titles' names in VIDEO_TS.IFO, each title's files one after another in its VOB); it encodes nothing.
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace FMDVDMenuLib
@@ -28,6 +31,7 @@ namespace FMDVDMenuLib
     {
         const int Step = 25;
         int _progress = -1;
+        List<(string[] Files, string Title)> _titles;
 
         public int Wizard { get; set; }
         public long ChapterTime { get; set; }
@@ -51,6 +55,7 @@ namespace FMDVDMenuLib
         public void Save(string path)
         {
             OutputPath = path;
+            _titles = Sources.Select(source => (((source.Source as FMMediaSourceLib.MediaSourceBase)?.FileNames ?? new string[0]).ToArray(), source.Title)).ToList();
             _progress = 0;
         }
 
@@ -59,7 +64,8 @@ namespace FMDVDMenuLib
         public void Cancel() { _progress = -1; }
 
         /// <summary>
-        /// While a save runs, each call moves it one step on (unless paused); after 100 it reports -1, idle.
+        /// While a save runs, each call moves it one step on (unless paused); on reaching 100 the disc folder is written;
+        /// after 100 it reports -1, idle.
         /// </summary>
         public int GetProgress()
         {
@@ -67,8 +73,31 @@ namespace FMDVDMenuLib
             if (_progress >= 100)
                 _progress = -1;
             else if (_progress >= 0 && !Paused)
+            {
                 _progress += Step;
+                if (_progress >= 100)
+                    WriteFolder();
+            }
             return progress;
+        }
+
+        /// <summary>
+        /// OutputPath/VIDEO_TS: VIDEO_TS.IFO lists the titles, one a line; VTS_nn_1.VOB holds title nn's files one after another.
+        /// </summary>
+        void WriteFolder()
+        {
+            string folder = Path.Combine(OutputPath, "VIDEO_TS");
+            Directory.CreateDirectory(folder);
+            File.WriteAllLines(Path.Combine(folder, "VIDEO_TS.IFO"), _titles.Select(title => title.Title));
+            for (int i = 0; i < _titles.Count; i++)
+            {
+                using (var output = File.Create(Path.Combine(folder, string.Format("VTS_{0:00}_1.VOB", i + 1))))
+                {
+                    foreach (string sourceFile in _titles[i].Files)
+                        using (var input = File.OpenRead(sourceFile))
+                            input.CopyTo(output);
+                }
+            }
         }
     }
 }

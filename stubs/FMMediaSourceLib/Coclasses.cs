@@ -87,7 +87,14 @@ namespace FMMediaSourceLib
     }
 
     public class MediaSourceClass : MediaSourceBase, MediaSource { }
-    public class MediaSourceFileClass : MediaSourceBase, MediaSourceFile { }
+    public class MediaSourceFileClass : MediaSourceBase, MediaSourceFile
+    {
+        /// <summary>
+        /// A file in which MediaInfo finds no video or audio stream fails to open, as in the engine.
+        /// </summary>
+        public override int Open(string fileName) { return base.Open(fileName) != 0 || GetTrackCount(16 | 32) == 0 ? 1 : 0; }
+    }
+
     public class MediaSourceStreamsClass : MediaSourceBase, MediaSourceStreams { }
     public class MediaSourceAudioSilenceClass : MediaSourceBase, MediaSourceAudioSilence { }
     public class MediaSourceDravotoClass : MediaSourceBase, MediaSourceDravoto { }

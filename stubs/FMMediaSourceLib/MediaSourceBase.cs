@@ -1,5 +1,6 @@
-// Stand-in for the engine's FMMediaSourceLib COM library: what every media source keeps; it decodes no media.
+// Stand-in for the engine's FMMediaSourceLib COM library: what every media source keeps; a file's streams are read by MediaInfo; it decodes no media.
 using System.Collections.Generic;
+using System.Globalization;
 using WelroTo;
 
 namespace FMMediaSourceLib
@@ -18,14 +19,75 @@ namespace FMMediaSourceLib
         public object FileFormat { get; set; }
 
         /// <summary>
-        /// Opens an existing file; its tracks are those the stand-in is given (SetTrackCodecFormat).
+        /// The files the source reads, in the order it plays them.
+        /// </summary>
+        public virtual IEnumerable<string> FileNames { get { return FileName == null ? new string[0] : new[] { FileName }; } }
+
+        /// <summary>
+        /// Opens an existing file: its video, audio and subtitle streams and its duration as MediaInfo reads them.
         /// </summary>
         public virtual int Open(string fileName)
         {
             if (!System.IO.File.Exists(fileName))
                 return 1;
             FileName = fileName;
+            using (var info = new global::MediaInfo.DotNetWrapper.MediaInfo())
+            {
+                if (info.Open(fileName) == 0)
+                    return 0;
+                DurationOriginal = (long)(Number(Inform(info, "General;%Duration%")) * 1000);
+                string[] videos = Streams(info, "Video;%Width%|%Height%|%PixelAspectRatio%|%FrameRate_Num%|%FrameRate_Den%|%FrameRate%|%BitRate%|%Format%");
+                for (int i = 0; i < videos.Length; i++)
+                {
+                    string[] values = videos[i].Split('|');
+                    var video = new FormatCodecVideoClass { Bitrate = (int)Number(values[6]), CodecBSTR = values[7] };
+                    int aspectX = Number(values[2]) > 0 ? (int)System.Math.Round(Number(values[2]) * 1000) : 1000, aspectY = 1000, divisor = Divisor(aspectX, aspectY);
+                    video.InitBySampleAspect((int)Number(values[0]), (int)Number(values[1]), aspectX / divisor, aspectY / divisor);
+                    if (Number(values[3]) > 0 && Number(values[4]) > 0)
+                    {
+                        video.TimeBaseNum = (int)Number(values[4]);
+                        video.TimeBaseDen = (int)Number(values[3]);
+                    }
+                    else
+                        video.FrameRate = Number(values[5]);
+                    SetTrackCodecFormat(16, i, video);
+                }
+                string[] audios = Streams(info, "Audio;%SamplingRate%|%Channel(s)%|%BitRate%|%Format%");
+                for (int i = 0; i < audios.Length; i++)
+                {
+                    string[] values = audios[i].Split('|');
+                    SetTrackCodecFormat(32, i, new FormatCodecAudioClass
+                    {
+                        SampleRate = (int)Number(values[0]), Channels = (int)Number(values[1]), Bitrate = (int)Number(values[2]), CodecBSTR = values[3]
+                    });
+                }
+                string[] subtitles = Streams(info, "Text;%Format%");
+                for (int i = 0; i < subtitles.Length; i++)
+                    SetTrackCodecFormat(64, i, new FormatCodecSubtitleClass());
+            }
             return 0;
+        }
+
+        static string Inform(global::MediaInfo.DotNetWrapper.MediaInfo info, string template)
+        {
+            info.Option("Inform", template);
+            return info.Inform() ?? string.Empty;
+        }
+
+        /// <summary>
+        /// One line per stream of the template's kind.
+        /// </summary>
+        static string[] Streams(global::MediaInfo.DotNetWrapper.MediaInfo info, string template)
+        {
+            return Inform(info, template + "\\n").Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        static int Divisor(int a, int b) { return b == 0 ? a : Divisor(b, a % b); }
+
+        static double Number(string value)
+        {
+            double number;
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : 0;
         }
 
         public virtual void Close() { }

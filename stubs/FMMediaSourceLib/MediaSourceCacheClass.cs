@@ -7,6 +7,8 @@ namespace FMMediaSourceLib
 
         public override long Duration { get { return _source?.Duration ?? 0; } }
 
+        public override System.Collections.Generic.IEnumerable<string> FileNames { get { return (_source as MediaSourceBase)?.FileNames ?? new string[0]; } }
+
         public void SetSource(object source) { _source = source as MediaSource; }
         public void ThreadStart() { }
         public override void Close() { _source = null; }

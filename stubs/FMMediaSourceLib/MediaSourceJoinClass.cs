@@ -1,5 +1,6 @@
 // Stand-in for the engine's FMMediaSourceLib COM library: sources played one after another, overlapping by their transition time.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace FMMediaSourceLib
 {
@@ -17,6 +18,8 @@ namespace FMMediaSourceLib
                 return duration;
             }
         }
+
+        public override IEnumerable<string> FileNames { get { return Sources.SelectMany(item => (item.Source as MediaSourceBase)?.FileNames ?? new string[0]); } }
 
         public void Add(object source, FM_TRANSITION transition, long transitionTime)
         {

@@ -1,5 +1,6 @@
 // Stand-in for the engine's FMMediaSourceLib COM library: tracks taken from other sources and read side by side.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace FMMediaSourceLib
 {
@@ -16,6 +17,14 @@ namespace FMMediaSourceLib
                     duration = System.Math.Max(duration, (track.Source as IMediaSource)?.Duration ?? 0);
                 return duration;
             }
+        }
+
+        /// <summary>
+        /// The files of the sources its tracks come from, video before audio.
+        /// </summary>
+        public override IEnumerable<string> FileNames
+        {
+            get { return _tracks.OrderBy(track => track.Key).Select(track => track.Value.Source).Distinct().SelectMany(source => (source as MediaSourceBase)?.FileNames ?? new string[0]); }
         }
 
         public void AddTrack(int TrackType, int TrackNumber, object pSource, int SourceTrackNumber) { _tracks[(TrackType, TrackNumber)] = (pSource, SourceTrackNumber); }

@@ -1,16 +1,21 @@
-// Stand-in for the FoxSDK disc burning library: keeps the project and the disc (Medium) it is given; with no drive attached every job ends with an error.
+// Stand-in for the FoxSDK disc burning library: keeps the project and the disc (Medium) it is given; burning to the image device writes the
+// project's folders as an ISO image (DiscUtils); with no drive attached every other job ends with an error.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using DiscUtils.Iso9660;
 
 namespace FoxSDK
 {
     public class Burner
     {
+        const string ImageDevice = "#Image";
+
         public BurnerOptions Options { get; } = new BurnerOptions();
         public string Language { get; set; }
         public string BurnDevice { get; set; }
         public ProjectType Project { get; private set; }
-        public List<string> Dirs { get; } = new List<string>();
+        public List<(string Source, string Target, string Mask, bool Recursive)> Dirs { get; } = new List<(string, string, string, bool)>();
 
         public event EventHandler<ProcessEventArgs> ProcessEvent;
         public event EventHandler FinalizeEvent;
@@ -26,7 +31,7 @@ namespace FoxSDK
         {
             if (!System.IO.Directory.Exists(sourceDir))
                 return false;
-            Dirs.Add(sourceDir);
+            Dirs.Add((sourceDir, targetDir, mask, recursive));
             return true;
         }
 
@@ -37,10 +42,14 @@ namespace FoxSDK
         public void EjectDevice() { }
         public bool Prepare() { return true; }
 
+        /// <summary>
+        /// The image device is "#Image" followed by the image's path.
+        /// </summary>
         public bool Burn()
         {
+            string error = BurnDevice != null && BurnDevice.StartsWith(ImageDevice) ? WriteImage(BurnDevice.Substring(ImageDevice.Length)) : GetLastError();
             ProcessEvent?.Invoke(this, new ProcessEventArgs { m_fPercent = 100 });
-            BurnDoneEvent?.Invoke(this, new BurnDoneEventArgs { m_strError = GetLastError() });
+            BurnDoneEvent?.Invoke(this, new BurnDoneEventArgs { m_strError = error });
             JobDoneEvent?.Invoke(this, EventArgs.Empty);
             return true;
         }
@@ -52,6 +61,31 @@ namespace FoxSDK
         }
 
         public void Abort() { }
+
+        /// <summary>
+        /// The project's folders' files under their target folders in an ISO 9660 image at path; the error, "" when written.
+        /// </summary>
+        string WriteImage(string path)
+        {
+            try
+            {
+                var builder = new CDBuilder { UseJoliet = Options.Joliet, VolumeIdentifier = Options.VolumeLabel ?? string.Empty };
+                foreach (var dir in Dirs)
+                {
+                    foreach (string file in Directory.GetFiles(dir.Source, dir.Mask, dir.Recursive ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
+                    {
+                        string name = file.Substring(dir.Source.Length).TrimStart('/', '\\').Replace('/', '\\');
+                        builder.AddFile((dir.Target.Trim('\\') + "\\" + name).TrimStart('\\'), file);
+                    }
+                }
+                builder.Build(path);
+                return "";
+            }
+            catch (Exception e)
+            {
+                return e.Message;
+            }
+        }
     }
 
     public class BurnerOptions

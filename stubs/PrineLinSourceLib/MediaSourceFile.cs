@@ -1,30 +1,28 @@
-// Stand-in for the engine's PrineLinSourceLib COM media source: keeps the file it is given; it decodes no tracks.
-using System.IO;
-
+// Stand-in for the engine's PrineLinSourceLib COM media source: hands on to the FMMediaSourceLib file source, whose streams MediaInfo reads.
 namespace PrineLinSourceLib
 {
     public class MediaSourceFile
     {
-        public string FileName { get; private set; }
+        FMMediaSourceLib.MediaSourceFileClass _source = new FMMediaSourceLib.MediaSourceFileClass();
 
-        public long Duration { get; set; }
+        public string FileName { get { return _source.FileName; } }
+
+        public long Duration { get { return _source.Duration; } }
 
         public int Open(string fileName)
         {
-            if (!File.Exists(fileName))
-                return 1;
-            FileName = fileName;
-            return 0;
+            _source = new FMMediaSourceLib.MediaSourceFileClass();
+            return _source.Open(fileName);
         }
 
         public object GetTrackCodecFormat(int trackType, int trackNumber)
         {
-            return null;
+            return _source.GetTrackCodecFormat(trackType, trackNumber);
         }
 
         public void Close()
         {
-            FileName = null;
+            _source = new FMMediaSourceLib.MediaSourceFileClass();
         }
     }
 }

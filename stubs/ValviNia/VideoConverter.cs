@@ -1,5 +1,7 @@
-// Stand-in for the engine's ValviNia COM library: the converter coclass keeps what it is given and simulates a run; it encodes nothing.
+// Stand-in for the engine's ValviNia COM library: the converter coclass keeps what it is given and simulates a run whose output holds the source's files one after another; it encodes nothing.
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace ValviNia
@@ -23,6 +25,7 @@ namespace ValviNia
     {
         const int Step = 25;
         int _progress = -1;
+        string[] _sourceFiles;
 
         public object Source { get; private set; }
         public object FileFormat { get; private set; }
@@ -32,7 +35,8 @@ namespace ValviNia
         public bool Paused { get; private set; }
 
         /// <summary>
-        /// While a save runs, each read moves it one step on (unless paused); after 100 it reports -1, idle.
+        /// While a save runs, each read moves it one step on (unless paused); on reaching 100 the output is written;
+        /// after 100 it reports -1, idle.
         /// </summary>
         public int Progress
         {
@@ -42,7 +46,11 @@ namespace ValviNia
                 if (_progress >= 100)
                     _progress = -1;
                 else if (_progress >= 0 && !Paused)
+                {
                     _progress += Step;
+                    if (_progress >= 100)
+                        WriteOutput();
+                }
                 return progress;
             }
         }
@@ -57,6 +65,7 @@ namespace ValviNia
             if (Source == null || string.IsNullOrEmpty(fileName))
                 return 1;
             FileName = fileName;
+            _sourceFiles = ((Source as FMMediaSourceLib.MediaSourceBase)?.FileNames ?? new string[0]).ToArray();
             _progress = 0;
             return 0;
         }
@@ -64,6 +73,23 @@ namespace ValviNia
         public void Pause() { Paused = true; }
         public void Resume() { Paused = false; }
         public void Cancel() { _progress = -1; }
-        public void Close() { Source = null; _progress = -1; }
+
+        /// <summary>
+        /// Lets the source go; a save under way goes on with what it was given.
+        /// </summary>
+        public void Close() { Source = null; }
+
+        /// <summary>
+        /// The output file: the source's files' bytes one after another.
+        /// </summary>
+        void WriteOutput()
+        {
+            using (var output = File.Create(FileName))
+            {
+                foreach (string sourceFile in _sourceFiles)
+                    using (var input = File.OpenRead(sourceFile))
+                        input.CopyTo(output);
+            }
+        }
     }
 }

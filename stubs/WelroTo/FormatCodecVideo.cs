@@ -1,4 +1,4 @@
-// Stand-in for the engine's WelroTo COM library: the video codec format coclass; keeps what it is set.
+// Stand-in for the engine's WelroTo COM library: the video codec format coclass; keeps what it is set, its frame rate is its time base's.
 using System.Runtime.InteropServices;
 
 namespace WelroTo
@@ -42,7 +42,20 @@ namespace WelroTo
         public int AspectY { get; set; }
         public int FrameAspectX { get; set; }
         public int FrameAspectY { get; set; }
-        public double FrameRate { get; set; }
+
+        /// <summary>
+        /// Frames per second: the time base's inverse (TimeBaseDen / TimeBaseNum); setting it sets the time base.
+        /// </summary>
+        public double FrameRate
+        {
+            get { return TimeBaseNum > 0 ? (double)TimeBaseDen / TimeBaseNum : 0; }
+            set
+            {
+                TimeBaseNum = 1000;
+                TimeBaseDen = (int)System.Math.Round(value * 1000);
+            }
+        }
+
         public int AVCodecID { get; set; }
         public int CodecTag { get; set; }
         public int PassCount { get; set; }

@@ -1,4 +1,4 @@
-// Stand-in for the iTunes COM application: keeps the library and the playlists it is given in memory.
+// Stand-in for the iTunes COM application: keeps the library and the playlists it is given in memory, one library for the process as iTunes keeps one.
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -7,12 +7,14 @@ namespace iTunesLib
 {
     public class iTunesAppClass : iTunesApp, IITSource
     {
-        readonly Library _library;
-        readonly List<IITPlaylist> _playlists = new List<IITPlaylist>();
-        readonly List<IITTrack> _tracks = new List<IITTrack>();
+        static Library _library;
+        static readonly List<IITPlaylist> _playlists = new List<IITPlaylist>();
+        static readonly List<IITTrack> _tracks = new List<IITTrack>();
 
         public iTunesAppClass()
         {
+            if (_library != null)
+                return;
             _library = new Library(this);
             _playlists.Add(_library);
         }

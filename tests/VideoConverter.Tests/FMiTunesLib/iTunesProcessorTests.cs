@@ -5,6 +5,7 @@ using Xunit;
 
 namespace VideoConverter.Tests.FMiTunesLib
 {
+    [Collection("Serial")]
     public class iTunesProcessorTests : IDisposable
     {
         private readonly string _file = Path.Combine(Path.GetTempPath(), "clip-" + Guid.NewGuid().ToString("N") + ".mp4");

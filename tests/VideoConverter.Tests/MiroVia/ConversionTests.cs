@@ -67,12 +67,11 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(25, manager.TrackManagers[0].Percent);
 
             manager.Resume();
-            // the engine stand-in writes no file: the output appears as the engine's would
-            File.WriteAllBytes(source.OutputPath, new byte[1]);
             Poll(manager, 5);
             Assert.Equal(ProcessState.Finished, manager.State);
             Assert.Equal(ProcessState.Finished, manager.TrackManagers[0].State);
             Assert.Equal(100, manager.Progress);
+            Assert.True(File.Exists(source.OutputPath));
         }
 
         [Fact]
@@ -81,10 +80,10 @@ namespace VideoConverter.Tests.MiroVia
             var manager = Manager(() => false);
 
             Assert.True(manager.Convert());
-            Poll(manager, 2);
+            Poll(manager, 5);
             ConvertSource source = manager.Converter.SourceQueue[0];
             Assert.Null(source.MediaSourceJoin);
-            File.WriteAllBytes(source.OutputPath, new byte[1]);
+            Assert.True(File.Exists(source.OutputPath));
 
             manager.Cancel();
             Assert.Equal(ProcessState.Cancelling, manager.State);

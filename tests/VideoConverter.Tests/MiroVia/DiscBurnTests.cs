@@ -47,9 +47,7 @@ namespace VideoConverter.Tests.MiroVia
 
         private void AddClip(double hours)
         {
-            string clip = Path.Combine(_dir, "clip.avi");
-            File.WriteAllBytes(clip, new byte[16]);
-            Track.Tracks.Add(new VideoTrack { FileName = clip, Title = "clip", Duration = TimeSpan.FromHours(hours) });
+            Track.Tracks.Add(new VideoTrack { FileName = OneClipJobTestBase.MediaClip, Title = "clip", Duration = TimeSpan.FromHours(hours) });
         }
 
         private static void InsertDisc(BurnManager manager, MediumType type)
@@ -113,7 +111,6 @@ namespace VideoConverter.Tests.MiroVia
             ConvertSource source = converter.SourceQueue[0];
             string stream = Path.Combine(_dir, "Holiday", "Holiday.m2ts");
             Assert.Equal(stream, source.OutputPath);
-            WriteTransportStream(stream);
 
             for (int i = 0; i < 200 && source.State == OperationState.Running; i++)
             {
@@ -124,7 +121,8 @@ namespace VideoConverter.Tests.MiroVia
             string clip = Path.Combine(_dir, "Holiday", "BDMV", "STREAM", "00000.m2ts");
             Assert.Equal(OperationState.Finished, source.State);
             Assert.Equal(clip, source.OutputPath);
-            Assert.Equal(4 * 192, new FileInfo(clip).Length);
+            // the clip's programme (PAT, PMT, video and sound: 24 packets) in 192-byte packets
+            Assert.Equal(24 * 192, new FileInfo(clip).Length);
             Assert.False(File.Exists(stream));
         }
 
@@ -137,47 +135,6 @@ namespace VideoConverter.Tests.MiroVia
                 d(state);
                 SetSynchronizationContext(previous);
             }
-        }
-
-        /// <summary>
-        /// A transport stream as the engine writes it: PAT, PMT (one H.264 stream, PID 0x101) and two video packets 10 s apart.
-        /// </summary>
-        private static void WriteTransportStream(string path)
-        {
-            using (var file = File.Create(path))
-            {
-                file.Write(Packet(0, new byte[] { 0, 0x00, 0xB0, 0x0D, 0, 1, 0xC1, 0, 0, 0, 1, 0xE1, 0x00, 0, 0, 0, 0 }, -1), 0, 188);
-                file.Write(Packet(0x100, new byte[] { 0, 0x02, 0xB0, 0x12, 0, 1, 0xC1, 0, 0, 0xE1, 0x01, 0xF0, 0, 0x1B, 0xE1, 0x01, 0xF0, 0, 0, 0, 0, 0 }, -1), 0, 188);
-                file.Write(Packet(0x101, new byte[0], 0), 0, 188);
-                file.Write(Packet(0x101, new byte[0], 10L * 90000), 0, 188);
-            }
-        }
-
-        private static byte[] Packet(int pid, byte[] payload, long pcrBase)
-        {
-            var packet = new byte[188];
-            for (int i = 0; i < packet.Length; i++)
-                packet[i] = 0xFF;
-            packet[0] = 0x47;
-            packet[1] = (byte)((payload.Length > 0 ? 0x40 : 0) | (pid >> 8));
-            packet[2] = (byte)pid;
-            packet[3] = 0x10;
-            int start = 4;
-            if (pcrBase >= 0)
-            {
-                packet[3] = 0x30;
-                packet[4] = 7;
-                packet[5] = 0x10;
-                packet[6] = (byte)(pcrBase >> 25);
-                packet[7] = (byte)(pcrBase >> 17);
-                packet[8] = (byte)(pcrBase >> 9);
-                packet[9] = (byte)(pcrBase >> 1);
-                packet[10] = (byte)((pcrBase & 1) << 7);
-                packet[11] = 0;
-                start = 12;
-            }
-            Array.Copy(payload, 0, packet, start, payload.Length);
-            return packet;
         }
     }
 }

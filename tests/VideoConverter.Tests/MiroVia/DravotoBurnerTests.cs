@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Windows.Threading;
+using DiscUtils.Iso9660;
 using VideoConverter.Models;
 using ConverterCommon.Models.Manager;
 using Xunit;
@@ -44,6 +46,51 @@ namespace VideoConverter.Tests.MiroVia
             burner.Burn(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), "MOVIE");
 
             Assert.Equal(OperationState.Error, burner.BurnState);
+        }
+
+        [Fact]
+        public void BurningToTheImageDeviceWritesTheDiscFolderAsAnIsoImage()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string iso = folder + ".iso";
+            string title = Path.Combine(folder, "VIDEO_TS", "VTS_01_1.VOB");
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(folder, "VIDEO_TS"));
+                File.WriteAllText(Path.Combine(folder, "VIDEO_TS", "VIDEO_TS.IFO"), "clip");
+                File.Copy(OneClipJobTestBase.MediaClip, title);
+                var burner = DravotoBurner.CreateBurner();
+                burner.Init(DravotoBurner.BurnProjectType.DVD, iso, true);
+
+                // the burn starts on the dispatcher: it runs here until the burn ends
+                var frame = new DispatcherFrame();
+                var end = DateTime.Now.AddSeconds(20);
+                var watch = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
+                watch.Tick += (s, e) => frame.Continue = burner.BurnState == OperationState.Working && DateTime.Now < end;
+                watch.Start();
+                burner.Burn(folder, "MOVIE");
+                Dispatcher.PushFrame(frame);
+                watch.Stop();
+
+                Assert.Equal(OperationState.Finished, burner.BurnState);
+                using (var stream = File.OpenRead(iso))
+                using (var image = new CDReader(stream, true))
+                {
+                    Assert.Equal("MOVIE", image.VolumeLabel);
+                    Assert.True(image.FileExists(@"VIDEO_TS\VIDEO_TS.IFO"));
+                    using (var copy = new MemoryStream())
+                    {
+                        using (var file = image.OpenFile(@"VIDEO_TS\VTS_01_1.VOB", FileMode.Open))
+                            file.CopyTo(copy);
+                        Assert.Equal(File.ReadAllBytes(title), copy.ToArray());
+                    }
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                File.Delete(iso);
+            }
         }
     }
 }

@@ -13,10 +13,15 @@ using Microsoft.Win32;
 namespace VideoConverter.Tests.MiroVia
 {
     /// <summary>
-    /// A throwaway key and folder holding a logo and one 10-second clip, the converter's only track; jobs write to folder/out.
+    /// A throwaway key and folder holding a logo; the media clip, as a 10-second track, is the converter's only track; jobs write to folder/out.
     /// </summary>
     public abstract class OneClipJobTestBase : IDisposable
     {
+        /// <summary>
+        /// A 1-second 64x48 MPEG-2 video with AAC sound in a transport stream.
+        /// </summary>
+        public static readonly string MediaClip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MiroVia", "Data", "clip.ts");
+
         protected readonly string _path = @"Software\VideoConverter.Tests.MiroVia." + Guid.NewGuid().ToString("N");
         protected readonly string _dir = Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N"));
         protected readonly string _logo;
@@ -29,11 +34,9 @@ namespace VideoConverter.Tests.MiroVia
             _logo = Path.Combine(_dir, "logo.png");
             using (var bitmap = new Bitmap(16, 8))
                 bitmap.Save(_logo, ImageFormat.Png);
-            string clip = Path.Combine(_dir, "clip.avi");
-            File.WriteAllBytes(clip, new byte[16]);
             JoinSettings.Join = false;
             Track.Tracks.Clear();
-            Track.Tracks.Add(new VideoTrack { FileName = clip, Title = "clip", Duration = TimeSpan.FromSeconds(10) });
+            Track.Tracks.Add(new VideoTrack { FileName = MediaClip, Title = "clip", Duration = TimeSpan.FromSeconds(10) });
         }
 
         public virtual void Dispose()

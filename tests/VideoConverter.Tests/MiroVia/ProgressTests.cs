@@ -77,8 +77,6 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(1, _installs);
             Assert.Equal("0-5", _payment.GetAdditionalParameters()["LastEstimationSegment"]);
 
-            // the engine stand-in writes no file: the output appears as the engine's would
-            File.WriteAllBytes(output, new byte[1]);
             Poll(manager, 5);
             window.CheckProgress(null, EventArgs.Empty);
             Assert.Equal(ProcessState.Finished, line.ProcessState);
@@ -135,7 +133,6 @@ namespace VideoConverter.Tests.MiroVia
 
                 var line = Assert.IsType<ProgressTextLineViewModel>(Assert.Single(window.TextLines));
                 Assert.False(line.IsSuperSpeedPackFormVisible);
-                File.WriteAllBytes(Path.Combine(_dir, "out", "clip.mp4"), new byte[1]);
                 Poll(manager, 8);
                 window.CheckProgress(null, EventArgs.Empty);
                 Assert.Equal(ProcessState.Finished, line.ProcessState);

@@ -54,6 +54,13 @@ namespace VideoConverter.Tests.MiroVia
             return path;
         }
 
+        private string NewClip(string name)
+        {
+            var path = Path.Combine(_folder, name);
+            File.Copy(OneClipJobTestBase.MediaClip, path);
+            return path;
+        }
+
         private MainViewModel NewMainViewModel()
         {
             var settingsList = new Dictionary<string, SettingsBase> { { "MP4", new FormatSettings("MP4") } };
@@ -99,9 +106,9 @@ namespace VideoConverter.Tests.MiroVia
             var mainViewModel = NewMainViewModel();
             var video = new VideoTrack { Title = "holiday", RotateMode = FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_90_DEG, IsEdited = true };
             video.MediaSource = new MediaSourceFile();
-            video.MediaSource.Open(NewFile("holiday.avi"));
+            video.MediaSource.Open(NewClip("holiday.avi"));
             MediaSource dub = new MediaSourceFile();
-            dub.Open(NewFile("dub.mp3"));
+            dub.Open(NewClip("dub.mp3"));
             video.CollectionAudioProps.Add(dub);
             video.Subtitles.AddExternalSubtitles(NewFile("holiday.srt"));
             video.Subtitles.SelectedIndex = 0;
@@ -112,7 +119,7 @@ namespace VideoConverter.Tests.MiroVia
 
             var audio = new AudioTrack { Title = "song", IsImageVisualization = true, ImageFileName = NewFile("cover.png") };
             audio.MediaSource = new MediaSourceFile();
-            audio.MediaSource.Open(NewFile("song.mp3"));
+            audio.MediaSource.Open(NewClip("song.mp3"));
             mainViewModel.TrackOpenedEvent(audio);
 
             var slideShow = new SlideShowTrack { Title = "photos", Interval = TimeSpan.FromSeconds(2.5), Panoram = true, IsAudio = true };
@@ -158,7 +165,7 @@ namespace VideoConverter.Tests.MiroVia
                 Assert.Equal(Path.Combine(_folder, "holiday.avi"), restoredVideo.FileName);
                 Assert.Equal(FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_90_DEG, restoredVideo.RotateMode);
                 Assert.True(restoredVideo.IsEdited);
-                Assert.Equal(Path.Combine(_folder, "dub.mp3"), ((MediaSourceFile)restoredVideo.CollectionAudioProps.Single()).FileName);
+                Assert.Equal(Path.Combine(_folder, "dub.mp3"), restoredVideo.CollectionAudioProps.OfType<MediaSourceFile>().Single().FileName);
                 Assert.Equal(new[] { Path.Combine(_folder, "holiday.srt") }, restoredVideo.Subtitles.GetExternalSubtitlesFilenames());
                 Assert.Equal(0, restoredVideo.Subtitles.SelectedIndex);
                 Assert.Equal(5000, restoredVideo.DeleteInterval.Source2Result(10000));
@@ -198,18 +205,19 @@ namespace VideoConverter.Tests.MiroVia
             using (var server = new LocalHttpServer(r => (200, "media")))
             {
                 var url = server.Address + "video/clip.mp4";
-                // Pasted text: a quoted path and an address on two lines, and a line that is no path.
-                mainViewModel.AddFiles(new[] { pictures[0], "\"" + NewFile("song.mp3") + "\"\r\n" + url + "\n<no path>", pictures[1], Path.Combine(_folder, "gone.avi"), null });
+                // Pasted text: a quoted path and an address on two lines, and a line that is no path; a file with no media is skipped.
+                mainViewModel.AddFiles(new[] { pictures[0], "\"" + OneClipJobTestBase.MediaClip + "\"\r\n" + url + "\n<no path>", pictures[1], Path.Combine(_folder, "gone.avi"), NewFile("notes.avi"), null });
                 WaitForTracks(mainViewModel, 3);
 
-                var tracks = mainViewModel.Tracks.Cast<TrackViewModel>().Select(row => row.Track).ToList();
+                var rows = mainViewModel.Tracks.Cast<TrackViewModel>().ToList();
+                var tracks = rows.Select(row => row.Track).ToList();
                 Assert.Equal(3, tracks.Count);
                 Assert.Equal(tracks, Track.Tracks);
-                // The engine stand-in reports no video stream, so the file opens as an audio track.
-                var song = tracks.OfType<AudioTrack>().Single();
-                Assert.Equal(Path.Combine(_folder, "song.mp3"), song.FileName);
-                Assert.Equal("song", song.Title);
-                Assert.NotNull(song.MediaSource);
+                var clip = rows.Single(row => row.Track is VideoTrack);
+                Assert.Equal(OneClipJobTestBase.MediaClip, ((VideoTrack)clip.Track).FileName);
+                Assert.Equal("clip", clip.Title);
+                Assert.Equal("0:00:01", clip.Duration);
+                Assert.Equal("64x48", clip.VideoProps);
                 Assert.Equal(pictures, tracks.OfType<SlideShowTrack>().Single().ImageFileNameList);
                 Assert.Equal(url, tracks.OfType<URLTrackBase>().Single().URLPath);
             }
@@ -226,7 +234,7 @@ namespace VideoConverter.Tests.MiroVia
             foreach (var name in new[] { "kept.avi", "gone.avi" })
             {
                 var video = new VideoTrack { Title = name, MediaSource = new MediaSourceFile() };
-                video.MediaSource.Open(NewFile(name));
+                video.MediaSource.Open(NewClip(name));
                 mainViewModel.TrackOpenedEvent(video);
             }
             mainViewModel.ChooseFormat("MP4");

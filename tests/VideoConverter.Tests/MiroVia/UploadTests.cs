@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -33,7 +32,6 @@ namespace VideoConverter.Tests.MiroVia
         private readonly Regedit _regedit;
         private readonly Options _options;
         private readonly string _clip;
-        private readonly List<UploadManager> _managers = new List<UploadManager>();
 
         /// <summary>
         /// A throwaway key, and "user" signed in to YouTube as the broker keeps it (a fresh token), so no sign-in page opens.
@@ -58,8 +56,6 @@ namespace VideoConverter.Tests.MiroVia
 
         public void Dispose()
         {
-            // the converters' polling timers stop with the test
-            _managers.ForEach(m => m.Converter.Close());
             Track.Tracks.Clear();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldData);
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
@@ -90,7 +86,8 @@ namespace VideoConverter.Tests.MiroVia
             var downloader = new Downloader(settings, _options, new ApplicationSettings(_regedit), new global::Analytics.Analytics(true, new IAnalyticsSender[0], null));
             var manager = new MonoUploadManager(settings, _options, downloader);
             Assert.True(manager.Upload());
-            _managers.Add(manager);
+            // the converter's poll starts the engine and pumps the window's messages (App.DoEvents), which need WPF: it is stopped at once
+            manager.Converter.Close();
             return manager;
         }
 
@@ -112,7 +109,7 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(_options.TempFolder, Path.GetDirectoryName(source.OutputPath));
             Assert.Equal("mp4", source.FormatFile.FormatBSTR);
 
-            // The engine stand-in writes no file: the output is written where the engine would, and the converter reports the source done.
+            // With the poll stopped the output is written where the engine would, and the source reported done.
             File.WriteAllBytes(source.OutputPath, new byte[4 * 262144]);
             source.State = OperationState.Finished;
             manager.Converter.ConvertFinishedCall(0);
