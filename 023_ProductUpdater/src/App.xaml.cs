@@ -1,11 +1,9 @@
 using System;
-using System.Linq;
 using System.Windows;
 using Common.Tools;
 using Common.Tools.Web;
 using GAnalytics;
 using GAnalytics.GAnalytics;
-using ProductUpdater.Model;
 using ProductUpdater.Model.Experiments;
 using ProductUpdater.Services;
 using ProductUpdater.ViewModels;
@@ -20,28 +18,17 @@ namespace ProductUpdater
     {
         private const string VideoConverterRegistryPath = @"Software\Dravoto\DravotoVideoConverter";
         private static readonly TimeSpan UpdateCheckInterval = TimeSpan.FromHours(1);
-        private InstalledApplicationProvider _installedApplicationProvider;
         private Scheduler _updateScheduler;
 
         private void OnStartup(object sender, StartupEventArgs e)
         {
             var environmentProvider = new EnvironmentProvider(new Regedit(VideoConverterRegistryPath));
-            _installedApplicationProvider = new InstalledApplicationProvider(environmentProvider, new HttpClientWrapper());
-            _updateScheduler = new Scheduler(UpdateCheckInterval, CheckForUpdates);
+            _updateScheduler = new Scheduler(UpdateCheckInterval, new UpdateCheck(environmentProvider, new HttpClientWrapper()).Run);
 
             if (new VideoConverterExperiments().GiftExperiment.Variant == GiftExperimentVariants.With_Gift)
             {
                 var analyticsCollector = new GAnalyticsAsyncCollector(new GAnalyticsCollector("UA-00000000-0", Guid.NewGuid().ToString()), new WorkingQueue());
                 new GiftView { DataContext = new GiftViewModel(analyticsCollector) }.Show();
-            }
-        }
-
-        private void CheckForUpdates()
-        {
-            foreach (var application in _installedApplicationProvider.InstalledApplications.Where(a => !a.IsOverrideByOtherApplication))
-            {
-                if (application.IsNewVersionAvailable)
-                    application.DownloadUpdate("update");
             }
         }
     }

@@ -81,6 +81,8 @@ namespace VideoConverter
                     _navigator.NavigateTo(_services.CreateFeedback(_navigator));
             };
             mainView.Show();
+            if (_services.TakeGift(e.Args, new Regedit(AppServices.GiftExperimentRegistryPath)))
+                new GiftPopup { Owner = mainView }.Show();
             if (WorkingProject.HasTerminatedProject)
                 WorkingProject.LoadProject();
             mainViewModel.CheckForUpdateAsync();

@@ -44,6 +44,7 @@ using ConverterCommon.Models.ConvertSettings;
 using ExperimentsServer;
 using SplitTesting;
 using SplitTesting.Tests;
+using Toggling;
 using Toggling.Experiments;
 using VideoConverter.Models;
 using VideoConverter.Models.DownloadURL;
@@ -52,6 +53,7 @@ using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Models.Packs;
 using VideoConverter.Monetization;
 using VideoConverter.Services.LicenseKeySetters;
+using VideoConverter.Tools.Experiments;
 using VideoConverter.Tools.LicenseManagers;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
@@ -68,6 +70,11 @@ namespace VideoConverter
     public class AppServices
     {
         public const string RegistryPath = @"Software\Dravoto\DravotoVideoConverter";
+
+        /// <summary>
+        /// Where the product updater reads the converter's gift experiment.
+        /// </summary>
+        public const string GiftExperimentRegistryPath = RegistryPath + @"\Content";
 
         /// <summary>
         /// How many times a pack's banner on the main window is shown (the older pages' own cap).
@@ -234,6 +241,22 @@ namespace VideoConverter
             service.AddSplitTest<FileCountSurveySplitTest>();
             service.Initialize();
             return service;
+        }
+
+        /// <summary>
+        /// With the gift feature on, the gift experiment is rolled once and kept where the product updater reads it; started from the
+        /// updater's gift popup (--WithGift) in the gift's group, the program takes the gift: its key is the Web Pack's, checked by the licence server.
+        /// True when the gift was taken.
+        /// </summary>
+        public bool TakeGift(IList<string> arguments, IRegedit giftExperimentRegedit)
+        {
+            if (!new GiftFeature().IsEnabledFor(arguments)
+                || new GiftExperimentFactory(giftExperimentRegedit).GetExperiment().Variant != GiftExperimentVariants.With_Gift
+                || !arguments.Contains("--WithGift"))
+                return false;
+            new GiftManager(new WebClient(), ApplicationSettings.UserID.ToString(),
+                new WebPackLicenseKeySetter(Options, LicenseManagers.WebPackLicenseManager), EnvironmentProvider, Regedit).GetGift();
+            return true;
         }
 
         /// <summary>

@@ -1,8 +1,11 @@
 namespace VideoConverter
 {
+    /// <summary>
+    /// Named as the product updater reads them (Content\gift).
+    /// </summary>
     public enum GiftExperimentVariants
     {
-        NoGift,
-        Gift
+        Without_Gift,
+        With_Gift
     }
 }

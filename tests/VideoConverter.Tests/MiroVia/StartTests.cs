@@ -32,6 +32,9 @@ namespace VideoConverter.Tests.MiroVia
 
         public void Dispose()
         {
+            // HTML5Settings saves itself from its finalizer through the shared SettingsBase.Regedit: not during the next test
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
             SplitTests.Clear();
         }
@@ -103,6 +106,29 @@ namespace VideoConverter.Tests.MiroVia
                 {
                     Environment.SetEnvironmentVariable("http_proxy", httpProxy);
                 }
+            }
+        }
+
+        /// <summary>The licence server's https address is reached through the proxy as a tunnel, which the local server refuses.</summary>
+        [Fact]
+        public void StartedFromTheUpdatersGiftPopup_TheStartTakesTheGiftAndItsKeyIsNotLicensed()
+        {
+            var giftExperiment = new Regedit(_path + @"\Content");
+            giftExperiment.SetValue("gift", "With_Gift");
+            using (var server = new LocalHttpServer(r => r.Url.Contains("/GetGift/") ? (200, "GIFT-KEY") : (403, "")))
+            using (server.AsDefaultProxy())
+            {
+                var services = new AppServices(new Regedit(_path));
+
+                Assert.False(services.TakeGift(new[] { "--GiftFeature" }, giftExperiment));
+                Assert.Empty(server.Requests);
+                Assert.True(services.TakeGift(new[] { "--GiftFeature", "--WithGift" }, giftExperiment));
+
+                Assert.Equal("http://activation.vendor.example/GetGift/webPack.php?guid=" + services.ApplicationSettings.UserID, server.Requests[0].Url);
+                Assert.Equal("GIFT-KEY", services.Options.WebPackLicenseKey);
+                Assert.Equal("CONNECT", server.Requests[1].Method);
+                Assert.StartsWith("activation.licensing.example", server.Requests[1].Url);
+                Assert.False(services.Options.WebPackActivated);
             }
         }
 

@@ -25,12 +25,12 @@ namespace VideoConverter.Tools.Experiments
 
 		private EngagedCroupier<GiftExperimentVariants> CreateCroupier()
 		{
-			// Equal weights of 50 give Gift and NoGift the same chance.
+			// Equal weights of 50 give With_Gift and Without_Gift the same chance.
 			var croupier = new EngagedCroupier<GiftExperimentVariants>(
 				new Dictionary<GiftExperimentVariants, int>
 				{
-					{ GiftExperimentVariants.Gift, 50 },
-					{ GiftExperimentVariants.NoGift, 50 }
+					{ GiftExperimentVariants.With_Gift, 50 },
+					{ GiftExperimentVariants.Without_Gift, 50 }
 				},
 				new OrdinaryRandom());
 

@@ -1,0 +1,7 @@
+namespace Toggling
+{
+    public class GiftFeature : CommandLineBasedIncompleteFeature
+    {
+        public GiftFeature() : base("GiftFeature") { }
+    }
+}
