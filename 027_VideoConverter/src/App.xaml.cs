@@ -82,6 +82,8 @@ namespace VideoConverter
             };
             mainView.Show();
             ConverterCommon.Models.Manager.ProcessManagerBase.HasTaskbarButton = true;
+            if (_services.TakeGift(e.Args, new Regedit(AppServices.GiftExperimentRegistryPath)))
+                new GiftPopup { Owner = mainView }.Show();
             if (WorkingProject.HasTerminatedProject)
                 WorkingProject.LoadProject();
             mainViewModel.CheckForUpdateAsync();
