@@ -5,8 +5,12 @@ using System.IO;
 using System.Net.Http;
 using System.Reflection;
 using Analytics;
+using Analytics.Amplitude;
 using Analytics.AnalyticsProperties;
+using Analytics.Dravoto;
+using Analytics.Funnels;
 using Analytics.Google;
+using Analytics.Media;
 using Analytics.RealtimeDiagnostics;
 using Analytics.UserBehaviour;
 using Common;
@@ -95,6 +99,13 @@ namespace VideoConverter
         private const string RemoveBrandingUnlimitedPayPalId = "<PAYPAL_PRODUCT_ID_REMOVE_BRANDING_UNLIMITED>";
         private const string RemoveBrandingUnlimitedFastSpringName = "<FASTSPRING_PRODUCT_REMOVE_BRANDING_UNLIMITED>";
 
+        // Placeholders: the Amplitude key, the addresses of the funnel, backend and media-info servers and the funnel batch size are not in the tree.
+        private const string AmplitudeApiKey = "<AMPLITUDE_API_KEY>";
+        private const string FunnelsUrl = "https://funnels.example/";
+        private const string DravotoAnalyticsUrl = "https://dravoto-analytics.example/";
+        private const string MediaInfoUrl = "https://media-info.example/";
+        private const int FunnelsBatchSize = 10;
+
         private readonly GoogleAnalyticsSender _googleAnalyticsSender;
 
         public AppServices(IRegedit regedit)
@@ -125,7 +136,12 @@ namespace VideoConverter
                 _googleAnalyticsSender,
                 new UserBehaviourAnalyticsSender(httpClient, userId, sessionId, country),
                 new RealtimeDiagnosticsSender(httpClient, country, EnvironmentProvider, ApplicationName, version, new YoutubeIssues()),
-                new RealtimeEventsSender(httpClient, country, userId, EnvironmentProvider)
+                new RealtimeEventsSender(httpClient, country, userId, EnvironmentProvider),
+                new AmplitudeAnalyticsSender(AmplitudeApiKey, new CommonAmplitudeEventParameters { UserId = userId, Country = country, AppVersion = version,
+                    ShortAppName = ApplicationShortName }, httpClient),
+                new FunnelEventSender(new AccumulativeHttpSender(httpClient, new Uri(FunnelsUrl), FunnelsBatchSize), userId, sessionId, ApplicationShortName),
+                new DravotoAnalyticsSender(httpClient, DravotoAnalyticsUrl, userId, new UserBehaviour { AllowedSendToServer = ApplicationSettings.IsStatisticsInstalled }),
+                new MediaInfoSender(httpClient, userId, sessionId, ApplicationShortName, new Uri(MediaInfoUrl))
             }, new ElapsedTimer());
 
             DialogShower = new DravotoDialogShower();

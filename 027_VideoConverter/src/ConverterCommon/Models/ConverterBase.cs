@@ -208,9 +208,12 @@ namespace ConverterCommon.Models
             return true;
         }
 
+        /// <summary>
+        /// Starts polling the engine; a job with nothing queued and no track still to come (a download) ends at once.
+        /// </summary>
         public virtual void Convert()
         {
-            if (SourceQueue.Count == 0)
+            if (SourceQueue.Count == 0 && Tracks.Count == TrackCount)
             {
                 State = OperationState.Finished;
                 return;
@@ -235,7 +238,7 @@ namespace ConverterCommon.Models
                 return;
             }
 
-            if (progress == -1 && State == OperationState.Running && SourceQueue.Count > 0)
+            if (progress == -1 && State == OperationState.Running && (SourceQueue.Count > 0 || Tracks.Count == TrackCount))
             {
                 if (CurrentTrackIndex == -1)
                 {

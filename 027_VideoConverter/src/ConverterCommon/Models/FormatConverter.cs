@@ -6,6 +6,7 @@ using Common.Tools;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
 using WelroTo;
 
@@ -115,8 +116,22 @@ namespace ConverterCommon.Models
                 TotalDuration += source.Duration;
                 SourceQueue.Add(source);
             }
-            TrackCount = Tracks.Count;
             return _sizeInBytes;
+        }
+
+        /// <summary>
+        /// A downloaded track joins the job as a file does: written to the output folder under its output name, in the
+        /// preset's formats.
+        /// </summary>
+        public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
+        {
+            bool opened = base.AddURLTrack(track, positionInJoin, out sizeInBytes);
+            ConvertSource source = SourceQueue[SourceQueue.Count - 1];
+            source.OutputPath = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, track.OutputFileName ?? track.Title ?? string.Empty);
+            sizeInBytes = (long)FillFormats(LoadPreset(), LoadCodecPreset(FormatSettings), source);
+            _sizeInBytes += sizeInBytes;
+            TotalDuration += source.Duration;
+            return opened;
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Common;
 using Common.DravotoDialogs;
 using Common.Tools;
@@ -117,8 +119,8 @@ namespace ConverterCommon.Models.Manager
         }
 
         /// <summary>
-        /// Starts converting the program's tracks; false (nothing started) when there are none, or
-        /// the output or temp folder can't be made.
+        /// Starts converting the program's tracks, the web tracks once each is downloaded; false (nothing started) when
+        /// there are none, or the output or temp folder can't be made.
         /// </summary>
         public override bool Convert()
         {
@@ -128,7 +130,7 @@ namespace ConverterCommon.Models.Manager
             FillOutputFileNames();
             Converter.Init();
             Converter.Tracks.Clear();
-            Converter.Tracks.AddRange(Track.Tracks);
+            Converter.Tracks.AddRange(Track.Tracks.Where(t => !(t is URLTrackBase)));
             if (!Converter.PrepareToConvert(Track.Tracks.Count))
                 return false;
             double sizeInBytes = Converter.CreateSourceQueue();
@@ -148,7 +150,25 @@ namespace ConverterCommon.Models.Manager
                     FormatProperties = FormatProperties(source.VideoFormat, source.AudioFormat, MicroSecsToTimeSpanConverter.Convert(source.Duration))
                 });
             }
+            List<URLTrackBase> urlTracks = Track.Tracks.OfType<URLTrackBase>().ToList();
+            for (int i = 0; i < urlTracks.Count; i++)
+            {
+                TrackManagers.Add(new TrackManager
+                {
+                    Track = urlTracks[i],
+                    Name = urlTracks[i].Title,
+                    FileName = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, urlTracks[i].OutputFileName),
+                    Duration = urlTracks[i].Duration,
+                    IndexInDownloader = i,
+                    State = ProcessState.WaitingDownload
+                });
+            }
             State = ProcessState.Converting;
+            if (urlTracks.Count > 0)
+            {
+                Downloader.Init();
+                Downloader.Download(urlTracks);
+            }
             Converter.Convert();
             RaiseConversionStartedEvent();
             return true;
@@ -176,6 +196,7 @@ namespace ConverterCommon.Models.Manager
 
         public override void Cancel()
         {
+            Downloader?.Cancel();
             Converter.Cancel();
         }
 
@@ -218,6 +239,69 @@ namespace ConverterCommon.Models.Manager
                 return;
             TrackManagers[index].Percent = Converter.SourceQueue[sourceIndex].Percent;
             TrackManagerPercentChangedCall(index);
+        }
+
+        /// <summary>
+        /// The downloads are measured: each web track still to download gets its file in the temp folder, under its
+        /// output name with the downloaded format's extension.
+        /// </summary>
+        public override void DownloaderDetectionFinished(object sizeInBytesObj)
+        {
+            for (int i = 0; i < Downloader.Tracks.Count; i++)
+            {
+                if (Downloader.DownloadSourceQueue[i].State == OperationState.Error)
+                    continue;
+                string fileName = Path.GetFileNameWithoutExtension(Downloader.Tracks[i].OutputFileName) + "." + Downloader.DownloadSourceQueue[i].QualityInfo.Extension;
+                ConverterBase.ContainsUnwantedSymbols(ref fileName);
+                Downloader.Tracks[i].FileName = Path.Combine(_options.TempFolder, fileName);
+            }
+        }
+
+        /// <summary>
+        /// The row of a web track follows its download; a failed download ends its row and the converter no longer
+        /// waits for the track.
+        /// </summary>
+        public override void DownloadTrackStateChangedHandler(object sourceIndexObj)
+        {
+            int sourceIndex = (int)sourceIndexObj;
+            int index = TrackManagerIndexByIndexInDownloader(sourceIndex);
+            DownloadSource source = Downloader.DownloadSourceQueue[sourceIndex];
+            switch (source.State)
+            {
+                case OperationState.Running:
+                    TrackManagers[index].State = ProcessState.Downloading;
+                    break;
+                case OperationState.Paused:
+                    TrackManagers[index].State = ProcessState.Paused;
+                    break;
+                case OperationState.Error:
+                    TrackManagers[index].State = ProcessState.ErrorDownload;
+                    Converter.TrackCount--;
+                    break;
+                case OperationState.Cancelled:
+                    TrackManagers[index].State = ProcessState.Cancelled;
+                    break;
+            }
+            TrackManagers[index].Percent = source.Percent;
+            TrackManagerStateChangedCall(index);
+            if (source.State == OperationState.Error)
+                MoveFinishedTrack(index);
+        }
+
+        /// <summary>
+        /// A downloaded web track joins the conversion; its row then follows the converter.
+        /// </summary>
+        public override void DownloadTrackManageFinishedHandler(object sourceIndexObj)
+        {
+            int sourceIndex = (int)sourceIndexObj;
+            DownloadSource source = Downloader.DownloadSourceQueue[sourceIndex];
+            if (source.State != OperationState.Finished)
+                return;
+            TrackManager row = TrackManagers[TrackManagerIndexByIndexInDownloader(sourceIndex)];
+            row.IndexInConverter = Converter.SourceQueue.Count;
+            row.State = ProcessState.Waiting;
+            long sizeInBytes;
+            Converter.AddURLTrack(source.Track, Track.Tracks.IndexOf(source.Track), out sizeInBytes);
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using Common.Tools;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Tracks;
+using ConverterCommon.Tools.Mediator;
 using NLog;
 using WelroTo;
 
@@ -29,6 +30,12 @@ namespace ConverterCommon.Models.Manager
         /// thread don't interleave.
         /// </summary>
         public static readonly Mutex OpeningMutex = new Mutex();
+
+        /// <summary>
+        /// The job started last: the downloader's messages (a source's state, a finished download, the measured
+        /// downloads) go to its manager.
+        /// </summary>
+        private static ProcessManagerBase _runningManager;
 
         public static SlideShowTrack SlideShowTrack { get; set; }
 
@@ -50,6 +57,13 @@ namespace ConverterCommon.Models.Manager
         protected bool _analogWaitingOpened;
         protected bool _tracksOpened;
         private readonly HashSet<TrackManager> _finishedTracks = new HashSet<TrackManager>();
+
+        static ProcessManagerBase()
+        {
+            Mediator.Instance.Register(index => _runningManager?.DownloadTrackStateChangedHandler(index), ViewModelMessage.SourceStateChanged);
+            Mediator.Instance.Register(index => _runningManager?.DownloadTrackManageFinishedHandler(index), ViewModelMessage.TrackFinishedDownload);
+            Mediator.Instance.Register(size => _runningManager?.DownloaderDetectionFinished(size), ViewModelMessage.CheckTrackSize);
+        }
 
         protected ProcessManagerBase(ISettings settings, IOptions options, DownloaderBase downloader = null)
         {
@@ -147,6 +161,7 @@ namespace ConverterCommon.Models.Manager
             TrackManagers.Clear();
             _finishedTracks.Clear();
             State = ProcessState.None;
+            _runningManager = this;
         }
 
         public virtual bool CanPause()
