@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -20,6 +21,8 @@ using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.DownloadURL;
 using VideoConverter.Models.Manager;
 using VideoConverter.Models.Manager.YouTubeUploader;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.ViewModels.ProgressViewModels;
 using Xunit;
 
 namespace VideoConverter.Tests.MiroVia
@@ -33,7 +36,6 @@ namespace VideoConverter.Tests.MiroVia
         private readonly Regedit _regedit;
         private readonly Options _options;
         private readonly string _clip;
-        private readonly List<UploadManager> _managers = new List<UploadManager>();
 
         /// <summary>
         /// A throwaway key, and "user" signed in to YouTube as the broker keeps it (a fresh token), so no sign-in page opens.
@@ -58,29 +60,10 @@ namespace VideoConverter.Tests.MiroVia
 
         public void Dispose()
         {
-            // the converters' polling timers stop with the test
-            _managers.ForEach(m => m.Converter.Close());
             Track.Tracks.Clear();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldData);
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
             Directory.Delete(_dir, true);
-        }
-
-        /// <summary>
-        /// The program's manager; only the temp folder's failure dialog is left out: its owner window (WPF) does not load under Mono.
-        /// </summary>
-        private class MonoUploadManager : UploadManager
-        {
-            public MonoUploadManager(YouTubeSettings settings, IOptions options, Downloader downloader)
-                : base(settings, new LogoJoiner(null), new WatermarkService("MiroVia"), options, () => false, new TempFolderManager(options),
-                    null, new ApplicationSettings(SettingsBase.Regedit), downloader)
-            {
-            }
-
-            public override bool CreateTempFolder(long sizeInBytes)
-            {
-                return _tempFolderManager.CreateTempFolder(sizeInBytes, true) != null;
-            }
         }
 
         private UploadManager StartUpload(VideoTrack track)
@@ -88,9 +71,11 @@ namespace VideoConverter.Tests.MiroVia
             Track.Tracks.Add(track);
             var settings = new YouTubeSettings();
             var downloader = new Downloader(settings, _options, new ApplicationSettings(_regedit), new global::Analytics.Analytics(true, new IAnalyticsSender[0], null));
-            var manager = new MonoUploadManager(settings, _options, downloader);
+            var manager = new UploadManager(settings, new LogoJoiner(null), new WatermarkService("MiroVia"), _options, () => false, new TempFolderManager(_options),
+                null, new ApplicationSettings(_regedit), downloader);
             Assert.True(manager.Upload());
-            _managers.Add(manager);
+            // the converter's poll starts the engine and pumps the window's messages (App.DoEvents), which need WPF: it is stopped at once
+            manager.Converter.Close();
             return manager;
         }
 
@@ -112,7 +97,7 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(_options.TempFolder, Path.GetDirectoryName(source.OutputPath));
             Assert.Equal("mp4", source.FormatFile.FormatBSTR);
 
-            // The engine stand-in writes no file: the output is written where the engine would, and the converter reports the source done.
+            // With the poll stopped the output is written where the engine would, and the source reported done.
             File.WriteAllBytes(source.OutputPath, new byte[4 * 262144]);
             source.State = OperationState.Finished;
             manager.Converter.ConvertFinishedCall(0);
@@ -157,6 +142,64 @@ namespace VideoConverter.Tests.MiroVia
             manager.Converter.ConvertFinishedCall(0);
             Assert.Equal(ProcessState.ErrorUpload, manager.TrackManagers[0].State);
             Assert.Equal(OperationState.Error, manager.Uploader.State);
+        }
+
+        /// <summary>
+        /// The UI thread's queue, as the program's dispatcher keeps it: the uploader posts its callbacks to it, and they run when the test thread drains it.
+        /// </summary>
+        private class UiThread : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
+            public override void Post(SendOrPostCallback callback, object state) => _posted.Enqueue(() => callback(state));
+            public void Run() { while (_posted.TryDequeue(out var action)) action(); }
+        }
+
+        private ConversionSuperSpeedPackProgressViewModel UploadFromTheYoutubeEntry(params string[] titles)
+        {
+            var navigator = new RecordingNavigator();
+            var mainViewModel = new AppServices(_regedit).CreateMainViewModel(navigator, null);
+            foreach (var title in titles)
+            {
+                string file = Path.Combine(_dir, title + ".avi");
+                File.Copy(_clip, file);
+                Track.Tracks.Add(new VideoTrack { FileName = file, Title = title, Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(1) });
+            }
+            File.Delete(Path.Combine(_dir, "gone.avi"));
+            var ui = new UiThread();
+            SynchronizationContext.SetSynchronizationContext(ui);
+            try
+            {
+                mainViewModel.ChooseFormat("Youtube");
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(null);
+            }
+
+            var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown.Single());
+            WaitFor(() => { ui.Run(); window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
+            return window;
+        }
+
+        [Fact]
+        public void TheYoutubeEntrySignsInAndUploadsEachFileToItsOwnVideo()
+        {
+            var window = UploadFromTheYoutubeEntry("first", "second");
+
+            Assert.Equal(ProcessState.Uploaded, window.Manager.State);
+            var links = window.Manager.TrackManagers.Select(t => t.FileName).ToList();
+            Assert.All(links, link => Assert.StartsWith("http://www.youtube.com/watch?v=", link));
+            Assert.Equal(2, links.Distinct().Count());
+        }
+
+        [Fact]
+        public void AFileGoneBeforeTheUploadEndsItsRowInErrorAndTheWindowEnds()
+        {
+            var window = UploadFromTheYoutubeEntry("first", "gone");
+
+            var rows = window.Manager.TrackManagers;
+            Assert.Equal(ProcessState.ErrorUpload, rows.Single(row => row.Name == "gone").State);
+            Assert.StartsWith("http://www.youtube.com/watch?v=", rows.Single(row => row.Name == "first").FileName);
         }
     }
 }
