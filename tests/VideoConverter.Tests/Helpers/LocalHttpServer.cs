@@ -15,9 +15,19 @@ namespace VideoConverter.Tests.Helpers
     public sealed class LocalHttpServer : IDisposable
     {
         private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
-        private readonly Func<Request, (int Status, string Body)> _handler;
+        private readonly Func<Request, (int Status, byte[] Body)> _handler;
 
         public LocalHttpServer(Func<Request, (int Status, string Body)> handler)
+            : this(request =>
+            {
+                var (status, answer) = handler(request);
+                return (status, Encoding.UTF8.GetBytes(answer ?? string.Empty));
+            })
+        {
+        }
+
+        /// <summary>A server answering with bytes, such as a media file.</summary>
+        public LocalHttpServer(Func<Request, (int Status, byte[] Body)> handler)
         {
             _handler = handler;
             _listener.Start();
@@ -75,8 +85,7 @@ namespace VideoConverter.Tests.Helpers
                     read += stream.Read(body, read, body.Length - read);
                 var request = new Request(first[0], first[1], headers, Encoding.UTF8.GetString(body));
                 lock (Requests) Requests.Add(request);
-                var (status, answer) = _handler(request);
-                var bytes = Encoding.UTF8.GetBytes(answer ?? string.Empty);
+                var (status, bytes) = _handler(request);
                 var header = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + " X\r\nContent-Length: " + bytes.Length +
                                                      "\r\nConnection: close\r\n\r\n");
                 stream.Write(header, 0, header.Length);

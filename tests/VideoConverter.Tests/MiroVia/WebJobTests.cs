@@ -1,12 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Threading;
 using Common;
-using Common.Services;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
@@ -14,6 +12,7 @@ using Microsoft.Win32;
 using SplitTesting;
 using VideoConverter.Tests.Helpers;
 using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.ProgressTestLineViewModels;
 using VideoConverter.ViewModels.ProgressViewModels;
 using Xunit;
 using Regedit = Common.Tools.Regedit;
@@ -28,7 +27,7 @@ namespace VideoConverter.Tests.MiroVia
     {
         private readonly string _key = @"Software\VideoConverter.Tests.MiroVia.Web." + Guid.NewGuid().ToString("N");
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly Navigator _navigator = new Navigator();
+        private readonly RecordingNavigator _navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
         private AppServices _services;
 
         public WebJobTests()
@@ -47,21 +46,6 @@ namespace VideoConverter.Tests.MiroVia
             Registry.CurrentUser.DeleteSubKeyTree(_key, false);
             Directory.Delete(_folder, true);
             SplitTests.Clear();
-        }
-
-        private class Navigator : INavigator
-        {
-            public readonly List<object> Shown = new List<object>();
-#pragma warning disable 67
-            public event Action<object> WindowShown;
-#pragma warning restore 67
-            public void NavigateTo(object viewModel)
-            {
-                Shown.Add(viewModel);
-                (viewModel as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null);
-            }
-            public void CloseByInstance(object viewModel) { }
-            public void Close(object viewModel) { }
         }
 
         /// <summary>Pastes the addresses in the start's main window and waits for their rows.</summary>
@@ -103,62 +87,69 @@ namespace VideoConverter.Tests.MiroVia
             return window;
         }
 
-        /// <summary>The file a web track was downloaded to (in the job's temp folder) and handed to the converter.</summary>
-        private static string Downloaded(ConversionSuperSpeedPackProgressViewModel window, string name)
+        /// <summary>Every address is answered with the media clip, except the gone ones.</summary>
+        private static LocalHttpServer MediaServer()
         {
-            var source = ((ConvertManager)window.Manager).Converter.SourceQueue.Single(s => s.Name == name);
-            return File.ReadAllText(((URLTrackBase)source.Track).FileName);
+            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
+            return new LocalHttpServer(r => (200, clip));
+        }
+
+        /// <summary>The output begins with the media clip (a branded output goes on with the logo).</summary>
+        private static void AssertHoldsTheClip(string output)
+        {
+            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
+            Assert.Equal(clip, File.ReadAllBytes(output).Take(clip.Length));
         }
 
         [Fact]
         public void PastedAddressesAreDownloadedAndConverted()
         {
-            using (var server = new LocalHttpServer(r => (200, r.Url.Contains("first") ? new string('1', 70000) : new string('2', 50000))))
+            using (var server = MediaServer())
             {
                 var window = Convert(Paste(server.Address + "video/first.mp4", server.Address + "video/second.mp4"));
 
-                Assert.True(window.IsCompleted);
-                Assert.Equal(new[] { "first.mp4", "second.mp4" }, window.Manager.TrackManagers.Select(row => Path.GetFileName(row.FileName)).OrderBy(n => n));
-                Assert.Equal(new[] { Path.Combine(_folder, "first.mp4"), Path.Combine(_folder, "second.mp4") },
-                    ((ConvertManager)window.Manager).Converter.SourceQueue.Select(s => s.OutputPath).OrderBy(p => p));
-                Assert.Equal(new string('1', 70000), Downloaded(window, "first"));
-                Assert.Equal(new string('2', 50000), Downloaded(window, "second"));
+                Assert.Equal(ProcessState.Finished, window.Manager.State);
+                Assert.All(window.Manager.TrackManagers, row => Assert.Equal(ProcessState.Finished, row.State));
+                AssertHoldsTheClip(Path.Combine(_folder, "first.mp4"));
+                AssertHoldsTheClip(Path.Combine(_folder, "second.mp4"));
             }
         }
 
         [Fact]
         public void AnAddressGoneAtDownloadTimeEndsItsRowAndTheOtherIsConverted()
         {
-            using (var server = new LocalHttpServer(r => (200, "media")))
+            using (var server = MediaServer())
             {
                 MainViewModel mainViewModel;
-                using (var closing = new LocalHttpServer(r => (200, "media")))
+                using (var closing = MediaServer())
                     mainViewModel = Paste(server.Address + "video/kept.mp4", closing.Address + "video/gone.mp4");
 
-                var window = Convert(mainViewModel);
+                var rows = Convert(mainViewModel).Manager.TrackManagers;
 
-                Assert.True(window.IsCompleted);
-                Assert.Equal(ProcessState.ErrorDownload, window.Manager.TrackManagers.Single(row => row.Name == "gone").State);
-                Assert.Equal("media", Downloaded(window, "kept"));
+                Assert.Equal(ProcessState.ErrorDownload, rows.Single(row => row.Name == "gone").State);
+                Assert.Equal(ProcessState.Finished, rows.Single(row => row.Name == "kept").State);
+                AssertHoldsTheClip(Path.Combine(_folder, "kept.mp4"));
             }
         }
 
-        /// <summary>Every event of a download has a sender; the senders post through the local server.</summary>
+        /// <summary>Every event of a download and of opening its converted file has a sender; the senders post through the local server.</summary>
         [Fact]
-        public void WithStatisticsOnADownloadRaisesNoException()
+        public void WithStatisticsOnADownloadAndOpeningItsConvertedFileRaiseNoException()
         {
             new ApplicationSettings(new Regedit(_key)) { IsStatisticsInstalled = true };
             var httpProxy = Environment.GetEnvironmentVariable("http_proxy");
-            using (var server = new LocalHttpServer(r => (200, "media")))
+            using (var server = MediaServer())
             using (server.AsDefaultProxy())
             {
                 Environment.SetEnvironmentVariable("http_proxy", server.Address);
                 try
                 {
-                    var window = Convert(Paste(server.Address + "video/clip.mp4"));
+                    var line = Assert.IsType<ProgressTextLineViewModel>(Assert.Single(Convert(Paste(server.Address + "video/clip.mp4")).TextLines));
+                    Assert.Equal(ProcessState.Finished, line.ProcessState);
 
-                    Assert.True(window.IsCompleted);
-                    Assert.Equal("media", Downloaded(window, "clip"));
+                    // the file then opens through the shell, or a WPF dialog says it can't: neither is there under Mono
+                    var error = Record.Exception(() => line.OpenCommand.Execute(null));
+                    Assert.True(error == null || error is TypeLoadException, error?.ToString());
                 }
                 finally
                 {
