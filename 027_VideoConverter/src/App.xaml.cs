@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Threading;
+using Analytics.Events.FVC;
 using Common.Services;
 using GAnalytics.GAnalytics;
 using Common.Tools;
@@ -50,6 +51,7 @@ namespace VideoConverter
         {
             _services = new AppServices(new Regedit(AppServices.RegistryPath));
             TrackerApplication.Init(_services.Analytics);
+            _services.Analytics.HandleEvent(new FvcOpenedEvent());
             _navigator = new Navigator();
             _navigator.Register<CellPhonePropertiesViewModel>(() => new HTML5SettingsView());
             _navigator.Register<HTML5SettingsViewModel>(() => new HTML5SettingsView());

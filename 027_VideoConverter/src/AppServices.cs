@@ -52,6 +52,7 @@ using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Models.Packs;
 using VideoConverter.Monetization;
 using VideoConverter.Services.LicenseKeySetters;
+using VideoConverter.Tools.WorkingProject;
 using VideoConverter.Tools.LicenseManagers;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
@@ -179,15 +180,17 @@ namespace VideoConverter
         public WatermarkService WatermarkService { get; }
 
         /// <summary>
-        /// The settings of each output, read from the program's key; Apple's (FormatMP4Settings) also holds MP3's preset.
+        /// The settings of each output, read from the program's key; Apple's (FormatMP4Settings) is also MP3's, as the project saves and restores it.
         /// </summary>
         public static Dictionary<string, SettingsBase> CreateSettingsList()
         {
+            var apple = new FormatMP4Settings();
             var settingsList = new Dictionary<string, SettingsBase>
             {
                 { "DVD", new DVDSettings() },
                 { "BD", new BDSettings() },
-                { "Apple", new FormatMP4Settings() },
+                { "Apple", apple },
+                { "MP3", apple },
                 { "HTML5", new HTML5Settings("HTML5") },
                 { "Youtube", new Models.ConvertSettings.YouTubeSettings() }
             };
@@ -375,11 +378,13 @@ namespace VideoConverter
         }
 
         /// <summary>
-        /// Saves the options the session changed (such as the shown counters) and sends what the analytics still hold; called once when the program ends.
+        /// Saves the options the session changed (such as the shown counters), removes the session's autosave (a normal exit leaves nothing
+        /// to restore) and sends what the analytics still hold; called once when the program ends.
         /// </summary>
         public void Shutdown()
         {
             Options.WriteToRegistry();
+            WorkingProject.RemoveProject();
             _googleAnalyticsSender.HandleApplicationShutdown();
             GAnalytics.GAnalytics.GAnalyticsWaiter.Instance.WaitWorkCompleted();
         }

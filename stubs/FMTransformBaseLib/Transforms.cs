@@ -59,6 +59,7 @@ namespace FMTransformBaseLib
     public interface TransformSubtitle : TransformBase
     {
         int BackgroundColor { get; set; }
+        string Text { get; set; }
     }
 
     public class TransformBaseClass : TransformBase
@@ -139,5 +140,6 @@ namespace FMTransformBaseLib
     public class TransformSubtitleClass : TransformBaseClass, TransformSubtitle
     {
         public int BackgroundColor { get; set; }
+        public string Text { get; set; }
     }
 }

@@ -12,9 +12,27 @@ namespace Common.Commands
         private readonly Action _execute;
         private readonly Func<bool> _canExecute;
 
+        private EventHandler _canExecuteChanged;
+
         public static event EventHandler<CommandExecutionStartedEventArgs> CommandExecutionStarted;
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Handlers also go to CommandManager.RequerySuggested, so WPF re-queries CanExecute on its own
+        /// input events; RaiseCanExecuteChanged tells them at once.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+                _canExecuteChanged += value;
+                CommandManager.RequerySuggested += value;
+            }
+            remove
+            {
+                _canExecuteChanged -= value;
+                CommandManager.RequerySuggested -= value;
+            }
+        }
 
         public DelegateCommand(Action execute)
             : this(execute, null)
@@ -48,7 +66,7 @@ namespace Common.Commands
 
         public void RaiseCanExecuteChanged()
         {
-            var handler = CanExecuteChanged;
+            var handler = _canExecuteChanged;
             if (handler != null) handler(this, EventArgs.Empty);
         }
 

@@ -10,6 +10,7 @@ using VideoConverter.Models;
 using ConverterCommon;
 using NLog;
 using Common;
+using Common.Tools;
 using VideoConverter.ViewModels;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
@@ -395,27 +396,20 @@ namespace VideoConverter.Tools.WorkingProject
             _mainViewModel.Regedit.Close();
         }
         
-        private static void LoadConvertParameters()
+        /// <summary>
+        /// Fills the dialogs' output folders from the registry: at every start (the main view model) and again on a restore.
+        /// </summary>
+        public static void LoadOutputFolders(IRegedit regedit)
         {
-            if (_mainViewModel == null && _workingProjectList == null)
-                return;
-            
-            _mainViewModel.Regedit.Open(false);
-            // A file without a group name is treated as MP4.
-            if (_workingProjectList.LastConvertGroupName == null)
-                _workingProjectList.LastConvertGroupName = "MP4";
-            if (_mainViewModel.SettingsList.Keys.Contains(_workingProjectList.LastConvertGroupName) &&
-                _mainViewModel.SettingsList[_workingProjectList.LastConvertGroupName] is ConvertSettings)
-                (_mainViewModel.SettingsList[_workingProjectList.LastConvertGroupName] as ConvertSettings).PresetIndex = _workingProjectList.PresetIndex;
-
+            regedit.Open(false);
             // Five output folders come from the registry. The first three fall back to defaults
             // when blank; the last two stay blank when unset.
             var dirs = new string[5];
-            dirs[0] = _mainViewModel.Regedit.GetValue("OutputDirectory", string.Empty);
-            dirs[1] = _mainViewModel.Regedit.GetValue("OutputPath1", string.Empty);
-            dirs[2] = _mainViewModel.Regedit.GetValue("OutputPath2", string.Empty);
-            dirs[3] = _mainViewModel.Regedit.GetValue("OutputPath3", string.Empty);
-            dirs[4] = _mainViewModel.Regedit.GetValue("OutputPath4", string.Empty);
+            dirs[0] = regedit.GetValue("OutputDirectory", string.Empty);
+            dirs[1] = regedit.GetValue("OutputPath1", string.Empty);
+            dirs[2] = regedit.GetValue("OutputPath2", string.Empty);
+            dirs[3] = regedit.GetValue("OutputPath3", string.Empty);
+            dirs[4] = regedit.GetValue("OutputPath4", string.Empty);
             if (string.IsNullOrEmpty(dirs[0]))
                 dirs[0] = ConstantPaths.DefaultOutputFolder0;
             if (string.IsNullOrEmpty(dirs[1]))
@@ -432,15 +426,30 @@ namespace VideoConverter.Tools.WorkingProject
                 if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir))
                     FormatSettings.OutputPathCollection.Add(new Common.OutputPathViewModel(FormatSettings.OutputFileName, dir));
             }
-            var index = _mainViewModel.Regedit.GetValue("OutputPathIndex", 0);
+            var index = regedit.GetValue("OutputPathIndex", 0);
             // Stored indexes out of range fall back to 0. Example: index 3 with only two existing
             // folders gives 0.
             if (index > FormatSettings.OutputPathCollection.Count - 1 || index <= 0)
             {
                 index = 0;
             }
-            _mainViewModel.Regedit.Close();
+            regedit.Close();
             FormatSettings.OutputPathCurrentIndex = index;
+        }
+
+        private static void LoadConvertParameters()
+        {
+            if (_mainViewModel == null && _workingProjectList == null)
+                return;
+            
+            // A file without a group name is treated as MP4.
+            if (_workingProjectList.LastConvertGroupName == null)
+                _workingProjectList.LastConvertGroupName = "MP4";
+            if (_mainViewModel.SettingsList.Keys.Contains(_workingProjectList.LastConvertGroupName) &&
+                _mainViewModel.SettingsList[_workingProjectList.LastConvertGroupName] is ConvertSettings)
+                (_mainViewModel.SettingsList[_workingProjectList.LastConvertGroupName] as ConvertSettings).PresetIndex = _workingProjectList.PresetIndex;
+
+            LoadOutputFolders(_mainViewModel.Regedit);
 
             if (_workingProjectList.DVDMenuTemplateIndex != -1 && _mainViewModel.SettingsList.ContainsKey("DVD"))
             {

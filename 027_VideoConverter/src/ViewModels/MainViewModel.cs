@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Common.Advertising.Pages.ViewModel;
+using Common;
 using Common.Models.Packs;
 using Common.Tools;
 using ConverterCommon.Models.ConvertSettings;
@@ -57,14 +58,20 @@ namespace VideoConverter.ViewModels
             ReadFromRegistryFavouriteButton(Regedit);
             Regedit.Close();
             WorkingProject = new WorkingProject(this);
+            WorkingProject.LoadOutputFolders(Regedit);
         }
 
         public IRegedit Regedit { get; }
 
+        /// <summary>
+        /// The main window's title: the program's name.
+        /// </summary>
+        public string Title => ApplicationSettings.Instance.CurrentApplication;
+
         public ObservableCollection<object> Tracks { get; } = new ObservableCollection<object>();
 
         /// <summary>
-        /// The session saved after each change and restored after a crash; the settings dialogs are handed it.
+        /// The session, saved when a job starts or a row is renamed and restored after a crash; the settings dialogs are handed it.
         /// </summary>
         public WorkingProject WorkingProject { get; }
 

@@ -261,10 +261,11 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
-        /// Starts the conversion with the chosen settings and shows its progress; the dialog stays open when it can't start.
+        /// Saves the session, starts the conversion with the chosen settings and shows its progress; the dialog stays open when it can't start.
         /// </summary>
         protected override void StartProcess()
         {
+            _workingProject.SafeSaveProject(null);
             if (!_manager.Convert())
             {
                 _tempFolderManager.DeleteTempFolder();

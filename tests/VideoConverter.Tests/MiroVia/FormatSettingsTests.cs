@@ -15,6 +15,8 @@ using ConverterCommon.Models.RemoveBranding;
 using ConverterCommon.Models.Tracks;
 using Microsoft.Win32;
 using VideoConverter.Services;
+using VideoConverter.Tools.WorkingProject;
+using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.ProgressViewModels;
 using VideoConverter.ViewModels.SettingsViewModels;
 using VideoConverter.ViewModels.SuperSpeedPack;
@@ -30,6 +32,7 @@ namespace VideoConverter.Tests.MiroVia
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "fmt-" + Guid.NewGuid().ToString("N"));
         private readonly Options _options;
         private readonly UserNavigator _navigator = new UserNavigator();
+        private readonly MainViewModel _mainViewModel;
 
         // the modal windows: the first one shown runs what the user does in it
         private class UserNavigator : INavigator
@@ -61,18 +64,23 @@ namespace VideoConverter.Tests.MiroVia
             File.WriteAllBytes(clip, new byte[16]);
             JoinSettings.Join = false;
             Track.Tracks.Clear();
-            Track.Tracks.Add(new VideoTrack
+            var track = new VideoTrack
             {
                 FileName = clip, Title = "clip", Duration = TimeSpan.FromSeconds(10),
                 VideoFormat = new FormatCodecVideo { Width = 1920, Height = 1080, Bitrate = 8000000, FrameRate = 25 },
                 AudioFormat = new FormatCodecAudio { Bitrate = 192000, SampleRate = 48000, Channels = 2 }
-            });
+            };
+            Track.Tracks.Add(track);
+            // the clip is also the list's one row: the session the dialog saves holds the list
+            _mainViewModel = new MainViewModel(new Common.Tools.Regedit(_path), null, null, null, null, null);
+            _mainViewModel.Tracks.Add(new ProjectTests.Row(track));
             FormatSettings.OutputPathCollection.Clear();
             FormatSettings.OutputPathCurrentIndex = -1;
         }
 
         public void Dispose()
         {
+            WorkingProject.RemoveProject();
             Track.Tracks.Clear();
             FormatSettings.OutputPathCollection.Clear();
             _options.DeleteTempFolder();
@@ -89,7 +97,7 @@ namespace VideoConverter.Tests.MiroVia
             var progress = new ConversionProgressUiService(() => new ConversionSuperSpeedPackProgressViewModel(job, _options,
                 new SuperSpeedPackProgressViewModel(() => { }), settings, null, new PaymentParametersBuilder(), () => { }, null, _navigator, null,
                 CultureInfo.InvariantCulture, null, null, null, null) { ConversionTimeEstimator = new ConversionTimeEstimator() });
-            return new CellPhonePropertiesViewModel(settings, manager, progress, null, new RemoveBrandingVisibilityProvider(() => false), null, null, null,
+            return new CellPhonePropertiesViewModel(settings, manager, progress, null, new RemoveBrandingVisibilityProvider(() => false), null, null, _mainViewModel.WorkingProject,
                 _options, new TempFolderManager(_options), null, _navigator, null, null, null, null, null, null);
         }
 

@@ -32,7 +32,6 @@ namespace VideoConverter.Tests.MiroVia
         {
             _regedit = new Regedit(_key);
             Directory.CreateDirectory(_folder);
-            global::GlobalSettings.GlobalSettings.Init(new global::GlobalSettings.GlobalInfo());
             _services = new AppServices(_regedit);
             Track.Tracks.Clear();
         }
@@ -57,8 +56,13 @@ namespace VideoConverter.Tests.MiroVia
         private MainViewModel NewMainViewModel()
         {
             var settingsList = new Dictionary<string, SettingsBase> { { "MP4", new FormatSettings("MP4") } };
-            var mainViewModel = new MainViewModel(_regedit, settingsList, null, null, null, null, new Rows());
-            // The start restores the last session (here: none), which also fills the output folders.
+            return new MainViewModel(_regedit, settingsList, null, null, null, null, new Rows());
+        }
+
+        /// <summary>A new session that restores the saved one, as the start does after a crash.</summary>
+        private MainViewModel Restarted()
+        {
+            var mainViewModel = NewMainViewModel();
             WorkingProject.LoadProject(_projectName);
             return mainViewModel;
         }
@@ -76,7 +80,7 @@ namespace VideoConverter.Tests.MiroVia
             }
         }
 
-        private class Row : TrackViewModel
+        internal class Row : TrackViewModel
         {
             public Row(Track track) : base(track, false, null, null, null, null, null, null, null, null)
             {
@@ -147,7 +151,7 @@ namespace VideoConverter.Tests.MiroVia
                 ConverterOptions.Instance.Proxy = new Proxy(string.Empty, 0);
                 ConverterOptions.Instance.ProxyEnabled = false;
                 JoinSettings.Join = false;
-                mainViewModel = NewMainViewModel();
+                mainViewModel = Restarted();
                 WaitForTracks(mainViewModel, 5);
 
                 var tracks = mainViewModel.Tracks.Cast<TrackViewModel>().Select(row => row.Track).ToList();
@@ -234,14 +238,14 @@ namespace VideoConverter.Tests.MiroVia
             File.Delete(Path.Combine(_folder, "gone.avi"));
 
             Track.Tracks.Clear();
-            mainViewModel = NewMainViewModel();
+            mainViewModel = Restarted();
             Assert.Equal(new[] { "kept.avi" }, mainViewModel.Tracks.Cast<TrackViewModel>().Select(row => row.Title));
 
             Track.Tracks.Clear();
             var path = Directory.GetFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Dravoto\\MiroVia\\Projects\\"), "Tests*")
                 .Single(p => p.Contains(_projectName));
             File.WriteAllText(path, "<WorkingProject><Track");
-            Assert.Empty(NewMainViewModel().Tracks);
+            Assert.Empty(Restarted().Tracks);
         }
     }
 }

@@ -8,18 +8,25 @@ using Analytics.Events.FVC;
 using Common;
 using Common.Services;
 using Common.Tools;
+using Common.Tools.HashCalculators;
+using Common.Tools.License;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using Regedit = Common.Tools.Regedit;
 using ConverterCommon.Models;
+using FMMediaSourceLib;
+using FMTransformBaseLib;
 using Microsoft.Win32;
 using SplitTesting;
 using SplitTesting.Tests;
 using VideoConverter.Tests.Helpers;
+using VideoConverter.Tools.LicenseManagers;
+using VideoConverter.Tools.WorkingProject;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.ProgressViewModels;
 using VideoConverter.ViewModels.SettingsViewModels;
+using VideoConverter.ViewModels.TrackViewModels;
 using WelroTo;
 using Xunit;
 
@@ -29,10 +36,22 @@ namespace VideoConverter.Tests.MiroVia
     public class StartTests : IDisposable
     {
         private readonly string _path = @"Software\VideoConverter.Tests.Start." + Guid.NewGuid().ToString("N");
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+        private readonly List<ConversionSuperSpeedPackProgressViewModel> _jobs = new List<ConversionSuperSpeedPackProgressViewModel>();
 
         public void Dispose()
         {
+            foreach (var window in _jobs)
+            {
+                window.Close();
+                ((ConvertManager)window.Manager).Converter.Close();
+            }
+            WorkingProject.RemoveProject();
+            Track.Tracks.Clear();
+            Options.Instance?.DeleteTempFolder();
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
+            if (Directory.Exists(_folder))
+                Directory.Delete(_folder, true);
             SplitTests.Clear();
         }
 
@@ -177,85 +196,134 @@ namespace VideoConverter.Tests.MiroVia
             public void Close(object viewModel) { }
         }
 
+        /// <summary>
+        /// A normal start over the test's key, whose output folder (OutputDirectory, as an earlier session saved it) is a new folder
+        /// holding a clip; the clip is the list's one row (a row without its picture: the rows' images need WPF).
+        /// </summary>
+        private MainViewModel StartWithAClip(RecordingNavigator navigator, out AppServices services)
+        {
+            Directory.CreateDirectory(_folder);
+            new Regedit(_path).SetValue("OutputDirectory", _folder);
+            services = new AppServices(new Regedit(_path));
+            var mainViewModel = services.CreateMainViewModel(navigator, null);
+            var clip = new VideoTrack
+            {
+                FileName = Path.Combine(_folder, "clip.avi"), Title = "clip", Duration = TimeSpan.FromSeconds(10),
+                VideoFormat = new FormatCodecVideo { Width = 1920, Height = 1080, Bitrate = 8000000, FrameRate = 25 },
+                AudioFormat = new FormatCodecAudio { Bitrate = 192000, SampleRate = 48000, Channels = 2 }
+            };
+            File.WriteAllBytes(clip.FileName, new byte[16]);
+            Track.Tracks.Clear();
+            Track.Tracks.Add(clip);
+            mainViewModel.Tracks.Add(new ProjectTests.Row(clip));
+            return mainViewModel;
+        }
+
+        /// <summary>
+        /// The MP4 dialog's Convert after a normal start, shown in its progress window: the job's source once the engine took it.
+        /// </summary>
+        private ConvertSource ConvertAfterAStart(out AppServices services)
+        {
+            var navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
+            StartWithAClip(navigator, out services).ChooseFormat("MP4");
+            var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown[1]);
+            _jobs.Add(window);
+            var converter = ((ConvertManager)window.Manager).Converter;
+            converter.CheckConvertStatus(null, EventArgs.Empty);
+            return converter.SourceQueue[0];
+        }
+
         [Fact]
         public void ChoosingAFormatOpensItsSettingsDialogThroughTheNavigator()
         {
-            var services = new AppServices(new Regedit(_path));
             var navigator = new RecordingNavigator();
-            var mainViewModel = new MainViewModel(services.Regedit, AppServices.CreateSettingsList(), null, null, null, null)
-            {
-                PropertiesViewModelFactory = new PropertiesViewModelFactory(services, navigator)
-            };
-            string folder = Path.GetTempPath();
-            FormatSettings.OutputPathCollection.Clear();
-            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, folder));
-            Track.Tracks.Clear();
-            Track.Tracks.Add(new VideoTrack
-            {
-                FileName = "clip.avi", Title = "clip", Duration = TimeSpan.FromSeconds(10),
-                VideoFormat = new FormatCodecVideo { Width = 1920, Height = 1080, Bitrate = 8000000, FrameRate = 25 },
-                AudioFormat = new FormatCodecAudio { Bitrate = 192000, SampleRate = 48000, Channels = 2 }
-            });
-            try
-            {
-                mainViewModel.ChooseFormat("Apple");
-                mainViewModel.ChooseFormat("MP4");
-                mainViewModel.ChooseFormat("Youtube");
+            var mainViewModel = StartWithAClip(navigator, out _);
 
-                Assert.Equal(2, navigator.Shown.Count);
-                var device = Assert.IsType<CellPhonePropertiesViewModel>(navigator.Shown[0]);
-                Assert.Equal(Path.Combine(folder, "clip.mp4"), device.OutputPathCurrent);
-                var chooser = Assert.IsType<ChooseFormatPropertiesViewModel>(navigator.Shown[1]);
-                Assert.Equal("MP4", chooser.SelectedFormat);
-                Assert.NotEmpty(chooser.PresetList);
-                Assert.Equal("Youtube", SettingsBase.CurrentFormat);
-            }
-            finally
-            {
-                Track.Tracks.Clear();
-                FormatSettings.OutputPathCollection.Clear();
-                services.Options.DeleteTempFolder();
-            }
+            mainViewModel.ChooseFormat("Apple");
+            mainViewModel.ChooseFormat("MP4");
+            mainViewModel.ChooseFormat("Youtube");
+
+            Assert.Equal(2, navigator.Shown.Count);
+            var device = Assert.IsType<CellPhonePropertiesViewModel>(navigator.Shown[0]);
+            Assert.Equal(Path.Combine(_folder, "clip.mp4"), device.OutputPathCurrent);
+            var chooser = Assert.IsType<ChooseFormatPropertiesViewModel>(navigator.Shown[1]);
+            Assert.Equal("MP4", chooser.SelectedFormat);
+            Assert.NotEmpty(chooser.PresetList);
+            Assert.Equal("Youtube", SettingsBase.CurrentFormat);
         }
 
         [Fact]
         public void AConversionStartedFromAFormatDialogMakesTheStartAskForFeedback()
         {
-            var services = new AppServices(new Regedit(_path));
-            var navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
-            var mainViewModel = new MainViewModel(services.Regedit, AppServices.CreateSettingsList(), null, null, null, null)
-            {
-                PropertiesViewModelFactory = new PropertiesViewModelFactory(services, navigator)
-            };
-            string folder = Path.Combine(Path.GetTempPath(), "feedback-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            File.WriteAllBytes(Path.Combine(folder, "clip.avi"), new byte[16]);
-            FormatSettings.OutputPathCollection.Clear();
-            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, folder));
-            Track.Tracks.Clear();
-            Track.Tracks.Add(new VideoTrack
-            {
-                FileName = Path.Combine(folder, "clip.avi"), Title = "clip", Duration = TimeSpan.FromSeconds(10),
-                VideoFormat = new FormatCodecVideo { Width = 1920, Height = 1080, Bitrate = 8000000, FrameRate = 25 },
-                AudioFormat = new FormatCodecAudio { Bitrate = 192000, SampleRate = 48000, Channels = 2 }
-            });
-            try
-            {
-                Assert.False(services.FeedbackDisplayCondition.IsNeedToShow());
+            ConvertAfterAStart(out var services);
 
-                mainViewModel.ChooseFormat("MP4");
+            Assert.True(services.FeedbackDisplayCondition.IsNeedToShow());
+        }
 
-                var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown[1]);
-                Assert.True(services.FeedbackDisplayCondition.IsNeedToShow());
-                window.Close();
-                ((ConvertManager)window.Manager).Converter.Close();
+        [Fact]
+        public void AConversionAfterANormalStartGoesToTheRegistrysOutputFolder()
+        {
+            Assert.Equal(Path.Combine(_folder, "clip.mp4"), ConvertAfterAStart(out _).OutputPath);
+        }
+
+        [Fact]
+        public void AnUnlicensedConversionGetsTheProgramsLogoAndWatermark()
+        {
+            var join = Assert.IsType<MediaSourceJoinClass>(ConvertAfterAStart(out _).MediaSourceJoin);
+
+            var logo = Assert.IsType<MediaSourceImageClass>(join.Sources[1].Source);
+            Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logo.png"), logo.FileName);
+            Assert.Equal(LogoJoiner.LogoDuration, logo.DurationOriginal);
+            var watermark = Assert.IsType<TransformQueueClass>(((MediaSource)join.Sources[0].Source).GetTrackTransform(16, 0));
+            Assert.Equal("DravotoVideoConverter", Assert.IsType<TransformSubtitleClass>(watermark.GetAt(0)).Text);
+        }
+
+        [Fact]
+        public void ANormalExitLeavesNoAutosave()
+        {
+            ConvertAfterAStart(out var services);
+            var autosave = new DirectoryInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Dravoto\\MiroVia\\Projects"))
+                .GetFiles("Autosave*").OrderBy(file => file.LastWriteTimeUtc).Last().FullName;
+
+            services.Shutdown();
+
+            Assert.False(File.Exists(autosave));
+        }
+
+        [Fact]
+        public void APastedMediaAddressOnALocalServerBecomesARow()
+        {
+            // a new process: no web settings until the start sets them
+            global::GlobalSettings.GlobalSettings.Init(null);
+            var mainViewModel = new AppServices(new Regedit(_path)).CreateMainViewModel(new RecordingNavigator(), null);
+            using (var server = new LocalHttpServer(request => (200, "media")))
+            {
+                var url = server.Address + "video/clip.mp4";
+
+                mainViewModel.AddFiles(new[] { url });
+
+                Assert.True(SpinWait.SpinUntil(() => mainViewModel.Tracks.Count == 1, 10000));
+                var row = Assert.IsType<UrlTrackViewModel>(mainViewModel.Tracks[0]);
+                Assert.Equal(url, ((URLTrackBase)row.Track).URLPath);
             }
-            finally
+        }
+
+        [Fact]
+        public void AMigratedKeyIsWhatTheLicenceManagerSendsToTheRefusingLicenceServer()
+        {
+            new global::MigrationTool.Services.LicenseActivator(new global::MigrationTool.Utils.Regedit(_path), new global::MigrationTool.Utils.DataProtector())
+                .InstallFrom(new global::MigrationTool.DataAccessLayer.Response
+                {
+                    ActivatedPacks = new List<global::MigrationTool.DataAccessLayer.Pack> { new global::MigrationTool.DataAccessLayer.Pack("SubtitlesPack", "SUBS-1") }
+                });
+            var services = new AppServices(new Regedit(_path));
+            using (var server = new LocalHttpServer(request => (200, "{\"IsKeyValid\":false}")))
             {
-                Track.Tracks.Clear();
-                FormatSettings.OutputPathCollection.Clear();
-                services.Options.DeleteTempFolder();
-                Directory.Delete(folder, true);
+                var manager = new SubtitlePackLicenseManager(services.Options,
+                    new LicenseChecker("SubtitlesPack", new WebClient(), new SoftwareHashCalculator(), new Uri(server.Address)));
+
+                Assert.False(manager.EnsureLicenseIsValid());
+                Assert.Contains("&key=SUBS-1&", Assert.Single(server.Requests).Url);
             }
         }
     }

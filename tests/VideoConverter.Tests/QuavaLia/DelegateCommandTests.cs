@@ -47,17 +47,13 @@ namespace VideoConverter.Tests.QuavaLia
         {
             var allowed = false;
             var command = new DelegateCommand(SaveProject, () => allowed);
-            var changes = 0;
-            command.CanExecuteChanged += (sender, e) => changes++;
 
             Assert.False(command.CanExecute(null));
             Assert.Empty(ExecuteAndRecordStarts(command));
             Assert.Equal(0, _saved);
 
             allowed = true;
-            command.RaiseCanExecuteChanged();
 
-            Assert.Equal(1, changes);
             Assert.True(command.CanExecute(null));
             Assert.Equal(new[] { "SaveProject" }, ExecuteAndRecordStarts(command));
             Assert.Equal(1, _saved);

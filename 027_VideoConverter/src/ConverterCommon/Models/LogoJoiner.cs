@@ -28,6 +28,7 @@ namespace ConverterCommon.Models
             MediaSourceImage logo = new MediaSourceImage();
             if (logo.Open(LogoFileName) != 0)
                 throw new IOException("Logo can't be opened: " + LogoFileName);
+            logo.DurationOriginal = LogoDuration;
             MediaSourceJoin join = new MediaSourceJoin();
             join.Add(source, FM_TRANSITION.FM_TRANSITION_NONE, 0);
             join.Add(logo, FM_TRANSITION.FM_TRANSITION_NONE, 0);

@@ -13,6 +13,10 @@ namespace ConverterCommon.Models
     /// </summary>
     public class Options : IOptions
     {
+        /// <summary>
+        /// The Subtitles Pack's key is kept under the name the migration tool writes; every licence key is kept DPAPI-protected, as it writes them.
+        /// </summary>
+        private const string SubtitlesLicenseKeyName = "SubtitlesLicenseKey";
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
         private readonly IRegedit _regedit;
 
@@ -67,18 +71,18 @@ namespace ConverterCommon.Models
             IsPAL = _regedit.GetValue(nameof(IsPAL), false);
             MakeAdultVideoHidden = _regedit.GetValue(nameof(MakeAdultVideoHidden), true);
             AutoCropEnabled = _regedit.GetValue(nameof(AutoCropEnabled), false);
-            LicenseKey = _regedit.GetValue(nameof(LicenseKey), string.Empty);
+            LicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(LicenseKey), string.Empty));
             GoldPackActivated = _regedit.GetValue(nameof(GoldPackActivated), false);
-            BusinessLicenseKey = _regedit.GetValue(nameof(BusinessLicenseKey), string.Empty);
-            RemoveBrandingLicenseKey = _regedit.GetValue(nameof(RemoveBrandingLicenseKey), string.Empty);
+            BusinessLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(BusinessLicenseKey), string.Empty));
+            RemoveBrandingLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(RemoveBrandingLicenseKey), string.Empty));
             RemoveBrandingActivated = _regedit.GetValue(nameof(RemoveBrandingActivated), false);
-            WebPackLicenseKey = _regedit.GetValue(nameof(WebPackLicenseKey), string.Empty);
+            WebPackLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(WebPackLicenseKey), string.Empty));
             WebPackActivated = _regedit.GetValue(nameof(WebPackActivated), false);
-            SuperSpeedPackLicenseKey = _regedit.GetValue(nameof(SuperSpeedPackLicenseKey), string.Empty);
+            SuperSpeedPackLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(SuperSpeedPackLicenseKey), string.Empty));
             SuperSpeedPackActivated = _regedit.GetValue(nameof(SuperSpeedPackActivated), false);
-            SuperSalePackLicenseKey = _regedit.GetValue(nameof(SuperSalePackLicenseKey), string.Empty);
+            SuperSalePackLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(SuperSalePackLicenseKey), string.Empty));
             SuperSalePackActivated = _regedit.GetValue(nameof(SuperSalePackActivated), false);
-            SubtitlesPackLicenseKey = _regedit.GetValue(nameof(SubtitlesPackLicenseKey), string.Empty);
+            SubtitlesPackLicenseKey = DataProtection.DecodeString(_regedit.GetValue(SubtitlesLicenseKeyName, string.Empty));
             SubtitlesPackActivated = _regedit.GetValue(nameof(SubtitlesPackActivated), false);
             GoldPackAlreadyShownTimes = _regedit.GetValue(nameof(GoldPackAlreadyShownTimes), 0);
             SubtitlesPackAlreadyShownTimes = _regedit.GetValue(nameof(SubtitlesPackAlreadyShownTimes), 0);
@@ -95,18 +99,18 @@ namespace ConverterCommon.Models
             _regedit.SetValue(nameof(IsPAL), IsPAL);
             _regedit.SetValue(nameof(MakeAdultVideoHidden), MakeAdultVideoHidden);
             _regedit.SetValue(nameof(AutoCropEnabled), AutoCropEnabled);
-            _regedit.SetValue(nameof(LicenseKey), LicenseKey ?? string.Empty);
+            _regedit.SetValue(nameof(LicenseKey), DataProtection.EncodeString(LicenseKey));
             _regedit.SetValue(nameof(GoldPackActivated), GoldPackActivated);
-            _regedit.SetValue(nameof(BusinessLicenseKey), BusinessLicenseKey ?? string.Empty);
-            _regedit.SetValue(nameof(RemoveBrandingLicenseKey), RemoveBrandingLicenseKey ?? string.Empty);
+            _regedit.SetValue(nameof(BusinessLicenseKey), DataProtection.EncodeString(BusinessLicenseKey));
+            _regedit.SetValue(nameof(RemoveBrandingLicenseKey), DataProtection.EncodeString(RemoveBrandingLicenseKey));
             _regedit.SetValue(nameof(RemoveBrandingActivated), RemoveBrandingActivated);
-            _regedit.SetValue(nameof(WebPackLicenseKey), WebPackLicenseKey ?? string.Empty);
+            _regedit.SetValue(nameof(WebPackLicenseKey), DataProtection.EncodeString(WebPackLicenseKey));
             _regedit.SetValue(nameof(WebPackActivated), WebPackActivated);
-            _regedit.SetValue(nameof(SuperSpeedPackLicenseKey), SuperSpeedPackLicenseKey ?? string.Empty);
+            _regedit.SetValue(nameof(SuperSpeedPackLicenseKey), DataProtection.EncodeString(SuperSpeedPackLicenseKey));
             _regedit.SetValue(nameof(SuperSpeedPackActivated), SuperSpeedPackActivated);
-            _regedit.SetValue(nameof(SuperSalePackLicenseKey), SuperSalePackLicenseKey ?? string.Empty);
+            _regedit.SetValue(nameof(SuperSalePackLicenseKey), DataProtection.EncodeString(SuperSalePackLicenseKey));
             _regedit.SetValue(nameof(SuperSalePackActivated), SuperSalePackActivated);
-            _regedit.SetValue(nameof(SubtitlesPackLicenseKey), SubtitlesPackLicenseKey ?? string.Empty);
+            _regedit.SetValue(SubtitlesLicenseKeyName, DataProtection.EncodeString(SubtitlesPackLicenseKey));
             _regedit.SetValue(nameof(SubtitlesPackActivated), SubtitlesPackActivated);
             _regedit.SetValue(nameof(GoldPackAlreadyShownTimes), GoldPackAlreadyShownTimes);
             _regedit.SetValue(nameof(SubtitlesPackAlreadyShownTimes), SubtitlesPackAlreadyShownTimes);

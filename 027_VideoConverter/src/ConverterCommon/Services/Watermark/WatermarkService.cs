@@ -18,12 +18,12 @@ namespace ConverterCommon.Services.Watermark
         public string Text { get; }
 
         /// <summary>
-        /// Puts the watermark in front of the transforms of the first video track.
+        /// Puts the watermark (a subtitle of Text) in front of the transforms of the first video track.
         /// </summary>
         public virtual void AddWatermark(MediaSource source)
         {
             TransformQueue queue = new TransformQueue();
-            queue.Add(new TransformSubtitle());
+            queue.Add(new TransformSubtitle { Text = Text });
             if (source.GetTrackTransform(VideoTrackType, 0) is TransformBase current)
                 queue.Add(current);
             source.SetTrackTransform(VideoTrackType, 0, queue);
