@@ -34,14 +34,13 @@ namespace VideoConverter.Tests.MiroVia
         {
             Directory.CreateDirectory(_folder);
             Track.Tracks.Clear();
-            FormatSettings.OutputPathCollection.Clear();
-            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, _folder));
+            // the output folder an earlier session saved
+            new Regedit(_key).SetValue("OutputDirectory", _folder);
         }
 
         public void Dispose()
         {
             Track.Tracks.Clear();
-            FormatSettings.OutputPathCollection.Clear();
             _services?.Options.DeleteTempFolder();
             Registry.CurrentUser.DeleteSubKeyTree(_key, false);
             Directory.Delete(_folder, true);
