@@ -51,7 +51,7 @@ namespace VideoConverter
             _services = new AppServices(new Regedit(AppServices.RegistryPath));
             TrackerApplication.Init(_services.Analytics);
             _navigator = new Navigator();
-            _navigator.Register<CellPhonePropertiesViewModel>(() => new HTML5SettingsView());
+            _navigator.Register<CellPhonePropertiesViewModel>(() => new CellPhonePropertiesView());
             _navigator.Register<HTML5SettingsViewModel>(() => new HTML5SettingsView());
             _navigator.Register<ChooseFormatPropertiesViewModel>(() => new MP4PropertiesView());
             _navigator.Register<BDPropertiesViewModel>(() => new BDPropertiesView());

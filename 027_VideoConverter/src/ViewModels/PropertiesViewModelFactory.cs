@@ -104,8 +104,12 @@ namespace VideoConverter.ViewModels
                 settingsProvider) { SelectedFormat = format };
         }
 
+        // the job's manager; Apple's (FormatMP4Settings) adds its outputs to iTunes when asked
         private ConvertManager CreateConvertManager(FormatSettings settings)
         {
+            if (settings is FormatMP4Settings mp4Settings)
+                return new ConvertMP4Manager(mp4Settings, _services.Options, NeedToAddBranding, _tempFolderManager, _services.LogoJoiner, _services.WatermarkService,
+                    _services.EnvironmentProvider, IsBusiness, null, _services.ApplicationSettings, _services.DialogShower, _services.CreateDownloader(settings));
             return new ConvertManager(settings, _services.Options, NeedToAddBranding, _tempFolderManager, _services.LogoJoiner, _services.WatermarkService,
                 _services.EnvironmentProvider, _services.ApplicationSettings, IsBusiness, null, _services.DialogShower, _services.CreateDownloader(settings));
         }

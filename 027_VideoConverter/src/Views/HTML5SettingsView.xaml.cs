@@ -3,7 +3,7 @@ using Dravoto.CustomControls;
 namespace VideoConverter.Views
 {
     /// <summary>
-    /// The dialog of the phone and HTML5 formats (CellPhonePropertiesViewModel, HTML5SettingsViewModel).
+    /// The dialog of the HTML5 format (HTML5SettingsViewModel).
     /// </summary>
     public partial class HTML5SettingsView : NonRectWindow
     {

@@ -26,13 +26,7 @@ namespace VideoConverter.Tests.MiroVia
 
         private ConvertManager Manager(Func<bool> needToAddBranding)
         {
-            return NewManager(new FormatMP4Settings(), needToAddBranding);
-        }
-
-        private static void Poll(ConvertManager manager, int times = 1)
-        {
-            for (int i = 0; i < times; i++)
-                manager.Converter.CheckConvertStatus(null, EventArgs.Empty);
+            return NewManager(new FormatSettings("MP4"), needToAddBranding);
         }
 
         [Fact]
@@ -93,6 +87,18 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(ProcessState.Cancelled, manager.TrackManagers[0].State);
             Assert.Equal(OperationState.Cancelled, manager.Converter.State);
             Assert.False(File.Exists(source.OutputPath));
+        }
+
+        [Fact]
+        public void AnOutputLeftFromAnEarlierRunIsKeptAndTheJobTakesANewName()
+        {
+            Directory.CreateDirectory(Path.Combine(_dir, "out"));
+            File.WriteAllBytes(Path.Combine(_dir, "out", "clip.avi"), new byte[1]);
+
+            var window = ConvertFromMenu("AVI");
+
+            Assert.Equal(Path.Combine(_dir, "out", "clip (1).avi"), window.TextLines[0].FileName);
+            window.Close();
         }
 
         [Fact]

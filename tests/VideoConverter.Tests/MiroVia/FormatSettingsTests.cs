@@ -84,7 +84,7 @@ namespace VideoConverter.Tests.MiroVia
         private CellPhonePropertiesViewModel Dialog(string recentFolder, out ConvertManager manager)
         {
             FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, recentFolder));
-            var settings = new FormatMP4Settings();
+            var settings = new FormatSettings("MP4");
             var job = manager = new ConvertManager(settings, _options, () => false, new TempFolderManager(_options), null, null, null, null, false, null, null);
             var progress = new ConversionProgressUiService(() => new ConversionSuperSpeedPackProgressViewModel(job, _options,
                 new SuperSpeedPackProgressViewModel(() => { }), settings, null, new PaymentParametersBuilder(), () => { }, null, _navigator, null,

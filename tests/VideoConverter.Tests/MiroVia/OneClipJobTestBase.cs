@@ -1,19 +1,27 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using Common;
+using Common.Services;
 using Common.Tools;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
+using ConverterCommon.ViewModels;
 using Microsoft.Win32;
+using VideoConverter.ViewModels;
+using WelroTo;
+using Regedit = Common.Tools.Regedit;
 
 namespace VideoConverter.Tests.MiroVia
 {
     /// <summary>
-    /// A throwaway key and folder holding a logo and one 10-second clip, the converter's only track; jobs write to folder/out.
+    /// A throwaway key and folder holding a logo and one 10-second 1080p clip, the converter's only track; jobs write to folder/out.
     /// </summary>
     public abstract class OneClipJobTestBase : IDisposable
     {
@@ -21,6 +29,7 @@ namespace VideoConverter.Tests.MiroVia
         protected readonly string _dir = Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N"));
         protected readonly string _logo;
         protected readonly Options _options;
+        protected AppServices _services;
 
         protected OneClipJobTestBase()
         {
@@ -33,12 +42,19 @@ namespace VideoConverter.Tests.MiroVia
             File.WriteAllBytes(clip, new byte[16]);
             JoinSettings.Join = false;
             Track.Tracks.Clear();
-            Track.Tracks.Add(new VideoTrack { FileName = clip, Title = "clip", Duration = TimeSpan.FromSeconds(10) });
+            Track.Tracks.Add(new VideoTrack
+            {
+                FileName = clip, Title = "clip", Duration = TimeSpan.FromSeconds(10),
+                VideoFormat = new FormatCodecVideo { Width = 1920, Height = 1080, Bitrate = 8000000, FrameRate = 25 },
+                AudioFormat = new FormatCodecAudio { Bitrate = 192000, SampleRate = 48000, Channels = 2 }
+            });
         }
 
         public virtual void Dispose()
         {
             Track.Tracks.Clear();
+            FormatSettings.OutputPathCollection.Clear();
+            _services?.Options.DeleteTempFolder();
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
             Directory.Delete(_dir, true);
         }
@@ -46,11 +62,48 @@ namespace VideoConverter.Tests.MiroVia
         /// <summary>
         /// An MP4 job of the clip, branded with the logo and the watermark when needToAddBranding says so.
         /// </summary>
-        protected ConvertManager NewManager(FormatMP4Settings settings, Func<bool> needToAddBranding)
+        protected ConvertManager NewManager(FormatSettings settings, Func<bool> needToAddBranding)
         {
             FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
             return new ConvertManager(settings, _options, needToAddBranding, null, new LogoJoiner(_logo), new WatermarkService("MiroVia"),
                 null, null, false, null, null);
+        }
+
+        /// <summary>
+        /// The user chooses the format in the start's main window and converts the clip in its dialog: the job's progress window.
+        /// </summary>
+        protected ProgressViewModel ConvertFromMenu(string format)
+        {
+            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, Path.Combine(_dir, "out")));
+            var navigator = new UserNavigator();
+            _services = new AppServices(new Regedit(_path));
+            _services.CreateMainViewModel(navigator, null).ChooseFormat(format);
+            return (ProgressViewModel)navigator.Shown.Last();
+        }
+
+        protected static void Poll(ProcessManagerBase manager, int times = 1)
+        {
+            for (int i = 0; i < times; i++)
+                ((ConvertManager)manager).Converter.CheckConvertStatus(null, EventArgs.Empty);
+        }
+
+        // the user converts in each dialog shown
+        private sealed class UserNavigator : INavigator
+        {
+            public readonly List<object> Shown = new List<object>();
+#pragma warning disable 67
+            public event Action<object> WindowShown;
+#pragma warning restore 67
+
+            public void NavigateTo(object viewModel)
+            {
+                Shown.Add(viewModel);
+                (viewModel as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null);
+            }
+
+            public void CloseByInstance(object viewModel) { }
+
+            public void Close(object viewModel) { }
         }
     }
 }

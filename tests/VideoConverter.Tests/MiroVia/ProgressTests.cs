@@ -33,7 +33,7 @@ namespace VideoConverter.Tests.MiroVia
         // an unlicensed (branded) job over the engine stand-in, in the conversion window with the Super Speed offer
         private ConversionSuperSpeedPackProgressViewModel StartWindow(out ConvertManager manager, out SuperSpeedPackProgressViewModel offer)
         {
-            var settings = new FormatMP4Settings();
+            var settings = new FormatSettings("MP4");
             manager = NewManager(settings, () => true);
             offer = new SuperSpeedPackProgressViewModel(() => _installs++);
             var window = new ConversionSuperSpeedPackProgressViewModel(manager, _options, offer, settings, null, _payment, () => _updates++,
@@ -41,12 +41,6 @@ namespace VideoConverter.Tests.MiroVia
             Assert.True(manager.Convert());
             window.ShowProgress();
             return window;
-        }
-
-        private static void Poll(ConvertManager manager, int times)
-        {
-            for (int i = 0; i < times; i++)
-                manager.Converter.CheckConvertStatus(null, EventArgs.Empty);
         }
 
         [Fact]
@@ -94,6 +88,27 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
+        public void TheWindowsPauseHoldsTheJobAndItsCancelEndsIt()
+        {
+            var window = ConvertFromMenu("MP4");
+            var line = window.TextLines[0];
+            Poll(window.Manager, 3);
+            Assert.Equal(25, line.Percent);
+
+            window.PauseCommand.Execute(null);
+            Poll(window.Manager, 2);
+            Assert.Equal(ProcessState.Paused, window.State);
+            Assert.Equal(25, line.Percent);
+
+            window.CancelCommand.Execute(null);
+            Poll(window.Manager);
+            window.CheckProgress(null, EventArgs.Empty);
+            Assert.Equal(ProcessState.Cancelled, window.State);
+            Assert.True(window.IsCompleted);
+            window.CloseCommand.Execute(null);
+        }
+
+        [Fact]
         public void FailedConversionEndsTheWindowWithoutAResultToOpen()
         {
             File.Delete(_logo);
@@ -117,7 +132,7 @@ namespace VideoConverter.Tests.MiroVia
                 Common.AdvertisingPostRequester.Url = server.Address + "advertising";
                 var services = new AppServices(new Regedit(_path));
                 FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
-                var settings = new FormatMP4Settings();
+                var settings = new FormatSettings("MP4");
                 var manager = new ConvertManager(settings, _options, () => false, null, null, null, null, null, false, null, null);
                 var hits = new Hits();
                 var window = new ConversionProgressViewModel(manager, _options, services.LicenseManagers, new AdvertisingGAnalyticsCollector(hits), false,

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Common;
 using Common.Presets;
 using Common.Tools;
@@ -7,6 +8,7 @@ using ConverterCommon.DataConverters;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Services.Watermark;
+using ConverterCommon.Tools;
 using WelroTo;
 
 namespace ConverterCommon.Models
@@ -78,11 +80,29 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
-        /// The program writes an embedding page for FLV/SWF outputs; its generator (EmbedFlashGenerator)
-        /// is not in the tree, so no page is written.
+        /// Only FLV and SWF outputs get an HTML page, sized to the output video.
         /// </summary>
         protected virtual void CreateHtmlIfNecessary()
         {
+            if (FormatSettings.Format != "FLV" && FormatSettings.Format != "SWF")
+                return;
+            foreach (ConvertSource source in SourceQueue.Where(s => s.State == OperationState.Finished))
+            {
+                var embedFlashGenerator = new EmbedFlashGenerator(source.OutputPath);
+                embedFlashGenerator.VideoWidth = source.VideoFormat.Width;
+                embedFlashGenerator.VideoHeight = source.VideoFormat.Height;
+                embedFlashGenerator.EditHtml(FormatSettings.Format);
+            }
+        }
+
+        /// <summary>
+        /// Once the last source has finished, the outputs' pages are written.
+        /// </summary>
+        public override void StartNextConversion()
+        {
+            base.StartNextConversion();
+            if (State == OperationState.Finished)
+                CreateHtmlIfNecessary();
         }
 
         public virtual Preset LoadPreset()

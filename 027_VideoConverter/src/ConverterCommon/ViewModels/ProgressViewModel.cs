@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Windows.Input;
 using System.Windows.Threading;
 using Analytics;
+using Common.Commands;
 using Common.DravotoDialogs;
 using Common.Services;
 using ConverterCommon.Models;
@@ -18,7 +20,8 @@ namespace ConverterCommon.ViewModels
 {
     /// <summary>
     /// The progress window of a job: a line per row of its manager, the job's progress and time,
-    /// pause, resume and cancel; the events tell the window's subclasses how the job goes.
+    /// pause, resume, cancel and close (also as the window's commands); the events tell the window's
+    /// subclasses how the job goes.
     /// </summary>
     public abstract class ProgressViewModel : INotifyPropertyChanged
     {
@@ -32,6 +35,10 @@ namespace ConverterCommon.ViewModels
         private double _internalProgress;
         private bool _isCompleted;
         private DispatcherTimer _timer;
+        private ICommand _pauseCommand;
+        private ICommand _resumeCommand;
+        private ICommand _cancelCommand;
+        private ICommand _closeCommand;
 
         protected ProgressViewModel(ProcessManagerBase manager, IOptions options, ISettings settings, IDravotoDialogShower dialogShower,
             Action updateProgressStateAction, IAnalytics analytics, INavigator navigator, ISellingWizardsManager sellingWizardsManager,
@@ -104,6 +111,26 @@ namespace ConverterCommon.ViewModels
         public bool IsCompleted
         {
             get { return _isCompleted; }
+        }
+
+        public ICommand PauseCommand
+        {
+            get { return _pauseCommand ?? (_pauseCommand = new DelegateCommand(Pause)); }
+        }
+
+        public ICommand ResumeCommand
+        {
+            get { return _resumeCommand ?? (_resumeCommand = new DelegateCommand(Resume)); }
+        }
+
+        public ICommand CancelCommand
+        {
+            get { return _cancelCommand ?? (_cancelCommand = new DelegateCommand(Cancel)); }
+        }
+
+        public ICommand CloseCommand
+        {
+            get { return _closeCommand ?? (_closeCommand = new DelegateCommand(Close)); }
         }
 
         /// <summary>

@@ -125,6 +125,7 @@ namespace VideoConverter.Models.Manager
                         // iTunes again from scratch.
                         GC.Collect();
                         MoveFinishedTrack(trackIndex);
+                        ShowExportToiTunesError();
                         // The track is still moved before returning, so it does not stay in the
                         // active list.
                         return;
@@ -158,6 +159,7 @@ namespace VideoConverter.Models.Manager
                 }
             }
             MoveFinishedTrack(trackIndex);
+            ShowExportToiTunesError();
         }
 
         /// <summary>
@@ -169,6 +171,19 @@ namespace VideoConverter.Models.Manager
             ITunesProc.freeITunesLib();
             ITunesProc = null;
             GC.Collect();
+            ShowExportToiTunesError();
+        }
+
+        /// <summary>
+        /// Once the job has ended (every source finished or failed) and no export runs, an export
+        /// error is shown.
+        /// </summary>
+        private void ShowExportToiTunesError()
+        {
+            if (ExportToiTunesErrorMsg == string.Empty || (_exportToiTunesWorker != null && _exportToiTunesWorker.IsBusy)
+                || !Converter.SourceQueue.All(s => s.State == OperationState.Finished || s.State == OperationState.Error))
+                return;
+            _dravotoDialogShower.Show(QuavaLia.MsgTitleConversionIsComplete, ExportToiTunesErrorMsg);
         }
 
         private void ExportToiTunesWorkerDoWork(object sender, DoWorkEventArgs e)

@@ -116,6 +116,8 @@ namespace VideoConverter.ViewModels.ProgressViewModels
 
         protected override void ShowProgressTime()
         {
+            ProgressTime = ConverterCommon.DataConverters.TimeSpanToStringConverter.Convert(DateTime.Now - StartTime, false);
+            OnPropertyChanged("ProgressTime", IsBindingsEnabled);
             if (ConversionTimeEstimator != null)
             {
                 // Manager.DoubleProgress is a percentage, so it is divided by 100 to give the 0 to

@@ -1,14 +1,36 @@
 namespace ConverterCommon.Models.ConvertSettings
 {
     /// <summary>
-    /// Settings of the MP4 (Apple devices) format; a finished output can be added to iTunes.
+    /// Settings of the Apple devices' MP4 format; a finished output can be added to iTunes (kept in the registry).
     /// </summary>
     public class FormatMP4Settings : FormatSettings
     {
-        public FormatMP4Settings() : base("MP4")
+        public const string ExportToiTunesString = @"ExportToiTunes";
+
+        public FormatMP4Settings() : base("Apple")
         {
+            ReadFromRegistry();
+        }
+
+        ~FormatMP4Settings()
+        {
+            WriteToRegistry();
         }
 
         public bool ExportToiTunes { get; set; }
+
+        void ReadFromRegistry()
+        {
+            Regedit.Open(false);
+            ExportToiTunes = Regedit.GetValue(ExportToiTunesString, false);
+            Regedit.Close();
+        }
+
+        void WriteToRegistry()
+        {
+            Regedit.Open(true);
+            Regedit.SetValue(ExportToiTunesString, ExportToiTunes);
+            Regedit.Close();
+        }
     }
 }

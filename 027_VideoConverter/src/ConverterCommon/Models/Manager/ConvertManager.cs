@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Common;
 using Common.DravotoDialogs;
@@ -101,19 +102,25 @@ namespace ConverterCommon.Models.Manager
 
         /// <summary>
         /// The output name of each track: the chosen file name when joining or for a single track,
-        /// else the track's title, with the preset's extension.
+        /// else the track's title, with the preset's extension; unless existing files are overwritten,
+        /// a name already in the output folder or repeated gets a number.
         /// </summary>
         public override void FillOutputFileNames()
         {
             string extension = "." + FormatSettings.Preset.FormatFile.Extension;
+            var fileNames = new List<string>();
             for (int i = 0; i < Track.Tracks.Count; i++)
             {
                 string name = (i == 0 && (JoinSettings.Join || Track.Tracks.Count == 1) && !string.IsNullOrEmpty(FormatSettings.OutputFileName))
                     ? Path.ChangeExtension(FormatSettings.OutputFileName, extension)
                     : Track.Tracks[i].Title + extension;
                 ConverterBase.ContainsUnwantedSymbols(ref name);
-                Track.Tracks[i].OutputFileName = name;
+                fileNames.Add(name);
             }
+            if (SettingsBase.RewriteExistenedFile == false)
+                fileNames = UniqueFileNames(fileNames, FormatSettings.OutputDirectory);
+            for (int i = 0; i < fileNames.Count; i++)
+                Track.Tracks[i].OutputFileName = fileNames[i];
         }
 
         /// <summary>
