@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using Common;
-using Common.Services;
 using Common.Tools;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
@@ -14,6 +12,7 @@ using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
 using ConverterCommon.ViewModels;
 using Microsoft.Win32;
+using VideoConverter.Tests.Helpers;
 using VideoConverter.ViewModels;
 using WelroTo;
 using Regedit = Common.Tools.Regedit;
@@ -75,7 +74,7 @@ namespace VideoConverter.Tests.MiroVia
         protected ProgressViewModel ConvertFromMenu(string format)
         {
             FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, Path.Combine(_dir, "out")));
-            var navigator = new UserNavigator();
+            var navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
             _services = new AppServices(new Regedit(_path));
             _services.CreateMainViewModel(navigator, null).ChooseFormat(format);
             return (ProgressViewModel)navigator.Shown.Last();
@@ -85,25 +84,6 @@ namespace VideoConverter.Tests.MiroVia
         {
             for (int i = 0; i < times; i++)
                 ((ConvertManager)manager).Converter.CheckConvertStatus(null, EventArgs.Empty);
-        }
-
-        // the user converts in each dialog shown
-        private sealed class UserNavigator : INavigator
-        {
-            public readonly List<object> Shown = new List<object>();
-#pragma warning disable 67
-            public event Action<object> WindowShown;
-#pragma warning restore 67
-
-            public void NavigateTo(object viewModel)
-            {
-                Shown.Add(viewModel);
-                (viewModel as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null);
-            }
-
-            public void CloseByInstance(object viewModel) { }
-
-            public void Close(object viewModel) { }
         }
     }
 }
