@@ -24,7 +24,7 @@ using Feedback.Services;
 using Feedback.ViewModels;
 using GAnalytics.Common;
 using GAnalytics.GAnalytics;
-using AsyncExecutor = Monetization.Packs.AsyncExecutor;
+using IExecutor = Monetization.Packs.IExecutor;
 using MegaPack = Monetization.Packs.MegaPack;
 using Monetization.Payments;
 using Monetization.Payments.DefaultPaymentUriProviders;
@@ -96,6 +96,9 @@ namespace VideoConverter
         private const string RemoveBrandingUnlimitedFastSpringName = "<FASTSPRING_PRODUCT_REMOVE_BRANDING_UNLIMITED>";
 
         private readonly GoogleAnalyticsSender _googleAnalyticsSender;
+        private readonly OfferCurrencyProvider _currency;
+        private readonly ReactivateKeyService _reactivateKeyService;
+        private readonly AnalyticsCollectorProvider _subtitlesPackAnalyticsCollectorProvider;
 
         public AppServices(IRegedit regedit)
         {
@@ -129,6 +132,11 @@ namespace VideoConverter
             }, new ElapsedTimer());
 
             DialogShower = new DravotoDialogShower();
+            _currency = new OfferCurrencyProvider(country);
+            _reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
+                new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
+            _subtitlesPackAnalyticsCollectorProvider = new AnalyticsCollectorProvider(GATrackingBuckets.FVCSubtitlesPackTrackingID, userId, "Subtitles Pack",
+                () => ApplicationSettings.IsStatisticsInstalled);
             BusinessLicenseManager = new BusinessLicenseManager(Options, CreateLicenseChecker("Business"));
             LicenseManagers = new LicenseManagerCollection(
                 new GoldPackLicenseManager(Options, CreateLicenseChecker("GoldPack")),
@@ -145,7 +153,6 @@ namespace VideoConverter
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Remove Branding", () => ApplicationSettings.IsStatisticsInstalled),
                 null, null, null, null, null, null, null,
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Mega Pack", () => ApplicationSettings.IsStatisticsInstalled), null);
-            PackFactoriesProvider = new PackFactoriesProvider(() => RemoveBrandingPack, () => SuperSpeedPack);
             LogoJoiner = new LogoJoiner(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logo.png"));
             WatermarkService = new WatermarkService(ApplicationName);
             FeedbackDisplayCondition = new FeedbackDisplayCondition(new FirstLaunchAfterUpdateDetector(regedit, version), Options,
@@ -167,7 +174,7 @@ namespace VideoConverter
         public IPackRegistry PackRegistry { get; }
         public PaymentParametersBuilder PaymentParametersBuilder { get; }
         public AnalyticsCollectorsProvider AnalyticsCollectorsProvider { get; }
-        public Common.Models.Packs.IPackFactoriesProvider PackFactoriesProvider { get; }
+        public Common.Models.Packs.IPackFactoriesProvider PackFactoriesProvider { get; private set; }
         public IMegaPackSellingWizardFactory MegaPackSellingWizardFactory { get; private set; }
         public ISellingWizardsManager SellingWizardsManager { get; private set; }
         public FeedbackDisplayCondition FeedbackDisplayCondition { get; }
@@ -265,82 +272,84 @@ namespace VideoConverter
         }
 
         /// <summary>
-        /// The Mega Pack's selling wizards, which show their steps through App's navigator. Its prices are a placeholder (vendor data not in
-        /// the tree); nothing in the program starts the gold exit offer or the already-have-a-key wizard, so the manager gets neither factory.
+        /// The Mega Pack's selling wizards, which show their steps through App's navigator and run them on App's executor. Its prices are a
+        /// placeholder (vendor data not in the tree); nothing in the program starts the gold exit offer or the already-have-a-key wizard, so the
+        /// manager gets neither factory. The offer wall's features are the lists of the wizard's tunnel.
         /// </summary>
-        public void CreateSellingWizards(INavigator navigator)
+        public void CreateSellingWizards(INavigator navigator, IExecutor executor)
         {
             var megaPack = PackRegistry.GetPack<MegaPack>();
             var country = RegionInfo.CurrentRegion.TwoLetterISORegionName;
-            var currency = new OfferCurrencyProvider(country);
             var prices = new SubscriptionPricesPlaceholder();
-            var executor = new AsyncExecutor();
             var httpClient = new HttpClient();
-            var reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
-                new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
-            MegaPackSellingWizardFactory = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, prices, currency,
+            var offerwallTunnelMap = new OfferwallTunnelMap();
+            var fileCountSurveyDetector = new FileCountSurveyDetector();
+            MegaPackSellingWizardFactory = new MegaPackEverywhereSellingWizardFactory(megaPack, navigator, prices, _currency,
                 new KeyValidationTextProvider(global::Monetization.Resources.Monetization.FVCMegaPackInstalledWindowText), CreateLicenseChecker("MegaPack"),
                 new PackActivationNotifyDialogShower(new MegaPackInstalledTextProvider()), executor,
                 new KeyActivationStatisticsSender(Analytics, ApplicationShortName), Analytics,
                 new PayPalSystem(executor, new UrlOpener(), new PayPalLinkGenerator(EnvironmentProvider, Analytics, httpClient, Options.CultureInfo.Name, prices), null),
                 new PayPalSystem(executor, new UrlOpener(), new FvcFastSpringLinkGenerator(country, null, new DirectContextualCommerceUriProvider(EnvironmentProvider)), null),
                 new PayPalSystem(executor, new UrlOpener(), new PaddleLinkGenerator(country, null, EnvironmentProvider, Analytics, httpClient, prices), null),
-                reactivateKeyService, new GiraffeDisplayCondition(() => megaPack.IsInstalled), new PackOffersFactory(currency), PackAnalyticsSender.Create(),
+                _reactivateKeyService, new GiraffeDisplayCondition(() => megaPack.IsInstalled), new PackOffersFactory(_currency), PackAnalyticsSender.Create(),
                 PaymentParametersBuilder, PackAnalyticsSender.Create(), new AutoActivationService(new LicenseKeyReceiver(EnvironmentProvider, new HttpClientFactory())),
-                ApplicationSettings, null, null, new OfferwallTunnelMap(), null, new OfferFeatureProvider(null));
+                ApplicationSettings, null, new SucceededPurchaseObserver(), offerwallTunnelMap, null,
+                new OfferFeatureProvider(fileCountSurveyDetector, new MegaPackEverywhereTextProvidersFactory(offerwallTunnelMap, fileCountSurveyDetector)));
             SellingWizardsManager = new SellingWizardsManager(MegaPackSellingWizardFactory, null, null);
         }
 
         /// <summary>
         /// The three packs the main window installs and the remove-branding pack the Help menu installs, at the prices of the pack price table; each shows its offer through the given view factory.
+        /// The Help menu's pack factories build a new Remove Branding or Super Speed pack for each install.
         /// </summary>
         public void CreatePacks(IPackOfferViewFactory packOfferViewFactory)
         {
             var userId = ApplicationSettings.UserID.ToString();
             var culture = CultureInfo.CurrentUICulture;
             Func<bool> statisticsAllowed = () => ApplicationSettings.IsStatisticsInstalled;
-            var currency = new OfferCurrencyProvider(RegionInfo.CurrentRegion.TwoLetterISORegionName);
             var prices = new PackPricesProviderFactory(new DefaultPackPricesProvider());
             var bannedKeys = new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackBannedKeysTrackingID, userId, "FVC PacksBans", statisticsAllowed).GetInstance();
             var keySender = new KeyActivationStatisticsSender(Analytics, ApplicationShortName);
-            var reactivateKeyService = new ReactivateKeyService(DialogShower, new ReactivateKeyApi(new WebClient(), EnvironmentProvider),
-                new SoftwareHashCalculator(), new ReactivateKeyTextProvider(), Analytics);
 
             var goldPrices = prices.GetGoldPackPricesProvider();
             GoldPack = new GoldPack(null,
-                CreatePaymentFactory(GoldPackOneYearPayPalId, GoldPackOneYearFastSpringName, goldPrices.GetOneYearPrice(), currency),
-                CreatePaymentFactory(GoldPackUnlimitedPayPalId, GoldPackUnlimitedFastSpringName, goldPrices.GetUnlimitedPrice(), currency),
-                CreatePaymentCheckerFactory("GoldPack"), goldPrices, currency, Analytics,
+                CreatePaymentFactory(GoldPackOneYearPayPalId, GoldPackOneYearFastSpringName, goldPrices.GetOneYearPrice(), _currency),
+                CreatePaymentFactory(GoldPackUnlimitedPayPalId, GoldPackUnlimitedFastSpringName, goldPrices.GetUnlimitedPrice(), _currency),
+                CreatePaymentCheckerFactory("GoldPack"), goldPrices, _currency, Analytics,
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Sales Pipeline", statisticsAllowed), bannedKeys,
                 new GoldPackLicenseKeySetter(Options, LicenseManagers.GoldPackLicenseManager), EnvironmentProvider, culture, keySender,
-                packOfferViewFactory, reactivateKeyService);
+                packOfferViewFactory, _reactivateKeyService);
 
             var subtitlesPrices = prices.GetSubtitlesPackPricesProvider();
             SubtitlesPack = new SubtitlesPack(
-                CreatePaymentFactory(SubtitlesPackOneYearPayPalId, SubtitlesPackOneYearFastSpringName, subtitlesPrices.GetOneYearPrice(), currency),
-                CreatePaymentFactory(SubtitlesPackUnlimitedPayPalId, SubtitlesPackUnlimitedFastSpringName, subtitlesPrices.GetUnlimitedPrice(), currency),
-                CreatePaymentCheckerFactory("SubtitlesPack"), subtitlesPrices, currency,
+                CreatePaymentFactory(SubtitlesPackOneYearPayPalId, SubtitlesPackOneYearFastSpringName, subtitlesPrices.GetOneYearPrice(), _currency),
+                CreatePaymentFactory(SubtitlesPackUnlimitedPayPalId, SubtitlesPackUnlimitedFastSpringName, subtitlesPrices.GetUnlimitedPrice(), _currency),
+                CreatePaymentCheckerFactory("SubtitlesPack"), subtitlesPrices, _currency,
                 new SubtitlesPackLicenseKeySetter(Options, LicenseManagers.SubtitlePackLicenseManager),
-                new AnalyticsCollectorProvider(GATrackingBuckets.FVCSubtitlesPackTrackingID, userId, "Subtitles Pack", statisticsAllowed), bannedKeys,
-                EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), reactivateKeyService, new UrlOpener());
+                _subtitlesPackAnalyticsCollectorProvider, bannedKeys,
+                EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), _reactivateKeyService, new UrlOpener());
 
             var superSpeedPrices = prices.GetSuperSpeedPricesProvider();
-            SuperSpeedPack = new SuperSpeedPack(
-                CreatePaymentFactory(SuperSpeedPackOneYearPayPalId, SuperSpeedPackOneYearFastSpringName, superSpeedPrices.GetOneYearPrice(), currency),
-                CreatePaymentFactory(SuperSpeedPackUnlimitedPayPalId, SuperSpeedPackUnlimitedFastSpringName, superSpeedPrices.GetUnlimitedPrice(), currency),
-                CreatePaymentCheckerFactory("SuperSpeedPack"), superSpeedPrices, currency,
+            SuperSpeedPack NewSuperSpeedPack() => new SuperSpeedPack(
+                CreatePaymentFactory(SuperSpeedPackOneYearPayPalId, SuperSpeedPackOneYearFastSpringName, superSpeedPrices.GetOneYearPrice(), _currency),
+                CreatePaymentFactory(SuperSpeedPackUnlimitedPayPalId, SuperSpeedPackUnlimitedFastSpringName, superSpeedPrices.GetUnlimitedPrice(), _currency),
+                CreatePaymentCheckerFactory("SuperSpeedPack"), superSpeedPrices, _currency,
                 new SuperSpeedPackLicenseKeySetter(Options, LicenseManagers.SuperSpeedPackLicenseManager),
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Speed Pack", statisticsAllowed), bannedKeys,
-                EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), reactivateKeyService, new UrlOpener());
+                EnvironmentProvider, culture, keySender, packOfferViewFactory, new LegacyPackWizardFactory(), _reactivateKeyService, new UrlOpener());
 
             var removeBrandingPrices = prices.GetRemoveBrandingPricesProvider();
-            RemoveBrandingPack = new RemoveBrandingPack(null,
-                CreatePaymentFactory(RemoveBrandingOneYearPayPalId, RemoveBrandingOneYearFastSpringName, removeBrandingPrices.GetOneYearPrice(), currency),
-                CreatePaymentFactory(RemoveBrandingUnlimitedPayPalId, RemoveBrandingUnlimitedFastSpringName, removeBrandingPrices.GetUnlimitedPrice(), currency),
-                CreatePaymentCheckerFactory("RemoveBranding"), removeBrandingPrices, currency, Analytics,
+            RemoveBrandingPack NewRemoveBrandingPack() => new RemoveBrandingPack(null,
+                CreatePaymentFactory(RemoveBrandingOneYearPayPalId, RemoveBrandingOneYearFastSpringName, removeBrandingPrices.GetOneYearPrice(), _currency),
+                CreatePaymentFactory(RemoveBrandingUnlimitedPayPalId, RemoveBrandingUnlimitedFastSpringName, removeBrandingPrices.GetUnlimitedPrice(), _currency),
+                CreatePaymentCheckerFactory("RemoveBranding"), removeBrandingPrices, _currency, Analytics,
                 AnalyticsCollectorsProvider.RemoveBrandingAnalyticsCollectorProvider.GetInstance(), AnalyticsCollectorsProvider.RemoveBrandingAnalyticsCollectorProvider,
                 bannedKeys, new RemoveBrandingLicenseKeySetter(Options, LicenseManagers.RemoveBrandingLicenseManager), EnvironmentProvider, culture, keySender,
-                packOfferViewFactory, reactivateKeyService);
+                packOfferViewFactory, _reactivateKeyService);
+
+            SuperSpeedPack = NewSuperSpeedPack();
+            RemoveBrandingPack = NewRemoveBrandingPack();
+            PackFactoriesProvider = new PackFactoriesProvider(NewRemoveBrandingPack, NewSuperSpeedPack);
         }
 
         /// <summary>
@@ -353,9 +362,7 @@ namespace VideoConverter
             {
                 updatePage,
                 new SubtitlesPackPageViewModel(MaxShowCountForPacks, new PackFactoriesProvider.PackFactory(() => SubtitlesPack),
-                    new AnalyticsCollectorProvider(GATrackingBuckets.FVCSubtitlesPackTrackingID, ApplicationSettings.UserID.ToString(), "Subtitles Pack",
-                        () => ApplicationSettings.IsStatisticsInstalled),
-                    Options, LicenseManagers, EnvironmentProvider, null, ApplicationSettings, BusinessLicenseManager.EnsureLicenseIsValid())
+                    _subtitlesPackAnalyticsCollectorProvider, Options, LicenseManagers, EnvironmentProvider, null, ApplicationSettings, BusinessLicenseManager.EnsureLicenseIsValid())
             });
         }
 

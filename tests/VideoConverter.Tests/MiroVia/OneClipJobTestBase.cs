@@ -14,16 +14,20 @@ using ConverterCommon.ViewModels;
 using Microsoft.Win32;
 using VideoConverter.Tests.Helpers;
 using VideoConverter.ViewModels;
-using WelroTo;
 using Regedit = Common.Tools.Regedit;
 
 namespace VideoConverter.Tests.MiroVia
 {
     /// <summary>
-    /// A throwaway key and folder holding a logo and one 10-second 1080p clip, the converter's only track; jobs write to folder/out.
+    /// A throwaway key and folder holding a logo; the media clip, as a 10-second track, is the converter's only track; jobs write to folder/out.
     /// </summary>
     public abstract class OneClipJobTestBase : IDisposable
     {
+        /// <summary>
+        /// A 1-second 64x48 MPEG-2 video with AAC sound in a transport stream.
+        /// </summary>
+        public static readonly string MediaClip = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MiroVia", "Data", "clip.ts");
+
         protected readonly string _path = @"Software\VideoConverter.Tests.MiroVia." + Guid.NewGuid().ToString("N");
         protected readonly string _dir = Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N"));
         protected readonly string _logo;
@@ -37,16 +41,9 @@ namespace VideoConverter.Tests.MiroVia
             _logo = Path.Combine(_dir, "logo.png");
             using (var bitmap = new Bitmap(16, 8))
                 bitmap.Save(_logo, ImageFormat.Png);
-            string clip = Path.Combine(_dir, "clip.avi");
-            File.WriteAllBytes(clip, new byte[16]);
             JoinSettings.Join = false;
             Track.Tracks.Clear();
-            Track.Tracks.Add(new VideoTrack
-            {
-                FileName = clip, Title = "clip", Duration = TimeSpan.FromSeconds(10),
-                VideoFormat = new FormatCodecVideo { Width = 1920, Height = 1080, Bitrate = 8000000, FrameRate = 25 },
-                AudioFormat = new FormatCodecAudio { Bitrate = 192000, SampleRate = 48000, Channels = 2 }
-            });
+            Track.Tracks.Add(new VideoTrack { FileName = MediaClip, Title = "clip", Duration = TimeSpan.FromSeconds(10) });
         }
 
         public virtual void Dispose()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -35,7 +36,6 @@ namespace VideoConverter.Tests.MiroVia
         private readonly Regedit _regedit;
         private readonly Options _options;
         private readonly string _clip;
-        private readonly List<UploadManager> _managers = new List<UploadManager>();
 
         /// <summary>
         /// A throwaway key, and "user" signed in to YouTube as the broker keeps it (a fresh token), so no sign-in page opens.
@@ -60,8 +60,6 @@ namespace VideoConverter.Tests.MiroVia
 
         public void Dispose()
         {
-            // the converters' polling timers stop with the test
-            _managers.ForEach(m => m.Converter.Close());
             Track.Tracks.Clear();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldData);
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
@@ -76,7 +74,8 @@ namespace VideoConverter.Tests.MiroVia
             var manager = new UploadManager(settings, new LogoJoiner(null), new WatermarkService("MiroVia"), _options, () => false, new TempFolderManager(_options),
                 null, new ApplicationSettings(_regedit), downloader);
             Assert.True(manager.Upload());
-            _managers.Add(manager);
+            // the converter's poll starts the engine and pumps the window's messages (App.DoEvents), which need WPF: it is stopped at once
+            manager.Converter.Close();
             return manager;
         }
 
@@ -98,7 +97,7 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(_options.TempFolder, Path.GetDirectoryName(source.OutputPath));
             Assert.Equal("mp4", source.FormatFile.FormatBSTR);
 
-            // The engine stand-in writes no file: the output is written where the engine would, and the converter reports the source done.
+            // With the poll stopped the output is written where the engine would, and the source reported done.
             File.WriteAllBytes(source.OutputPath, new byte[4 * 262144]);
             source.State = OperationState.Finished;
             manager.Converter.ConvertFinishedCall(0);
@@ -145,6 +144,16 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(OperationState.Error, manager.Uploader.State);
         }
 
+        /// <summary>
+        /// The UI thread's queue, as the program's dispatcher keeps it: the uploader posts its callbacks to it, and they run when the test thread drains it.
+        /// </summary>
+        private class UiThread : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
+            public override void Post(SendOrPostCallback callback, object state) => _posted.Enqueue(() => callback(state));
+            public void Run() { while (_posted.TryDequeue(out var action)) action(); }
+        }
+
         private ConversionSuperSpeedPackProgressViewModel UploadFromTheYoutubeEntry(params string[] titles)
         {
             var navigator = new RecordingNavigator();
@@ -156,12 +165,19 @@ namespace VideoConverter.Tests.MiroVia
                 Track.Tracks.Add(new VideoTrack { FileName = file, Title = title, Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(1) });
             }
             File.Delete(Path.Combine(_dir, "gone.avi"));
-
-            mainViewModel.ChooseFormat("Youtube");
+            var ui = new UiThread();
+            SynchronizationContext.SetSynchronizationContext(ui);
+            try
+            {
+                mainViewModel.ChooseFormat("Youtube");
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(null);
+            }
 
             var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown.Single());
-            _managers.Add((UploadManager)window.Manager);
-            WaitFor(() => { window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
+            WaitFor(() => { ui.Run(); window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
             return window;
         }
 
