@@ -1,15 +1,25 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
+using Common.DravotoDialogs;
 using Common.Tools;
 using Common.Tools.HashCalculators;
 using Common.Tools.License;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
 using FMMediaSourceLib;
 using FMTransformBaseLib;
+using iTunesLib;
+using Microsoft.Win32;
+using VideoConverter.Models.Manager;
 using VideoConverter.Tools.LicenseManagers;
+using WelroTo;
 using Xunit;
+using Regedit = Common.Tools.Regedit;
 
 namespace VideoConverter.Tests.MiroVia
 {
@@ -98,6 +108,84 @@ namespace VideoConverter.Tests.MiroVia
 
             Assert.Equal(Path.Combine(_dir, "out", "clip (1).avi"), window.TextLines[0].FileName);
             window.Close();
+        }
+
+        [Theory]
+        [InlineData("AVI", "clip.avi")]
+        [InlineData("Android", "clip.mp4")]
+        public void AFormatOfTheConvertMenuWritesTheClipUnderItsExtension(string format, string output)
+        {
+            var window = ConvertFromMenu(format);
+            Poll(window.Manager, 8);
+
+            Assert.Equal(ProcessState.Finished, window.State);
+            Assert.True(File.Exists(Path.Combine(_dir, "out", output)));
+            window.Close();
+        }
+
+        [Fact]
+        public void FlvOutputGetsAPageSizedToItsVideo()
+        {
+            // the clip's picture, as the engine reads it
+            Track.Tracks[0].VideoFormat = new FormatCodecVideo { Width = 64, Height = 48 };
+            var window = ConvertFromMenu("FLV");
+            Poll(window.Manager, 8);
+
+            Assert.Contains("<embed src=\"clip.flv\" type=\"video/x-flv\" width=\"64\" height=\"48\" />",
+                File.ReadAllText(Path.Combine(_dir, "out", "clip.html")));
+            window.Close();
+        }
+
+        [Fact]
+        public void AnAppleJobAddsItsOutputToTheITunesLibraryWhenAsked()
+        {
+            new Regedit(_path).SetValue(FormatMP4Settings.ExportToiTunesString, true);
+            Registry.ClassesRoot.CreateSubKey("iTunes").Close();
+            try
+            {
+                var window = ConvertFromMenu("Apple");
+                Poll(window.Manager, 8);
+                var manager = (ConvertMP4Manager)window.Manager;
+
+                Assert.True(SpinWait.SpinUntil(() => manager.ITunesProc == null, 10000));
+                var library = new iTunesAppClass().LibraryPlaylist.Tracks.Cast<IITFileOrCDTrack>().Select(t => t.Location);
+                Assert.Contains(Path.Combine(_dir, "out", "clip.mp4"), library);
+                window.Close();
+            }
+            finally
+            {
+                Registry.ClassesRoot.DeleteSubKeyTree("iTunes", false);
+            }
+        }
+
+        [Fact]
+        public void WithoutITunesAnAppleJobShowsTheExportErrorAtItsEnd()
+        {
+            SettingsBase.Regedit = new Regedit(_path);
+            FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
+            var dialogs = new Dialogs();
+            var manager = new ConvertMP4Manager(new FormatMP4Settings { ExportToiTunes = true }, _options, () => false, null, null, null, null, false, null, null, dialogs);
+
+            Assert.True(manager.Convert());
+            Poll(manager, 8);
+
+            Assert.Equal(ProcessState.Finished, manager.State);
+            Assert.Equal(new[] { Common.QuavaLia.MsgTextErrInitiTunes }, dialogs.Texts);
+        }
+
+        private sealed class Dialogs : IDravotoDialogShower
+        {
+            public readonly List<string> Texts = new List<string>();
+
+            public DravotoDialogResult Show(string caption, string text) => Show(caption, text, DravotoDialogButton.OK, DravotoDialogIcon.Information);
+            public DravotoDialogResult Show(string caption, string text, DravotoDialogIcon icon) => Show(caption, text, DravotoDialogButton.OK, icon);
+            public DravotoDialogResult Show(string caption, string text, DravotoDialogButton button) => Show(caption, text, button, DravotoDialogIcon.Information);
+
+            public DravotoDialogResult Show(string caption, string text, DravotoDialogButton button, DravotoDialogIcon icon)
+            {
+                Texts.Add(text);
+                return DravotoDialogResult.OK;
+            }
         }
 
         [Fact]

@@ -51,6 +51,9 @@ namespace VideoConverter.Tests.MiroVia
             Track.Tracks.Clear();
             FormatSettings.OutputPathCollection.Clear();
             _services?.Options.DeleteTempFolder();
+            // the start's settings write themselves back when finalized: that happens while their key is still there
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
             Directory.Delete(_dir, true);
         }
