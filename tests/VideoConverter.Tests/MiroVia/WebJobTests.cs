@@ -1,0 +1,161 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Threading;
+using Common;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
+using Microsoft.Win32;
+using SplitTesting;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.ViewModels;
+using VideoConverter.ViewModels.ProgressTestLineViewModels;
+using VideoConverter.ViewModels.ProgressViewModels;
+using Xunit;
+using Regedit = Common.Tools.Regedit;
+
+namespace VideoConverter.Tests.MiroVia
+{
+    /// <summary>
+    /// Addresses pasted in the start's main window and converted to MP4: each is downloaded to the temp folder, then converted.
+    /// </summary>
+    [Collection("Serial")]
+    public class WebJobTests : IDisposable
+    {
+        private readonly string _key = @"Software\VideoConverter.Tests.MiroVia.Web." + Guid.NewGuid().ToString("N");
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly RecordingNavigator _navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
+        private AppServices _services;
+
+        public WebJobTests()
+        {
+            Directory.CreateDirectory(_folder);
+            Track.Tracks.Clear();
+            FormatSettings.OutputPathCollection.Clear();
+            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, _folder));
+        }
+
+        public void Dispose()
+        {
+            Track.Tracks.Clear();
+            FormatSettings.OutputPathCollection.Clear();
+            _services?.Options.DeleteTempFolder();
+            Registry.CurrentUser.DeleteSubKeyTree(_key, false);
+            Directory.Delete(_folder, true);
+            SplitTests.Clear();
+        }
+
+        /// <summary>Pastes the addresses in the start's main window and waits for their rows.</summary>
+        private MainViewModel Paste(params string[] urls)
+        {
+            _services = new AppServices(new Regedit(_key));
+            var mainViewModel = _services.CreateMainViewModel(_navigator, null);
+            mainViewModel.AddFiles(new[] { string.Join("\n", urls) });
+            Assert.True(SpinWait.SpinUntil(() => Track.Tracks.Count == urls.Length, 60000));
+            return mainViewModel;
+        }
+
+        /// <summary>Converts the list to MP4 and runs the job's progress window until it ends, on a thread whose dispatcher runs only this job's timers.</summary>
+        private ConversionSuperSpeedPackProgressViewModel Convert(MainViewModel mainViewModel)
+        {
+            ConversionSuperSpeedPackProgressViewModel window = null;
+            ExceptionDispatchInfo error = null;
+            var thread = new Thread(() =>
+            {
+                try
+                {
+                    mainViewModel.ChooseFormat("MP4");
+                    window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(_navigator.Shown.Last());
+                    var frame = new DispatcherFrame();
+                    var end = DateTime.Now.AddSeconds(90);
+                    var watch = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
+                    watch.Tick += (s, e) => frame.Continue = !window.IsCompleted && DateTime.Now < end;
+                    watch.Start();
+                    Dispatcher.PushFrame(frame);
+                }
+                catch (Exception e)
+                {
+                    error = ExceptionDispatchInfo.Capture(e);
+                }
+            });
+            thread.Start();
+            thread.Join();
+            error?.Throw();
+            return window;
+        }
+
+        /// <summary>Every address is answered with the media clip, except the gone ones.</summary>
+        private static LocalHttpServer MediaServer()
+        {
+            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
+            return new LocalHttpServer(r => (200, clip));
+        }
+
+        /// <summary>The output begins with the media clip (a branded output goes on with the logo).</summary>
+        private static void AssertHoldsTheClip(string output)
+        {
+            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
+            Assert.Equal(clip, File.ReadAllBytes(output).Take(clip.Length));
+        }
+
+        [Fact]
+        public void PastedAddressesAreDownloadedAndConverted()
+        {
+            using (var server = MediaServer())
+            {
+                var window = Convert(Paste(server.Address + "video/first.mp4", server.Address + "video/second.mp4"));
+
+                Assert.Equal(ProcessState.Finished, window.Manager.State);
+                Assert.All(window.Manager.TrackManagers, row => Assert.Equal(ProcessState.Finished, row.State));
+                AssertHoldsTheClip(Path.Combine(_folder, "first.mp4"));
+                AssertHoldsTheClip(Path.Combine(_folder, "second.mp4"));
+            }
+        }
+
+        [Fact]
+        public void AnAddressGoneAtDownloadTimeEndsItsRowAndTheOtherIsConverted()
+        {
+            using (var server = MediaServer())
+            {
+                MainViewModel mainViewModel;
+                using (var closing = MediaServer())
+                    mainViewModel = Paste(server.Address + "video/kept.mp4", closing.Address + "video/gone.mp4");
+
+                var rows = Convert(mainViewModel).Manager.TrackManagers;
+
+                Assert.Equal(ProcessState.ErrorDownload, rows.Single(row => row.Name == "gone").State);
+                Assert.Equal(ProcessState.Finished, rows.Single(row => row.Name == "kept").State);
+                AssertHoldsTheClip(Path.Combine(_folder, "kept.mp4"));
+            }
+        }
+
+        /// <summary>Every event of a download and of opening its converted file has a sender; the senders post through the local server.</summary>
+        [Fact]
+        public void WithStatisticsOnADownloadAndOpeningItsConvertedFileRaiseNoException()
+        {
+            new ApplicationSettings(new Regedit(_key)) { IsStatisticsInstalled = true };
+            var httpProxy = Environment.GetEnvironmentVariable("http_proxy");
+            using (var server = MediaServer())
+            using (server.AsDefaultProxy())
+            {
+                Environment.SetEnvironmentVariable("http_proxy", server.Address);
+                try
+                {
+                    var line = Assert.IsType<ProgressTextLineViewModel>(Assert.Single(Convert(Paste(server.Address + "video/clip.mp4")).TextLines));
+                    Assert.Equal(ProcessState.Finished, line.ProcessState);
+
+                    // the file then opens through the shell, or a WPF dialog says it can't: neither is there under Mono
+                    var error = Record.Exception(() => line.OpenCommand.Execute(null));
+                    Assert.True(error == null || error is TypeLoadException, error?.ToString());
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("http_proxy", httpProxy);
+                }
+            }
+        }
+    }
+}
