@@ -53,7 +53,7 @@ namespace VideoConverter
             TrackerApplication.Init(_services.Analytics);
             _services.Analytics.HandleEvent(new FvcOpenedEvent());
             _navigator = new Navigator();
-            _navigator.Register<CellPhonePropertiesViewModel>(() => new HTML5SettingsView());
+            _navigator.Register<CellPhonePropertiesViewModel>(() => new CellPhonePropertiesView());
             _navigator.Register<HTML5SettingsViewModel>(() => new HTML5SettingsView());
             _navigator.Register<ChooseFormatPropertiesViewModel>(() => new MP4PropertiesView());
             _navigator.Register<BDPropertiesViewModel>(() => new BDPropertiesView());

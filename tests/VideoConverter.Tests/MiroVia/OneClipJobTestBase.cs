@@ -2,13 +2,19 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
+using Common;
 using Common.Tools;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
+using ConverterCommon.ViewModels;
 using Microsoft.Win32;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.ViewModels;
+using Regedit = Common.Tools.Regedit;
 
 namespace VideoConverter.Tests.MiroVia
 {
@@ -26,6 +32,7 @@ namespace VideoConverter.Tests.MiroVia
         protected readonly string _dir = Path.Combine(Path.GetTempPath(), "job-" + Guid.NewGuid().ToString("N"));
         protected readonly string _logo;
         protected readonly Options _options;
+        protected AppServices _services;
 
         protected OneClipJobTestBase()
         {
@@ -42,6 +49,11 @@ namespace VideoConverter.Tests.MiroVia
         public virtual void Dispose()
         {
             Track.Tracks.Clear();
+            FormatSettings.OutputPathCollection.Clear();
+            _services?.Options.DeleteTempFolder();
+            // the start's settings write themselves back when finalized: that happens while their key is still there
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
             Directory.Delete(_dir, true);
         }
@@ -49,11 +61,29 @@ namespace VideoConverter.Tests.MiroVia
         /// <summary>
         /// An MP4 job of the clip, branded with the logo and the watermark when needToAddBranding says so.
         /// </summary>
-        protected ConvertManager NewManager(FormatMP4Settings settings, Func<bool> needToAddBranding)
+        protected ConvertManager NewManager(FormatSettings settings, Func<bool> needToAddBranding)
         {
             FormatSettings.OutputDirectory = Path.Combine(_dir, "out");
             return new ConvertManager(settings, _options, needToAddBranding, null, new LogoJoiner(_logo), new WatermarkService("MiroVia"),
                 null, null, false, null, null);
+        }
+
+        /// <summary>
+        /// The user chooses the format in the start's main window and converts the clip in its dialog: the job's progress window.
+        /// </summary>
+        protected ProgressViewModel ConvertFromMenu(string format)
+        {
+            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, Path.Combine(_dir, "out")));
+            var navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
+            _services = new AppServices(new Regedit(_path));
+            _services.CreateMainViewModel(navigator, null).ChooseFormat(format);
+            return (ProgressViewModel)navigator.Shown.Last();
+        }
+
+        protected static void Poll(ProcessManagerBase manager, int times = 1)
+        {
+            for (int i = 0; i < times; i++)
+                ((ConvertManager)manager).Converter.CheckConvertStatus(null, EventArgs.Empty);
         }
     }
 }
