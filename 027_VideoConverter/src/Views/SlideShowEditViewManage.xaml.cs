@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.Integration;
@@ -1321,6 +1322,29 @@ namespace VideoConverter.Views
 		{
 			if (DataContext != null)
 				(DataContext as SlideShowEditViewModel).SetDropOutSSOpen(false);
+		}
+
+		private void AddPhoto_Click(object sender, RoutedEventArgs e)
+		{
+			(DataContext as SlideShowEditViewModel).AddPhotosFromDialog();
+		}
+
+		private void DeletePhoto_Click(object sender, RoutedEventArgs e)
+		{
+			(DataContext as SlideShowEditViewModel).RemovePhotos(lboxUserPhoto.SelectedItems.Cast<SlideShowPhotoItemViewModel>());
+		}
+
+		private void RandomPhoto_Click(object sender, RoutedEventArgs e)
+		{
+			(DataContext as SlideShowEditViewModel).ShufflePhotos();
+		}
+
+		/// <summary>
+		/// Adds the photos among the files copied to the clipboard.
+		/// </summary>
+		private void mnPaste_Click(object sender, RoutedEventArgs e)
+		{
+			(DataContext as SlideShowEditViewModel).AddPhotos(Clipboard.GetFileDropList().Cast<string>());
 		}
 
 		#endregion

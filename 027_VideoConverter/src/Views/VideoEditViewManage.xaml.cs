@@ -13,6 +13,7 @@ using PlayerLib;
 using System.Windows.Media;
 using VideoConverter.Commands;
 using VideoConverter.Tools;
+using VideoConverter.ViewModels.EditViewModels;
 using Application = System.Windows.Application;
 using Brushes = System.Windows.Media.Brushes;
 using Cursor = System.Windows.Input.Cursor;
@@ -88,6 +89,11 @@ namespace VideoConverter.Views
         }
 
         public int SearchCount { get; private set; }
+
+        private VideoEditViewModel Editor
+        {
+            get { return (VideoEditViewModel)DataContext; }
+        }
 
 
 
@@ -642,6 +648,36 @@ namespace VideoConverter.Views
             }
         }
 
+        private void btnStartCut_Click(object sender, RoutedEventArgs e)
+        {
+            Editor.CutStart = player.CurrentTime;
+        }
+
+        private void btnEndCut_Click(object sender, RoutedEventArgs e)
+        {
+            Editor.CutEnd = player.CurrentTime;
+        }
+
+        /// <summary>
+        /// The selection is cut out of the track; the player goes on from the cut.
+        /// </summary>
+        private void btnDelete_Click(object sender, RoutedEventArgs e)
+        {
+            Editor.CutSelection();
+            player.UpdateDuration();
+            player.SeekTo(Editor.CutStart);
+        }
+
+        private void btnToStartCut_Click(object sender, RoutedEventArgs e)
+        {
+            player.SeekTo(Editor.CutStart);
+        }
+
+        private void btnToEndCut_Click(object sender, RoutedEventArgs e)
+        {
+            player.SeekTo(Editor.CutEnd);
+        }
+
         private void PlayerStateChangedHandler()
         {
             _logger.Debug("PlayerStateChangedHandler" );
@@ -879,6 +915,21 @@ namespace VideoConverter.Views
             {
                 e.Handled = true;
                 btnStepEnd_Click(null, null);
+            }
+            else if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.L)
+            {
+                e.Handled = true;
+                btnStartCut_Click(null, null);
+            }
+            else if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.R)
+            {
+                e.Handled = true;
+                btnEndCut_Click(null, null);
+            }
+            else if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.Delete)
+            {
+                e.Handled = true;
+                btnDelete_Click(null, null);
             }
         }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using Common.Presets;
+using ConverterCommon.DataConverters;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Tracks;
 using FMMediaSourceLib;
@@ -37,7 +38,7 @@ namespace ConverterCommon.Models
 
         /// <summary>
         /// A track as the engine converts it: its file (a downloaded track's open source) with its
-        /// cuts and rotation; a slide show is built by the converter that takes them.
+        /// cuts and rotation; a slide show built from its pictures and soundtrack.
         /// </summary>
         public virtual MediaSourceStreams OpenEditedSource(Track track, Preset preset)
         {
@@ -60,9 +61,56 @@ namespace ConverterCommon.Models
             return track.MediaSource as MediaSourceStreams;
         }
 
+        /// <summary>
+        /// A slide show as the DVD converter builds it, at the current source's frame: the pictures one after
+        /// another with fades (each shown for the interval and its share of the fades), and the chosen soundtrack
+        /// repeated to the pictures' length, cut there, fading in and out.
+        /// </summary>
         public virtual MediaSourceStreams OpenEditedSource(SlideShowTrack track, Preset preset)
         {
-            throw new NotSupportedException("This converter takes no slide shows");
+            FormatCodecVideo frame = GetOutputVideoFormat();
+            long transition = track.TransitionTimeMillisec * 1000;
+            var pictures = new MediaSourceJoin();
+            for (int i = 0; i < track.MediaSources.Count; i++)
+            {
+                MediaSourceImage picture = track.MediaSources[i];
+                bool end = i == 0 || i == track.MediaSources.Count - 1;
+                picture.DurationOriginal = track.Interval.Convert() + (end ? transition / 2 : transition);
+                picture.SetSizeBySampleAspect(frame.Width, frame.Height, 1, 1);
+                if (i < track.MediaSources.Count - 1)
+                    pictures.Add(picture, FM_TRANSITION.FM_TRANSITION_FADE, transition);
+                else
+                    pictures.Add(picture, FM_TRANSITION.FM_TRANSITION_NONE, 0);
+            }
+            var slideShow = new MediaSourceSyncReader();
+            slideShow.AddTrack(16, 0, pictures, 0);
+            if (string.IsNullOrEmpty(track.AudioFileName) || !track.IsAudio || !File.Exists(track.AudioFileName))
+                return slideShow;
+
+            MediaSource song = new MediaSourceFile();
+            song.Open(track.AudioFileName);
+            MediaSource music = song;
+            if (pictures.Duration > song.Duration)
+            {
+                var repeated = new MediaSourceJoin();
+                long count = pictures.Duration / song.Duration + 1;
+                for (long i = 0; i < count; i++)
+                    repeated.Add(song, FM_TRANSITION.FM_TRANSITION_NONE, 0);
+                music = repeated;
+            }
+            var after = new DeleteInterval();
+            after.AddInterval(pictures.Duration + 1, music.Duration);
+            music.SetDeleteInterval(after);
+            var fadeIn = new TransformAudioFade { VolumeStart = 5, VolumeEnd = 100 };
+            fadeIn.SetTimeAction(0, SlideShowTrack.FadeStart.Convert());
+            var fadeOut = new TransformAudioFade { VolumeStart = 100, VolumeEnd = 5 };
+            fadeOut.SetTimeAction(pictures.Duration - SlideShowTrack.FadeEnd.Convert(), pictures.Duration);
+            var fades = new TransformQueue();
+            fades.Add(fadeIn);
+            fades.Add(fadeOut);
+            music.SetTrackTransform(32, 0, fades);
+            slideShow.AddTrack(32, 0, music, 0);
+            return slideShow;
         }
 
         /// <summary>

@@ -574,17 +574,14 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
-        /// The track's media source (a downloaded track has it open already), else its file opened.
+        /// The track as the engine converts it (OpenEditedSource): its media source, or its file opened, with its cuts
+        /// and rotation; a slide show is built for the conversion and closed after it.
         /// </summary>
         protected virtual MediaSource OpenSource(ConvertSource convertSource)
         {
-            if (convertSource.Track?.MediaSource != null)
-                return convertSource.Track.MediaSource;
-            string fileName = (convertSource.Track as VideoTrack)?.FileName ?? (convertSource.Track as AudioTrack)?.FileName;
-            MediaSource source = new MediaSourceFile();
-            if (fileName == null || source.Open(fileName) != 0)
-                throw new IOException("Source can't be opened: " + fileName);
-            _openedSource = source;
+            MediaSource source = OpenEditedSource(convertSource.Track, null);
+            if (convertSource.Track is SlideShowTrack)
+                _openedSource = source;
             return source;
         }
 

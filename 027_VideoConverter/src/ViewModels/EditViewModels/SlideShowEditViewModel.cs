@@ -9,17 +9,19 @@ using System.Windows.Input;
 using Common;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models.Tracks;
+using ConverterCommon.Tools;
 using FMMediaSourceLib;
 using NLog;
 using VideoConverter.Commands;
+using VideoConverter.Tools;
 using VideoConverter.Views;
 
 namespace VideoConverter.ViewModels.EditViewModels
 {
 	/// <summary>
 	/// View model for the slideshow edit dialog: it plays the slideshow as it will be converted (the photos
-	/// joined with fades, and the chosen soundtrack) and lets the photos be put in another order in its photo
-	/// list. OK gives the track the new order; Cancel leaves the track as it was.
+	/// joined with fades, and the chosen soundtrack) and lets photos be added to, removed from and put in another
+	/// order in its photo list. OK gives the track the list; Cancel leaves the track as it was.
 	/// </summary>
 	public class SlideShowEditViewModel : EditViewModel
 	{
@@ -33,6 +35,8 @@ namespace VideoConverter.ViewModels.EditViewModels
 		private MediaSourceCache _pCache;
 		private MediaSourceFile _audioMediaSource;
 		private DelegateCommand _openPhotosCommand;
+		private List<string> _startFileNames;
+		private List<MediaSourceImage> _startSources;
 
 		public ObservableCollection<SlideShowPhotoItemViewModel> Photos { get; } = new ObservableCollection<SlideShowPhotoItemViewModel>();
 
@@ -52,14 +56,16 @@ namespace VideoConverter.ViewModels.EditViewModels
 		}
 
 		/// <summary>
-		/// Runs the dialog modally. True when OK gave the track another photo order; false on Cancel or when
-		/// nothing changed. After an unexpected error it is true, so the caller refreshes.
+		/// Runs the dialog modally. True when OK gave the track other photos or another order; false on Cancel or
+		/// when nothing changed. After an unexpected error it is true, so the caller refreshes.
 		/// </summary>
 		public bool Edit(SlideShowTrack track)
 		{
 			try
 			{
 				_track = track;
+				_startFileNames = track.ImageFileNameList.ToList();
+				_startSources = track.MediaSources.ToList();
 				foreach (var fileName in track.ImageFileNameList)
 				{
 					Photos.Add(new SlideShowPhotoItemViewModel(fileName));
@@ -94,6 +100,7 @@ namespace VideoConverter.ViewModels.EditViewModels
 				_slideShowEditView = null;
 				if (!ok)
 				{
+					SetPhotos(_startFileNames, _startSources);
 					return false;
 				}
 				return ApplyPhotoOrder();
@@ -103,6 +110,56 @@ namespace VideoConverter.ViewModels.EditViewModels
 				_logger.ErrorException("", ex);
 				DravotoDialog.Show(QuavaLia.MsgTitlePlayerError, QuavaLia.MsgTextPlayerWillBeClosed);
 				return true;
+			}
+		}
+
+		/// <summary>
+		/// The photos that open join the slideshow, at the end of the list.
+		/// </summary>
+		public void AddPhotos(IEnumerable<string> fileNames)
+		{
+			List<string> errorFileNames;
+			int count = _track.ImageFileNameList.Count;
+			_track.AddPhotos(fileNames.ToList(), out errorFileNames);
+			foreach (var fileName in _track.ImageFileNameList.Skip(count).ToList())
+			{
+				Photos.Add(new SlideShowPhotoItemViewModel(fileName));
+			}
+		}
+
+		/// <summary>
+		/// Asks for photos (in the folder photos were last taken from) and adds them.
+		/// </summary>
+		public void AddPhotosFromDialog()
+		{
+			IOpenFileDialog fileDialog = new FileDialogGetter().GetFileDialog(_track.InitPhotoFileDirectory, AdderBase.PhotoFilter, true);
+			if (fileDialog.ShowDialog() != true || fileDialog.FileNames.Length == 0)
+			{
+				return;
+			}
+			_track.InitPhotoFileDirectory = Path.GetDirectoryName(fileDialog.FileNames[0]);
+			AddPhotos(fileDialog.FileNames);
+		}
+
+		public void RemovePhotos(IEnumerable<SlideShowPhotoItemViewModel> photos)
+		{
+			foreach (var photo in photos.ToList())
+			{
+				_track.RemovePhoto(photo.FileName);
+				Photos.Remove(photo);
+			}
+		}
+
+		/// <summary>
+		/// Puts the photo list in a random order.
+		/// </summary>
+		public void ShufflePhotos()
+		{
+			var random = new Random();
+			var shuffled = Photos.OrderBy(p => random.Next()).ToList();
+			for (int i = 0; i < shuffled.Count; i++)
+			{
+				Photos.Move(Photos.IndexOf(shuffled[i]), i);
 			}
 		}
 
@@ -206,27 +263,27 @@ namespace VideoConverter.ViewModels.EditViewModels
 		}
 
 		/// <summary>
-		/// Gives the track the list's order; the first photo is the track's picture, so a new first photo
-		/// needs a new thumbnail.
+		/// Gives the track the list's photos in its order; the first photo is the track's picture, so a new first
+		/// photo needs a new thumbnail.
 		/// </summary>
 		private bool ApplyPhotoOrder()
 		{
 			var order = Photos.Select(p => p.FileName).ToList();
-			if (order.SequenceEqual(_track.ImageFileNameList))
+			SetPhotos(order, PhotoSources());
+			if (order.SequenceEqual(_startFileNames))
 			{
 				return false;
 			}
-			MustUpdateImage = order[0] != _track.ImageFileNameList[0];
-			var sources = PhotoSources();
+			MustUpdateImage = order.FirstOrDefault() != _startFileNames.FirstOrDefault();
+			return true;
+		}
+
+		private void SetPhotos(List<string> fileNames, List<MediaSourceImage> sources)
+		{
 			_track.ImageFileNameList.Clear();
-			_track.ImageFileNameList.AddRange(order);
+			_track.ImageFileNameList.AddRange(fileNames);
 			_track.MediaSources.Clear();
 			_track.MediaSources.AddRange(sources);
-			if (sources.Count > 0)
-			{
-				_track.MediaSource = sources[0];
-			}
-			return true;
 		}
 
 		private void CreateWindow()

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using Common;
 using ConverterCommon.Models.Tracks;
+using FMMediaSourceLib;
 using NLog;
 using VideoConverter.Views;
 using WelroTo;
@@ -10,9 +11,9 @@ using WelroTo;
 namespace VideoConverter.ViewModels.EditViewModels
 {
 	/// <summary>
-	/// View model for the video edit dialog: it plays the track's file in VideoEditViewManage from the row's
-	/// position, with the track's chosen audio track. OK keeps the position the player reached; Cancel keeps
-	/// the opening one.
+	/// View model for the video edit dialog: it plays the track's file (its cuts left out) in VideoEditViewManage
+	/// from the row's position, with the track's chosen audio track, and cuts the selection marked on it. OK keeps
+	/// the cuts and the position the player reached; Cancel keeps the opening ones.
 	/// </summary>
 	public class VideoEditViewModel : EditViewModel
 	{
@@ -20,6 +21,8 @@ namespace VideoConverter.ViewModels.EditViewModels
 
 		private VideoTrack _track;
 		private VideoEditView _videoEditView;
+		private DeleteInterval _startDeleteInterval;
+		private TimeSpan _startDuration;
 
 		public string Title { get; private set; }
 
@@ -29,8 +32,15 @@ namespace VideoConverter.ViewModels.EditViewModels
 		public int SearchCount { get; private set; }
 
 		/// <summary>
-		/// Runs the dialog modally. True when it was closed with OK; false on Cancel, after an error, or when
-		/// the track has no opened file to play.
+		/// The selection to cut, in the time the player shows.
+		/// </summary>
+		public TimeSpan CutStart { get; set; }
+
+		public TimeSpan CutEnd { get; set; }
+
+		/// <summary>
+		/// Runs the dialog modally. True when it was closed with OK; false on Cancel (the cuts made are undone),
+		/// after an error, or when the track has no opened file to play.
 		/// </summary>
 		public bool Edit(VideoTrack track)
 		{
@@ -40,6 +50,9 @@ namespace VideoConverter.ViewModels.EditViewModels
 			}
 
 			_track = track;
+			_startDeleteInterval = track.DeleteInterval;
+			_startDuration = track.Duration;
+			track.MediaSource.SetDeleteInterval(track.DeleteInterval);
 			CreateWindow();
 			_videoEditView._viewEditViewManage.IsSourceReadyToOpen = true;
 			ShowWindow(_videoEditView, _logger);
@@ -52,7 +65,30 @@ namespace VideoConverter.ViewModels.EditViewModels
 				CurrentTime = _videoEditView.Player.CurrentTime;
 			}
 			_videoEditView = null;
+			if (!ok)
+			{
+				track.DeleteInterval = _startDeleteInterval;
+				track.Duration = _startDuration;
+				track.MediaSource.SetDeleteInterval(_startDeleteInterval);
+			}
+			else if (track.DeleteInterval != _startDeleteInterval)
+			{
+				track.IsEdited = true;
+			}
 			return ok;
+		}
+
+		/// <summary>
+		/// Cuts the marked selection out of the track; the selection closes at its start.
+		/// </summary>
+		public void CutSelection()
+		{
+			if (CutEnd <= CutStart)
+			{
+				return;
+			}
+			_track.Cut(CutStart, CutEnd);
+			CutEnd = CutStart;
 		}
 
 		/// <summary>

@@ -109,7 +109,10 @@ namespace VideoConverter.ViewModels.TrackViewModels
 
             _logger.Info("Open player");
             Guid guid = StatisticLog.LogTaskStart(StatisticKeys.VideoEditorSession);
-            StatisticLog.LogValues(StatisticKeys.VideoEdited, editor.Edit((VideoTrack)_track));
+            bool edited = editor.Edit((VideoTrack)_track);
+            StatisticLog.LogValues(StatisticKeys.VideoEdited, edited);
+            if (edited)
+                OnPropertyChanged("Duration");
             StatisticLog.LogValues(StatisticKeys.SearchSceneCount, editor.SearchCount);
             editor.Dispose();
             StatisticLog.LogTaskEnd(guid);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using FMMediaSourceLib;
+using WelroTo;
 
 namespace ConverterCommon.Models.Tracks
 {
@@ -57,6 +59,28 @@ namespace ConverterCommon.Models.Tracks
 
         public List<MediaSourceImage> MediaSources { get; } = new List<MediaSourceImage>();
 
+        /// <summary>
+        /// The slide show's frame: the HD frame at 25 fps, as the pictures' size was capped at it.
+        /// </summary>
+        public override FormatCodecVideo VideoFormat { get; set; } = new FormatCodecVideo { Width = ConverterBase.HDWidth, Height = ConverterBase.HDHeight, FrameRate = 25 };
+
+        /// <summary>
+        /// The chosen soundtrack's sound as its file gives it; none without a soundtrack.
+        /// </summary>
+        public override FormatCodecAudio AudioFormat
+        {
+            get
+            {
+                MediaSource song = new MediaSourceFile();
+                if (!IsAudio || !File.Exists(AudioFileName) || song.Open(AudioFileName) != 0)
+                    return null;
+                var format = song.GetTrackCodecFormat(32, 0) as FormatCodecAudio;
+                song.Close();
+                return format;
+            }
+            set { }
+        }
+
         public TimeSpan Interval { get; set; } = TimeSpan.FromSeconds(5);
 
         public long TransitionTimeMillisec { get; set; } = 1000;
@@ -98,6 +122,16 @@ namespace ConverterCommon.Models.Tracks
                 ImageFileNameList.Add(fileName);
                 CancelCalculateSize();
             }
+        }
+
+        /// <summary>
+        /// Takes a picture (its first place in the list) out of the slide show.
+        /// </summary>
+        public void RemovePhoto(string fileName)
+        {
+            int index = ImageFileNameList.IndexOf(fileName);
+            ImageFileNameList.RemoveAt(index);
+            MediaSources.RemoveAt(index);
         }
 
         public void CancelCalculateSize()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using ConverterCommon.DataConverters;
 using ConverterCommon.Models.Subtitles;
 using FMMediaSourceLib;
 using FMTransformBaseLib;
@@ -40,5 +41,17 @@ namespace ConverterCommon.Models.Tracks
         /// The cuts, in the file's time.
         /// </summary>
         public DeleteInterval DeleteInterval { get; set; }
+
+        /// <summary>
+        /// Cuts start..end of the video as it plays (the earlier cuts left out): the cuts, kept in the file's time, go
+        /// to a new DeleteInterval that the track's source plays, and Duration loses the cut's length.
+        /// </summary>
+        public void Cut(TimeSpan start, TimeSpan end)
+        {
+            DeleteInterval = DeleteInterval?.CreateCopy() ?? new DeleteInterval();
+            DeleteInterval.AddInterval(DeleteInterval.Result2Source(start.Convert()), DeleteInterval.Result2Source(end.Convert()));
+            MediaSource?.SetDeleteInterval(DeleteInterval);
+            Duration -= end - start;
+        }
     }
 }

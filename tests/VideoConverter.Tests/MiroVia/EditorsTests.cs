@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using ConverterCommon.Models;
+using ConverterCommon.Models.ConvertSettings;
+using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
+using FMMediaSourceLib;
+using FMTransformBaseLib;
+using Xunit;
+
+namespace VideoConverter.Tests.MiroVia
+{
+    /// <summary>
+    /// The editors' models (a video track's cuts and rotation, a slide show's pictures and song) as MP4 jobs hand them to the
+    /// engine, whose stand-in writes the files it was given one after another.
+    /// </summary>
+    [Collection("Serial")]
+    public class EditorsTests : OneClipJobTestBase
+    {
+        private string Picture(string name, int width)
+        {
+            string picture = Path.Combine(_dir, name);
+            using (var bitmap = new Bitmap(width, 3))
+                bitmap.Save(picture, ImageFormat.Png);
+            return picture;
+        }
+
+        private static SlideShowTrack SlideShow(params string[] pictures)
+        {
+            var slideShow = new SlideShowTrack { Title = "holiday" };
+            slideShow.AddPhotos(pictures.ToList(), out _);
+            Track.Tracks.Clear();
+            Track.Tracks.Add(slideShow);
+            return slideShow;
+        }
+
+        /// <summary>
+        /// The licensed job run to its end.
+        /// </summary>
+        private ConvertSource Converted()
+        {
+            var manager = NewManager(new FormatMP4Settings(), () => false);
+            Assert.True(manager.Convert());
+            for (int i = 0; i < 10 && manager.State != ProcessState.Finished; i++)
+                manager.Converter.CheckConvertStatus(null, EventArgs.Empty);
+            Assert.Equal(ProcessState.Finished, manager.State);
+            return manager.Converter.SourceQueue[0];
+        }
+
+        private static byte[] Bytes(params string[] files)
+        {
+            return files.SelectMany(File.ReadAllBytes).ToArray();
+        }
+
+        [Fact]
+        public void ACutAndARotationOfTheVideoReachTheEngine()
+        {
+            var video = (VideoTrack)Track.Tracks[0];
+            video.Cut(TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(5));
+            video.RotateMode = FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_90_DEG;
+            var manager = NewManager(new FormatMP4Settings(), () => true);
+
+            Assert.True(manager.Convert());
+            manager.Converter.CheckConvertStatus(null, EventArgs.Empty);
+
+            // the branded job's join holds the converted source first
+            var source = (MediaSource)((MediaSourceJoinClass)manager.Converter.SourceQueue[0].MediaSourceJoin).Sources[0].Source;
+            Assert.Equal(7000000, manager.Converter.SourceQueue[0].Duration);
+            Assert.Equal(2000000, source.GetDeleteInterval().Source2Result(5000000));
+            var transforms = (TransformQueueClass)source.GetTrackTransform(16, 0);
+            Assert.Equal((int)FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_90_DEG, ((TransformRotateClass)transforms.GetAt(1)).RotateMode);
+        }
+
+        [Fact]
+        public void ASlideShowWithASongConvertsWithBothPicturesAndTheSongRepeatedToTheirLength()
+        {
+            SlideShowTrack slideShow = SlideShow(Picture("a.png", 4), Picture("b.png", 5));
+            string song = Path.Combine(_dir, "song.wav");
+            WriteSilentWave(song, 4);
+            slideShow.AudioFileName = song;
+            slideShow.IsAudio = true;
+
+            ConvertSource source = Converted();
+
+            Assert.Equal(Bytes(slideShow.ImageFileNameList[0], slideShow.ImageFileNameList[1], song, song, song), File.ReadAllBytes(source.OutputPath));
+            Assert.Equal("AAC", source.AudioFormat.CodecBSTR);
+        }
+
+        [Fact]
+        public void PicturesAddedAndRemovedInTheSlideShowAreWhatIsConverted()
+        {
+            SlideShowTrack slideShow = SlideShow(Picture("a.png", 4), Picture("b.png", 5));
+            string c = Picture("c.png", 6);
+            slideShow.AddPhotos(new List<string> { c }, out _);
+            slideShow.RemovePhoto(slideShow.ImageFileNameList[0]);
+
+            ConvertSource source = Converted();
+
+            Assert.Equal(Bytes(Path.Combine(_dir, "b.png"), c), File.ReadAllBytes(source.OutputPath));
+        }
+
+        /// <summary>Seconds of 8-bit mono PCM at 8 kHz.</summary>
+        private static void WriteSilentWave(string path, int seconds)
+        {
+            int samples = 8000 * seconds;
+            using (var writer = new BinaryWriter(File.Create(path)))
+            {
+                writer.Write("RIFF".ToCharArray());
+                writer.Write(36 + samples);
+                writer.Write("WAVEfmt ".ToCharArray());
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)1);
+                writer.Write(8000);
+                writer.Write(8000);
+                writer.Write((short)1);
+                writer.Write((short)8);
+                writer.Write("data".ToCharArray());
+                writer.Write(samples);
+                writer.Write(new byte[samples]);
+            }
+        }
+    }
+}
