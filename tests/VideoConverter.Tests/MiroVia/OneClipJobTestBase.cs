@@ -73,10 +73,14 @@ namespace VideoConverter.Tests.MiroVia
         /// </summary>
         protected ProgressViewModel ConvertFromMenu(string format)
         {
-            FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, Path.Combine(_dir, "out")));
+            // the output folder an earlier session saved
+            Directory.CreateDirectory(Path.Combine(_dir, "out"));
+            new Regedit(_path).SetValue("OutputDirectory", Path.Combine(_dir, "out"));
             var navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
             _services = new AppServices(new Regedit(_path));
-            _services.CreateMainViewModel(navigator, null).ChooseFormat(format);
+            var mainViewModel = _services.CreateMainViewModel(navigator, null);
+            mainViewModel.Tracks.Add(new ProjectTests.Row(Track.Tracks[0]));
+            mainViewModel.ChooseFormat(format);
             return (ProgressViewModel)navigator.Shown.Last();
         }
 
