@@ -113,6 +113,7 @@ namespace VideoConverter.Tests.MiroVia
         [Theory]
         [InlineData("AVI", "clip.avi")]
         [InlineData("Android", "clip.mp4")]
+        [InlineData("MP3", "clip.mp3")]
         public void AFormatOfTheConvertMenuWritesTheClipUnderItsExtension(string format, string output)
         {
             var window = ConvertFromMenu(format);

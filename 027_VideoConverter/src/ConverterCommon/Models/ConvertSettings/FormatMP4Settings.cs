@@ -1,7 +1,8 @@
 namespace ConverterCommon.Models.ConvertSettings
 {
     /// <summary>
-    /// Settings of the Apple devices' MP4 format; a finished output can be added to iTunes (kept in the registry).
+    /// Settings of the Apple devices' MP4 format, and MP3's (the project saves and restores both through them): MP3's presets
+    /// while MP3 is the chosen format. A finished output can be added to iTunes (kept in the registry).
     /// </summary>
     public class FormatMP4Settings : FormatSettings
     {
@@ -18,6 +19,10 @@ namespace ConverterCommon.Models.ConvertSettings
         }
 
         public bool ExportToiTunes { get; set; }
+
+        public override string GroupName => CurrentFormat == "MP3" ? "MP3" : base.GroupName;
+
+        public override string Format => GroupName;
 
         void ReadFromRegistry()
         {

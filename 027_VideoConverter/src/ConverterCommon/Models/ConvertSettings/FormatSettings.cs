@@ -21,7 +21,7 @@ namespace ConverterCommon.Models.ConvertSettings
             ByFormat[groupName] = this;
         }
 
-        public string GroupName { get; }
+        public virtual string GroupName { get; }
 
         public override int PresetIndex { get; set; }
 

@@ -27,7 +27,7 @@ namespace ConverterCommon.Models.ConvertSettings
             get { return SizeEstimator.TotalDuration; }
         }
 
-        public string Format { get; protected set; }
+        public virtual string Format { get; protected set; }
 
         public abstract Preset LoadPreset();
 
