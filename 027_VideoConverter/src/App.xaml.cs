@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Threading;
+using Analytics.Events.FVC;
 using Common.Services;
 using GAnalytics.GAnalytics;
 using Common.Tools;
@@ -50,8 +51,9 @@ namespace VideoConverter
         {
             _services = new AppServices(new Regedit(AppServices.RegistryPath));
             TrackerApplication.Init(_services.Analytics);
+            _services.Analytics.HandleEvent(new FvcOpenedEvent());
             _navigator = new Navigator();
-            _navigator.Register<CellPhonePropertiesViewModel>(() => new HTML5SettingsView());
+            _navigator.Register<CellPhonePropertiesViewModel>(() => new CellPhonePropertiesView());
             _navigator.Register<HTML5SettingsViewModel>(() => new HTML5SettingsView());
             _navigator.Register<ChooseFormatPropertiesViewModel>(() => new MP4PropertiesView());
             _navigator.Register<BDPropertiesViewModel>(() => new BDPropertiesView());
@@ -82,6 +84,8 @@ namespace VideoConverter
             };
             mainView.Show();
             ConverterCommon.Models.Manager.ProcessManagerBase.HasTaskbarButton = true;
+            if (_services.TakeGift(e.Args, new Regedit(AppServices.GiftExperimentRegistryPath)))
+                new GiftPopup { Owner = mainView }.Show();
             if (WorkingProject.HasTerminatedProject)
                 WorkingProject.LoadProject();
             mainViewModel.CheckForUpdateAsync();

@@ -5,8 +5,12 @@ using System.IO;
 using System.Net.Http;
 using System.Reflection;
 using Analytics;
+using Analytics.Amplitude;
 using Analytics.AnalyticsProperties;
+using Analytics.Dravoto;
+using Analytics.Funnels;
 using Analytics.Google;
+using Analytics.Media;
 using Analytics.RealtimeDiagnostics;
 using Analytics.UserBehaviour;
 using Common;
@@ -44,6 +48,7 @@ using ConverterCommon.Models.ConvertSettings;
 using ExperimentsServer;
 using SplitTesting;
 using SplitTesting.Tests;
+using Toggling;
 using Toggling.Experiments;
 using VideoConverter.Models;
 using VideoConverter.Models.DownloadURL;
@@ -52,6 +57,8 @@ using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Models.Packs;
 using VideoConverter.Monetization;
 using VideoConverter.Services.LicenseKeySetters;
+using VideoConverter.Tools.Experiments;
+using VideoConverter.Tools.WorkingProject;
 using VideoConverter.Tools.LicenseManagers;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.Packs.Install.Wizard;
@@ -68,6 +75,11 @@ namespace VideoConverter
     public class AppServices
     {
         public const string RegistryPath = @"Software\Dravoto\DravotoVideoConverter";
+
+        /// <summary>
+        /// Where the product updater reads the converter's gift experiment.
+        /// </summary>
+        public const string GiftExperimentRegistryPath = RegistryPath + @"\Content";
 
         /// <summary>
         /// How many times a pack's banner on the main window is shown (the older pages' own cap).
@@ -94,6 +106,13 @@ namespace VideoConverter
         private const string RemoveBrandingOneYearFastSpringName = "<FASTSPRING_PRODUCT_REMOVE_BRANDING_ONE_YEAR>";
         private const string RemoveBrandingUnlimitedPayPalId = "<PAYPAL_PRODUCT_ID_REMOVE_BRANDING_UNLIMITED>";
         private const string RemoveBrandingUnlimitedFastSpringName = "<FASTSPRING_PRODUCT_REMOVE_BRANDING_UNLIMITED>";
+
+        // Placeholders: the Amplitude key, the addresses of the funnel, backend and media-info servers and the funnel batch size are not in the tree.
+        private const string AmplitudeApiKey = "<AMPLITUDE_API_KEY>";
+        private const string FunnelsUrl = "https://funnels.example/";
+        private const string DravotoAnalyticsUrl = "https://dravoto-analytics.example/";
+        private const string MediaInfoUrl = "https://media-info.example/";
+        private const int FunnelsBatchSize = 10;
 
         private readonly GoogleAnalyticsSender _googleAnalyticsSender;
         private readonly OfferCurrencyProvider _currency;
@@ -128,7 +147,12 @@ namespace VideoConverter
                 _googleAnalyticsSender,
                 new UserBehaviourAnalyticsSender(httpClient, userId, sessionId, country),
                 new RealtimeDiagnosticsSender(httpClient, country, EnvironmentProvider, ApplicationName, version, new YoutubeIssues()),
-                new RealtimeEventsSender(httpClient, country, userId, EnvironmentProvider)
+                new RealtimeEventsSender(httpClient, country, userId, EnvironmentProvider),
+                new AmplitudeAnalyticsSender(AmplitudeApiKey, new CommonAmplitudeEventParameters { UserId = userId, Country = country, AppVersion = version,
+                    ShortAppName = ApplicationShortName }, httpClient),
+                new FunnelEventSender(new AccumulativeHttpSender(httpClient, new Uri(FunnelsUrl), FunnelsBatchSize), userId, sessionId, ApplicationShortName),
+                new DravotoAnalyticsSender(httpClient, DravotoAnalyticsUrl, userId, new UserBehaviour { AllowedSendToServer = ApplicationSettings.IsStatisticsInstalled }),
+                new MediaInfoSender(httpClient, userId, sessionId, ApplicationShortName, new Uri(MediaInfoUrl))
             }, new ElapsedTimer());
 
             DialogShower = new DravotoDialogShower();
@@ -186,15 +210,17 @@ namespace VideoConverter
         public WatermarkService WatermarkService { get; }
 
         /// <summary>
-        /// The settings of each output, read from the program's key; Apple's (FormatMP4Settings) also holds MP3's preset.
+        /// The settings of each output, read from the program's key; Apple's (FormatMP4Settings) is also MP3's, as the project saves and restores it.
         /// </summary>
         public static Dictionary<string, SettingsBase> CreateSettingsList()
         {
+            var apple = new FormatMP4Settings();
             var settingsList = new Dictionary<string, SettingsBase>
             {
                 { "DVD", new DVDSettings() },
                 { "BD", new BDSettings() },
-                { "Apple", new FormatMP4Settings() },
+                { "Apple", apple },
+                { "MP3", apple },
                 { "HTML5", new HTML5Settings("HTML5") },
                 { "Youtube", new Models.ConvertSettings.YouTubeSettings() }
             };
@@ -241,6 +267,22 @@ namespace VideoConverter
             service.AddSplitTest<FileCountSurveySplitTest>();
             service.Initialize();
             return service;
+        }
+
+        /// <summary>
+        /// With the gift feature on, the gift experiment is rolled once and kept where the product updater reads it; started from the
+        /// updater's gift popup (--WithGift) in the gift's group, the program takes the gift: its key is the Web Pack's, checked by the licence server.
+        /// True when the gift was taken.
+        /// </summary>
+        public bool TakeGift(IList<string> arguments, IRegedit giftExperimentRegedit)
+        {
+            if (!new GiftFeature().IsEnabledFor(arguments)
+                || new GiftExperimentFactory(giftExperimentRegedit).GetExperiment().Variant != GiftExperimentVariants.With_Gift
+                || !arguments.Contains("--WithGift"))
+                return false;
+            new GiftManager(new WebClient(), ApplicationSettings.UserID.ToString(),
+                new WebPackLicenseKeySetter(Options, LicenseManagers.WebPackLicenseManager), EnvironmentProvider, Regedit).GetGift();
+            return true;
         }
 
         /// <summary>
@@ -382,11 +424,13 @@ namespace VideoConverter
         }
 
         /// <summary>
-        /// Saves the options the session changed (such as the shown counters) and sends what the analytics still hold; called once when the program ends.
+        /// Saves the options the session changed (such as the shown counters), removes the session's autosave (a normal exit leaves nothing
+        /// to restore) and sends what the analytics still hold; called once when the program ends.
         /// </summary>
         public void Shutdown()
         {
             Options.WriteToRegistry();
+            WorkingProject.RemoveProject();
             _googleAnalyticsSender.HandleApplicationShutdown();
             GAnalytics.GAnalytics.GAnalyticsWaiter.Instance.WaitWorkCompleted();
         }

@@ -36,7 +36,6 @@ namespace VideoConverter.Tests.MiroVia
         private readonly Regedit _regedit;
         private readonly Options _options;
         private readonly string _clip;
-        private readonly List<UploadManager> _managers = new List<UploadManager>();
 
         /// <summary>
         /// A throwaway key, and "user" signed in to YouTube as the broker keeps it (a fresh token), so no sign-in page opens.
@@ -61,8 +60,6 @@ namespace VideoConverter.Tests.MiroVia
 
         public void Dispose()
         {
-            // the converters' polling timers stop with the test
-            _managers.ForEach(m => m.Converter.Close());
             Track.Tracks.Clear();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", _oldData);
             Registry.CurrentUser.DeleteSubKeyTree(_path, false);
@@ -77,7 +74,8 @@ namespace VideoConverter.Tests.MiroVia
             var manager = new UploadManager(settings, new LogoJoiner(null), new WatermarkService("MiroVia"), _options, () => false, new TempFolderManager(_options),
                 null, new ApplicationSettings(_regedit), downloader);
             Assert.True(manager.Upload());
-            _managers.Add(manager);
+            // the converter's poll starts the engine and pumps the window's messages (App.DoEvents), which need WPF: it is stopped at once
+            manager.Converter.Close();
             return manager;
         }
 
@@ -99,7 +97,7 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(_options.TempFolder, Path.GetDirectoryName(source.OutputPath));
             Assert.Equal("mp4", source.FormatFile.FormatBSTR);
 
-            // The engine stand-in writes no file: the output is written where the engine would, and the converter reports the source done.
+            // With the poll stopped the output is written where the engine would, and the source reported done.
             File.WriteAllBytes(source.OutputPath, new byte[4 * 262144]);
             source.State = OperationState.Finished;
             manager.Converter.ConvertFinishedCall(0);
@@ -179,7 +177,6 @@ namespace VideoConverter.Tests.MiroVia
             }
 
             var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown.Single());
-            _managers.Add((UploadManager)window.Manager);
             WaitFor(() => { ui.Run(); window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
             return window;
         }

@@ -1,12 +1,15 @@
 using System;
 using System.IO;
+using System.Linq;
 using Common;
 using Common.Presets;
 using Common.Tools;
 using ConverterCommon.DataConverters;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
+using ConverterCommon.Tools;
 using WelroTo;
 
 namespace ConverterCommon.Models
@@ -78,11 +81,29 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
-        /// The program writes an embedding page for FLV/SWF outputs; its generator (EmbedFlashGenerator)
-        /// is not in the tree, so no page is written.
+        /// Only FLV and SWF outputs get an HTML page, sized to the output video.
         /// </summary>
         protected virtual void CreateHtmlIfNecessary()
         {
+            if (FormatSettings.Format != "FLV" && FormatSettings.Format != "SWF")
+                return;
+            foreach (ConvertSource source in SourceQueue.Where(s => s.State == OperationState.Finished))
+            {
+                var embedFlashGenerator = new EmbedFlashGenerator(source.OutputPath);
+                embedFlashGenerator.VideoWidth = source.VideoFormat.Width;
+                embedFlashGenerator.VideoHeight = source.VideoFormat.Height;
+                embedFlashGenerator.EditHtml(FormatSettings.Format);
+            }
+        }
+
+        /// <summary>
+        /// Once the last source has finished, the outputs' pages are written.
+        /// </summary>
+        public override void StartNextConversion()
+        {
+            base.StartNextConversion();
+            if (State == OperationState.Finished)
+                CreateHtmlIfNecessary();
         }
 
         public virtual Preset LoadPreset()
@@ -115,8 +136,22 @@ namespace ConverterCommon.Models
                 TotalDuration += source.Duration;
                 SourceQueue.Add(source);
             }
-            TrackCount = Tracks.Count;
             return _sizeInBytes;
+        }
+
+        /// <summary>
+        /// A downloaded track joins the job as a file does: written to the output folder under its output name, in the
+        /// preset's formats.
+        /// </summary>
+        public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
+        {
+            bool opened = base.AddURLTrack(track, positionInJoin, out sizeInBytes);
+            ConvertSource source = SourceQueue[SourceQueue.Count - 1];
+            source.OutputPath = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, track.OutputFileName ?? track.Title ?? string.Empty);
+            sizeInBytes = (long)FillFormats(LoadPreset(), LoadCodecPreset(FormatSettings), source);
+            _sizeInBytes += sizeInBytes;
+            TotalDuration += source.Duration;
+            return opened;
         }
 
         /// <summary>
