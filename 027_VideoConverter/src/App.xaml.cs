@@ -41,10 +41,7 @@ namespace VideoConverter
 
         public static void DoEvents(object state)
         {
-            var frame = new DispatcherFrame();
-            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background,
-                new DispatcherOperationCallback(f => ((DispatcherFrame)f).Continue = false), frame);
-            Dispatcher.PushFrame(frame);
+            ConverterCommon.Models.ConverterBase.DoEvents();
         }
 
         private void OnStartup(object sender, StartupEventArgs e)

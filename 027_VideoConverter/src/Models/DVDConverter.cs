@@ -257,7 +257,7 @@ namespace VideoConverter.Models
         public override void CheckConvertStatus(Object obj, EventArgs e)
         {
             // Pumps pending UI messages so the window stays responsive while polling.
-            App.DoEvents(null);
+            DoEvents();
 
 			_logger.Debug("CheckConvertStatus");
             if ( base.CheckDelayPause() )

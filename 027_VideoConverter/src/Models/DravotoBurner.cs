@@ -53,7 +53,7 @@ namespace VideoConverter.Models
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
         private static DravotoBurner _this;
 
-        private readonly DispatcherTimer _timer;
+        private DispatcherTimer _timer;
         private volatile int _progress;
         private volatile bool _cancelled;
         private bool _lastJobWasBurn;
@@ -88,11 +88,6 @@ namespace VideoConverter.Models
             FoxBurner.ProcessEvent += OnProcessEvent;
             FoxBurner.FinalizeEvent += OnFinalizeEvent;
             FoxBurner.JobDoneEvent += OnJobDoneEvent;
-
-            // The burn starts on the next dispatcher tick, so Burn returns to the caller first; a
-            // Cancel in between keeps it from starting.
-            _timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
-            _timer.Tick += StartBurning;
         }
 
         public FoxSDK.Burner FoxBurner { get; }
@@ -164,6 +159,10 @@ namespace VideoConverter.Models
                 return;
             }
             FoxBurner.Options.VolumeLabel = volumeLabel;
+            // The burn starts on the next tick of the caller's dispatcher, so Burn returns to the caller first; a
+            // Cancel in between keeps it from starting.
+            _timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
+            _timer.Tick += StartBurning;
             _timer.Start();
         }
 

@@ -68,8 +68,17 @@ namespace VideoConverter.ViewModels
 
         #region Fields
 
+        private object _dvdPropertiesWindow;
+
+        /// <summary>
+        /// The dialog's window; kept untyped underneath so the dialog's model loads where WPF is missing (tests under Mono).
+        /// </summary>
         // ReSharper disable once InconsistentNaming
-        protected DVDPropertiesView _dvdProperties;
+        protected DVDPropertiesView _dvdProperties
+        {
+            get { return (DVDPropertiesView)_dvdPropertiesWindow; }
+            set { _dvdPropertiesWindow = value; }
+        }
 
         private readonly DVDSettings _settings;
         private readonly DVDBurnManager _manager;
@@ -514,11 +523,8 @@ namespace VideoConverter.ViewModels
             StatisticLog.LogValues(StatisticKeys.TaskType, StatisticKeys.TrackToString(Track.Tracks[0]) + " TO DVD");
             StatisticKeys.LogTracks();
 
-            if (_dvdProperties != null)
-            {
-                _dvdProperties.DialogResult = true;
-                _dvdProperties = null;
-            }
+            if (_dvdPropertiesWindow != null)
+                CloseProperties();
 
             // Failing to keep the monitor on must not stop a burn that has already started.
             try
@@ -533,6 +539,15 @@ namespace VideoConverter.ViewModels
             Mediator.Instance.NotifyColleagues(ViewModelMessage.DVDConverterStarted, _manager);
 
             StartProcessInternal();
+        }
+
+        /// <summary>
+        /// The started job closes the dialog's window (a WPF type, touched only here).
+        /// </summary>
+        private void CloseProperties()
+        {
+            _dvdProperties.DialogResult = true;
+            _dvdProperties = null;
         }
 
         /// <summary>

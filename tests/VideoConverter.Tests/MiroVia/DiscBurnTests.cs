@@ -1,17 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Windows.Threading;
 using Common.Tools;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
-using ConverterCommon.Services.Watermark;
+using ConverterCommon.ViewModels;
+using DiscUtils.Iso9660;
+using FMTransformBaseLib;
 using FoxSDK;
 using Microsoft.Win32;
 using VideoConverter.Models;
-using VideoConverter.Models.Converter;
+using VideoConverter.Models.ConvertSettings;
 using VideoConverter.Models.Manager;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.Tools;
+using VideoConverter.ViewModels;
 using Xunit;
 using Sizes = VideoConverter.Models.DiscSettings.DiscSizes;
 
@@ -22,11 +31,15 @@ namespace VideoConverter.Tests.MiroVia
     {
         private readonly string _path = @"Software\VideoConverter.Tests.MiroVia." + Guid.NewGuid().ToString("N");
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "disc-" + Guid.NewGuid().ToString("N"));
+        private readonly string _out;
         private readonly Options _options;
+        private AppServices _services;
 
         public DiscBurnTests()
         {
             Directory.CreateDirectory(_dir);
+            _out = Path.Combine(_dir, "out");
+            Directory.CreateDirectory(_out);
             var regedit = new Regedit(_path);
             SettingsBase.Regedit = regedit;
             _options = new Options(regedit);
@@ -37,6 +50,8 @@ namespace VideoConverter.Tests.MiroVia
         public void Dispose()
         {
             Track.Tracks.Clear();
+            FormatSettings.OutputPathCollection.Clear();
+            _services?.Options.DeleteTempFolder();
             DravotoBurner.CreateBurner().FoxBurner.Medium = null;
             // the disc settings write themselves back when finalized: that happens while their key is still there
             GC.Collect();
@@ -52,6 +67,7 @@ namespace VideoConverter.Tests.MiroVia
 
         private static void InsertDisc(BurnManager manager, MediumType type)
         {
+            manager.Burner.Init(manager.Burner.ProjectType, "E:");
             manager.Burner.FoxBurner.Medium = new MediumInfo { TypeCode = type };
             manager.Burner.CheckDiscProperties();
         }
@@ -95,45 +111,152 @@ namespace VideoConverter.Tests.MiroVia
             Assert.True(manager.CheckDiscLayer());
         }
 
-        [Fact]
-        public void BdJobRemuxesTheConvertedStreamIntoTheDiscFolder()
+        /// <summary>
+        /// The user drops two clips on the start's main window and starts the disc job from its dialog with the destination,
+        /// then watches the job's progress window (a modal window) until it ends: on a thread whose dispatcher runs the job.
+        /// The DVD dialog opens its own WPF window, which can't open here: its model is shown through the navigator as the
+        /// BD dialog's is.
+        /// </summary>
+        private ProgressViewModel RunDiscJob(string format, BurnActionEnum destination, Action<ProcessManagerBase> watch = null)
         {
-            // the remux reports in order, as on the program's dispatcher (a pooled context may run its last progress after its end)
-            SynchronizationContext.SetSynchronizationContext(new InOrderContext());
-            AddClip(1);
-            var settings = new BDSettings { OutputDirectory = _dir, DiscName = "Holiday" };
-            var converter = new BDConverter(settings, _options, () => false, null, null, new WatermarkService("MiroVia"), null, null);
-            converter.Tracks.Add(Track.Tracks[0]);
-            long size = 0;
-            Assert.True(converter.PrepareToConvert(1, ref size));
-            converter.Convert();
-            converter.CheckConvertStatus(null, EventArgs.Empty);
-            ConvertSource source = converter.SourceQueue[0];
-            string stream = Path.Combine(_dir, "Holiday", "Holiday.m2ts");
-            Assert.Equal(stream, source.OutputPath);
-
-            for (int i = 0; i < 200 && source.State == OperationState.Running; i++)
+            ProgressViewModel window = null;
+            OnJobThread(() =>
             {
-                converter.CheckConvertStatus(null, EventArgs.Empty);
-                Thread.Sleep(20);
-            }
-
-            string clip = Path.Combine(_dir, "Holiday", "BDMV", "STREAM", "00000.m2ts");
-            Assert.Equal(OperationState.Finished, source.State);
-            Assert.Equal(clip, source.OutputPath);
-            // the clip's programme (PAT, PMT, video and sound: 24 packets) in 192-byte packets
-            Assert.Equal(24 * 192, new FileInfo(clip).Length);
-            Assert.False(File.Exists(stream));
+                new Regedit(_path).SetValue("OutputDirectory", _out);
+                var navigator = new RecordingNavigator();
+                navigator.User = shown =>
+                {
+                    if (shown is BurnPropertiesViewModel dialog)
+                    {
+                        dialog.DestinationIndex = (int)destination;
+                        dialog.ConvertCommand.Execute(null);
+                    }
+                    else if ((window = shown as ProgressViewModel) != null)
+                    {
+                        watch?.Invoke(window.Manager);
+                        RunUntil(() => window.IsCompleted);
+                    }
+                };
+                _services = new AppServices(new Regedit(_path));
+                var mainViewModel = _services.CreateMainViewModel(navigator, null);
+                var clips = new[] { "first", "second" }.Select(name => Path.Combine(_dir, name + ".ts")).ToList();
+                clips.ForEach(clip => File.Copy(OneClipJobTestBase.MediaClip, clip));
+                // the start's row is a WPF control: a plain row stands in for it
+                new AdderFromFiles().AddFiles(clips, track => { mainViewModel.Tracks.Add(new ProjectTests.Row(track)); Track.Tracks.Add(track); }, null, null, null);
+                if (format == "BD")
+                    mainViewModel.ChooseFormat(format);
+                else
+                    navigator.NavigateTo(mainViewModel.PropertiesViewModelFactory.Create(format, mainViewModel.SettingsList, mainViewModel, mainViewModel.WorkingProject));
+            });
+            Assert.True(window.IsCompleted);
+            return window;
         }
 
-        private class InOrderContext : SynchronizationContext
+        private static void OnJobThread(Action job)
         {
+            ExceptionDispatchInfo error = null;
+            var thread = new Thread(() =>
+            {
+                // as WPF's context, callbacks (the remux's) come back on the job's dispatcher
+                SynchronizationContext.SetSynchronizationContext(new DispatcherContext());
+                try
+                {
+                    job();
+                }
+                catch (Exception e)
+                {
+                    error = ExceptionDispatchInfo.Capture(e);
+                }
+            });
+            thread.Start();
+            thread.Join();
+            error?.Throw();
+        }
+
+        private static void RunUntil(Func<bool> done)
+        {
+            var frame = new DispatcherFrame();
+            var end = DateTime.Now.AddSeconds(60);
+            var watch = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
+            watch.Tick += (s, e) => frame.Continue = !done() && DateTime.Now < end;
+            watch.Start();
+            Dispatcher.PushFrame(frame);
+            watch.Stop();
+        }
+
+        private class DispatcherContext : SynchronizationContext
+        {
+            private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
+
             public override void Post(SendOrPostCallback d, object state)
             {
-                var previous = Current;
-                SetSynchronizationContext(this);
-                d(state);
-                SetSynchronizationContext(previous);
+                _dispatcher.BeginInvoke(DispatcherPriority.Normal, d, state);
+            }
+        }
+
+        [Fact]
+        public void TwoFilesBecomeAStreamEachInTheBdFolderAtTheCalculatedBitrate()
+        {
+            var window = RunDiscJob("BD", BurnActionEnum.SaveFolder);
+
+            Assert.Equal(ProcessState.Finalizing, window.Manager.State);
+            var sources = ((BDBurnManager)window.Manager).Converter.SourceQueue;
+            Assert.Equal(new[] { "00000.m2ts", "00001.m2ts" }, Directory.GetFiles(Path.Combine(_out, "BD", "BDMV", "STREAM")).Select(Path.GetFileName).OrderBy(n => n));
+            // the dialog's calculation fills the disc (its highest bitrate for two seconds), not the preset's bitrate
+            Assert.All(sources, source => Assert.Equal(BDSettings.MaxVideoBitrate, source.VideoFormat.Bitrate));
+        }
+
+        private static IEnumerable<object> Transforms(object transform)
+        {
+            var queue = transform as TransformQueue;
+            return queue == null ? new[] { transform } : Enumerable.Range(0, queue.GetCount()).SelectMany(i => Transforms(queue.GetAt(i)));
+        }
+
+        [Fact]
+        public void WithoutADriveTwoFilesAreSavedAsADvdFolderAtTheDvdFrameAndBurningItWithNoDiscFails()
+        {
+            // Burn with no optical drive saves the folder; the menu gets the first file's video at the DVD frame and frame rate
+            object video = null;
+            var window = RunDiscJob("DVD", BurnActionEnum.Burn,
+                job => job.TrackManagerStateChanged += row => video = video ?? Track.Tracks[0].MediaSource.GetTrackTransform(16, 0));
+
+            var manager = (DVDBurnManager)window.Manager;
+            var frame = manager.DVDSettings.VideoFormat;
+            var resize = Transforms(video).OfType<TransformResize>().Single();
+            Assert.Equal(new[] { frame.Width, frame.Height }, new[] { resize.Width, resize.Height });
+            Assert.Equal(frame.FrameRate, Transforms(video).OfType<TransformFrameRate>().Single().OutputFramerate);
+            Assert.Equal(ProcessState.Converted, manager.State);
+            Assert.Equal(OperationState.Finished, manager.Converter.SourceQueue[0].State);
+            string videoTs = Path.Combine(_out, "DVD", "VIDEO_TS");
+            Assert.Equal(new[] { "first", "second" }, File.ReadAllLines(Path.Combine(videoTs, "VIDEO_TS.IFO")));
+            Assert.True(File.Exists(Path.Combine(videoTs, "VTS_02_1.VOB")));
+
+            // a copy of the disc burned to the drive, where the stand-in has no disc
+            OnJobThread(() =>
+            {
+                Assert.True(manager.BurnCopy(BurnManager.CheckDiscResult.Empty));
+                window.ShowProgress();
+            });
+            Assert.Equal(OperationState.Error, manager.Burner.BurnState);
+            Assert.Equal(ProcessState.Error, manager.State);
+            Assert.True(window.IsCompleted);
+        }
+
+        [Fact]
+        public void TwoFilesToADvdImage()
+        {
+            var window = RunDiscJob("DVD", BurnActionEnum.SaveISO);
+
+            var manager = (DVDBurnManager)window.Manager;
+            Assert.Equal(ProcessState.Converted, manager.State);
+            Assert.Equal(OperationState.Finished, manager.Burner.BurnState);
+            // the disc was built in the temp folder's parent
+            Directory.Delete(manager.Converter.SourceQueue[0].OutputPath, true);
+            using (var stream = File.OpenRead(Path.Combine(_out, "DVD.iso")))
+            using (var image = new CDReader(stream, true))
+            {
+                Assert.True(image.FileExists(@"VIDEO_TS\VTS_01_1.VOB"));
+                Assert.True(image.FileExists(@"VIDEO_TS\VTS_02_1.VOB"));
             }
         }
     }

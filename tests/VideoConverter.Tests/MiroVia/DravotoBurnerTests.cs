@@ -38,14 +38,24 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
-        public void BurningAFolderWithoutVideoTsFailsAtOnce()
+        public void BurningAFolderWithoutVideoTsFailsAtOnceAndEndsTheBurn()
         {
             var burner = DravotoBurner.CreateBurner();
             burner.Init(DravotoBurner.BurnProjectType.DVD, "E:");
-
-            burner.Burn(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), "MOVIE");
+            var finished = 0;
+            DravotoBurner.ProcessFinishedHandler handler = () => finished++;
+            burner.BurnFinished += handler;
+            try
+            {
+                burner.Burn(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")), "MOVIE");
+            }
+            finally
+            {
+                burner.BurnFinished -= handler;
+            }
 
             Assert.Equal(OperationState.Error, burner.BurnState);
+            Assert.Equal(1, finished);
         }
 
         [Fact]

@@ -468,6 +468,18 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
+        /// Lets the dispatcher run what is queued, so the window stays painted while a converter polls on the UI thread
+        /// (App.DoEvents; kept here, where no WPF window type is named, so a converter polls where WPF is missing).
+        /// </summary>
+        public static void DoEvents()
+        {
+            var frame = new DispatcherFrame();
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background,
+                new DispatcherOperationCallback(f => ((DispatcherFrame)f).Continue = false), frame);
+            Dispatcher.PushFrame(frame);
+        }
+
+        /// <summary>
         /// Copies a folder with its subfolders; used where a move across drives fails.
         /// </summary>
         public static void CopyFolder(string sourceFolder, string destinationFolder)

@@ -82,7 +82,7 @@ namespace VideoConverter.Models.Manager
             if (_tempFolderManager.CreateTempFolder(sizeInBytes) == null)
             {
                 // Sizes are shown in whole MiB. For example, 5368709120 bytes is shown as 5120.
-                DravotoDialog.Show(MainView._MainView, QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + string.Format(QuavaLia.MsgTextRequiredFreeSpace, sizeInBytes / 1024 / 1024));
+                ShowOverMainView(QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + string.Format(QuavaLia.MsgTextRequiredFreeSpace, sizeInBytes / 1024 / 1024));
                 return false;
             }
             return true;
@@ -220,13 +220,13 @@ namespace VideoConverter.Models.Manager
 
             // Subscribed before the disc check so that a disc inserted while a dialog is open can
             // confirm that dialog. For Burn it is removed as soon as the check ends.
-            MainView._MainView.DiscArrival += DeviceArrival;
+            ListenToDiscArrival(true);
             CheckDiscResult discRes = CheckDiscResult.Cancel;
             switch (_BDSettings.BurnAction)
             {
                 case BurnActionEnum.Burn:
                     discRes = CheckDiscCompilanceToConvertProperties();
-                    MainView._MainView.DiscArrival -= DeviceArrival;
+                    ListenToDiscArrival(false);
                     break;
                 case BurnActionEnum.SaveFolder:
                     ConverTrackManger.FileName = _BDSettings.OutputPath;
@@ -819,12 +819,7 @@ namespace VideoConverter.Models.Manager
             if (DiscIsInput)
             {
                 _logger.Info("Disc is input");
-                if (_dravotoDialog != null) _dravotoDialog.SetDialogResult(DravotoDialogResult.Yes);
-                _dravotoDialog = new DravotoDialog(QuavaLia.MsgTitleConversionIsComplete, string.Format(QuavaLia.MsgTextInsertWritableDVD, "Blu-ray"), DravotoDialogButton.Yes_No);
-                MainView._MainView.DiscArrival += DeviceArrival;
-                Burner.LockMedium(false);
-                Burner.FoxBurner.EjectDevice();
-                if (_dravotoDialog.ShowDravotoDialog() != DravotoDialogResult.Proceed)
+                if (!AskForWritableDisc())
                 {
                     Cancel();
                     return;
@@ -862,6 +857,20 @@ namespace VideoConverter.Models.Manager
                     TrackManagers.Last().State = ProcessState.Burning;
             }
             TrackManagerStateChangedCall(TrackManagers.Count - 1);
+        }
+
+        /// <summary>
+        /// The source disc is ejected and a writable one asked for (a WPF dialog, kept out of the finish handler); true when
+        /// one was inserted.
+        /// </summary>
+        private bool AskForWritableDisc()
+        {
+            if (_dravotoDialog != null) _dravotoDialog.SetDialogResult(DravotoDialogResult.Yes);
+            _dravotoDialog = new DravotoDialog(QuavaLia.MsgTitleConversionIsComplete, string.Format(QuavaLia.MsgTextInsertWritableDVD, "Blu-ray"), DravotoDialogButton.Yes_No);
+            ListenToDiscArrival(true);
+            Burner.LockMedium(false);
+            Burner.FoxBurner.EjectDevice();
+            return _dravotoDialog.ShowDravotoDialog() == DravotoDialogResult.Proceed;
         }
 
         public override void ConvertTrackPercentChangedHandler(int sourceIndex)

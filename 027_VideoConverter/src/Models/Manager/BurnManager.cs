@@ -80,9 +80,35 @@ namespace VideoConverter.Models.Manager
         {
         }
 
+        /// <summary>
+        /// Hears, or stops hearing, discs arriving in the main window's drives; the window (a WPF type) is touched only
+        /// once the start has shown it (HasTaskbarButton).
+        /// </summary>
+        protected void ListenToDiscArrival(bool listen)
+        {
+            if (HasTaskbarButton)
+                ListenToMainViewDiscArrival(listen);
+        }
+
+        private void ListenToMainViewDiscArrival(bool listen)
+        {
+            if (listen)
+                VideoConverter.Views.MainView._MainView.DiscArrival += this.DeviceArrival;
+            else
+                VideoConverter.Views.MainView._MainView.DiscArrival -= this.DeviceArrival;
+        }
+
+        /// <summary>
+        /// A message over the main window (a WPF type, touched only when the message is shown).
+        /// </summary>
+        protected static void ShowOverMainView(string caption, string text)
+        {
+            Common.DravotoDialog.Show(VideoConverter.Views.MainView._MainView, caption, text);
+        }
+
         public bool BurnCopy()
         {
-            VideoConverter.Views.MainView._MainView.DiscArrival += this.DeviceArrival;
+            this.ListenToDiscArrival(true);
             return this.BurnCopy(this.CheckDiscCompilanceToConvertedDVDBD());
         }
 

@@ -83,10 +83,10 @@ namespace VideoConverter.Models.Manager
         /// </summary>
         public override bool CreateTempFolder(long sizeInBytes)
         {
-            string temp = _tempFolderManager.CreateTempFolder(sizeInBytes, false, DVDConverter.ContainsBadCharacters);
+            string temp = _tempFolderManager.CreateTempFolder(sizeInBytes, false, path => DVDConverter.ContainsBadCharacters(path));
             if (temp != null)
                 return true;
-            DravotoDialog.Show(MainView._MainView, QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + string.Format(QuavaLia.MsgTextRequiredFreeSpace, sizeInBytes / 1024 / 1024));
+            ShowOverMainView(QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + string.Format(QuavaLia.MsgTextRequiredFreeSpace, sizeInBytes / 1024 / 1024));
             return false;
         }
 
@@ -217,15 +217,13 @@ namespace VideoConverter.Models.Manager
             // The arrival hook is only needed while the burn-disc check may be waiting for a disc.
             // For this reason it is removed right after that check and is not kept for the
             // save-to-file actions.
-            if (MainView._MainView != null)
-                MainView._MainView.DiscArrival += DeviceArrival;
+            ListenToDiscArrival(true);
             CheckDiscResult res = CheckDiscResult.Cancel;
             switch (_DVDSettings.BurnAction)
             {
                 case BurnActionEnum.Burn:
                     res = CheckDiscCompilanceToConvertProperties();
-                    if (MainView._MainView != null)
-                        MainView._MainView.DiscArrival -= DeviceArrival;
+                    ListenToDiscArrival(false);
                     break;
                 case BurnActionEnum.SaveFolder:
                     tm.FileName = Path.Combine(_DVDSettings.OutputPath, @"VIDEO_TS\VIDEO_TS.IFO");
@@ -956,14 +954,7 @@ _analogWaiting.InitializeStyle();
                     if (DiscIsInput)
                     {
                         _logger.Info("Disc is input");
-                        if (_dravotoDialog != null)
-                            _dravotoDialog.SetDialogResult(DravotoDialogResult.Refresh);
-                        _dravotoDialog = new DravotoDialog(QuavaLia.MsgTitleConversionIsComplete, string.Format(QuavaLia.MsgTextInsertWritableDVD, "DVD"), DravotoDialogButton.TryAgain_Cancel);
-                        MainView._MainView.DiscArrival += DeviceArrival;
-                        Burner.LockMedium(false);
-                        Burner.FoxBurner.EjectDevice();
-                        var res = _dravotoDialog.ShowDravotoDialog();
-                        if (res == DravotoDialogResult.OK)
+                        if (AskForWritableDisc())
                         {
                             var checkdiscres = CheckDiscCompilanceToConvertedDVDBD();
                             switch (checkdiscres)
@@ -1008,6 +999,21 @@ _analogWaiting.InitializeStyle();
                     TrackManagerStateChangedCall(TrackManagers.Count - 1);
                     break;
             }
+        }
+
+        /// <summary>
+        /// The source disc is ejected and a writable one asked for (a WPF dialog, kept out of the finish handler); true when
+        /// the user goes on.
+        /// </summary>
+        private bool AskForWritableDisc()
+        {
+            if (_dravotoDialog != null)
+                _dravotoDialog.SetDialogResult(DravotoDialogResult.Refresh);
+            _dravotoDialog = new DravotoDialog(QuavaLia.MsgTitleConversionIsComplete, string.Format(QuavaLia.MsgTextInsertWritableDVD, "DVD"), DravotoDialogButton.TryAgain_Cancel);
+            ListenToDiscArrival(true);
+            Burner.LockMedium(false);
+            Burner.FoxBurner.EjectDevice();
+            return _dravotoDialog.ShowDravotoDialog() == DravotoDialogResult.OK;
         }
 
         /// <summary>
