@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Analytics.Media;
+using VideoConverter.Tests.Helpers;
 using Xunit;
 
 namespace VideoConverter.Tests.Analytics
@@ -13,7 +14,7 @@ namespace VideoConverter.Tests.Analytics
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
             try
             {
-                WriteSilentWave(path, 8000, 8000);
+                SilentWave.Write(path, 8000, 8000);
 
                 var info = VideoFileInfoExtractor.GetMediaInfo(path);
 
@@ -25,27 +26,6 @@ namespace VideoConverter.Tests.Analytics
             finally
             {
                 File.Delete(path);
-            }
-        }
-
-        /// <summary>One second of 8-bit mono PCM.</summary>
-        private static void WriteSilentWave(string path, int sampleRate, int samples)
-        {
-            using (var writer = new BinaryWriter(File.Create(path)))
-            {
-                writer.Write("RIFF".ToCharArray());
-                writer.Write(36 + samples);
-                writer.Write("WAVEfmt ".ToCharArray());
-                writer.Write(16);
-                writer.Write((short)1);
-                writer.Write((short)1);
-                writer.Write(sampleRate);
-                writer.Write(sampleRate);
-                writer.Write((short)1);
-                writer.Write((short)8);
-                writer.Write("data".ToCharArray());
-                writer.Write(samples);
-                writer.Write(new byte[samples]);
             }
         }
     }

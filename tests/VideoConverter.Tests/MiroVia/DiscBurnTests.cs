@@ -99,6 +99,7 @@ namespace VideoConverter.Tests.MiroVia
         public void BdJobRemuxesTheConvertedStreamIntoTheDiscFolder()
         {
             // the remux reports in order, as on the program's dispatcher (a pooled context may run its last progress after its end)
+            var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new InOrderContext());
             AddClip(1);
             var settings = new BDSettings { OutputDirectory = _dir, DiscName = "Holiday" };
@@ -124,6 +125,7 @@ namespace VideoConverter.Tests.MiroVia
             // the clip's programme (PAT, PMT, video and sound: 24 packets) in 192-byte packets
             Assert.Equal(24 * 192, new FileInfo(clip).Length);
             Assert.False(File.Exists(stream));
+            SynchronizationContext.SetSynchronizationContext(previous);
         }
 
         private class InOrderContext : SynchronizationContext

@@ -10,6 +10,7 @@ using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using FMMediaSourceLib;
 using FMTransformBaseLib;
+using VideoConverter.Tests.Helpers;
 using Xunit;
 
 namespace VideoConverter.Tests.MiroVia
@@ -80,7 +81,7 @@ namespace VideoConverter.Tests.MiroVia
         {
             SlideShowTrack slideShow = SlideShow(Picture("a.png", 4), Picture("b.png", 5));
             string song = Path.Combine(_dir, "song.wav");
-            WriteSilentWave(song, 4);
+            SilentWave.Write(song, 8000, 4 * 8000);
             slideShow.AudioFileName = song;
             slideShow.IsAudio = true;
 
@@ -101,28 +102,6 @@ namespace VideoConverter.Tests.MiroVia
             ConvertSource source = Converted();
 
             Assert.Equal(Bytes(Path.Combine(_dir, "b.png"), c), File.ReadAllBytes(source.OutputPath));
-        }
-
-        /// <summary>Seconds of 8-bit mono PCM at 8 kHz.</summary>
-        private static void WriteSilentWave(string path, int seconds)
-        {
-            int samples = 8000 * seconds;
-            using (var writer = new BinaryWriter(File.Create(path)))
-            {
-                writer.Write("RIFF".ToCharArray());
-                writer.Write(36 + samples);
-                writer.Write("WAVEfmt ".ToCharArray());
-                writer.Write(16);
-                writer.Write((short)1);
-                writer.Write((short)1);
-                writer.Write(8000);
-                writer.Write(8000);
-                writer.Write((short)1);
-                writer.Write((short)8);
-                writer.Write("data".ToCharArray());
-                writer.Write(samples);
-                writer.Write(new byte[samples]);
-            }
         }
     }
 }

@@ -132,15 +132,6 @@ namespace VideoConverter.Tests.MiroVia
             public Task<HttpResponseMessage> PostAsync(Uri uri, HttpContent content) => _client.PostAsync(uri, content);
         }
 
-        private class RecordingNavigator : INavigator
-        {
-            public readonly List<object> Shown = new List<object>();
-            public event Action<object> WindowShown;
-            public void NavigateTo(object viewModel) { Shown.Add(viewModel); WindowShown?.Invoke(viewModel); }
-            public void CloseByInstance(object viewModel) { }
-            public void Close(object viewModel) { }
-        }
-
         private class RecordingOfferView : IPackOfferViewFactory, IPackOfferView
         {
             public readonly List<object> Shown = new List<object>();

@@ -192,22 +192,6 @@ namespace VideoConverter.Tests.MiroVia
             }
         }
 
-        private class RecordingNavigator : INavigator
-        {
-            public readonly List<object> Shown = new List<object>();
-            public Action<object> User = shown => { };
-#pragma warning disable 67
-            public event Action<object> WindowShown;
-#pragma warning restore 67
-            public void NavigateTo(object viewModel)
-            {
-                Shown.Add(viewModel);
-                User(viewModel);
-            }
-            public void CloseByInstance(object viewModel) { }
-            public void Close(object viewModel) { }
-        }
-
         /// <summary>
         /// A normal start over the test's key, whose output folder (OutputDirectory, as an earlier session saved it) is a new folder
         /// holding a clip; the clip is the list's one row (a row without its picture: the rows' images need WPF).

@@ -50,6 +50,8 @@ namespace VideoConverter.Tests.MiroVia
         /// <summary>Pastes the addresses in the start's main window and waits for their rows.</summary>
         private MainViewModel Paste(params string[] urls)
         {
+            // the rows come on the parser's thread: no other test's context (a dispatcher nobody pumps now) is the list's thread
+            SynchronizationContext.SetSynchronizationContext(null);
             _services = new AppServices(new Regedit(_key));
             var mainViewModel = _services.CreateMainViewModel(_navigator, null);
             mainViewModel.AddFiles(new[] { string.Join("\n", urls) });
