@@ -53,7 +53,6 @@ namespace VideoConverter.Models
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
         private static DravotoBurner _this;
 
-        private DispatcherTimer _timer;
         private volatile int _progress;
         private volatile bool _cancelled;
         private bool _lastJobWasBurn;
@@ -161,9 +160,9 @@ namespace VideoConverter.Models
             FoxBurner.Options.VolumeLabel = volumeLabel;
             // The burn starts on the next tick of the caller's dispatcher, so Burn returns to the caller first; a
             // Cancel in between keeps it from starting.
-            _timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
-            _timer.Tick += StartBurning;
-            _timer.Start();
+            var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
+            timer.Tick += StartBurning;
+            timer.Start();
         }
 
         /// <summary>
@@ -268,7 +267,7 @@ namespace VideoConverter.Models
 
         private void StartBurning(object sender, EventArgs e)
         {
-            _timer.Stop();
+            ((DispatcherTimer)sender).Stop();
             if (_cancelled)
                 return;
             _progress = 0;

@@ -40,21 +40,23 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         /// <summary>
-        /// The licensed job run to its end.
+        /// The MP4 job of the start's menu run to its end.
         /// </summary>
         private ConvertSource Converted()
         {
-            var manager = NewManager(new FormatMP4Settings(), () => false);
-            Assert.True(manager.Convert());
-            for (int i = 0; i < 10 && manager.State != ProcessState.Finished; i++)
-                manager.Converter.CheckConvertStatus(null, EventArgs.Empty);
-            Assert.Equal(ProcessState.Finished, manager.State);
-            return manager.Converter.SourceQueue[0];
+            var window = ConvertFromMenu("MP4");
+            for (int i = 0; i < 10 && window.State != ProcessState.Finished; i++)
+                Poll(window.Manager);
+            Assert.Equal(ProcessState.Finished, window.State);
+            return ((ConvertManager)window.Manager).Converter.SourceQueue[0];
         }
 
-        private static byte[] Bytes(params string[] files)
+        /// <summary>
+        /// The files one after another, then the program's logo that the unlicensed job joins after them.
+        /// </summary>
+        private static byte[] Branded(params string[] files)
         {
-            return files.SelectMany(File.ReadAllBytes).ToArray();
+            return files.Concat(new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logo.png") }).SelectMany(File.ReadAllBytes).ToArray();
         }
 
         [Fact]
@@ -63,14 +65,12 @@ namespace VideoConverter.Tests.MiroVia
             var video = (VideoTrack)Track.Tracks[0];
             video.Cut(TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(5));
             video.RotateMode = FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_90_DEG;
-            var manager = NewManager(new FormatMP4Settings(), () => true);
 
-            Assert.True(manager.Convert());
-            manager.Converter.CheckConvertStatus(null, EventArgs.Empty);
+            var converted = Converted();
 
             // the branded job's join holds the converted source first
-            var source = (MediaSource)((MediaSourceJoinClass)manager.Converter.SourceQueue[0].MediaSourceJoin).Sources[0].Source;
-            Assert.Equal(7000000, manager.Converter.SourceQueue[0].Duration);
+            var source = (MediaSource)((MediaSourceJoinClass)converted.MediaSourceJoin).Sources[0].Source;
+            Assert.Equal(7000000, converted.Duration);
             Assert.Equal(2000000, source.GetDeleteInterval().Source2Result(5000000));
             var transforms = (TransformQueueClass)source.GetTrackTransform(16, 0);
             Assert.Equal((int)FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_90_DEG, ((TransformRotateClass)transforms.GetAt(1)).RotateMode);
@@ -87,7 +87,7 @@ namespace VideoConverter.Tests.MiroVia
 
             ConvertSource source = Converted();
 
-            Assert.Equal(Bytes(slideShow.ImageFileNameList[0], slideShow.ImageFileNameList[1], song, song, song), File.ReadAllBytes(source.OutputPath));
+            Assert.Equal(Branded(slideShow.ImageFileNameList[0], slideShow.ImageFileNameList[1], song, song, song), File.ReadAllBytes(source.OutputPath));
             Assert.Equal("AAC", source.AudioFormat.CodecBSTR);
         }
 
@@ -101,7 +101,7 @@ namespace VideoConverter.Tests.MiroVia
 
             ConvertSource source = Converted();
 
-            Assert.Equal(Bytes(Path.Combine(_dir, "b.png"), c), File.ReadAllBytes(source.OutputPath));
+            Assert.Equal(Branded(Path.Combine(_dir, "b.png"), c), File.ReadAllBytes(source.OutputPath));
         }
     }
 }

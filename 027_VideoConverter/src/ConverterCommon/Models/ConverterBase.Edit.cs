@@ -56,8 +56,10 @@ namespace ConverterCommon.Models
             var video = track as VideoTrack;
             if (video?.DeleteInterval != null)
                 track.MediaSource.SetDeleteInterval(video.DeleteInterval);
-            if (video != null && video.RotateMode > FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_0_DEG)
-                track.MediaSource.SetTrackTransform(16, 0, new TransformRotate { RotateMode = (int)video.RotateMode });
+            // the track's source keeps no transform of an earlier job (its watermark): only the rotation
+            if (video != null)
+                track.MediaSource.SetTrackTransform(16, 0, video.RotateMode > FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_0_DEG
+                    ? new TransformRotate { RotateMode = (int)video.RotateMode } : null);
             return track.MediaSource as MediaSourceStreams;
         }
 
