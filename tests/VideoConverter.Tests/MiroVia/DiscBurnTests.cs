@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading;
-using System.Windows.Threading;
 using Common.Tools;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
@@ -120,7 +118,7 @@ namespace VideoConverter.Tests.MiroVia
         private ProgressViewModel RunDiscJob(string format, BurnActionEnum destination, Action<ProcessManagerBase> watch = null)
         {
             ProgressViewModel window = null;
-            OnJobThread(() =>
+            JobThread.Run(() =>
             {
                 new Regedit(_path).SetValue("OutputDirectory", _out);
                 var navigator = new RecordingNavigator();
@@ -134,7 +132,7 @@ namespace VideoConverter.Tests.MiroVia
                     else if ((window = shown as ProgressViewModel) != null)
                     {
                         watch?.Invoke(window.Manager);
-                        RunUntil(() => window.IsCompleted);
+                        JobThread.RunUntil(() => window.IsCompleted);
                     }
                 };
                 _services = new AppServices(new Regedit(_path));
@@ -150,48 +148,6 @@ namespace VideoConverter.Tests.MiroVia
             });
             Assert.True(window.IsCompleted);
             return window;
-        }
-
-        private static void OnJobThread(Action job)
-        {
-            ExceptionDispatchInfo error = null;
-            var thread = new Thread(() =>
-            {
-                // as WPF's context, callbacks (the remux's) come back on the job's dispatcher
-                SynchronizationContext.SetSynchronizationContext(new DispatcherContext());
-                try
-                {
-                    job();
-                }
-                catch (Exception e)
-                {
-                    error = ExceptionDispatchInfo.Capture(e);
-                }
-            });
-            thread.Start();
-            thread.Join();
-            error?.Throw();
-        }
-
-        private static void RunUntil(Func<bool> done)
-        {
-            var frame = new DispatcherFrame();
-            var end = DateTime.Now.AddSeconds(60);
-            var watch = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
-            watch.Tick += (s, e) => frame.Continue = !done() && DateTime.Now < end;
-            watch.Start();
-            Dispatcher.PushFrame(frame);
-            watch.Stop();
-        }
-
-        private class DispatcherContext : SynchronizationContext
-        {
-            private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
-
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                _dispatcher.BeginInvoke(DispatcherPriority.Normal, d, state);
-            }
         }
 
         [Fact]
@@ -232,7 +188,7 @@ namespace VideoConverter.Tests.MiroVia
             Assert.True(File.Exists(Path.Combine(videoTs, "VTS_02_1.VOB")));
 
             // a copy of the disc burned to the drive, where the stand-in has no disc
-            OnJobThread(() =>
+            JobThread.Run(() =>
             {
                 Assert.True(manager.BurnCopy(BurnManager.CheckDiscResult.Empty));
                 window.ShowProgress();

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
-using System.Windows.Threading;
 using DiscUtils.Iso9660;
 using VideoConverter.Models;
 using ConverterCommon.Models.Manager;
+using VideoConverter.Tests.Helpers;
 using Xunit;
 
 namespace VideoConverter.Tests.MiroVia
@@ -72,15 +72,12 @@ namespace VideoConverter.Tests.MiroVia
                 var burner = DravotoBurner.CreateBurner();
                 burner.Init(DravotoBurner.BurnProjectType.DVD, iso, true);
 
-                // the burn starts on the dispatcher: it runs here until the burn ends
-                var frame = new DispatcherFrame();
-                var end = DateTime.Now.AddSeconds(20);
-                var watch = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
-                watch.Tick += (s, e) => frame.Continue = burner.BurnState == OperationState.Working && DateTime.Now < end;
-                watch.Start();
-                burner.Burn(folder, "MOVIE");
-                Dispatcher.PushFrame(frame);
-                watch.Stop();
+                // the burn starts on the dispatcher: it runs until the burn ends
+                JobThread.Run(() =>
+                {
+                    burner.Burn(folder, "MOVIE");
+                    JobThread.RunUntil(() => burner.BurnState != OperationState.Working);
+                });
 
                 Assert.Equal(OperationState.Finished, burner.BurnState);
                 using (var stream = File.OpenRead(iso))

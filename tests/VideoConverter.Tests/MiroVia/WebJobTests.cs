@@ -1,9 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.ExceptionServices;
 using System.Threading;
-using System.Windows.Threading;
 using Common;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
@@ -63,28 +61,12 @@ namespace VideoConverter.Tests.MiroVia
         private ConversionSuperSpeedPackProgressViewModel Convert(MainViewModel mainViewModel)
         {
             ConversionSuperSpeedPackProgressViewModel window = null;
-            ExceptionDispatchInfo error = null;
-            var thread = new Thread(() =>
+            JobThread.Run(() =>
             {
-                try
-                {
-                    mainViewModel.ChooseFormat("MP4");
-                    window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(_navigator.Shown.Last());
-                    var frame = new DispatcherFrame();
-                    var end = DateTime.Now.AddSeconds(90);
-                    var watch = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100) };
-                    watch.Tick += (s, e) => frame.Continue = !window.IsCompleted && DateTime.Now < end;
-                    watch.Start();
-                    Dispatcher.PushFrame(frame);
-                }
-                catch (Exception e)
-                {
-                    error = ExceptionDispatchInfo.Capture(e);
-                }
+                mainViewModel.ChooseFormat("MP4");
+                window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(_navigator.Shown.Last());
+                JobThread.RunUntil(() => window.IsCompleted);
             });
-            thread.Start();
-            thread.Join();
-            error?.Throw();
             return window;
         }
 
