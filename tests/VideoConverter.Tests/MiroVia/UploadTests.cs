@@ -74,7 +74,7 @@ namespace VideoConverter.Tests.MiroVia
             var manager = new UploadManager(settings, new LogoJoiner(null), new WatermarkService("MiroVia"), _options, () => false, new TempFolderManager(_options),
                 null, new ApplicationSettings(_regedit), downloader);
             Assert.True(manager.Upload());
-            // the converter's poll starts the engine and pumps the window's messages (App.DoEvents), which need WPF: it is stopped at once
+            // these jobs are looked at, not run: the converter is stopped at once
             manager.Converter.Close();
             return manager;
         }
@@ -84,29 +84,6 @@ namespace VideoConverter.Tests.MiroVia
             for (int i = 0; i < 300 && !condition(); i++)
                 Thread.Sleep(100);
             Assert.True(condition());
-        }
-
-        [Fact]
-        public void AnEditedVideoIsConvertedForYouTubeThenUploadedAndItsTempFileDeleted()
-        {
-            var track = new VideoTrack { FileName = _clip, Title = "clip", Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(2) };
-            UploadManager manager = StartUpload(track);
-
-            ConvertSource source = manager.Converter.SourceQueue.Single();
-            Assert.Equal(ProcessState.Converting, manager.TrackManagers[0].State);
-            Assert.Equal(_options.TempFolder, Path.GetDirectoryName(source.OutputPath));
-            Assert.Equal("mp4", source.FormatFile.FormatBSTR);
-
-            // With the poll stopped the output is written where the engine would, and the source reported done.
-            File.WriteAllBytes(source.OutputPath, new byte[4 * 262144]);
-            source.State = OperationState.Finished;
-            manager.Converter.ConvertFinishedCall(0);
-
-            WaitFor(() => manager.Uploader.State == OperationState.Done);
-            Assert.Equal(ProcessState.Uploaded, manager.TrackManagers[0].State);
-            Assert.StartsWith("http://www.youtube.com/watch?v=", manager.TrackManagers[0].FileName);
-            Assert.Equal(100, manager.Uploader.Progress);
-            Assert.False(File.Exists(source.OutputPath));
         }
 
         [Fact]
@@ -154,15 +131,19 @@ namespace VideoConverter.Tests.MiroVia
             public void Run() { while (_posted.TryDequeue(out var action)) action(); }
         }
 
-        private ConversionSuperSpeedPackProgressViewModel UploadFromTheYoutubeEntry(params string[] titles)
+        /// <summary>
+        /// The files uploaded from the Youtube entry, each a minute of a clip (cut from two minutes when edited, so converted first),
+        /// until the progress window ends; the converter polls as its timer would.
+        /// </summary>
+        private ConversionSuperSpeedPackProgressViewModel UploadFromTheYoutubeEntry(bool edited, params string[] titles)
         {
             var navigator = new RecordingNavigator();
             var mainViewModel = new AppServices(_regedit).CreateMainViewModel(navigator, null);
             foreach (var title in titles)
             {
                 string file = Path.Combine(_dir, title + ".avi");
-                File.Copy(_clip, file);
-                Track.Tracks.Add(new VideoTrack { FileName = file, Title = title, Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(1) });
+                File.Copy(OneClipJobTestBase.MediaClip, file);
+                Track.Tracks.Add(new VideoTrack { FileName = file, Title = title, Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(edited ? 2 : 1) });
             }
             File.Delete(Path.Combine(_dir, "gone.avi"));
             var ui = new UiThread();
@@ -177,14 +158,16 @@ namespace VideoConverter.Tests.MiroVia
             }
 
             var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(navigator.Shown.Single());
-            WaitFor(() => { ui.Run(); window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
+            var converter = ((UploadManager)window.Manager).Converter;
+            WaitFor(() => { converter.CheckConvertStatus(null, EventArgs.Empty); ui.Run(); window.CheckProgress(null, EventArgs.Empty); return window.IsCompleted; });
+            converter.Close();
             return window;
         }
 
         [Fact]
         public void TheYoutubeEntrySignsInAndUploadsEachFileToItsOwnVideo()
         {
-            var window = UploadFromTheYoutubeEntry("first", "second");
+            var window = UploadFromTheYoutubeEntry(false, "first", "second");
 
             Assert.Equal(ProcessState.Uploaded, window.Manager.State);
             var links = window.Manager.TrackManagers.Select(t => t.FileName).ToList();
@@ -195,11 +178,23 @@ namespace VideoConverter.Tests.MiroVia
         [Fact]
         public void AFileGoneBeforeTheUploadEndsItsRowInErrorAndTheWindowEnds()
         {
-            var window = UploadFromTheYoutubeEntry("first", "gone");
+            var window = UploadFromTheYoutubeEntry(false, "first", "gone");
 
             var rows = window.Manager.TrackManagers;
             Assert.Equal(ProcessState.ErrorUpload, rows.Single(row => row.Name == "gone").State);
             Assert.StartsWith("http://www.youtube.com/watch?v=", rows.Single(row => row.Name == "first").FileName);
+        }
+
+        [Fact]
+        public void AnEditedVideoIsConvertedForYouTubeThenUploadedAndItsTempFileDeleted()
+        {
+            var window = UploadFromTheYoutubeEntry(true, "edited");
+
+            var row = window.Manager.TrackManagers.Single();
+            Assert.Equal(OperationState.Finished, ((UploadManager)window.Manager).Converter.SourceQueue.Single().State);
+            Assert.Equal(ProcessState.Uploaded, row.State);
+            Assert.StartsWith("http://www.youtube.com/watch?v=", row.FileName);
+            Assert.Empty(Directory.GetFiles(Options.Instance.TempFolder, "edited*"));
         }
     }
 }

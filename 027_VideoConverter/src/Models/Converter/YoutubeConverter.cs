@@ -228,7 +228,7 @@ namespace VideoConverter.Models.Converter
         {
             // This runs on the timer. It pumps the UI message loop so the window stays responsive
             // while polling.
-            VideoConverter.App.DoEvents(null);
+            DoEvents();
 
             _logger.Debug("CheckConvertStatus");
             // While a pause is waiting to take effect, polling stops here until the pause is
@@ -867,7 +867,7 @@ namespace VideoConverter.Models.Converter
                         // size.
                         while (track.IsSizeCalculating)
                         {
-                            VideoConverter.App.DoEvents(null);
+                            DoEvents();
 
                             if (State == OperationState.Stopped || State == OperationState.Canceled)
                             {
