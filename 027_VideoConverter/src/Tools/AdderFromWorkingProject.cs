@@ -99,7 +99,7 @@ namespace VideoConverter.Tools.WorkingProject
 
         /// <summary>
         /// Gives the track its opened file: duration, formats (the file's video format keeps its sample aspect) and, for a
-        /// video, the file's audio tracks.
+        /// video, its original duration and the file's audio tracks.
         /// </summary>
         internal static void SetMediaSource(Track track, MediaSource source)
         {
@@ -110,6 +110,7 @@ namespace VideoConverter.Tools.WorkingProject
             track.AudioFormat = source.GetTrackCodecFormat(FM_TRACK_TYPE.FM_TRACK_AUDIO, 0) as WelroTo.FormatCodecAudio;
             if (track is VideoTrack video)
             {
+                video.OriginalDuration = track.Duration;
                 for (int i = 0; i < source.GetTrackCount(FM_TRACK_TYPE.FM_TRACK_AUDIO); i++)
                     video.CollectionAudioProps.Add(source.GetTrackCodecFormat(FM_TRACK_TYPE.FM_TRACK_AUDIO, i));
             }
@@ -137,6 +138,8 @@ namespace VideoConverter.Tools.WorkingProject
             track.DeleteInterval = new DeleteInterval();
             foreach (var interval in project.DeleteInterval ?? Enumerable.Empty<WorkingProject.DeleteIntervalProject>())
                 track.DeleteInterval.AddInterval(interval.StartTime, interval.EndTime);
+            track.MediaSource?.SetDeleteInterval(track.DeleteInterval);
+            track.Duration = track.DeleteInterval.Source2Result(track.Duration.Convert()).Convert();
             track.IsEdited = project.IsTrackEdited;
             track.IsFrameCropped = project.IsFrameCropped;
             track.IsFrameCroppedManually = project.IsFrameCroppedManually;

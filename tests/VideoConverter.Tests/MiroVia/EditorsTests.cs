@@ -11,6 +11,7 @@ using ConverterCommon.Models.Tracks;
 using FMMediaSourceLib;
 using FMTransformBaseLib;
 using VideoConverter.Tests.Helpers;
+using WelroTo;
 using Xunit;
 
 namespace VideoConverter.Tests.MiroVia
@@ -89,6 +90,32 @@ namespace VideoConverter.Tests.MiroVia
 
             Assert.Equal(Branded(slideShow.ImageFileNameList[0], slideShow.ImageFileNameList[1], song, song, song), File.ReadAllBytes(source.OutputPath));
             Assert.Equal("AAC", source.AudioFormat.CodecBSTR);
+        }
+
+        [Fact]
+        public void AnAudioRowConvertsWithItsPictureOrItsVisualisationAtTheOutputFrame_WatermarkedOnceEachTime()
+        {
+            string song = Path.Combine(_dir, "song.wav");
+            SilentWave.Write(song, 8000, 8000);
+            var audio = new AudioTrack { FileName = song, Title = "song", Duration = TimeSpan.FromSeconds(1), ImageFileName = Picture("cover.png", 4) };
+            Track.Tracks.Clear();
+            Track.Tracks.Add(audio);
+
+            ConvertSource source = Converted();
+
+            Assert.Equal(Branded(audio.ImageFileName, song), File.ReadAllBytes(source.OutputPath));
+            var picture = (FormatCodecVideo)((MediaSource)((MediaSourceJoinClass)source.MediaSourceJoin).Sources[0].Source).GetTrackCodecFormat(16, 0);
+            Assert.Equal(new[] { 1280, 720 }, new[] { source.VideoFormat.Width, source.VideoFormat.Height });
+            Assert.Equal(new[] { 1280, 720 }, new[] { picture.Width, picture.Height });
+
+            audio.IsImageVisualization = false;
+            source = Converted();
+
+            var visualization = (TransformVisualisation2Class)audio.MediaSource.GetTrackTransform(32, 0);
+            Assert.Same(source.VideoFormat, visualization.FormatVideo);
+            Assert.Equal(audio.VisualisationPreset, visualization.GetActivePreset());
+            var video = (MediaSource)((MediaSourceJoinClass)source.MediaSourceJoin).Sources[0].Source;
+            Assert.Equal(1, ((TransformQueueClass)video.GetTrackTransform(16, 0)).GetCount());
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         /// <summary>The track list's rows without their pictures (the rows' images need WPF, which Mono lacks).</summary>
-        private class Rows : TrackViewModelFactory
+        internal class Rows : TrackViewModelFactory
         {
             public Rows() : base(null, null, null)
             {
@@ -229,6 +229,21 @@ namespace VideoConverter.Tests.MiroVia
             mainViewModel.RemoveAllTracks();
             Assert.Empty(mainViewModel.Tracks);
             Assert.Empty(Track.Tracks);
+        }
+
+        [Fact]
+        public void ARestoredCutTrackKeepsItsCutLengthAndItsSourcePlaysTheCut()
+        {
+            var mainViewModel = NewMainViewModel();
+            mainViewModel.AddFiles(new[] { NewClip("interview.avi") });
+            var interview = (VideoTrack)Track.Tracks.Single();
+            interview.Cut(TimeSpan.FromMilliseconds(200), TimeSpan.FromMilliseconds(500));
+            WorkingProject.SaveProject(_projectName);
+
+            Track.Tracks.Clear();
+            var restored = (VideoTrack)Restarted().Tracks.Cast<TrackViewModel>().Single().Track;
+            Assert.Equal(interview.Duration, restored.Duration);
+            Assert.Equal(200000, restored.MediaSource.GetDeleteInterval().Source2Result(500000));
         }
 
         [Fact]

@@ -22,6 +22,7 @@ using VideoConverter.Models.DownloadURL;
 using VideoConverter.Models.Manager;
 using VideoConverter.Models.Manager.YouTubeUploader;
 using VideoConverter.Tests.Helpers;
+using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.ProgressViewModels;
 using Xunit;
 
@@ -183,6 +184,19 @@ namespace VideoConverter.Tests.MiroVia
             var rows = window.Manager.TrackManagers;
             Assert.Equal(ProcessState.ErrorUpload, rows.Single(row => row.Name == "gone").State);
             Assert.StartsWith("http://www.youtube.com/watch?v=", rows.Single(row => row.Name == "first").FileName);
+        }
+
+        [Fact]
+        public void ADroppedFileIsUploadedAsItIsWithoutAConversion()
+        {
+            string file = Path.Combine(_dir, "dropped.avi");
+            File.Copy(OneClipJobTestBase.MediaClip, file);
+            new MainViewModel(_regedit, new Dictionary<string, SettingsBase>(), null, null, null, null, new ProjectTests.Rows()).AddFiles(new[] { file });
+
+            var window = UploadFromTheYoutubeEntry(false);
+
+            Assert.Empty(((UploadManager)window.Manager).Converter.SourceQueue);
+            Assert.StartsWith("http://www.youtube.com/watch?v=", window.Manager.TrackManagers.Single().FileName);
         }
 
         [Fact]

@@ -38,7 +38,8 @@ namespace ConverterCommon.Models
 
         /// <summary>
         /// A track as the engine converts it: its file (a downloaded track's open source) with its
-        /// cuts and rotation; a slide show built from its pictures and soundtrack.
+        /// cuts and rotation; a slide show built from its pictures and soundtrack; an audio track with its picture for a
+        /// video output.
         /// </summary>
         public virtual MediaSourceStreams OpenEditedSource(Track track, Preset preset)
         {
@@ -57,10 +58,41 @@ namespace ConverterCommon.Models
             if (video?.DeleteInterval != null)
                 track.MediaSource.SetDeleteInterval(video.DeleteInterval);
             // the track's source keeps no transform of an earlier job (its watermark): only the rotation
-            if (video != null)
-                track.MediaSource.SetTrackTransform(16, 0, video.RotateMode > FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_0_DEG
-                    ? new TransformRotate { RotateMode = (int)video.RotateMode } : null);
+            track.MediaSource.SetTrackTransform(16, 0, video?.RotateMode > FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_0_DEG
+                ? new TransformRotate { RotateMode = (int)video.RotateMode } : null);
+            var audio = track as AudioTrack;
+            if (audio != null && SettingsBase.CurrentFormat != "MP3")
+                return OpenEditedSource(audio);
             return track.MediaSource as MediaSourceStreams;
+        }
+
+        /// <summary>
+        /// An audio track as a video output takes it, at the output frame: its sound with the editor's picture (kept
+        /// still for the sound's length), or with the visualisation the sound draws.
+        /// </summary>
+        public virtual MediaSourceStreams OpenEditedSource(AudioTrack track)
+        {
+            FormatCodecVideo frame = GetOutputVideoFormat();
+            var reader = new MediaSourceSyncReader();
+            reader.AddTrack(32, 0, track.MediaSource, 0);
+            TransformVisualisation2 visualization = null;
+            if (!track.IsImageVisualization)
+            {
+                visualization = new TransformVisualisation2();
+                visualization.Init(frame, 0, track.VisualisationPreset);
+                reader.AddTrack(16, 0, track.MediaSource, 0);
+            }
+            track.MediaSource.SetTrackTransform(32, 0, visualization);
+            MediaSourceImage picture = new MediaSourceImage();
+            if (track.IsImageVisualization && picture.Open(track.ImageFileName) == 0)
+            {
+                picture.PanoramaEnabled = 0;
+                picture.DurationOriginal = ((IMediaSourceStreams)track.MediaSource).Duration;
+                if (frame != null)
+                    picture.SetSizeBySampleAspect(frame.Width, frame.Height, 1, 1);
+                reader.AddTrack(16, 0, picture, 0);
+            }
+            return reader;
         }
 
         /// <summary>

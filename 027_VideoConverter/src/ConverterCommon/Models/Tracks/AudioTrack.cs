@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using WelroTo;
 
 namespace ConverterCommon.Models.Tracks
 {
@@ -10,6 +11,16 @@ namespace ConverterCommon.Models.Tracks
         public string FileName { get; set; }
 
         public string ImageFileName { get; set; }
+
+        /// <summary>
+        /// The frame its picture or visualisation is drawn at, as a slide show's: the HD frame at 25 fps (the file has no
+        /// video).
+        /// </summary>
+        public override FormatCodecVideo VideoFormat
+        {
+            get { return new FormatCodecVideo { Width = ConverterBase.HDWidth, Height = ConverterBase.HDHeight, FrameRate = 25 }; }
+            set { }
+        }
 
         /// <summary>
         /// False when the picture is drawn from the sound by the visualisation VisualisationPreset.
