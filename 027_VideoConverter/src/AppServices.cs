@@ -188,7 +188,7 @@ namespace VideoConverter
         public Options Options { get; }
         public IEnvironmentProvider EnvironmentProvider { get; }
         public IAnalytics Analytics { get; }
-        public IDravotoDialogShower DialogShower { get; }
+        public IDravotoDialogShower DialogShower { get; set; }
         public BusinessLicenseManager BusinessLicenseManager { get; }
         public ILicenseManagers LicenseManagers { get; }
         public GoldPack GoldPack { get; private set; }

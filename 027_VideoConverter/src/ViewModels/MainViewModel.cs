@@ -134,14 +134,14 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
-        /// A format button was chosen: the format becomes SettingsBase.CurrentFormat, which the conversion and the project read, and its settings dialog opens.
+        /// A format button was chosen: the format becomes SettingsBase.CurrentFormat, which the conversion and the project read, and its settings dialog opens when the list has a track.
         /// </summary>
         public void ChooseFormat(string format)
         {
             SettingsBase.CurrentFormat = format;
             SettingsBase settings;
             SettingsList.TryGetValue(format, out settings);
-            if (settings != null)
+            if (settings != null && Track.Tracks.Count > 0)
                 PropertiesViewModelFactory?.Create(format, SettingsList, this, WorkingProject)?.ShowProperties();
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Input;
 using Analytics;
@@ -253,6 +254,7 @@ namespace VideoConverter.ViewModels
         {
             InitCalculationOutputFormatProperties();
             SettingsBase.RewriteExistenedFile = false;
+            FormatSettings.OutputFileName = Track.Tracks.LastOrDefault()?.Title + "." + _settings.Preset.FormatFile.Extension;
             FormatSettings.CorrectnessFileSizeFactor = 1;
             CalculateOutputFormatProperties(true);
             OutputPathSelectedIndex = FormatSettings.OutputPathCurrentIndex == -1 ? 0 : FormatSettings.OutputPathCurrentIndex;

@@ -19,6 +19,8 @@ using VideoConverter.Models.Manager;
 using VideoConverter.Tools.LicenseManagers;
 using WelroTo;
 using Xunit;
+using VideoConverter.Tests.Helpers;
+using VideoConverter.ViewModels;
 using Regedit = Common.Tools.Regedit;
 
 namespace VideoConverter.Tests.MiroVia
@@ -172,6 +174,32 @@ namespace VideoConverter.Tests.MiroVia
 
             Assert.Equal(ProcessState.Finished, manager.State);
             Assert.Equal(new[] { Common.QuavaLia.MsgTextErrInitiTunes }, dialogs.Texts);
+        }
+
+        [Fact]
+        public void AFolderTypedInTheDialogThatCantBeMadeIsSaidAndNoJobStarts()
+        {
+            // under a file: the folder can't be made
+            string folder = Path.Combine(_logo, "out");
+            var dialogs = new Dialogs();
+            var navigator = new RecordingNavigator
+            {
+                User = shown =>
+                {
+                    var dialog = (VideoFormatPropertiesViewModel)shown;
+                    dialog.OutputPathTextChangedManual = true;
+                    dialog.OutputPathCurrent = folder;
+                    dialog.ConvertCommand.Execute(null);
+                }
+            };
+            _services = new AppServices(new Regedit(_path)) { DialogShower = dialogs };
+
+            var mainViewModel = _services.CreateMainViewModel(navigator, null);
+            mainViewModel.Tracks.Add(new ProjectTests.Row(Track.Tracks[0]));
+            mainViewModel.ChooseFormat("MP4");
+
+            Assert.Equal(new[] { string.Format(Common.QuavaLia.MsgTextErrorCanNotCreateOutputDirectory, folder) }, dialogs.Texts);
+            Assert.Single(navigator.Shown);
         }
 
         private sealed class Dialogs : IDravotoDialogShower

@@ -15,6 +15,7 @@ using ConverterCommon.Models.RemoveBranding;
 using ConverterCommon.Models.Tracks;
 using Microsoft.Win32;
 using VideoConverter.Services;
+using VideoConverter.Tests.Monetization;
 using VideoConverter.Tools.WorkingProject;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.ProgressViewModels;
@@ -93,7 +94,7 @@ namespace VideoConverter.Tests.MiroVia
         {
             FormatSettings.OutputPathCollection.Add(new OutputPathViewModel(null, recentFolder));
             var settings = new FormatSettings("MP4");
-            var job = manager = new ConvertManager(settings, _options, () => false, new TempFolderManager(_options), null, null, null, null, false, null, null);
+            var job = manager = new ConvertManager(settings, _options, () => false, new TempFolderManager(_options), null, null, null, null, false, null, new RecordingDialogs());
             var progress = new ConversionProgressUiService(() => new ConversionSuperSpeedPackProgressViewModel(job, _options,
                 new SuperSpeedPackProgressViewModel(() => { }), settings, null, new PaymentParametersBuilder(), () => { }, null, _navigator, null,
                 CultureInfo.InvariantCulture, null, null, null, null) { ConversionTimeEstimator = new ConversionTimeEstimator() });

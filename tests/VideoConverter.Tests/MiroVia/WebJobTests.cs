@@ -57,13 +57,13 @@ namespace VideoConverter.Tests.MiroVia
             return mainViewModel;
         }
 
-        /// <summary>Converts the list to MP4 and runs the job's progress window until it ends, on a thread whose dispatcher runs only this job's timers.</summary>
-        private ConversionSuperSpeedPackProgressViewModel Convert(MainViewModel mainViewModel)
+        /// <summary>Converts the list (to MP4 unless told) and runs the job's progress window until it ends, on a thread whose dispatcher runs only this job's timers.</summary>
+        private ConversionSuperSpeedPackProgressViewModel Convert(MainViewModel mainViewModel, string format = "MP4")
         {
             ConversionSuperSpeedPackProgressViewModel window = null;
             JobThread.Run(() =>
             {
-                mainViewModel.ChooseFormat("MP4");
+                mainViewModel.ChooseFormat(format);
                 window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(_navigator.Shown.Last());
                 JobThread.RunUntil(() => window.IsCompleted);
             });
@@ -113,6 +113,19 @@ namespace VideoConverter.Tests.MiroVia
                 Assert.Equal(ProcessState.Finished, rows.Single(row => row.Name == "kept").State);
                 AssertHoldsTheClip(Path.Combine(_folder, "kept.mp4"));
             }
+        }
+
+        [Fact]
+        public void AnHtml5JobWhoseDownloadsAllFailEndsInError()
+        {
+            MainViewModel mainViewModel;
+            using (var closing = MediaServer())
+                mainViewModel = Paste(closing.Address + "video/gone.mp4");
+
+            var window = Convert(mainViewModel, "HTML5");
+
+            Assert.True(window.IsCompleted);
+            Assert.Equal(ProcessState.Error, window.Manager.State);
         }
 
         /// <summary>Every event of a download and of opening its converted file has a sender; the senders post through the local server.</summary>

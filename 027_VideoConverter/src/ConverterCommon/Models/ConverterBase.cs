@@ -436,7 +436,10 @@ namespace ConverterCommon.Models
                     ConvertFinishedCall(CurrentTrackIndex);
                 }
                 foreach (ConvertSource source in SourceQueue.Where(s => s.State == OperationState.Wait))
+                {
                     source.State = OperationState.Cancelled;
+                    StateChangedCall(SourceQueue.IndexOf(source));
+                }
                 if (State == OperationState.Paused)
                     _timer.Start();
                 State = OperationState.Cancelling;

@@ -268,6 +268,7 @@ namespace VideoConverter.Models.Converter
             {
                 Close();
                 Error = ErrorType.CorruptedSource;
+                State = OperationState.Error;
             }
 
             // When the converter is idle, either the finished format is handled or the next queued

@@ -126,7 +126,7 @@ namespace ConverterCommon.Models.Manager
 
         /// <summary>
         /// Starts converting the program's tracks, the web tracks once each is downloaded; false (nothing started) when
-        /// there are none, or the output or temp folder can't be made.
+        /// there are none, or the output folder (a message says so) or temp folder can't be made.
         /// </summary>
         public override bool Convert()
         {
@@ -138,7 +138,11 @@ namespace ConverterCommon.Models.Manager
             Converter.Tracks.Clear();
             Converter.Tracks.AddRange(Track.Tracks.Where(t => !(t is URLTrackBase)));
             if (!Converter.PrepareToConvert(Track.Tracks.Count))
+            {
+                if (Converter.State == OperationState.Error && Converter.Error == ErrorType.CanNotCreateOutputDirectory)
+                    _dravotoDialogShower.Show(QuavaLia.MsgTitleConversionError, string.Format(QuavaLia.MsgTextErrorCanNotCreateOutputDirectory, FormatSettings.OutputDirectory));
                 return false;
+            }
             double sizeInBytes = Converter.CreateSourceQueue();
             if (!CreateTempFolder((long)sizeInBytes))
                 return false;
