@@ -66,6 +66,7 @@ using VideoConverter.ViewModels.Packs.Advertising;
 using Common.Advertising.Pages.ViewModel;
 using Common.Advertising.ViewModel;
 using VideoConverter.Views;
+using NLog;
 
 namespace VideoConverter
 {
@@ -114,6 +115,7 @@ namespace VideoConverter
         private const string MediaInfoUrl = "https://media-info.example/";
         private const int FunnelsBatchSize = 10;
 
+        private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
         private readonly GoogleAnalyticsSender _googleAnalyticsSender;
         private readonly OfferCurrencyProvider _currency;
         private readonly ReactivateKeyService _reactivateKeyService;
@@ -142,6 +144,8 @@ namespace VideoConverter
             var sessionId = ApplicationSettings.SessionId.ToString();
             var country = RegionInfo.CurrentRegion.TwoLetterISORegionName;
             _googleAnalyticsSender = new GoogleAnalyticsSender(httpClient, userId);
+            var feedbackAnalyticsCollectorProvider = new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Feedback",
+                () => ApplicationSettings.IsStatisticsInstalled);
             Analytics = new Analytics.Analytics(!ApplicationSettings.IsStatisticsInstalled, new IAnalyticsSender[]
             {
                 _googleAnalyticsSender,
@@ -152,7 +156,8 @@ namespace VideoConverter
                     ShortAppName = ApplicationShortName }, httpClient),
                 new FunnelEventSender(new AccumulativeHttpSender(httpClient, new Uri(FunnelsUrl), FunnelsBatchSize), userId, sessionId, ApplicationShortName),
                 new DravotoAnalyticsSender(httpClient, DravotoAnalyticsUrl, userId, new UserBehaviour { AllowedSendToServer = ApplicationSettings.IsStatisticsInstalled }),
-                new MediaInfoSender(httpClient, userId, sessionId, ApplicationShortName, new Uri(MediaInfoUrl))
+                new MediaInfoSender(httpClient, userId, sessionId, ApplicationShortName, new Uri(MediaInfoUrl)),
+                new FeedbackAnalyticsSender(feedbackAnalyticsCollectorProvider)
             }, new ElapsedTimer());
 
             DialogShower = new DravotoDialogShower();
@@ -176,7 +181,8 @@ namespace VideoConverter
             AnalyticsCollectorsProvider = new AnalyticsCollectorsProvider(null, null, null, null,
                 new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Remove Branding", () => ApplicationSettings.IsStatisticsInstalled),
                 null, null, null, null, null, null, null,
-                new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Mega Pack", () => ApplicationSettings.IsStatisticsInstalled), null);
+                new AnalyticsCollectorProvider(GATrackingBuckets.FVCPackTrackingID, userId, "Mega Pack", () => ApplicationSettings.IsStatisticsInstalled),
+                feedbackAnalyticsCollectorProvider);
             LogoJoiner = new LogoJoiner(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logo.png"));
             WatermarkService = new WatermarkService(ApplicationName);
             FeedbackDisplayCondition = new FeedbackDisplayCondition(new FirstLaunchAfterUpdateDetector(regedit, version), Options,
@@ -272,7 +278,7 @@ namespace VideoConverter
         /// <summary>
         /// With the gift feature on, the gift experiment is rolled once and kept where the product updater reads it; started from the
         /// updater's gift popup (--WithGift) in the gift's group, the program takes the gift: its key is the Web Pack's, checked by the licence server.
-        /// True when the gift was taken.
+        /// True when the gift was taken; a gift server that does not answer gives no gift.
         /// </summary>
         public bool TakeGift(IList<string> arguments, IRegedit giftExperimentRegedit)
         {
@@ -280,8 +286,16 @@ namespace VideoConverter
                 || new GiftExperimentFactory(giftExperimentRegedit).GetExperiment().Variant != GiftExperimentVariants.With_Gift
                 || !arguments.Contains("--WithGift"))
                 return false;
-            new GiftManager(new WebClient(), ApplicationSettings.UserID.ToString(),
-                new WebPackLicenseKeySetter(Options, LicenseManagers.WebPackLicenseManager), EnvironmentProvider, Regedit).GetGift();
+            try
+            {
+                new GiftManager(new WebClient(), ApplicationSettings.UserID.ToString(),
+                    new WebPackLicenseKeySetter(Options, LicenseManagers.WebPackLicenseManager), EnvironmentProvider, Regedit).GetGift();
+            }
+            catch (System.Net.WebException ex)
+            {
+                _logger.Warn(ex, "Gift server did not answer");
+                return false;
+            }
             return true;
         }
 
@@ -425,12 +439,13 @@ namespace VideoConverter
 
         /// <summary>
         /// Saves the options the session changed (such as the shown counters), removes the session's autosave (a normal exit leaves nothing
-        /// to restore) and sends what the analytics still hold; called once when the program ends.
+        /// to restore), tells the analytics the program closes (the funnel sends its records) and sends what they still hold; called once when the program ends.
         /// </summary>
         public void Shutdown()
         {
             Options.WriteToRegistry();
             WorkingProject.RemoveProject();
+            Analytics.HandleEvent(new Analytics.Events.Common.CloseApplicationEvent());
             _googleAnalyticsSender.HandleApplicationShutdown();
             GAnalytics.GAnalytics.GAnalyticsWaiter.Instance.WaitWorkCompleted();
         }

@@ -524,6 +524,22 @@ namespace Monetization.Payments
                 case Products.DravotoIceland10Percent:
                     return "dravoto-mega-pack-1-week-sub-promotion-10";
 
+                // Placeholders: the PayPal ids of the Mega Pack offer wall's products are not in the tree.
+                case Products.FvcMegaPackTrialInMegaOnly:
+                    return "<PAYPAL_PRODUCT_ID_FVC_MEGA_PACK_TRIAL_IN_MEGA_ONLY>";
+
+                case Products.FvcMegaPackMonthly:
+                    return "<PAYPAL_PRODUCT_ID_FVC_MEGA_PACK_MONTHLY>";
+
+                case Products.FvcMegaPackMonthlyPure:
+                    return "<PAYPAL_PRODUCT_ID_FVC_MEGA_PACK_MONTHLY_PURE>";
+
+                case Products.DravotoMegaPack:
+                    return "<PAYPAL_PRODUCT_ID_DRAVOTO_MEGA_PACK>";
+
+                case Products.MegaPackEverywhere:
+                    return "<PAYPAL_PRODUCT_ID_MEGA_PACK_EVERYWHERE>";
+
                 // Undefined is rejected separately so an unset product can be told apart from one
                 // that simply has no mapping.
                 case Products.Undefined:

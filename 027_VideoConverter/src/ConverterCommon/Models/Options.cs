@@ -14,9 +14,11 @@ namespace ConverterCommon.Models
     public class Options : IOptions
     {
         /// <summary>
-        /// The Subtitles Pack's key is kept under the name the migration tool writes; every licence key is kept DPAPI-protected, as it writes them.
+        /// The Subtitles Pack's key and the Remove Branding pack's activation are kept under the names the migration tool writes; every licence
+        /// key is kept DPAPI-protected, as it writes them.
         /// </summary>
         private const string SubtitlesLicenseKeyName = "SubtitlesLicenseKey";
+        private const string RemoveBrandingActivatedName = "RemoveBrandingPackActivated";
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
         private readonly IRegedit _regedit;
 
@@ -75,7 +77,7 @@ namespace ConverterCommon.Models
             GoldPackActivated = _regedit.GetValue(nameof(GoldPackActivated), false);
             BusinessLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(BusinessLicenseKey), string.Empty));
             RemoveBrandingLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(RemoveBrandingLicenseKey), string.Empty));
-            RemoveBrandingActivated = _regedit.GetValue(nameof(RemoveBrandingActivated), false);
+            RemoveBrandingActivated = _regedit.GetValue(RemoveBrandingActivatedName, false);
             WebPackLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(WebPackLicenseKey), string.Empty));
             WebPackActivated = _regedit.GetValue(nameof(WebPackActivated), false);
             SuperSpeedPackLicenseKey = DataProtection.DecodeString(_regedit.GetValue(nameof(SuperSpeedPackLicenseKey), string.Empty));
@@ -103,7 +105,7 @@ namespace ConverterCommon.Models
             _regedit.SetValue(nameof(GoldPackActivated), GoldPackActivated);
             _regedit.SetValue(nameof(BusinessLicenseKey), DataProtection.EncodeString(BusinessLicenseKey));
             _regedit.SetValue(nameof(RemoveBrandingLicenseKey), DataProtection.EncodeString(RemoveBrandingLicenseKey));
-            _regedit.SetValue(nameof(RemoveBrandingActivated), RemoveBrandingActivated);
+            _regedit.SetValue(RemoveBrandingActivatedName, RemoveBrandingActivated);
             _regedit.SetValue(nameof(WebPackLicenseKey), DataProtection.EncodeString(WebPackLicenseKey));
             _regedit.SetValue(nameof(WebPackActivated), WebPackActivated);
             _regedit.SetValue(nameof(SuperSpeedPackLicenseKey), DataProtection.EncodeString(SuperSpeedPackLicenseKey));
