@@ -167,7 +167,8 @@ namespace VideoConverter.Models
             _DVDMenu = new CDVDMenu();
 
             CurrentTrackIndex = -1;
-            State = OperationState.Ready;
+            // set up, not started: Ready reads as a finished source
+            State = OperationState.Wait;
 
             // Only the disc-image action needs the output directory up front. Failing to create it
             // sets CantCreateFiles and returns false.
@@ -206,6 +207,21 @@ namespace VideoConverter.Models
             SourceQueue.Add(new ConvertSource { Name = _DVDSettings.DiscName, Duration = TotalDuration, State = OperationState.Wait, OutputPath = OutputFolder });
             _sizeInBytes = SettingsBase.FileSize(_DVDSettings.AudioFormat, _DVDSettings.VideoFormat?.Bitrate ?? 0, MicroSecsToTimeSpanConverter.Convert(TotalDuration));
             return _sizeInBytes;
+        }
+
+        /// <summary>
+        /// A downloaded track joins the disc's tracks (the disc stays the one source), opened from the temp folder; false
+        /// when it can't be opened.
+        /// </summary>
+        public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
+        {
+            sizeInBytes = 0;
+            Tracks.Add(track);
+            MediaSource mediaSource = new MediaSourceFile();
+            if (mediaSource.Open(track.FileName) != 0)
+                return false;
+            track.MediaSource = mediaSource;
+            return true;
         }
 
         /// <summary>

@@ -115,7 +115,7 @@ namespace VideoConverter.Tests.MiroVia
         /// The DVD dialog opens its own WPF window, which can't open here: its model is shown through the navigator as the
         /// BD dialog's is.
         /// </summary>
-        private ProgressViewModel RunDiscJob(string format, BurnActionEnum destination, Action<ProcessManagerBase> watch = null)
+        private ProgressViewModel RunDiscJob(string format, BurnActionEnum destination, Action<ProcessManagerBase> watch = null, string address = null)
         {
             ProgressViewModel window = null;
             JobThread.Run(() =>
@@ -141,6 +141,12 @@ namespace VideoConverter.Tests.MiroVia
                 clips.ForEach(clip => File.Copy(OneClipJobTestBase.MediaClip, clip));
                 // the start's row is a WPF control: a plain row stands in for it
                 new AdderFromFiles().AddFiles(clips, track => { mainViewModel.Tracks.Add(new ProjectTests.Row(track)); Track.Tracks.Add(track); }, null, null, null);
+                if (address != null)
+                {
+                    // an address pasted after the files: its row comes once it is parsed
+                    mainViewModel.AddFiles(new[] { address });
+                    JobThread.RunUntil(() => Track.Tracks.Count == 3);
+                }
                 if (format == "BD")
                     mainViewModel.ChooseFormat(format);
                 else
@@ -160,6 +166,33 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(new[] { "00000.m2ts", "00001.m2ts" }, Directory.GetFiles(Path.Combine(_out, "BD", "BDMV", "STREAM")).Select(Path.GetFileName).OrderBy(n => n));
             // the dialog's calculation fills the disc (its highest bitrate for two seconds), not the preset's bitrate
             Assert.All(sources, source => Assert.Equal(BDSettings.MaxVideoBitrate, source.VideoFormat.Bitrate));
+        }
+
+        [Fact]
+        public void AServedAddressIsDownloadedAndAuthoredBesideTheFilesInABdFolder()
+        {
+            using (var server = WebJobTests.MediaServer())
+            {
+                var window = RunDiscJob("BD", BurnActionEnum.SaveFolder, address: server.Address + "video/third.mp4");
+
+                Assert.Equal(ProcessState.Finalizing, window.Manager.State);
+                string stream = Path.Combine(_out, "BD", "BDMV", "STREAM");
+                Assert.Equal(new[] { "00000.m2ts", "00001.m2ts", "00002.m2ts" }, Directory.GetFiles(stream).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Equal(File.ReadAllBytes(Path.Combine(stream, "00000.m2ts")), File.ReadAllBytes(Path.Combine(stream, "00002.m2ts")));
+            }
+        }
+
+        [Fact]
+        public void TwoFilesToABdImageLeaveOnlyTheImageInTheOutputFolderAndTheRowNamesIt()
+        {
+            var window = RunDiscJob("BD", BurnActionEnum.SaveISO);
+
+            string iso = Path.Combine(_out, "BD.iso");
+            Assert.Equal(new[] { iso }, Directory.GetFileSystemEntries(_out));
+            Assert.Equal(iso, Assert.Single(window.Manager.TrackManagers).FileName);
+            using (var stream = File.OpenRead(iso))
+            using (var image = new CDReader(stream, true))
+                Assert.True(image.FileExists(@"BDMV\STREAM\00001.m2ts"));
         }
 
         private static IEnumerable<object> Transforms(object transform)
@@ -196,6 +229,24 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(OperationState.Error, manager.Burner.BurnState);
             Assert.Equal(ProcessState.Error, manager.State);
             Assert.True(window.IsCompleted);
+        }
+
+        [Fact]
+        public void AServedAddressIsDownloadedAndAuthoredBesideTheFilesInADvdFolder()
+        {
+            using (var server = WebJobTests.MediaServer())
+            {
+                // when its window opens the address is still to be downloaded: the job waits (a slow site's detection
+                // outlasts the window's first look)
+                ProcessState? atStart = null;
+                var window = RunDiscJob("DVD", BurnActionEnum.SaveFolder, job => atStart = job.State, server.Address + "video/third.mp4");
+
+                Assert.Equal(ProcessState.Waiting, atStart);
+                Assert.Equal(ProcessState.Converted, window.Manager.State);
+                string videoTs = Path.Combine(_out, "DVD", "VIDEO_TS");
+                Assert.Equal(new[] { "first", "second", "third" }, File.ReadAllLines(Path.Combine(videoTs, "VIDEO_TS.IFO")));
+                WebJobTests.AssertHoldsTheClip(Path.Combine(videoTs, "VTS_03_1.VOB"));
+            }
         }
 
         [Fact]

@@ -71,14 +71,14 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         /// <summary>Every address is answered with the media clip, except the gone ones.</summary>
-        private static LocalHttpServer MediaServer()
+        internal static LocalHttpServer MediaServer()
         {
             var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
             return new LocalHttpServer(r => (200, clip));
         }
 
         /// <summary>The output begins with the media clip (a branded output goes on with the logo).</summary>
-        private static void AssertHoldsTheClip(string output)
+        internal static void AssertHoldsTheClip(string output)
         {
             var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
             Assert.Equal(clip, File.ReadAllBytes(output).Take(clip.Length));

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Analytics;
@@ -52,12 +53,30 @@ namespace ConverterCommon.ViewModels
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Kept untyped underneath so a line loads where WPF is missing (tests under Mono).
+        /// Kept untyped underneath so a line loads where WPF is missing (tests under Mono): a site's icon (SiteIcon, a PNG)
+        /// becomes the image when the view first reads it.
         /// </summary>
         public BitmapImage SiteImage
         {
-            get { return (BitmapImage)_siteImage; }
+            get
+            {
+                var png = _siteImage as byte[];
+                if (png != null)
+                {
+                    var image = new BitmapImage();
+                    image.BeginInit();
+                    image.StreamSource = new MemoryStream(png);
+                    image.EndInit();
+                    _siteImage = image;
+                }
+                return (BitmapImage)_siteImage;
+            }
             protected set { _siteImage = value; }
+        }
+
+        protected byte[] SiteIcon
+        {
+            set { _siteImage = value; }
         }
 
         public string Name
@@ -154,7 +173,16 @@ namespace ConverterCommon.ViewModels
             get { return false; }
         }
 
-        public virtual Visibility Visibility
+        /// <summary>
+        /// Kept untyped underneath (VisibilityValue) so a line loads where WPF is missing (tests under Mono).
+        /// </summary>
+        public Visibility Visibility
+        {
+            get { return (Visibility)VisibilityValue; }
+            set { VisibilityValue = value; }
+        }
+
+        protected virtual object VisibilityValue
         {
             get { return Visibility.Visible; }
             set { }

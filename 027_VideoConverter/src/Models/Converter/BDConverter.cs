@@ -7,19 +7,23 @@ using ConverterCommon.DataConverters;
 using ConverterCommon.Models;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
+using VideoConverter.Models.ConvertSettings;
 using WelroTo;
 
 namespace VideoConverter.Models.Converter
 {
     /// <summary>
-    /// Converts the Blu-ray job with the BD preset into the disc folder (DiscName in the output directory);
-    /// SizeInBytes is the estimate the disc checks compare with the disc.
+    /// Converts the Blu-ray job with the BD preset into the disc folder (DiscName in the output directory when the folder is
+    /// saved, else in the job's temp folder, where the burner takes it); SizeInBytes is the estimate the disc checks compare
+    /// with the disc.
     /// </summary>
     public class BDConverter : ConverterBase
     {
         private readonly BDSettings _BDSettings;
         private BDWriter.BDStructureManager _bdStructure;
+        private string _tempDiscFolder;
 
         public BDConverter(BDSettings settings, IOptions options, Func<bool> needToAddBranding, ITempFolderManager tempFolderManager,
             LogoJoiner logoJoiner, WatermarkService watermarkService, IEnvironmentProvider environmentProvider, ApplicationSettings applicationSettings)
@@ -33,9 +37,17 @@ namespace VideoConverter.Models.Converter
             get { return (long)_sizeInBytes; }
         }
 
+        /// <summary>
+        /// A disc to burn or to image is built in the job's temp folder, which is made once the job's size is known: it has
+        /// a folder from Convert on.
+        /// </summary>
         public override string OutputFolder
         {
-            get { return Path.Combine(_BDSettings.OutputDirectory, _BDSettings.DiscName ?? string.Empty); }
+            get
+            {
+                return _BDSettings.BurnAction == BurnActionEnum.SaveFolder
+                    ? Path.Combine(_BDSettings.OutputDirectory, _BDSettings.DiscName ?? string.Empty) : _tempDiscFolder;
+            }
         }
 
         /// <summary>
@@ -76,8 +88,7 @@ namespace VideoConverter.Models.Converter
         }
 
         /// <summary>
-        /// A source per track (the manager's conversion row, source 0's, follows them all): its stream in the disc folder,
-        /// in the formats the dialog's calculation gave the track, else the preset's for the track's own.
+        /// A source per track (the manager's conversion row, source 0's, follows them all).
         /// </summary>
         public override double CreateSourceQueue()
         {
@@ -92,18 +103,63 @@ namespace VideoConverter.Models.Converter
                     Track = Tracks[i],
                     Name = Tracks[i].Title,
                     State = OperationState.Wait,
-                    Duration = TimeSpanToMicroSecsConverter.Convert(Tracks[i].Duration),
-                    OutputPath = Path.Combine(OutputFolder, i.ToString("00000") + ".m2ts"),
-                    FormatFile = new FormatFile { FormatBSTR = preset.FormatFile.Format },
-                    VideoFormat = Tracks[i].OutputVideoFormat ?? OutputPropertiesCalcBase.OutputFormatVideo(preset, Tracks[i].VideoFormat),
-                    AudioFormat = Tracks[i].OutputAudioFormat ?? OutputPropertiesCalcBase.OutputFormatAudio(preset, Tracks[i].AudioFormat)
+                    Duration = TimeSpanToMicroSecsConverter.Convert(Tracks[i].Duration)
                 };
-                TotalDuration += source.Duration;
-                _sizeInBytes += SettingsBase.FileSize(source.AudioFormat, source.VideoFormat?.Bitrate ?? 0, Tracks[i].Duration);
                 SourceQueue.Add(source);
+                FillSource(source, preset);
             }
-            TrackCount = Tracks.Count;
             return _sizeInBytes;
+        }
+
+        /// <summary>
+        /// A downloaded track joins the disc as a file track does.
+        /// </summary>
+        public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
+        {
+            bool opened = base.AddURLTrack(track, positionInJoin, out sizeInBytes);
+            sizeInBytes = FillSource(SourceQueue[SourceQueue.Count - 1], LoadPreset());
+            return opened;
+        }
+
+        public override void Init()
+        {
+            _tempDiscFolder = null;
+            base.Init();
+        }
+
+        public override void Convert()
+        {
+            if (_BDSettings.BurnAction != BurnActionEnum.SaveFolder)
+            {
+                _tempDiscFolder = Path.Combine(_options.TempFolder, _BDSettings.DiscName ?? string.Empty);
+                Directory.CreateDirectory(_tempDiscFolder);
+            }
+            base.Convert();
+        }
+
+        /// <summary>
+        /// The source's stream goes in the disc folder, numbered by its place in the queue.
+        /// </summary>
+        public override void ConvertTrack()
+        {
+            SourceQueue[CurrentTrackIndex].OutputPath = Path.Combine(OutputFolder, CurrentTrackIndex.ToString("00000") + ".m2ts");
+            base.ConvertTrack();
+        }
+
+        /// <summary>
+        /// The source's formats: the ones the dialog's calculation gave its track, else the preset's for the track's own;
+        /// its estimated size, added to the job's.
+        /// </summary>
+        private long FillSource(ConvertSource source, Preset preset)
+        {
+            Track track = source.Track;
+            source.FormatFile = new FormatFile { FormatBSTR = preset.FormatFile.Format };
+            source.VideoFormat = track.OutputVideoFormat ?? OutputPropertiesCalcBase.OutputFormatVideo(preset, track.VideoFormat);
+            source.AudioFormat = track.OutputAudioFormat ?? OutputPropertiesCalcBase.OutputFormatAudio(preset, track.AudioFormat);
+            long size = SettingsBase.FileSize(source.AudioFormat, source.VideoFormat?.Bitrate ?? 0, track.Duration);
+            TotalDuration += source.Duration;
+            _sizeInBytes += size;
+            return size;
         }
     }
 }

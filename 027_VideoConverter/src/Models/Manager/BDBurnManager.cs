@@ -741,6 +741,9 @@ namespace VideoConverter.Models.Manager
             _logger.Debug("BurnFinishedHandler");
             switch (Burner.BurnState)
             {
+                case OperationState.Completed:
+                    TrackManagers.Last().State = ProcessState.Burned;
+                    break;
                 case OperationState.Finished:
                     TrackManagers.Last().State = (_BDSettings.BurnAction == BurnActionEnum.Burn) ? ProcessState.Finalizing : ProcessState.Saved;
                     break;
@@ -759,12 +762,15 @@ namespace VideoConverter.Models.Manager
             ConvertTrackStateChangedHandler(sourceIndex);
             // The one conversion row (source 0's) follows every source.
             int converterIndex = TrackManagerIndexByIndexInConverter(0);
-            // Once every source is Finished the disc folder is ready for the disc step. Any other
-            // state only records the output path and leaves the flow unchanged.
+            // Completed means the source is done without a disc step. Once every track has come (a
+            // download comes later) and every source is Finished the disc folder is ready for the disc
+            // step. Any other state leaves the flow unchanged: the row's file stays the disc.
             switch (Converter.SourceQueue[sourceIndex].State)
             {
-                case OperationState.Finished when Converter.SourceQueue.All(s => s.State == OperationState.Finished): break;
-                default: TrackManagers[converterIndex].FileName = Converter.SourceQueue[sourceIndex].OutputPath; return;
+                case OperationState.Completed: MoveFinishedTrack(converterIndex); return;
+                case OperationState.Finished when Converter.Tracks.Count == Converter.TrackCount
+                    && Converter.SourceQueue.All(s => s.State == OperationState.Finished): break;
+                default: return;
             }
 
             _logger.Debug("Burning BD/DVD state");

@@ -263,8 +263,8 @@ namespace VideoConverter.Models.Manager
                 tm.IndexInDownloader = -1;
                 TrackManagers.Add(tm);
             }
-            // Conversion starts right away only when there is nothing to download. Otherwise it is
-            // started later, after the downloads are done.
+            // Conversion starts right away only when there is nothing to download. Otherwise
+            // DownloaderDetectionFinished starts it, and the disc is built after the downloads.
             Downloader.Download(urlTracks);
             if (urlTracks.Count == 0)
             {
@@ -1098,9 +1098,9 @@ _analogWaiting.InitializeStyle();
             {
                 for (int i = 0; i < Downloader.Tracks.Count; ++i)
                 {
-                    if (Downloader.DownloadSourceQueue[i].State != OperationState.Finished)
+                    if (Downloader.DownloadSourceQueue[i].State != OperationState.Error)
                     {
-                        // Downloads that have not finished are sent to the temp folder under the
+                        // Downloads that were detected are sent to the temp folder under the
                         // output name with the source extension. When MP3 output is chosen and the
                         // audio is to be extracted, the audio extension is used instead.
                         var fileName = Path.GetFileNameWithoutExtension(((Track)Downloader.Tracks[i]).OutputFileName) + "." + Downloader.DownloadSourceQueue[i].QualityInfo.Extension;
@@ -1113,6 +1113,8 @@ _analogWaiting.InitializeStyle();
                         Downloader.Tracks[i].FileName = Path.Combine(_options.TempFolder, fileName);
                     }
                 }
+                // the disc is built once the downloaded tracks have joined it
+                Converter.Convert();
             }
             else
             {

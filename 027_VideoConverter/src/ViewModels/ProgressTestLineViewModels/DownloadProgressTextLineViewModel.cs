@@ -35,14 +35,14 @@ namespace VideoConverter.ViewModels.ProgressTestLineViewModels
 			}
 		}
 
-		public override Visibility Visibility
+		protected override object VisibilityValue
 		{
 			get { return BoolToVisibilityConverter.Convert(_visible); }
 			set
 			{
 				// The converter maps the incoming Visibility back to the bool kept in _visible;
 				// the getter maps it forward again.
-				_visible = InverseVisibilityConverter.Convert(value);
+				_visible = InverseVisibilityConverter.Convert((Visibility)value);
 				OnPropertyChanged("Visibility");
 			}
 		}

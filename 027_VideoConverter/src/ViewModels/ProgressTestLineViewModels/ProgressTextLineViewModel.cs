@@ -46,12 +46,9 @@ namespace VideoConverter.ViewModels.ProgressTestLineViewModels
 			var stream = new MemoryStream();
 			Bitmap bitmap = new Bitmap(siteId.GetSiteThumbnail());
 			bitmap.Save(stream, ImageFormat.Png);
-			SiteImage = new BitmapImage();
-			SiteImage.BeginInit();
 			// A fresh stream over the bytes keeps the image independent of the first stream's
 			// position.
-			SiteImage.StreamSource = new MemoryStream(stream.ToArray());
-			SiteImage.EndInit();
+			SiteIcon = stream.ToArray();
 			_option = options;
 		}
 

@@ -2,7 +2,8 @@ namespace ConverterCommon.Models.Manager
 {
     /// <summary>
     /// State of a conversion, download, upload or burn source. Some states have several names:
-    /// every other name on a line stands for the first one. An unset source is Waiting (queued).
+    /// every other name on a line stands for the first one. An unset source is Waiting (queued). A disc job's source
+    /// Completed is done without a disc step; Finished is ready for it.
     /// </summary>
     public enum OperationState
     {
@@ -14,11 +15,12 @@ namespace ConverterCommon.Models.Manager
         Preparing = 3,
         Finalizing = 4, Finishing = Finalizing,
         Paused = 5, Pausing = Paused, Slow = Paused,
-        Finished = 6, Completed = Finished, Done = Finished, done = Finished, finished = Finished, processed = Finished, Ended = Finished,
+        Finished = 6, Done = Finished, done = Finished, finished = Finished, processed = Finished, Ended = Finished,
         Ready = Finished, Success = Finished, ConversionFinished = Finished,
         Error = 7, Failed = Error, ConversionError = Error, CompletedWithError = Error, SkippedBecauseOfFail = Error,
         Cancelling = 8, Canceling = Cancelling, Aborting = Cancelling,
         Cancelled = 9, Canceled = Cancelled, Cancel = Cancelled, Aborted = Cancelled,
-        Stopped = 10
+        Stopped = 10,
+        Completed = 11
     }
 }
