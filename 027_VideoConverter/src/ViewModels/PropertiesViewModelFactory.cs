@@ -7,6 +7,7 @@ using ConverterCommon.Models.ConversionEstimation;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.RemoveBranding;
+using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services;
 using VideoConverter.Models;
 using VideoConverter.Models.ConvertSettings;
@@ -40,10 +41,12 @@ namespace VideoConverter.ViewModels
         }
 
         /// <summary>
-        /// The format's dialog, or null for a format without one (Youtube: the upload has no settings dialog in the tree, so choosing it uploads).
+        /// The format's dialog, or null for a format without one (Youtube: the upload has no settings dialog in the tree, so choosing it uploads);
+        /// a joined output takes the first track's title.
         /// </summary>
         public ConvertPropertiesViewModel Create(string format, Dictionary<string, SettingsBase> settingsList, IMainModel mainModel, WorkingProject workingProject)
         {
+            JoinSettings.Instance.Title = Track.Tracks.FirstOrDefault()?.Title;
             switch (settingsList[format])
             {
                 case DVDSettings dvd:

@@ -124,6 +124,28 @@ namespace VideoConverter.Tests.MiroVia
             window.Close();
         }
 
+        [Theory]
+        [InlineData("MP4", "clip.mp4")]
+        [InlineData("Android", "clip.mp4")]
+        [InlineData("HTML5", "clip.mp4", "clip.ogv", "clip.webm")]
+        public void WithTheJoinBoxTickedTwoTracksMakeOneOutputPerFormatNamedAfterTheFirst(string format, params string[] outputs)
+        {
+            Track.Tracks.Add(new VideoTrack { FileName = MediaClip, Title = "party", Duration = TimeSpan.FromSeconds(10) });
+            JoinSettings.Join = true;
+
+            var window = ConvertFromMenu(format);
+            Poll(window.Manager, 30);
+
+            Assert.Equal(ProcessState.Finished, window.State);
+            string folder = Path.Combine(_dir, "out") + Path.DirectorySeparatorChar;
+            var files = Directory.GetFiles(folder, "*", SearchOption.AllDirectories).OrderBy(f => f).ToList();
+            Assert.Equal(outputs, files.Select(f => f.Substring(folder.Length).Replace('\\', '/')));
+            // the engine stand-in writes the sources one after another (the branding's logo after them)
+            byte[] clip = File.ReadAllBytes(MediaClip);
+            Assert.All(files, file => Assert.Equal(clip.Concat(clip), File.ReadAllBytes(file).Take(2 * clip.Length)));
+            window.Close();
+        }
+
         [Fact]
         public void FlvOutputGetsAPageSizedToItsVideo()
         {

@@ -69,7 +69,7 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         /// <summary>
-        /// The user chooses the format in the start's main window and converts the clip in its dialog: the job's progress window.
+        /// The user chooses the format in the start's main window and converts the tracks in its dialog: the job's progress window.
         /// </summary>
         protected ProgressViewModel ConvertFromMenu(string format)
         {
@@ -79,7 +79,8 @@ namespace VideoConverter.Tests.MiroVia
             var navigator = new RecordingNavigator { User = shown => (shown as ConvertPropertiesViewModel)?.ConvertCommand.Execute(null) };
             _services = new AppServices(new Regedit(_path));
             var mainViewModel = _services.CreateMainViewModel(navigator, null);
-            mainViewModel.Tracks.Add(new ProjectTests.Row(Track.Tracks[0]));
+            foreach (var track in Track.Tracks)
+                mainViewModel.Tracks.Add(new ProjectTests.Row(track));
             mainViewModel.ChooseFormat(format);
             return (ProgressViewModel)navigator.Shown.Last();
         }

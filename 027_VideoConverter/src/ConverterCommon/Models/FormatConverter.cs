@@ -10,12 +10,13 @@ using ConverterCommon.Models.Manager;
 using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services.Watermark;
 using ConverterCommon.Tools;
+using FMMediaSourceLib;
 using WelroTo;
 
 namespace ConverterCommon.Models
 {
     /// <summary>
-    /// Converts each track to the chosen preset of a file format, one output per track.
+    /// Converts each track to the chosen preset of a file format, one output per track (one for a join).
     /// </summary>
     public class FormatConverter : ConverterBase
     {
@@ -113,13 +114,23 @@ namespace ConverterCommon.Models
 
         /// <summary>
         /// One waiting source per track, written to the output folder under the track's output
-        /// name; returns the estimated size of the outputs in bytes.
+        /// name; a join of all tracks is one source, under the first track's output name. Returns
+        /// the estimated size of the outputs in bytes.
         /// </summary>
         public override double CreateSourceQueue()
         {
             SourceQueue.Clear();
             _sizeInBytes = 0;
             TotalDuration = 0;
+            if (IsJoin)
+            {
+                string name = Tracks[0].OutputFileName ?? string.Empty;
+                var join = new ConvertSource { Name = name, State = OperationState.Wait, OutputPath = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, name) };
+                _sizeInBytes = CreateJoinSource(join);
+                TotalDuration = join.Duration;
+                SourceQueue.Add(join);
+                return _sizeInBytes;
+            }
             Preset preset = LoadPreset();
             foreach (var track in Tracks)
             {
@@ -137,6 +148,25 @@ namespace ConverterCommon.Models
                 SourceQueue.Add(source);
             }
             return _sizeInBytes;
+        }
+
+        /// <summary>
+        /// The tracks, all of them files, are joined into one output.
+        /// </summary>
+        private bool IsJoin
+        {
+            get { return JoinSettings.Join && TrackCount > 1 && Tracks.Count == TrackCount; }
+        }
+
+        /// <summary>
+        /// The join's source is all tracks one after another, at its output frame.
+        /// </summary>
+        protected override MediaSource OpenSource(ConvertSource convertSource)
+        {
+            if (!IsJoin || SourceQueue.Count != 1)
+                return base.OpenSource(convertSource);
+            PrepareMediaSources();
+            return CreateJoin(convertSource.VideoFormat, 0, Tracks.Count - 1);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using System.Windows.Input;
 using Analytics;
@@ -343,7 +344,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             }
             if (_settings.ChosenPresets.Count == 0)
             {
-                DravotoDialog.Show("", "");
+                ShowNoPresetChosen();
             }
             else
             {
@@ -357,6 +358,16 @@ namespace VideoConverter.ViewModels.SettingsViewModels
                 _settings.InitOutputDirectory();
                 base.StartProcess();
             }
+        }
+
+        /// <summary>
+        /// The message that no format is chosen; its window (a WPF type) is touched only when it is shown, not where the
+        /// job starts (not inlined), so the job runs where WPF is missing.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void ShowNoPresetChosen()
+        {
+            DravotoDialog.Show("", "");
         }
 
         protected override void Browse()
