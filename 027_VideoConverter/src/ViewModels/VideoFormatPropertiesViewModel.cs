@@ -254,7 +254,7 @@ namespace VideoConverter.ViewModels
         {
             InitCalculationOutputFormatProperties();
             SettingsBase.RewriteExistenedFile = false;
-            FormatSettings.OutputFileName = Track.Tracks.LastOrDefault()?.Title + "." + _settings.Preset.FormatFile.Extension;
+            FormatSettings.OutputFileName = (JoinSettings.Join ? JoinSettings.Instance.Title : Track.Tracks.LastOrDefault()?.Title) + "." + _settings.Preset.FormatFile.Extension;
             FormatSettings.CorrectnessFileSizeFactor = 1;
             CalculateOutputFormatProperties(true);
             OutputPathSelectedIndex = FormatSettings.OutputPathCurrentIndex == -1 ? 0 : FormatSettings.OutputPathCurrentIndex;
