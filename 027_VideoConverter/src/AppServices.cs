@@ -57,6 +57,7 @@ using VideoConverter.ViewModels.TrackViewModels;
 using VideoConverter.Models.Packs;
 using VideoConverter.Monetization;
 using VideoConverter.Services.LicenseKeySetters;
+using VideoConverter.Tools;
 using VideoConverter.Tools.Experiments;
 using VideoConverter.Tools.WorkingProject;
 using VideoConverter.Tools.LicenseManagers;
@@ -248,7 +249,8 @@ namespace VideoConverter
             return new MainViewModel(Regedit, CreateSettingsList(), mainWindowPages, GoldPack, SubtitlesPack, SuperSpeedPack,
                 new TrackViewModelFactory(EnvironmentProvider, ApplicationSettings, Analytics))
             {
-                PropertiesViewModelFactory = new PropertiesViewModelFactory(this, navigator)
+                PropertiesViewModelFactory = new PropertiesViewModelFactory(this, navigator),
+                ParseManager = new ParseManager(DialogShower)
             };
         }
 

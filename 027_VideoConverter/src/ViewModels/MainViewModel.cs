@@ -78,7 +78,7 @@ namespace VideoConverter.ViewModels
         /// <summary>
         /// Parses the addresses added to the list.
         /// </summary>
-        public ParseManager ParseManager { get; } = new ParseManager();
+        public ParseManager ParseManager { get; set; } = new ParseManager();
 
         /// <summary>
         /// A file was opened as a video or audio track: it joins the list and the converter's tracks.

@@ -138,6 +138,12 @@ namespace VideoConverter.Tests.MiroVia
         /// </summary>
         private ConversionSuperSpeedPackProgressViewModel UploadFromTheYoutubeEntry(bool edited, params string[] titles)
         {
+            return UploadFromTheYoutubeEntry(edited, mainViewModel => { }, titles);
+        }
+
+        /// <summary>The files, then what paste adds in the main window.</summary>
+        private ConversionSuperSpeedPackProgressViewModel UploadFromTheYoutubeEntry(bool edited, Action<MainViewModel> paste, params string[] titles)
+        {
             var navigator = new RecordingNavigator();
             var mainViewModel = new AppServices(_regedit).CreateMainViewModel(navigator, null);
             foreach (var title in titles)
@@ -146,6 +152,7 @@ namespace VideoConverter.Tests.MiroVia
                 File.Copy(OneClipJobTestBase.MediaClip, file);
                 Track.Tracks.Add(new VideoTrack { FileName = file, Title = title, Duration = TimeSpan.FromMinutes(1), OriginalDuration = TimeSpan.FromMinutes(edited ? 2 : 1) });
             }
+            paste(mainViewModel);
             File.Delete(Path.Combine(_dir, "gone.avi"));
             var ui = new UiThread();
             SynchronizationContext.SetSynchronizationContext(ui);
@@ -197,6 +204,52 @@ namespace VideoConverter.Tests.MiroVia
 
             Assert.Empty(((UploadManager)window.Manager).Converter.SourceQueue);
             Assert.StartsWith("http://www.youtube.com/watch?v=", window.Manager.TrackManagers.Single().FileName);
+        }
+
+        [Fact]
+        public void ThreeEditedFilesAreEachConvertedThenUploaded()
+        {
+            var window = UploadFromTheYoutubeEntry(true, "first", "second", "third");
+
+            Assert.Equal(ProcessState.Uploaded, window.Manager.State);
+            Assert.All(window.Manager.TrackManagers, row => Assert.Equal(ProcessState.Uploaded, row.State));
+        }
+
+        [Fact]
+        public void AFailedConversionEndsTheWindow()
+        {
+            var window = UploadFromTheYoutubeEntry(true, "gone");
+
+            Assert.Equal(ProcessState.ErrorConversion, window.Manager.State);
+        }
+
+        /// <summary>A pasted address gone by the time it is downloaded, and answered late: the file's upload has ended, the window ends with the failed download.</summary>
+        [Fact]
+        public void ADownloadFailingAfterTheLastUploadEndsTheWindow()
+        {
+            // the row comes on the parser's thread
+            SynchronizationContext.SetSynchronizationContext(null);
+            bool gone = false;
+            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
+            using (var server = new LocalHttpServer(r => gone ? Late() : (200, clip)))
+            {
+                var window = UploadFromTheYoutubeEntry(false, mainViewModel =>
+                {
+                    mainViewModel.AddFiles(new[] { server.Address + "video/late.mp4" });
+                    WaitFor(() => Track.Tracks.Count == 2);
+                    gone = true;
+                }, "first");
+
+                var rows = window.Manager.TrackManagers;
+                Assert.Equal(ProcessState.ErrorDownload, rows.Single(row => row.Name == "late").State);
+                Assert.Equal(ProcessState.Uploaded, rows.Single(row => row.Name == "first").State);
+            }
+        }
+
+        private static (int, byte[]) Late()
+        {
+            Thread.Sleep(1000);
+            return (404, new byte[0]);
         }
 
         [Fact]

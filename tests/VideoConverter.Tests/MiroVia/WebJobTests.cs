@@ -9,6 +9,7 @@ using ConverterCommon.Models.Tracks;
 using Microsoft.Win32;
 using SplitTesting;
 using VideoConverter.Tests.Helpers;
+using VideoConverter.Tests.Monetization;
 using VideoConverter.ViewModels;
 using VideoConverter.ViewModels.ProgressTestLineViewModels;
 using VideoConverter.ViewModels.ProgressViewModels;
@@ -48,13 +49,24 @@ namespace VideoConverter.Tests.MiroVia
         /// <summary>Pastes the addresses in the start's main window and waits for their rows.</summary>
         private MainViewModel Paste(params string[] urls)
         {
-            // the rows come on the parser's thread: no other test's context (a dispatcher nobody pumps now) is the list's thread
-            SynchronizationContext.SetSynchronizationContext(null);
+            // the rows come one at a time, as on the program's UI thread, on the parsers' threads: no other test's context (a dispatcher
+            // nobody pumps now) is the list's thread
+            SynchronizationContext.SetSynchronizationContext(new ListThread());
             _services = new AppServices(new Regedit(_key));
             var mainViewModel = _services.CreateMainViewModel(_navigator, null);
+            SynchronizationContext.SetSynchronizationContext(null);
             mainViewModel.AddFiles(new[] { string.Join("\n", urls) });
             Assert.True(SpinWait.SpinUntil(() => Track.Tracks.Count == urls.Length, 60000));
             return mainViewModel;
+        }
+
+        private sealed class ListThread : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (this)
+                    d(state);
+            }
         }
 
         /// <summary>Converts the list (to MP4 unless told) and runs the job's progress window until it ends, on a thread whose dispatcher runs only this job's timers.</summary>
@@ -126,6 +138,38 @@ namespace VideoConverter.Tests.MiroVia
 
             Assert.True(window.IsCompleted);
             Assert.Equal(ProcessState.Error, window.Manager.State);
+        }
+
+        /// <summary>A file of 128 KiB or more is probed once that much of it has come: its length is read in seconds.</summary>
+        [Fact]
+        public void AServedFileOver128KiBIsConvertedWithItsRealLength()
+        {
+            // the clip, then empty transport-stream packets up to 150 KiB
+            var packet = new byte[] { 0x47, 0x1F, 0xFF, 0x10 }.Concat(Enumerable.Repeat((byte)0xFF, 184));
+            var file = File.ReadAllBytes(OneClipJobTestBase.MediaClip).Concat(Enumerable.Repeat(packet, 800).SelectMany(p => p)).ToArray();
+            using (var server = new LocalHttpServer(r => (200, file)))
+            {
+                var mainViewModel = Paste(server.Address + "video/large.mp4");
+
+                Assert.Equal(TimeSpan.FromSeconds(1), Track.Tracks.Single().Duration);
+                Assert.Equal(ProcessState.Finished, Convert(mainViewModel).Manager.State);
+            }
+        }
+
+        [Fact]
+        public void AnAddressWithNoVideoTellsTheUser()
+        {
+            var dialogs = new RecordingDialogs();
+            using (var server = new LocalHttpServer(r => (404, string.Empty)))
+            {
+                SynchronizationContext.SetSynchronizationContext(null);
+                _services = new AppServices(new Regedit(_key)) { DialogShower = dialogs };
+                _services.CreateMainViewModel(_navigator, null).AddFiles(new[] { server.Address + "video/missing.mp4" });
+
+                Assert.True(SpinWait.SpinUntil(() => dialogs.Captions.Count > 0, 60000));
+                Assert.Equal(new[] { Common.QuavaLia.MsgTitleNoVideo }, dialogs.Captions);
+                Assert.Empty(Track.Tracks);
+            }
         }
 
         /// <summary>Every event of a download and of opening its converted file has a sender; the senders post through the local server.</summary>

@@ -202,7 +202,7 @@ namespace ConverterCommon.ViewModels
 
         /// <summary>
         /// The timer's tick: the job's time and progress, and its end once the manager has one (a disc job's save ends
-        /// Converted or Finalizing, its burn Burned).
+        /// Converted or Finalizing, its burn Burned; an upload job whose every conversion or download failed ends in that error).
         /// </summary>
         public void CheckProgress(object sender, EventArgs e)
         {
@@ -214,6 +214,8 @@ namespace ConverterCommon.ViewModels
                 case ProcessState.Cancelled:
                 case ProcessState.Uploaded:
                 case ProcessState.ErrorUpload:
+                case ProcessState.ErrorConversion:
+                case ProcessState.ErrorDownload:
                 case ProcessState.Converted:
                 case ProcessState.Finalizing:
                 case ProcessState.Burned:

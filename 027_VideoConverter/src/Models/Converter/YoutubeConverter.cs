@@ -1057,10 +1057,9 @@ namespace VideoConverter.Models.Converter
                     OutputPropertiesCalcBase.TraceWriteFormatAudio(SourceQueue[CurrentTrackIndex].AudioFormat);
                 }
 
-                // Tracks.IndexOf maps the current source's track to its entry in newTracks.
-                // Outside join mode newTracks has one element, so this depends on the track being
-                // first in Tracks.
-                SetResizeToStreams(newTracks[Tracks.IndexOf(SourceQueue[CurrentTrackIndex].Track)] as MediaSourceStreams,
+                // In join mode Tracks.IndexOf maps the current source's track to its entry in
+                // newTracks; outside it newTracks holds the one opened source.
+                SetResizeToStreams(newTracks[JoinSettings.Join && TrackCount > 1 ? Tracks.IndexOf(SourceQueue[CurrentTrackIndex].Track) : 0] as MediaSourceStreams,
                     preset.Video.FrameRect.Stretch, SourceQueue[CurrentTrackIndex].VideoFormat.Width,
                     SourceQueue[CurrentTrackIndex].VideoFormat.Height, 1, 1,
                     RotatedCrop(SourceQueue[CurrentTrackIndex].Track as VideoTrack));

@@ -27,6 +27,7 @@ namespace VideoConverter.Models.Manager.YouTubeUploader
         private readonly object _sync = new object();
         private int _currentIndex = -1;
         private long _uploadedDuration;
+        private int _trackCount;
 
         public Uploader(YouTubeSettings settings)
         {
@@ -58,7 +59,19 @@ namespace VideoConverter.Models.Manager.YouTubeUploader
         /// </summary>
         public long TotalDuration { get; set; }
 
-        public int TrackCount { get; set; }
+        /// <summary>
+        /// The job's uploads; lowered when a conversion or download fails, the job ends once as many have ended.
+        /// </summary>
+        public int TrackCount
+        {
+            get { return _trackCount; }
+            set
+            {
+                _trackCount = value;
+                if (State == OperationState.Working)
+                    CheckFinished();
+            }
+        }
 
         public GoogleAuthorizationResult Authorize()
         {
