@@ -153,21 +153,6 @@ namespace VideoConverter.Tests.MiroVia
             }
         }
 
-        [Fact]
-        public void ARemoveBrandingPackMigratedBy028ReadsAsActivated()
-        {
-            new global::MigrationTool.Services.LicenseActivator(new global::MigrationTool.Utils.Regedit(_path), new global::MigrationTool.Utils.DataProtector())
-                .InstallFrom(new global::MigrationTool.DataAccessLayer.Response
-                {
-                    ActivatedPacks = new List<global::MigrationTool.DataAccessLayer.Pack> { new global::MigrationTool.DataAccessLayer.Pack("RemoveBrandingPack", "BRAND-1") }
-                });
-
-            var services = new AppServices(new Regedit(_path));
-
-            Assert.Equal("BRAND-1", services.Options.RemoveBrandingLicenseKey);
-            Assert.True(services.Options.RemoveBrandingActivated);
-        }
-
         /// <summary>
         /// Runs the wizard's steps at once, as App's executor does on the UI thread; a payment page is kept instead of opened (no browser here).
         /// </summary>

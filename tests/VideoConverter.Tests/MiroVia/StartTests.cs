@@ -304,14 +304,33 @@ namespace VideoConverter.Tests.MiroVia
             }
         }
 
-        [Fact]
-        public void AMigratedKeyIsWhatTheLicenceManagerSendsToTheRefusingLicenceServer()
+        /// <summary>
+        /// 028 migrates the pack's key and activation into the program's key, as an earlier version's install left them.
+        /// </summary>
+        private void MigrateBy028(string pack, string key)
         {
             new global::MigrationTool.Services.LicenseActivator(new global::MigrationTool.Utils.Regedit(_path), new global::MigrationTool.Utils.DataProtector())
                 .InstallFrom(new global::MigrationTool.DataAccessLayer.Response
                 {
-                    ActivatedPacks = new List<global::MigrationTool.DataAccessLayer.Pack> { new global::MigrationTool.DataAccessLayer.Pack("SubtitlesPack", "SUBS-1") }
+                    ActivatedPacks = new List<global::MigrationTool.DataAccessLayer.Pack> { new global::MigrationTool.DataAccessLayer.Pack(pack, key) }
                 });
+        }
+
+        [Fact]
+        public void ARemoveBrandingPackMigratedBy028ReadsAsActivated()
+        {
+            MigrateBy028("RemoveBrandingPack", "BRAND-1");
+
+            var services = new AppServices(new Regedit(_path));
+
+            Assert.Equal("BRAND-1", services.Options.RemoveBrandingLicenseKey);
+            Assert.True(services.Options.RemoveBrandingActivated);
+        }
+
+        [Fact]
+        public void AMigratedKeyIsWhatTheLicenceManagerSendsToTheRefusingLicenceServer()
+        {
+            MigrateBy028("SubtitlesPack", "SUBS-1");
             var services = new AppServices(new Regedit(_path));
             using (var server = new LocalHttpServer(request => (200, "{\"IsKeyValid\":false}")))
             {
