@@ -139,6 +139,7 @@ namespace VideoConverter.Models
             SourceQueue.Clear();
             _DVDIntTemp = false;
             Tracks.Clear();
+            _URLTracksInJoin = null;
 
             // clean no image from previous conversion
             if (System.IO.File.Exists(_tmpNoImagePath))
@@ -210,23 +211,29 @@ namespace VideoConverter.Models
         }
 
         /// <summary>
-        /// A downloaded track joins the disc's tracks (the disc stays the one source), opened from the temp folder; false
-        /// when it can't be opened.
+        /// A downloaded track joins the disc's tracks (the disc stays the one source) at its place in the user's list, opened
+        /// from the temp folder; the last expected track starts the disc. False when it can't be opened.
         /// </summary>
         public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
         {
             sizeInBytes = 0;
             Tracks.Add(track);
+            KeepPositionInJoin(track, positionInJoin);
             MediaSource mediaSource = new MediaSourceFile();
-            if (mediaSource.Open(track.FileName) != 0)
-                return false;
-            track.MediaSource = mediaSource;
-            return true;
+            bool opened = mediaSource.Open(track.FileName) == 0;
+            if (opened)
+                track.MediaSource = mediaSource;
+            if (Tracks.Count == TrackCount)
+            {
+                ReorganizeURLTracks();
+                Convert();
+            }
+            return opened;
         }
 
         /// <summary>
-        /// With no tracks the run finishes at once and the timer never starts. Otherwise
-        /// SourceQueue must hold at least one entry.
+        /// With no tracks the run finishes at once and the timer never starts; until the last expected track (a download)
+        /// has come the run stays Waiting, and that track starts it. Otherwise SourceQueue must hold at least one entry.
         /// </summary>
         public override void Convert()
         {
@@ -236,6 +243,8 @@ namespace VideoConverter.Models
                 State = OperationState.Finished;
                 return;
             }
+            if (Tracks.Count != TrackCount)
+                return;
             if (_DVDSettings.BurnAction == BurnActionEnum.SaveFolder)
             {
                 if (Directory.Exists(_DVDSettings.OutputPath))

@@ -111,6 +111,14 @@ namespace VideoConverter.Models
         public string DiscProperties { get; set; }
 
         /// <summary>
+        /// A Blu-ray burn (not an image) ends Completed and finalizes as Finished, as its manager reads them.
+        /// </summary>
+        private bool IsBluRayBurn
+        {
+            get { return ProjectType == BurnProjectType.BluRay && !_isISO; }
+        }
+
+        /// <summary>
         /// Burning devices for the project type: the image writer (ISO), then the optical drives.
         /// </summary>
         public List<string> GetDevices(BurnProjectType type)
@@ -282,11 +290,11 @@ namespace VideoConverter.Models
         }
 
         /// <summary>
-        /// Finalizing is the burn's Paused phase; its progress starts again from 0.
+        /// Finalizing is the burn's Paused phase (a Blu-ray burn's Finished); its progress starts again from 0.
         /// </summary>
         private void OnFinalizeEvent(object sender, EventArgs e)
         {
-            BurnState = OperationState.Paused;
+            BurnState = IsBluRayBurn ? OperationState.Finished : OperationState.Paused;
             _progress = 0;
         }
 
@@ -301,7 +309,7 @@ namespace VideoConverter.Models
             }
             if (e.m_strError.Length > 0)
                 _logger.Warn("Burn: " + e.m_strError);
-            BurnState = e.m_strError.Length > 0 ? OperationState.Error : OperationState.Finished;
+            BurnState = e.m_strError.Length > 0 ? OperationState.Error : IsBluRayBurn ? OperationState.Completed : OperationState.Finished;
             _progress = 100;
         }
 

@@ -110,12 +110,13 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         /// <summary>
-        /// The user drops two clips on the start's main window and starts the disc job from its dialog with the destination,
-        /// then watches the job's progress window (a modal window) until it ends: on a thread whose dispatcher runs the job.
-        /// The DVD dialog opens its own WPF window, which can't open here: its model is shown through the navigator as the
-        /// BD dialog's is.
+        /// The user drops two clips on the start's main window (an address pasted between them) and starts the disc job from
+        /// its dialog with the destination, then watches the job's progress window (a modal window) until it ends, and then
+        /// (while the dialog is up) does what follows: on a thread whose dispatcher runs the job. The DVD dialog opens its own
+        /// WPF window, which can't open here: its model is shown through the navigator as the BD dialog's is.
         /// </summary>
-        private ProgressViewModel RunDiscJob(string format, BurnActionEnum destination, Action<ProcessManagerBase> watch = null, string address = null)
+        private ProgressViewModel RunDiscJob(string format, BurnActionEnum destination, Action<ProcessManagerBase> watch = null, string address = null,
+            Action<ProcessManagerBase> then = null)
         {
             ProgressViewModel window = null;
             JobThread.Run(() =>
@@ -133,6 +134,7 @@ namespace VideoConverter.Tests.MiroVia
                     {
                         watch?.Invoke(window.Manager);
                         JobThread.RunUntil(() => window.IsCompleted);
+                        then?.Invoke(window.Manager);
                     }
                 };
                 _services = new AppServices(new Regedit(_path));
@@ -140,13 +142,16 @@ namespace VideoConverter.Tests.MiroVia
                 var clips = new[] { "first", "second" }.Select(name => Path.Combine(_dir, name + ".ts")).ToList();
                 clips.ForEach(clip => File.Copy(OneClipJobTestBase.MediaClip, clip));
                 // the start's row is a WPF control: a plain row stands in for it
-                new AdderFromFiles().AddFiles(clips, track => { mainViewModel.Tracks.Add(new ProjectTests.Row(track)); Track.Tracks.Add(track); }, null, null, null);
+                Action<IEnumerable<string>> drop = files => new AdderFromFiles().AddFiles(files,
+                    track => { mainViewModel.Tracks.Add(new ProjectTests.Row(track)); Track.Tracks.Add(track); }, null, null, null);
+                drop(clips.Take(1));
                 if (address != null)
                 {
-                    // an address pasted after the files: its row comes once it is parsed
+                    // an address pasted after the first file: its row comes once it is parsed
                     mainViewModel.AddFiles(new[] { address });
-                    JobThread.RunUntil(() => Track.Tracks.Count == 3);
+                    JobThread.RunUntil(() => Track.Tracks.Count == 2);
                 }
+                drop(clips.Skip(1));
                 if (format == "BD")
                     mainViewModel.ChooseFormat(format);
                 else
@@ -169,7 +174,7 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
-        public void AServedAddressIsDownloadedAndAuthoredBesideTheFilesInABdFolder()
+        public void AServedAddressIsDownloadedAndAuthoredAtItsPlaceInTheListInABdFolder()
         {
             using (var server = WebJobTests.MediaServer())
             {
@@ -178,8 +183,33 @@ namespace VideoConverter.Tests.MiroVia
                 Assert.Equal(ProcessState.Finalizing, window.Manager.State);
                 string stream = Path.Combine(_out, "BD", "BDMV", "STREAM");
                 Assert.Equal(new[] { "00000.m2ts", "00001.m2ts", "00002.m2ts" }, Directory.GetFiles(stream).Select(Path.GetFileName).OrderBy(n => n));
-                Assert.Equal(File.ReadAllBytes(Path.Combine(stream, "00000.m2ts")), File.ReadAllBytes(Path.Combine(stream, "00002.m2ts")));
+                // each clip is numbered by its title's place in the list; the disc row stays last
+                var sources = ((BDBurnManager)window.Manager).Converter.SourceQueue;
+                Assert.Equal(new[] { "first 00000.m2ts", "third 00001.m2ts", "second 00002.m2ts" }, sources.Select(s => s.Name + " " + Path.GetFileName(s.OutputPath)));
+                Assert.Equal(ProcessState.Saved, window.Manager.TrackManagers.Last().State);
             }
+        }
+
+        [Fact]
+        public void ABdBurnedToTheImageDeviceEndsBurned()
+        {
+            // the drive the user burns to is the stand-in's image device (no optical drive is listed here, so Burn saves the
+            // folder): a copy of the disc is burned to it (the disc check of a Burn job shows WPF windows, which can't open here)
+            string iso = Path.Combine(_dir, "burned.iso");
+            new Regedit(_path).SetValue(BDSettings.DriveString, DravotoBurner.ImageDevice + iso);
+            BurnManager manager = null;
+            RunDiscJob("BD", BurnActionEnum.Burn, then: job =>
+            {
+                manager = (BurnManager)job;
+                Assert.True(manager.BurnCopy(BurnManager.CheckDiscResult.Empty));
+                JobThread.RunUntil(() => manager.Burner.BurnState != OperationState.Working);
+            });
+
+            Assert.Equal(OperationState.Completed, manager.Burner.BurnState);
+            Assert.Equal(ProcessState.Burned, manager.TrackManagers.Last().State);
+            using (var stream = File.OpenRead(iso))
+            using (var image = new CDReader(stream, true))
+                Assert.True(image.FileExists(@"BDMV\STREAM\00001.m2ts"));
         }
 
         [Fact]
@@ -232,7 +262,7 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
-        public void AServedAddressIsDownloadedAndAuthoredBesideTheFilesInADvdFolder()
+        public void AServedAddressIsDownloadedAndAuthoredAtItsPlaceInTheListInADvdFolder()
         {
             using (var server = WebJobTests.MediaServer())
             {
@@ -244,8 +274,27 @@ namespace VideoConverter.Tests.MiroVia
                 Assert.Equal(ProcessState.Waiting, atStart);
                 Assert.Equal(ProcessState.Converted, window.Manager.State);
                 string videoTs = Path.Combine(_out, "DVD", "VIDEO_TS");
-                Assert.Equal(new[] { "first", "second", "third" }, File.ReadAllLines(Path.Combine(videoTs, "VIDEO_TS.IFO")));
-                WebJobTests.AssertHoldsTheClip(Path.Combine(videoTs, "VTS_03_1.VOB"));
+                Assert.Equal(new[] { "first", "third", "second" }, File.ReadAllLines(Path.Combine(videoTs, "VIDEO_TS.IFO")));
+                WebJobTests.AssertHoldsTheClip(Path.Combine(videoTs, "VTS_02_1.VOB"));
+            }
+        }
+
+        [Fact]
+        public void ADvdImageWithAServedAddressEndsItsWindowOnceWrittenWithItsTitlesInListOrder()
+        {
+            // a slow site: the window looks at the job while the address is still downloaded
+            using (var server = WebJobTests.MediaServer(1500))
+            {
+                var window = RunDiscJob("DVD", BurnActionEnum.SaveISO, address: server.Address + "video/third.mp4");
+
+                string iso = Path.Combine(_out, "DVD.iso");
+                Assert.Equal(ProcessState.Converted, window.Manager.State);
+                Assert.Equal(iso, window.Manager.TrackManagers.Last().FileName);
+                Directory.Delete(((DVDBurnManager)window.Manager).Converter.SourceQueue[0].OutputPath, true);
+                using (var stream = File.OpenRead(iso))
+                using (var image = new CDReader(stream, true))
+                using (var titles = new StreamReader(image.OpenFile(@"VIDEO_TS\VIDEO_TS.IFO", FileMode.Open)))
+                    Assert.Equal(new[] { "first", "third", "second" }, titles.ReadToEnd().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
             }
         }
 

@@ -82,11 +82,15 @@ namespace VideoConverter.Tests.MiroVia
             return window;
         }
 
-        /// <summary>Every address is answered with the media clip, except the gone ones.</summary>
-        internal static LocalHttpServer MediaServer()
+        /// <summary>Every address is answered with the media clip (by a slow site after the delay), except the gone ones.</summary>
+        internal static LocalHttpServer MediaServer(int delay = 0)
         {
             var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
-            return new LocalHttpServer(r => (200, clip));
+            return new LocalHttpServer(r =>
+            {
+                Thread.Sleep(delay);
+                return (200, clip);
+            });
         }
 
         /// <summary>The output begins with the media clip (a branded output goes on with the logo).</summary>

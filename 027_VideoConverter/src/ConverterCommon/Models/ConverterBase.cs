@@ -562,6 +562,18 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
+        /// Keeps where a downloaded track stands in the user's list, so ReorganizeURLTracks puts it back there; the first
+        /// track kept at a place stays.
+        /// </summary>
+        protected void KeepPositionInJoin(URLTrackBase track, int positionInJoin)
+        {
+            if (_URLTracksInJoin == null)
+                _URLTracksInJoin = new Dictionary<int, URLTrackBase>();
+            if (!_URLTracksInJoin.ContainsKey(positionInJoin))
+                _URLTracksInJoin.Add(positionInJoin, track);
+        }
+
+        /// <summary>
         /// Puts the downloaded tracks of a join back in the order the user gave them.
         /// </summary>
         protected void ReorganizeURLTracks()

@@ -112,23 +112,37 @@ namespace VideoConverter.Models.Converter
         }
 
         /// <summary>
-        /// A downloaded track joins the disc as a file track does.
+        /// A downloaded track joins the disc as a file track does, at its place in the user's list: the last expected track
+        /// puts the sources in the list's order (a clip is numbered by its place) and starts the conversion.
         /// </summary>
         public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
         {
             bool opened = base.AddURLTrack(track, positionInJoin, out sizeInBytes);
             sizeInBytes = FillSource(SourceQueue[SourceQueue.Count - 1], LoadPreset());
+            KeepPositionInJoin(track, positionInJoin);
+            if (Tracks.Count == TrackCount)
+            {
+                ReorganizeURLTracks();
+                SourceQueue.Sort((a, b) => Tracks.IndexOf(a.Track).CompareTo(Tracks.IndexOf(b.Track)));
+                Convert();
+            }
             return opened;
         }
 
         public override void Init()
         {
             _tempDiscFolder = null;
+            _URLTracksInJoin = null;
             base.Init();
         }
 
+        /// <summary>
+        /// Waits (the job stays Waiting) until the last expected track (a download) has come; that track starts it.
+        /// </summary>
         public override void Convert()
         {
+            if (Tracks.Count != TrackCount)
+                return;
             if (_BDSettings.BurnAction != BurnActionEnum.SaveFolder)
             {
                 _tempDiscFolder = Path.Combine(_options.TempFolder, _BDSettings.DiscName ?? string.Empty);

@@ -81,6 +81,15 @@ namespace VideoConverter.Models.Manager
         }
 
         /// <summary>
+        /// The disc rows after the downloads (the conversion row, then the burn row) stay last: the handlers find them by
+        /// position.
+        /// </summary>
+        protected override int RowsKeptLast
+        {
+            get { return TrackManagers.Count(t => !t.IsDownload && !t.IsDownloadsList); }
+        }
+
+        /// <summary>
         /// Hears, or stops hearing, discs arriving in the main window's drives; the window (a WPF type) is touched only
         /// once the start has shown it (HasTaskbarButton).
         /// </summary>

@@ -269,7 +269,15 @@ namespace ConverterCommon.Models.Manager
         }
 
         /// <summary>
-        /// Moves a finished row below the rows still running, once; the rows between shift up.
+        /// How many rows stay last, below every finished row (none here).
+        /// </summary>
+        protected virtual int RowsKeptLast
+        {
+            get { return 0; }
+        }
+
+        /// <summary>
+        /// Moves a finished row below the rows still running, once, but above the rows kept last; the rows between shift up.
         /// </summary>
         protected void MoveFinishedTrack(int index)
         {
@@ -278,7 +286,7 @@ namespace ConverterCommon.Models.Manager
             var trackManager = TrackManagers[index];
             if (!_finishedTracks.Add(trackManager))
                 return;
-            int target = TrackManagers.Count - _finishedTracks.Count;
+            int target = TrackManagers.Count - RowsKeptLast - _finishedTracks.Count;
             if (target <= index)
                 return;
             TrackManagers.RemoveAt(index);
