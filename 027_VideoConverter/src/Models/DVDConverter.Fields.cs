@@ -15,11 +15,6 @@ namespace VideoConverter.Models
         private int _slideShowWidth;
         private int _slideShowHeight;
 
-        private string _tmpNoImagePath
-        {
-            get { return Path.Combine(_tmpDVDPath, "noimage.png"); }
-        }
-
         /// <summary>
         /// Gives the menu every track (a video resized to the DVD frame at the DVD frame rate, branded when the licence
         /// asks for it), the DVD formats and the menu wizard, and starts writing the disc; a path with non-ASCII

@@ -126,6 +126,22 @@ namespace VideoConverter.Tests.MiroVia
             window.Close();
         }
 
+        [Fact]
+        public void AnMp3OfASoundIsTheSoundAloneWithNoVideo()
+        {
+            string tune = Path.Combine(_dir, "tune.wav");
+            SilentWave.Write(tune, 8000, 8000);
+            Track.Tracks[0] = new AudioTrack { FileName = tune, Title = "tune", Duration = TimeSpan.FromSeconds(1) };
+
+            var window = ConvertFromMenu("MP3");
+            Poll(window.Manager, 8);
+
+            ConvertSource source = ((ConvertManager)window.Manager).Converter.SourceQueue[0];
+            Assert.Equal(File.ReadAllBytes(tune), File.ReadAllBytes(source.OutputPath));
+            Assert.Null(source.VideoFormat);
+            window.Close();
+        }
+
         [Theory]
         [InlineData("MP4", "clip.mp4")]
         [InlineData("Android", "clip.mp4")]

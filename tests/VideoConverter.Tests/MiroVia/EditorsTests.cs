@@ -53,6 +53,16 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         /// <summary>
+        /// The MP4 job of the start's menu as the engine holds it (its end leaves the tracks' sources as it found them).
+        /// </summary>
+        private ConvertSource Running()
+        {
+            var window = ConvertFromMenu("MP4");
+            Poll(window.Manager);
+            return ((ConvertManager)window.Manager).Converter.SourceQueue[0];
+        }
+
+        /// <summary>
         /// The files one after another, then the program's logo that the unlicensed job joins after them.
         /// </summary>
         private static byte[] Branded(params string[] files)
@@ -67,7 +77,7 @@ namespace VideoConverter.Tests.MiroVia
             video.Cut(TimeSpan.FromSeconds(2), TimeSpan.FromSeconds(5));
             video.RotateMode = FM_TRANSFORM_ROTATE.FM_TRANSFORM_ROTATE_90_DEG;
 
-            var converted = Converted();
+            var converted = Running();
 
             // the branded job's join holds the converted source first
             var source = (MediaSource)((MediaSourceJoinClass)converted.MediaSourceJoin).Sources[0].Source;
@@ -109,13 +119,44 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(new[] { 1280, 720 }, new[] { picture.Width, picture.Height });
 
             audio.IsImageVisualization = false;
-            source = Converted();
+            source = Running();
 
             var visualization = (TransformVisualisation2Class)audio.MediaSource.GetTrackTransform(32, 0);
             Assert.Same(source.VideoFormat, visualization.FormatVideo);
             Assert.Equal(audio.VisualisationPreset, visualization.GetActivePreset());
             var video = (MediaSource)((MediaSourceJoinClass)source.MediaSourceJoin).Sources[0].Source;
             Assert.Equal(1, ((TransformQueueClass)video.GetTrackTransform(16, 0)).GetCount());
+        }
+
+        [Fact]
+        public void AnAudioRowWithNoPictureConvertsWithABlankPictureAtTheOutputFrame()
+        {
+            string song = Path.Combine(_dir, "song.wav");
+            SilentWave.Write(song, 8000, 8000);
+            Track.Tracks.Clear();
+            Track.Tracks.Add(new AudioTrack { FileName = song, Title = "song", Duration = TimeSpan.FromSeconds(1) });
+
+            ConvertSource source = Converted();
+
+            var picture = (FormatCodecVideo)((MediaSource)((MediaSourceJoinClass)source.MediaSourceJoin).Sources[0].Source).GetTrackCodecFormat(16, 0);
+            Assert.Equal(new[] { 1280, 720 }, new[] { picture.Width, picture.Height });
+        }
+
+        [Fact]
+        public void AJobAfterAVisualisedOneHandsTheSoundOnWithoutTheVisualisation()
+        {
+            string song = Path.Combine(_dir, "song.wav");
+            SilentWave.Write(song, 8000, 8000);
+            var audio = new AudioTrack { FileName = song, Title = "song", Duration = TimeSpan.FromSeconds(1), IsImageVisualization = false };
+            Track.Tracks.Clear();
+            Track.Tracks.Add(audio);
+            Converted();
+
+            var window = ConvertFromMenu("MP3");
+            Poll(window.Manager);
+
+            Assert.Null(audio.MediaSource.GetTrackTransform(32, 0));
+            window.Close();
         }
 
         [Fact]

@@ -49,6 +49,7 @@ namespace VideoConverter.Tests.MiroVia
         public virtual void Dispose()
         {
             Track.Tracks.Clear();
+            SettingsBase.CurrentFormat = null;
             FormatSettings.OutputPathCollection.Clear();
             _services?.Options.DeleteTempFolder();
             // the start's settings write themselves back when finalized: that happens while their key is still there

@@ -31,6 +31,14 @@ namespace ConverterCommon.Models
             get { return _tempFolderManager; }
         }
 
+        /// <summary>
+        /// The blank picture of an audio track without one, in the job's temp folder.
+        /// </summary>
+        protected string _tmpNoImagePath
+        {
+            get { return Path.Combine(_options?.TempFolder ?? string.Empty, "NoImage.png"); }
+        }
+
         public void ConversionTechnologyChangedCall(int sourceIndex)
         {
             ConversionTechnologyChanged?.Invoke(sourceIndex);
@@ -68,7 +76,8 @@ namespace ConverterCommon.Models
 
         /// <summary>
         /// An audio track as a video output takes it, at the output frame: its sound with the editor's picture (kept
-        /// still for the sound's length), or with the visualisation the sound draws.
+        /// still for the sound's length; a blank one when none is chosen or it can't be opened), or with the
+        /// visualisation the sound draws.
         /// </summary>
         public virtual MediaSourceStreams OpenEditedSource(AudioTrack track)
         {
@@ -84,7 +93,7 @@ namespace ConverterCommon.Models
             }
             track.MediaSource.SetTrackTransform(32, 0, visualization);
             MediaSourceImage picture = new MediaSourceImage();
-            if (track.IsImageVisualization && picture.Open(track.ImageFileName) == 0)
+            if (track.IsImageVisualization && (picture.Open(track.ImageFileName) == 0 || picture.Open(NoImage()) == 0))
             {
                 picture.PanoramaEnabled = 0;
                 picture.DurationOriginal = ((IMediaSourceStreams)track.MediaSource).Duration;
@@ -93,6 +102,26 @@ namespace ConverterCommon.Models
                 reader.AddTrack(16, 0, picture, 0);
             }
             return reader;
+        }
+
+        /// <summary>
+        /// The blank 64x36 picture, written once to _tmpNoImagePath.
+        /// </summary>
+        private string NoImage()
+        {
+            if (!File.Exists(_tmpNoImagePath))
+            {
+                try
+                {
+                    using (var bitmap = new System.Drawing.Bitmap(64, 36))
+                        bitmap.Save(_tmpNoImagePath, System.Drawing.Imaging.ImageFormat.Png);
+                }
+                catch (Exception e)
+                {
+                    _logger.Warn(e, "Can not create no image");
+                }
+            }
+            return _tmpNoImagePath;
         }
 
         /// <summary>

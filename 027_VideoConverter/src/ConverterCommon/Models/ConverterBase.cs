@@ -463,11 +463,17 @@ namespace ConverterCommon.Models
             return true;
         }
 
+        /// <summary>
+        /// Stops the engine and leaves the tracks' sources as the job found them (no cuts, transforms or downloads
+        /// left open).
+        /// </summary>
         public virtual void Close()
         {
             _timer.Stop();
             CloseSource();
             _converter?.Close();
+            RestoreTransformDeleteIntervals();
+            CloseURLTrackMediaSources();
         }
 
         /// <summary>
@@ -602,11 +608,11 @@ namespace ConverterCommon.Models
 
         /// <summary>
         /// When needToAddBranding() says so (no licence removes the branding), the watermark is laid
-        /// over the video and the logo is joined after it.
+        /// over the video and the logo is joined after it; MP3 output is the sound alone.
         /// </summary>
         protected virtual MediaSource AddBranding(ConvertSource convertSource, MediaSource source)
         {
-            if (_needToAddBranding == null || !_needToAddBranding())
+            if (_needToAddBranding == null || !_needToAddBranding() || SettingsBase.CurrentFormat == "MP3")
                 return source;
             _watermarkService?.AddWatermark(source);
             if (_logoJoiner == null)

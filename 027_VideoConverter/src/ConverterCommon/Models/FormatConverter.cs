@@ -185,12 +185,13 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
-        /// The engine formats of the preset for this source; returns its estimated size in bytes.
+        /// The engine formats of the preset for this source (no video for MP3); returns its estimated size in bytes.
         /// </summary>
         public virtual double FillFormats(Preset preset, VideoCodecPreset codecPreset, ConvertSource source)
         {
             source.FormatFile = new FormatFile { FormatBSTR = preset.FormatFile.Format };
-            source.VideoFormat = source.Track.OutputVideoFormat ?? OutputPropertiesCalcBase.OutputFormatVideo(preset, source.Track.VideoFormat);
+            source.VideoFormat = SettingsBase.CurrentFormat == "MP3" ? null
+                : source.Track.OutputVideoFormat ?? OutputPropertiesCalcBase.OutputFormatVideo(preset, source.Track.VideoFormat);
             source.AudioFormat = source.Track.OutputAudioFormat ?? OutputPropertiesCalcBase.OutputFormatAudio(preset, source.Track.AudioFormat);
             if (source.VideoFormat != null && codecPreset != null && codecPreset.PassCount > 0)
                 source.VideoFormat.PassCount = codecPreset.PassCount;

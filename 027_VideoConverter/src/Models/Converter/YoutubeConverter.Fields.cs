@@ -6,7 +6,6 @@ namespace VideoConverter.Models.Converter
     public partial class YoutubeConverter
     {
         private readonly YouTubeSettings _youTubeSettings;
-        private string _tmpNoImagePath;
         private int _slideShowWidth;
         private int _slideShowHeight;
 
