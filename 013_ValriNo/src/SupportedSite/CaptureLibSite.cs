@@ -8,7 +8,8 @@ using GlobalSettings;
 namespace ValriNo.SupportedSite
 {
     /// <summary>
-    /// Any other address: a media response is taken as it is, and a page gives the media links quoted in it.
+    /// Any other address: a media response is taken as it is; a page quoting one media link gives it as one video, and a page
+    /// quoting more gives a list of them, a video per link.
     /// </summary>
     public class CaptureLibSite : ISite
     {
@@ -36,19 +37,26 @@ namespace ValriNo.SupportedSite
             }
 
             var video = new SingleVideoInfo { m_url = url, m_siteID = SiteID };
+            var list = new ListVideoInfo { m_url = url, m_siteID = SiteID };
             string title = null;
             if (Misc.GetHtmlElement(page, "<title>", "</title>", ref title))
-                video.m_title = title.Trim();
+                video.m_title = list.m_title = title.Trim();
             var baseUri = new Uri(url);
             foreach (Match match in MediaLink.Matches(page))
             {
                 string link = new Uri(baseUri, match.Value).AbsoluteUri;
-                if (video.VideoLink.Exists(q => q.m_url == link))
+                if (list.m_videoInfo.Exists(v => v.m_url == link))
                     continue;
                 AbstractInfo linkInfo;
                 new UrlFile().Parse(link, out linkInfo);
-                video.AddVideoLinkInfo(((SingleVideoInfo)linkInfo).VideoLink[0]);
+                list.m_videoInfo.Add((SingleVideoInfo)linkInfo);
             }
+            if (list.m_videoInfo.Count > 1)
+            {
+                info = list;
+                return 0;
+            }
+            list.m_videoInfo.ForEach(v => video.AddVideoLinkInfo(v.VideoLink[0]));
             info = video;
             return video.VideoLink.Count == 0 ? ParserError.CAPTURELIB_EMPTY_LIST : 0;
         }

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
+using Analytics.Events.FVC;
 using Common;
 using Common.Services;
 using Common.Tools;
@@ -493,6 +494,8 @@ namespace VideoConverter.ViewModels
         protected override void StartProcess()
         {
             WorkingProject.SaveProject(null);
+            if (URLPlayListTrack.PutVideosInPlace(Track.Tracks))
+                _analytics.HandleEvent(new FvcStartPlaylistDownloadEvent());
 
             if (!CheckOutputPath())
             {

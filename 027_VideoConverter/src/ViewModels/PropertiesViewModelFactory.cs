@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Analytics.Events.FVC;
 using Common.Experiments.Tools;
 using Common.Services;
 using ConverterCommon.Models;
@@ -11,6 +12,7 @@ using ConverterCommon.Models.Tracks;
 using ConverterCommon.Services;
 using VideoConverter.Models;
 using VideoConverter.Models.ConvertSettings;
+using VideoConverter.Models.DownloadURL;
 using VideoConverter.Models.Manager;
 using VideoConverter.Models.Manager.YouTubeUploader;
 using VideoConverter.Services;
@@ -114,6 +116,8 @@ namespace VideoConverter.ViewModels
         /// </summary>
         private void Upload(YouTubeSettings settings, IMainModel mainModel)
         {
+            if (URLPlayListTrack.PutVideosInPlace(Track.Tracks))
+                _services.Analytics.HandleEvent(new FvcStartPlaylistDownloadEvent());
             var manager = new UploadManager(settings, _services.LogoJoiner, _services.WatermarkService, _services.Options, NeedToAddBranding, _tempFolderManager,
                 _services.EnvironmentProvider, _services.ApplicationSettings, _services.CreateDownloader(settings));
             if (manager.NewYoutubeLogin() != YouTubeLoginResult.OK || !manager.Upload())

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Input;
 using Analytics;
+using Analytics.Events.FVC;
 using Common;
 using Common.Services;
 using Common.Tools;
@@ -22,6 +23,7 @@ using ConverterCommon.Tools;
 using GAnalytics;
 using Monetization.Wizards;
 using VideoConverter.Commands;
+using VideoConverter.Models.DownloadURL;
 using VideoConverter.Tools.WorkingProject;
 
 namespace VideoConverter.ViewModels
@@ -268,6 +270,8 @@ namespace VideoConverter.ViewModels
         protected override void StartProcess()
         {
             _workingProject.SafeSaveProject(null);
+            if (URLPlayListTrack.PutVideosInPlace(Track.Tracks))
+                _analytics.HandleEvent(new FvcStartPlaylistDownloadEvent());
             if (!_manager.Convert())
             {
                 _tempFolderManager.DeleteTempFolder();

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using Common;
 using ConverterCommon.Models.ConvertSettings;
@@ -56,7 +57,7 @@ namespace VideoConverter.Tests.MiroVia
             var mainViewModel = _services.CreateMainViewModel(_navigator, null);
             SynchronizationContext.SetSynchronizationContext(null);
             mainViewModel.AddFiles(new[] { string.Join("\n", urls) });
-            Assert.True(SpinWait.SpinUntil(() => Track.Tracks.Count == urls.Length, 60000));
+            Assert.True(SpinWait.SpinUntil(() => Track.Tracks.Count >= urls.Length, 60000));
             return mainViewModel;
         }
 
@@ -107,6 +108,23 @@ namespace VideoConverter.Tests.MiroVia
                 Assert.All(window.Manager.TrackManagers, row => Assert.Equal(ProcessState.Finished, row.State));
                 AssertHoldsTheClip(Path.Combine(_folder, "first.mp4"));
                 AssertHoldsTheClip(Path.Combine(_folder, "second.mp4"));
+            }
+        }
+
+        /// <summary>A page quoting two videos gives a row for each, and both are converted.</summary>
+        [Fact]
+        public void APageQuotingTwoVideosGivesBothConverted()
+        {
+            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
+            var page = Encoding.UTF8.GetBytes("<html><title>Summer gallery</title><video src=\"harbour.mp4\"></video><a href='/media/fireworks.mp4'>more</a></html>");
+            using (var server = new LocalHttpServer(r => (200, r.Url.EndsWith(".mp4") ? clip : page)))
+            {
+                var mainViewModel = Paste(server.Address + "gallery");
+                Assert.True(SpinWait.SpinUntil(() => Track.Tracks.Count == 2, 10000));
+
+                Assert.Equal(ProcessState.Finished, Convert(mainViewModel).Manager.State);
+                AssertHoldsTheClip(Path.Combine(_folder, "harbour.mp4"));
+                AssertHoldsTheClip(Path.Combine(_folder, "fireworks.mp4"));
             }
         }
 

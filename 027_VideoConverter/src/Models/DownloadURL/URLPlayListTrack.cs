@@ -69,6 +69,22 @@ namespace VideoConverter.Models.DownloadURL
             return track;
         }
 
+        /// <summary>
+        /// Puts each playlist's videos in its place in the list, as a job with no playlist step starts; false when
+        /// the list holds no playlist.
+        /// </summary>
+        public static bool PutVideosInPlace(List<Track> tracks)
+        {
+            var playlists = tracks.OfType<URLPlayListTrack>().ToList();
+            foreach (var playlist in playlists)
+            {
+                int index = tracks.IndexOf(playlist);
+                tracks.RemoveAt(index);
+                tracks.InsertRange(index, playlist.VideoTracks);
+            }
+            return playlists.Count > 0;
+        }
+
         public override void FillProperties(SettingsBase cProps)
         {
             // Repeated calls do nothing once the video settings have been prepared.
