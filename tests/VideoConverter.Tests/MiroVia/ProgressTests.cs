@@ -11,6 +11,7 @@ using ConverterCommon.Models;
 using ConverterCommon.Models.ConversionEstimation;
 using ConverterCommon.Models.ConvertSettings;
 using ConverterCommon.Models.Manager;
+using ConverterCommon.Models.Tracks;
 using ConverterCommon.ViewModels;
 using GAnalytics.GAnalytics;
 using GAnalytics.Parameters;
@@ -104,6 +105,20 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(ProcessState.Cancelled, window.State);
             Assert.True(window.IsCompleted);
             window.CloseCommand.Execute(null);
+        }
+
+        /// <summary>A web file under 128 KiB counts 1 µs: before a very long video the job's progress is near zero, and the time
+        /// left shown is the most a time holds (an MP3 job: the estimated size of so long an output is none).</summary>
+        [Fact]
+        public void TheTimeLeftOfAJobWhoseProgressIsNearZeroIsShown()
+        {
+            Track.Tracks.Insert(0, new VideoTrack { FileName = MediaClip, Title = "short", Duration = TimeSpan.FromTicks(10) });
+            Track.Tracks[1].Duration = TimeSpan.FromDays(3650);
+            var window = (ConversionSuperSpeedPackProgressViewModel)ConvertFromMenu("MP3");
+
+            Poll(window.Manager, 3);
+            Assert.Equal(TimeSpan.MaxValue.ToString(@"hh\:mm\:ss"), window.Estimation);
+            window.Close();
         }
 
         [Fact]

@@ -32,7 +32,7 @@ namespace ConverterCommon.Models.ConversionEstimation
         }
 
         /// <summary>
-        /// Zero until there is progress: 25 % done after 1 minute of work leaves 3 minutes.
+        /// Zero until there is progress: 25 % done after 1 minute of work leaves 3 minutes; at most what a TimeSpan holds.
         /// </summary>
         public TimeSpan GetEstimation(DateTime startTime, double progress)
         {
@@ -43,7 +43,7 @@ namespace ConverterCommon.Models.ConversionEstimation
             if (worked <= TimeSpan.Zero)
                 return TimeSpan.Zero;
             double remaining = worked.TotalSeconds * (100 - Math.Min(progress, 100)) / progress;
-            return TimeSpan.FromSeconds(remaining);
+            return remaining < TimeSpan.MaxValue.TotalSeconds - 1 ? TimeSpan.FromSeconds(remaining) : TimeSpan.MaxValue;
         }
     }
 }
