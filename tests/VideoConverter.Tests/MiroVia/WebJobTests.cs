@@ -40,6 +40,7 @@ namespace VideoConverter.Tests.MiroVia
         public void Dispose()
         {
             Track.Tracks.Clear();
+            JoinSettings.Join = false;
             _services?.Options.DeleteTempFolder();
             Registry.CurrentUser.DeleteSubKeyTree(_key, false);
             Directory.Delete(_folder, true);
@@ -87,6 +88,13 @@ namespace VideoConverter.Tests.MiroVia
         {
             var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
             return new LocalHttpServer(r => (200, clip));
+        }
+
+        /// <summary>The media clip, then empty transport-stream packets.</summary>
+        private static byte[] ClipAndEmptyPackets(int count)
+        {
+            var packet = new byte[] { 0x47, 0x1F, 0xFF, 0x10 }.Concat(Enumerable.Repeat((byte)0xFF, 184));
+            return File.ReadAllBytes(OneClipJobTestBase.MediaClip).Concat(Enumerable.Repeat(packet, count).SelectMany(p => p)).ToArray();
         }
 
         /// <summary>The output begins with the media clip (a branded output goes on with the logo).</summary>
@@ -144,15 +152,40 @@ namespace VideoConverter.Tests.MiroVia
         [Fact]
         public void AServedFileOver128KiBIsConvertedWithItsRealLength()
         {
-            // the clip, then empty transport-stream packets up to 150 KiB
-            var packet = new byte[] { 0x47, 0x1F, 0xFF, 0x10 }.Concat(Enumerable.Repeat((byte)0xFF, 184));
-            var file = File.ReadAllBytes(OneClipJobTestBase.MediaClip).Concat(Enumerable.Repeat(packet, 800).SelectMany(p => p)).ToArray();
-            using (var server = new LocalHttpServer(r => (200, file)))
+            // up to 150 KiB
+            using (var server = new LocalHttpServer(r => (200, ClipAndEmptyPackets(800))))
             {
                 var mainViewModel = Paste(server.Address + "video/large.mp4");
 
                 Assert.Equal(TimeSpan.FromSeconds(1), Track.Tracks.Single().Duration);
                 Assert.Equal(ProcessState.Finished, Convert(mainViewModel).Manager.State);
+            }
+        }
+
+        /// <summary>With the join box ticked, an address and then a dropped clip make one output once the download has come, the
+        /// address's file first, and each row shows the job's end.</summary>
+        [Theory]
+        [InlineData("MP4", "street.mp4")]
+        [InlineData("HTML5", "street.mp4", "street.ogv", "street.webm")]
+        public void AJoinThatHoldsAnAddressMakesOneOutputInListOrder(string format, params string[] outputs)
+        {
+            var served = ClipAndEmptyPackets(10);
+            using (var server = new LocalHttpServer(r => (200, served)))
+            {
+                var mainViewModel = Paste(server.Address + "video/street.mp4");
+                // the clip's row as a drop adds it (the rows' own images need WPF, which Mono lacks)
+                var clip = new VideoTrack { FileName = OneClipJobTestBase.MediaClip, Title = "clip", Duration = TimeSpan.FromSeconds(1) };
+                Track.Tracks.Add(clip);
+                mainViewModel.Tracks.Add(new ProjectTests.Row(clip));
+                JoinSettings.Join = true;
+
+                var window = Convert(mainViewModel, format);
+
+                Assert.Equal(ProcessState.Finished, window.Manager.State);
+                Assert.All(window.Manager.TrackManagers, row => Assert.Equal(ProcessState.Finished, row.State));
+                Assert.Equal(outputs, Directory.GetFiles(_folder).Select(Path.GetFileName).OrderBy(f => f));
+                var joined = served.Concat(File.ReadAllBytes(OneClipJobTestBase.MediaClip)).ToList();
+                Assert.All(outputs, output => Assert.Equal(joined, File.ReadAllBytes(Path.Combine(_folder, output)).Take(joined.Count)));
             }
         }
 

@@ -167,6 +167,7 @@ namespace ConverterCommon.Models
             _progress = 0;
             _convertedTracksDuration = 0;
             _delayPause = false;
+            _URLTracksInJoin = null;
             Error = ErrorType.None;
             State = OperationState.Wait;
         }
@@ -559,6 +560,18 @@ namespace ConverterCommon.Models
         protected virtual FormatCodecAudio GetOutputAudioFormat()
         {
             return CurrentTrackIndex >= 0 && CurrentTrackIndex < SourceQueue.Count ? SourceQueue[CurrentTrackIndex].AudioFormat : null;
+        }
+
+        /// <summary>
+        /// Keeps where a downloaded track stands in the user's list, so ReorganizeURLTracks puts it back there; the first
+        /// track kept at a place stays.
+        /// </summary>
+        protected void KeepPositionInJoin(URLTrackBase track, int positionInJoin)
+        {
+            if (_URLTracksInJoin == null)
+                _URLTracksInJoin = new Dictionary<int, URLTrackBase>();
+            if (!_URLTracksInJoin.ContainsKey(positionInJoin))
+                _URLTracksInJoin.Add(positionInJoin, track);
         }
 
         /// <summary>

@@ -114,8 +114,9 @@ namespace ConverterCommon.Models
 
         /// <summary>
         /// One waiting source per track, written to the output folder under the track's output
-        /// name; a join of all tracks is one source, under the first track's output name. Returns
-        /// the estimated size of the outputs in bytes.
+        /// name; a join of all tracks is one source, under the first track's output name (a join
+        /// that holds downloads is queued by AddURLTrack, after the last). Returns the estimated
+        /// size of the outputs in bytes.
         /// </summary>
         public override double CreateSourceQueue()
         {
@@ -131,6 +132,8 @@ namespace ConverterCommon.Models
                 SourceQueue.Add(join);
                 return _sizeInBytes;
             }
+            if (JoinSettings.Join && TrackCount > 1)
+                return _sizeInBytes;
             Preset preset = LoadPreset();
             foreach (var track in Tracks)
             {
@@ -151,7 +154,7 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
-        /// The tracks, all of them files, are joined into one output.
+        /// The tracks, the downloads among them once all have come, are joined into one output.
         /// </summary>
         private bool IsJoin
         {
@@ -171,12 +174,30 @@ namespace ConverterCommon.Models
 
         /// <summary>
         /// A downloaded track joins the job as a file does: written to the output folder under its output name, in the
-        /// preset's formats.
+        /// preset's formats. In a join it keeps its place in the user's list, one that can't be opened fails the join (its
+        /// source stays, in error), and the one join source is queued once the last has come.
         /// </summary>
         public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
         {
             bool opened = base.AddURLTrack(track, positionInJoin, out sizeInBytes);
             ConvertSource source = SourceQueue[SourceQueue.Count - 1];
+            if (JoinSettings.Join && TrackCount > 1)
+            {
+                KeepPositionInJoin(track, positionInJoin);
+                if (!opened)
+                {
+                    State = OperationState.Error;
+                    return false;
+                }
+                SourceQueue.Remove(source);
+                if (Tracks.Count == TrackCount)
+                {
+                    ReorganizeURLTracks();
+                    _URLTracksInJoin = null;
+                    sizeInBytes = (long)CreateSourceQueue();
+                }
+                return true;
+            }
             source.OutputPath = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, track.OutputFileName ?? track.Title ?? string.Empty);
             sizeInBytes = (long)FillFormats(LoadPreset(), LoadCodecPreset(FormatSettings), source);
             _sizeInBytes += sizeInBytes;

@@ -119,6 +119,9 @@ namespace VideoConverter.Models.Converter
             HTML5ConvertSource newSrc;
             if (JoinSettings.Join && TrackCount > 1)
             {
+                // A join that holds downloads is queued by AddURLTrack, after the last one.
+                if (Tracks.Count < TrackCount)
+                    return 0;
                 newSrc = new HTML5ConvertSource();
                 List<string> names = new List<string>();
                 names.Add(FormatSettings.OutputFileName);
@@ -477,20 +480,7 @@ namespace VideoConverter.Models.Converter
             // the order, since downloads may arrive in any order.
             if (JoinSettings.Join == true && TrackCount > 1)
             {
-                if (_URLTracksInJoin == null)
-                {
-                    _URLTracksInJoin = new Dictionary<int, URLTrackBase>();
-                }
-                try
-                {
-                    // A repeated position makes Add throw. The exception is only logged, and the
-                    // first track stays at that position.
-                    _URLTracksInJoin.Add(positionInJoin, track);
-                }
-                catch (Exception e)
-                {
-                    _logger.Info(e);
-                }
+                KeepPositionInJoin(track, positionInJoin);
             }
             HTML5ConvertSource newOutH5 = new HTML5ConvertSource();
             // A nonzero result from Open is treated as a failure to open the downloaded file.

@@ -125,8 +125,9 @@ namespace ConverterCommon.Models.Manager
         }
 
         /// <summary>
-        /// Starts converting the program's tracks, the web tracks once each is downloaded; false (nothing started) when
-        /// there are none, or the output folder (a message says so) or temp folder can't be made.
+        /// Starts converting the program's tracks, the web tracks once each is downloaded (a join that holds them once the
+        /// last is: each of its rows follows the join and shows its output); false (nothing started) when there are none,
+        /// or the output folder (a message says so) or temp folder can't be made.
         /// </summary>
         public override bool Convert()
         {
@@ -161,13 +162,26 @@ namespace ConverterCommon.Models.Manager
                 });
             }
             List<URLTrackBase> urlTracks = Track.Tracks.OfType<URLTrackBase>().ToList();
+            bool joinWithDownloads = JoinSettings.Join && Track.Tracks.Count > 1 && urlTracks.Count > 0;
+            string joinPath = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, Track.Tracks[0].OutputFileName);
+            if (joinWithDownloads)
+                foreach (Track track in Converter.Tracks)
+                    TrackManagers.Add(new TrackManager
+                    {
+                        Track = track,
+                        Name = track.Title,
+                        FileName = joinPath,
+                        Duration = track.Duration,
+                        IndexInConverter = 0,
+                        State = ProcessState.Waiting
+                    });
             for (int i = 0; i < urlTracks.Count; i++)
             {
                 TrackManagers.Add(new TrackManager
                 {
                     Track = urlTracks[i],
                     Name = urlTracks[i].Title,
-                    FileName = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, urlTracks[i].OutputFileName),
+                    FileName = joinWithDownloads ? joinPath : Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, urlTracks[i].OutputFileName),
                     Duration = urlTracks[i].Duration,
                     IndexInDownloader = i,
                     State = ProcessState.WaitingDownload
@@ -211,15 +225,16 @@ namespace ConverterCommon.Models.Manager
         }
 
         /// <summary>
-        /// The row of the source follows its state.
+        /// The rows of the source (each of a join's) follow its state.
         /// </summary>
         public override void ConvertTrackStateChangedHandler(int sourceIndex)
         {
-            int index = TrackManagerIndexByIndexInConverter(sourceIndex);
-            if (index == -1)
-                return;
-            TrackManager row = TrackManagers[index];
-            ConvertSource source = Converter.SourceQueue[sourceIndex];
+            foreach (int index in TrackManagerIndexesOfSource(sourceIndex))
+                ConvertTrackStateChangedHandler(TrackManagers[index], Converter.SourceQueue[sourceIndex], index);
+        }
+
+        private void ConvertTrackStateChangedHandler(TrackManager row, ConvertSource source, int index)
+        {
             switch (source.State)
             {
                 case OperationState.Running:
@@ -244,11 +259,19 @@ namespace ConverterCommon.Models.Manager
 
         public override void ConvertTrackPercentChangedHandler(int sourceIndex)
         {
-            int index = TrackManagerIndexByIndexInConverter(sourceIndex);
-            if (index == -1)
-                return;
-            TrackManagers[index].Percent = Converter.SourceQueue[sourceIndex].Percent;
-            TrackManagerPercentChangedCall(index);
+            foreach (int index in TrackManagerIndexesOfSource(sourceIndex))
+            {
+                TrackManagers[index].Percent = Converter.SourceQueue[sourceIndex].Percent;
+                TrackManagerPercentChangedCall(index);
+            }
+        }
+
+        /// <summary>
+        /// The rows that follow the source: its track's, or every row of a join.
+        /// </summary>
+        private List<int> TrackManagerIndexesOfSource(int sourceIndex)
+        {
+            return Enumerable.Range(0, TrackManagers.Count).Where(i => TrackManagers[i].IndexInConverter == sourceIndex).ToList();
         }
 
         /// <summary>
@@ -269,7 +292,7 @@ namespace ConverterCommon.Models.Manager
 
         /// <summary>
         /// The row of a web track follows its download; a failed download ends its row and the converter no longer
-        /// waits for the track.
+        /// waits for the track (a join fails with it: the job is cancelled).
         /// </summary>
         public override void DownloadTrackStateChangedHandler(object sourceIndexObj)
         {
@@ -286,7 +309,10 @@ namespace ConverterCommon.Models.Manager
                     break;
                 case OperationState.Error:
                     TrackManagers[index].State = ProcessState.ErrorDownload;
-                    Converter.TrackCount--;
+                    if (JoinSettings.Join && Converter.TrackCount > 1)
+                        Cancel();
+                    else
+                        Converter.TrackCount--;
                     break;
                 case OperationState.Cancelled:
                     TrackManagers[index].State = ProcessState.Cancelled;
@@ -299,7 +325,7 @@ namespace ConverterCommon.Models.Manager
         }
 
         /// <summary>
-        /// A downloaded web track joins the conversion; its row then follows the converter.
+        /// A downloaded web track joins the conversion; its row then follows the converter (a join's one source).
         /// </summary>
         public override void DownloadTrackManageFinishedHandler(object sourceIndexObj)
         {
@@ -308,7 +334,7 @@ namespace ConverterCommon.Models.Manager
             if (source.State != OperationState.Finished)
                 return;
             TrackManager row = TrackManagers[TrackManagerIndexByIndexInDownloader(sourceIndex)];
-            row.IndexInConverter = Converter.SourceQueue.Count;
+            row.IndexInConverter = JoinSettings.Join && Converter.TrackCount > 1 ? 0 : Converter.SourceQueue.Count;
             row.State = ProcessState.Waiting;
             long sizeInBytes;
             Converter.AddURLTrack(source.Track, Track.Tracks.IndexOf(source.Track), out sizeInBytes);
