@@ -139,7 +139,6 @@ namespace VideoConverter.Models
             SourceQueue.Clear();
             _DVDIntTemp = false;
             Tracks.Clear();
-            _URLTracksInJoin = null;
 
             // clean no image from previous conversion
             if (System.IO.File.Exists(_tmpNoImagePath))

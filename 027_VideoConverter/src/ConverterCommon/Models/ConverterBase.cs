@@ -167,6 +167,7 @@ namespace ConverterCommon.Models
             _progress = 0;
             _convertedTracksDuration = 0;
             _delayPause = false;
+            _URLTracksInJoin = null;
             Error = ErrorType.None;
             State = OperationState.Wait;
         }

@@ -132,7 +132,6 @@ namespace VideoConverter.Models.Converter
         public override void Init()
         {
             _tempDiscFolder = null;
-            _URLTracksInJoin = null;
             base.Init();
         }
 
