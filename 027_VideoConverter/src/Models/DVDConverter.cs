@@ -217,16 +217,12 @@ namespace VideoConverter.Models
         {
             sizeInBytes = 0;
             Tracks.Add(track);
-            KeepPositionInJoin(track, positionInJoin);
             MediaSource mediaSource = new MediaSourceFile();
             bool opened = mediaSource.Open(track.FileName) == 0;
             if (opened)
                 track.MediaSource = mediaSource;
-            if (Tracks.Count == TrackCount)
-            {
-                ReorganizeURLTracks();
+            if (KeepPositionUntilLastTrack(track, positionInJoin))
                 Convert();
-            }
             return opened;
         }
 

@@ -581,6 +581,20 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
+        /// Keeps the downloaded track's place in the user's list; once the last expected track has come, puts the downloads
+        /// back at their places and returns true.
+        /// </summary>
+        protected bool KeepPositionUntilLastTrack(URLTrackBase track, int positionInJoin)
+        {
+            KeepPositionInJoin(track, positionInJoin);
+            if (Tracks.Count != TrackCount)
+                return false;
+            ReorganizeURLTracks();
+            _URLTracksInJoin = null;
+            return true;
+        }
+
+        /// <summary>
         /// Puts the downloaded tracks of a join back in the order the user gave them.
         /// </summary>
         protected void ReorganizeURLTracks()

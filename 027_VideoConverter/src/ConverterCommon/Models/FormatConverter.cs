@@ -132,7 +132,7 @@ namespace ConverterCommon.Models
                 SourceQueue.Add(join);
                 return _sizeInBytes;
             }
-            if (JoinSettings.Join && TrackCount > 1)
+            if (IsJoined)
                 return _sizeInBytes;
             Preset preset = LoadPreset();
             foreach (var track in Tracks)
@@ -154,11 +154,19 @@ namespace ConverterCommon.Models
         }
 
         /// <summary>
+        /// The job's tracks are joined into one output (the join box is ticked and there is more than one).
+        /// </summary>
+        public bool IsJoined
+        {
+            get { return JoinSettings.Join && TrackCount > 1; }
+        }
+
+        /// <summary>
         /// The tracks, the downloads among them once all have come, are joined into one output.
         /// </summary>
         private bool IsJoin
         {
-            get { return JoinSettings.Join && TrackCount > 1 && Tracks.Count == TrackCount; }
+            get { return IsJoined && Tracks.Count == TrackCount; }
         }
 
         /// <summary>
@@ -181,21 +189,16 @@ namespace ConverterCommon.Models
         {
             bool opened = base.AddURLTrack(track, positionInJoin, out sizeInBytes);
             ConvertSource source = SourceQueue[SourceQueue.Count - 1];
-            if (JoinSettings.Join && TrackCount > 1)
+            if (IsJoined)
             {
-                KeepPositionInJoin(track, positionInJoin);
                 if (!opened)
                 {
                     State = OperationState.Error;
                     return false;
                 }
                 SourceQueue.Remove(source);
-                if (Tracks.Count == TrackCount)
-                {
-                    ReorganizeURLTracks();
-                    _URLTracksInJoin = null;
+                if (KeepPositionUntilLastTrack(track, positionInJoin))
                     sizeInBytes = (long)CreateSourceQueue();
-                }
                 return true;
             }
             source.OutputPath = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, track.OutputFileName ?? track.Title ?? string.Empty);

@@ -119,10 +119,8 @@ namespace VideoConverter.Models.Converter
         {
             bool opened = base.AddURLTrack(track, positionInJoin, out sizeInBytes);
             sizeInBytes = FillSource(SourceQueue[SourceQueue.Count - 1], LoadPreset());
-            KeepPositionInJoin(track, positionInJoin);
-            if (Tracks.Count == TrackCount)
+            if (KeepPositionUntilLastTrack(track, positionInJoin))
             {
-                ReorganizeURLTracks();
                 SourceQueue.Sort((a, b) => Tracks.IndexOf(a.Track).CompareTo(Tracks.IndexOf(b.Track)));
                 Convert();
             }

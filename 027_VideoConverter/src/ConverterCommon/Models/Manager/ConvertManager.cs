@@ -162,8 +162,8 @@ namespace ConverterCommon.Models.Manager
                 });
             }
             List<URLTrackBase> urlTracks = Track.Tracks.OfType<URLTrackBase>().ToList();
-            bool joinWithDownloads = JoinSettings.Join && Track.Tracks.Count > 1 && urlTracks.Count > 0;
-            string joinPath = Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, Track.Tracks[0].OutputFileName ?? string.Empty);
+            bool joinWithDownloads = Converter.IsJoined && urlTracks.Count > 0;
+            string joinPath = joinWithDownloads ? Path.Combine(FormatSettings.OutputDirectory ?? string.Empty, Track.Tracks[0].OutputFileName ?? string.Empty) : null;
             if (joinWithDownloads)
                 foreach (Track track in Converter.Tracks)
                     TrackManagers.Add(new TrackManager
@@ -309,7 +309,7 @@ namespace ConverterCommon.Models.Manager
                     break;
                 case OperationState.Error:
                     TrackManagers[index].State = ProcessState.ErrorDownload;
-                    if (JoinSettings.Join && Converter.TrackCount > 1)
+                    if (Converter.IsJoined)
                         Cancel();
                     else
                         Converter.TrackCount--;
@@ -334,7 +334,7 @@ namespace ConverterCommon.Models.Manager
             if (source.State != OperationState.Finished)
                 return;
             TrackManager row = TrackManagers[TrackManagerIndexByIndexInDownloader(sourceIndex)];
-            row.IndexInConverter = JoinSettings.Join && Converter.TrackCount > 1 ? 0 : Converter.SourceQueue.Count;
+            row.IndexInConverter = Converter.IsJoined ? 0 : Converter.SourceQueue.Count;
             row.State = ProcessState.Waiting;
             long sizeInBytes;
             Converter.AddURLTrack(source.Track, Track.Tracks.IndexOf(source.Track), out sizeInBytes);
