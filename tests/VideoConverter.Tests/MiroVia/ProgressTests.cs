@@ -155,7 +155,7 @@ namespace VideoConverter.Tests.MiroVia
 
                 // the unlicensed Gold Pack's banner shows once the server announces a new version of it; the Subtitles Pack's version is not new
                 var pages = Assert.IsType<OrderedAdvertisingPageViewModel>(window.ExternalAdvertisingMainPageViewModel);
-                for (int i = 0; i < 100 && !(pages.CurrentPage is GoldPackAdvertisingOnConversionViewModel); i++)
+                for (int i = 0; i < 100 && !(pages.CurrentPage is GoldPackAdvertisingOnConversionViewModel && !_options.GoldPackOnConversionWindowShowCounter.IsShowsLessThan(1)); i++)
                     Thread.Sleep(50);
                 Assert.IsType<GoldPackAdvertisingOnConversionViewModel>(pages.CurrentPage);
                 Assert.Contains(server.Requests, r => r.Body.Contains("adv_name=gold_pack_conversion_window") && r.Body.Contains("lng=DE"));
