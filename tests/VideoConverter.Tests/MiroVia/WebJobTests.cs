@@ -75,13 +75,25 @@ namespace VideoConverter.Tests.MiroVia
         private ConversionSuperSpeedPackProgressViewModel Convert(MainViewModel mainViewModel, string format = "MP4")
         {
             ConversionSuperSpeedPackProgressViewModel window = null;
-            JobThread.Run(() =>
-            {
-                mainViewModel.ChooseFormat(format);
-                window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(_navigator.Shown.Last());
-                JobThread.RunUntil(() => window.IsCompleted);
-            });
+            JobThread.Run(() => window = RunJob(mainViewModel, format));
             return window;
+        }
+
+        /// <summary>Converts the list and runs the job's progress window until it ends, on the job thread it is called on.</summary>
+        private ConversionSuperSpeedPackProgressViewModel RunJob(MainViewModel mainViewModel, string format = "MP4")
+        {
+            mainViewModel.ChooseFormat(format);
+            var window = Assert.IsType<ConversionSuperSpeedPackProgressViewModel>(_navigator.Shown.Last());
+            JobThread.RunUntil(() => window.IsCompleted);
+            return window;
+        }
+
+        /// <summary>Adds the media clip's row as a drop adds it (the rows' own images need WPF, which Mono lacks).</summary>
+        private static void AddClip(MainViewModel mainViewModel, string title)
+        {
+            var clip = new VideoTrack { FileName = OneClipJobTestBase.MediaClip, Title = title, Duration = TimeSpan.FromSeconds(1) };
+            Track.Tracks.Add(clip);
+            mainViewModel.Tracks.Add(new ProjectTests.Row(clip));
         }
 
         /// <summary>Every address is answered with the media clip (by a slow site after the delay), except the gone ones.</summary>
@@ -195,10 +207,7 @@ namespace VideoConverter.Tests.MiroVia
             using (var server = new LocalHttpServer(r => (200, served)))
             {
                 var mainViewModel = Paste(server.Address + "video/street.mp4");
-                // the clip's row as a drop adds it (the rows' own images need WPF, which Mono lacks)
-                var clip = new VideoTrack { FileName = OneClipJobTestBase.MediaClip, Title = "clip", Duration = TimeSpan.FromSeconds(1) };
-                Track.Tracks.Add(clip);
-                mainViewModel.Tracks.Add(new ProjectTests.Row(clip));
+                AddClip(mainViewModel, "clip");
                 JoinSettings.Join = true;
 
                 var window = Convert(mainViewModel, format);
@@ -209,6 +218,56 @@ namespace VideoConverter.Tests.MiroVia
                 var joined = served.Concat(File.ReadAllBytes(OneClipJobTestBase.MediaClip)).ToList();
                 Assert.All(outputs, output => Assert.Equal(joined, File.ReadAllBytes(Path.Combine(_folder, output)).Take(joined.Count)));
             }
+        }
+
+        /// <summary>A join whose downloaded file is no video ends, its slow download stopped; the next job, of two files, runs to its end.</summary>
+        [Fact]
+        public void AJoinWhoseDownloadIsNoVideoStopsItsDownloadsAndTheNextJobRuns()
+        {
+            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
+            var delay = 0;
+            using (var server = new LocalHttpServer(r =>
+            {
+                Thread.Sleep(r.Url.Contains("harbour") ? delay : 0);
+                return (200, r.Url.Contains("notes") ? new byte[1000] : clip);
+            }))
+            {
+                var mainViewModel = Paste(server.Address + "video/notes.mp4", server.Address + "video/harbour.mp4");
+                AddClip(mainViewModel, "clip");
+                JoinSettings.Join = true;
+                delay = 2000;
+                ConversionSuperSpeedPackProgressViewModel join = null, next = null;
+
+                JobThread.Run(() =>
+                {
+                    join = RunJob(mainViewModel);
+                    Track.Tracks.Clear();
+                    mainViewModel.Tracks.Clear();
+                    JoinSettings.Join = false;
+                    AddClip(mainViewModel, "first");
+                    AddClip(mainViewModel, "second");
+                    next = RunJob(mainViewModel);
+                });
+
+                Assert.DoesNotContain(join.Manager.TrackManagers, row => row.State == ProcessState.Downloading);
+                Assert.Equal(ProcessState.Finished, next.Manager.State);
+            }
+        }
+
+        /// <summary>A join whose download is gone ends its other rows cancelled.</summary>
+        [Fact]
+        public void AJoinWhoseDownloadIsGoneEndsItsOtherRowsCancelled()
+        {
+            MainViewModel mainViewModel;
+            using (var closing = MediaServer())
+                mainViewModel = Paste(closing.Address + "video/gone.mp4");
+            AddClip(mainViewModel, "clip");
+            JoinSettings.Join = true;
+
+            var rows = Convert(mainViewModel).Manager.TrackManagers;
+
+            Assert.Equal(ProcessState.ErrorDownload, rows.Single(row => row.Name == "gone").State);
+            Assert.Equal(ProcessState.Cancelled, rows.Single(row => row.Name == "clip").State);
         }
 
         [Fact]

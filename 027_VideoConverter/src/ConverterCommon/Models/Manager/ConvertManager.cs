@@ -45,7 +45,7 @@ namespace ConverterCommon.Models.Manager
         public FormatSettings FormatSettings { get; private set; }
 
         /// <summary>
-        /// The job's state follows its converter's once it runs.
+        /// The job's state follows its converter's once it runs; a cancelled job ends once its downloads have stopped.
         /// </summary>
         public override ProcessState State
         {
@@ -60,7 +60,7 @@ namespace ConverterCommon.Models.Manager
                     case OperationState.Cancelling:
                         return ProcessState.Cancelling;
                     case OperationState.Cancelled:
-                        return ProcessState.Cancelled;
+                        return Downloader?.State == OperationState.Cancelling ? ProcessState.Cancelling : ProcessState.Cancelled;
                     case OperationState.Finished:
                         return ProcessState.Finished;
                     case OperationState.Error:
@@ -218,10 +218,20 @@ namespace ConverterCommon.Models.Manager
             Converter.Resume();
         }
 
+        /// <summary>
+        /// Stops the downloads and the conversion; the rows still waiting (a join's, before its one source exists) end cancelled.
+        /// </summary>
         public override void Cancel()
         {
             Downloader?.Cancel();
             Converter.Cancel();
+            for (int i = 0; i < TrackManagers.Count; i++)
+            {
+                if (TrackManagers[i].State != ProcessState.Waiting)
+                    continue;
+                TrackManagers[i].State = ProcessState.Cancelled;
+                TrackManagerStateChangedCall(i);
+            }
         }
 
         /// <summary>
@@ -325,7 +335,8 @@ namespace ConverterCommon.Models.Manager
         }
 
         /// <summary>
-        /// A downloaded web track joins the conversion; its row then follows the converter (a join's one source).
+        /// A downloaded web track joins the conversion; its row then follows the converter (a join's one source). A join
+        /// fails with a track it can't open: the job is cancelled.
         /// </summary>
         public override void DownloadTrackManageFinishedHandler(object sourceIndexObj)
         {
@@ -337,7 +348,8 @@ namespace ConverterCommon.Models.Manager
             row.IndexInConverter = Converter.IsJoined ? 0 : Converter.SourceQueue.Count;
             row.State = ProcessState.Waiting;
             long sizeInBytes;
-            Converter.AddURLTrack(source.Track, Track.Tracks.IndexOf(source.Track), out sizeInBytes);
+            if (!Converter.AddURLTrack(source.Track, Track.Tracks.IndexOf(source.Track), out sizeInBytes) && Converter.IsJoined)
+                Cancel();
         }
 
         /// <summary>
