@@ -211,19 +211,22 @@ namespace VideoConverter.Models
 
         /// <summary>
         /// A downloaded track joins the disc's tracks (the disc stays the one source) at its place in the user's list, opened
-        /// from the temp folder; the last expected track starts the disc. False when it can't be opened.
+        /// from the temp folder; the last expected track starts the disc. One that can't be opened fails the disc (false).
         /// </summary>
         public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
         {
             sizeInBytes = 0;
             Tracks.Add(track);
             MediaSource mediaSource = new MediaSourceFile();
-            bool opened = mediaSource.Open(track.FileName) == 0;
-            if (opened)
-                track.MediaSource = mediaSource;
+            if (mediaSource.Open(track.FileName) != 0)
+            {
+                FailDisc(0);
+                return false;
+            }
+            track.MediaSource = mediaSource;
             if (KeepPositionUntilLastTrack(track, positionInJoin))
                 Convert();
-            return opened;
+            return true;
         }
 
         /// <summary>

@@ -298,6 +298,21 @@ namespace VideoConverter.Tests.MiroVia
             }
         }
 
+        [Theory]
+        [InlineData("DVD")]
+        [InlineData("BD")]
+        public void ADiscFolderWithAnAddressWhoseDownloadIsNoVideoEndsInErrorWithNoDisc(string format)
+        {
+            using (var server = new LocalHttpServer(r => (200, "no video")))
+            {
+                var window = RunDiscJob(format, BurnActionEnum.SaveFolder, address: server.Address + "video/third.mp4");
+
+                Assert.Equal(ProcessState.Error, window.Manager.State);
+                Assert.Equal(ProcessState.Error, window.Manager.TrackManagers.Last().State);
+                Assert.Empty(Directory.GetFiles(_out, "*", SearchOption.AllDirectories));
+            }
+        }
+
         [Fact]
         public void TwoFilesToADvdImage()
         {

@@ -159,6 +159,17 @@ namespace ConverterCommon.Models
             return source.State != OperationState.Error;
         }
 
+        /// <summary>
+        /// A disc's clip that can't be opened: the disc's source and the job end in error and the disc is not made.
+        /// </summary>
+        protected void FailDisc(int sourceIndex)
+        {
+            SourceQueue[sourceIndex].State = OperationState.Error;
+            State = OperationState.Error;
+            Close();
+            StateChangedCall(sourceIndex);
+        }
+
         public virtual void Init()
         {
             _timer.Stop();

@@ -113,18 +113,23 @@ namespace VideoConverter.Models.Converter
 
         /// <summary>
         /// A downloaded track joins the disc as a file track does, at its place in the user's list: the last expected track
-        /// puts the sources in the list's order (a clip is numbered by its place) and starts the conversion.
+        /// puts the sources in the list's order (a clip is numbered by its place) and starts the conversion. One that can't be
+        /// opened fails the disc (false).
         /// </summary>
         public override bool AddURLTrack(URLTrackBase track, int positionInJoin, out long sizeInBytes)
         {
-            bool opened = base.AddURLTrack(track, positionInJoin, out sizeInBytes);
+            if (!base.AddURLTrack(track, positionInJoin, out sizeInBytes))
+            {
+                FailDisc(SourceQueue.Count - 1);
+                return false;
+            }
             sizeInBytes = FillSource(SourceQueue[SourceQueue.Count - 1], LoadPreset());
             if (KeepPositionUntilLastTrack(track, positionInJoin))
             {
                 SourceQueue.Sort((a, b) => Tracks.IndexOf(a.Track).CompareTo(Tracks.IndexOf(b.Track)));
                 Convert();
             }
-            return opened;
+            return true;
         }
 
         public override void Init()

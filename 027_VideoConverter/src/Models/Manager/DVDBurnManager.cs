@@ -1052,6 +1052,9 @@ _analogWaiting.InitializeStyle();
                 case OperationState.Cancelled:
                     TrackManagers[trackManagerIndex].State = ProcessState.Cancelled;
                     break;
+                case OperationState.Error:
+                    TrackManagers[trackManagerIndex].State = ProcessState.Error;
+                    break;
                 case OperationState.Paused:
                     TrackManagers[trackManagerIndex].State = ProcessState.Paused;
                     break;
