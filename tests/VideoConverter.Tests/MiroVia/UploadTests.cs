@@ -246,6 +246,27 @@ namespace VideoConverter.Tests.MiroVia
             }
         }
 
+        /// <summary>A pasted page quoting two videos: each download goes up as it is.</summary>
+        [Fact]
+        public void TwoPastedVideosAreUploaded()
+        {
+            // the rows come on the parser's thread
+            SynchronizationContext.SetSynchronizationContext(null);
+            using (var server = WebJobTests.GalleryServer())
+            {
+                var window = UploadFromTheYoutubeEntry(false, mainViewModel =>
+                {
+                    mainViewModel.AddFiles(new[] { server.Address + "gallery" });
+                    WaitFor(() => Track.Tracks.Count == 2);
+                });
+
+                Assert.Equal(ProcessState.Uploaded, window.Manager.State);
+                var rows = window.Manager.TrackManagers;
+                Assert.Equal(new[] { "fireworks", "harbour" }, rows.Where(row => row.State == ProcessState.Uploaded).Select(row => row.Name).OrderBy(name => name));
+                Assert.All(rows, row => Assert.StartsWith("http://www.youtube.com/watch?v=", row.FileName));
+            }
+        }
+
         private static (int, byte[]) Late()
         {
             Thread.Sleep(1000);

@@ -95,6 +95,14 @@ namespace VideoConverter.Tests.MiroVia
             });
         }
 
+        /// <summary>Serves the page "gallery" quoting two videos, harbour and fireworks, each the media clip.</summary>
+        internal static LocalHttpServer GalleryServer()
+        {
+            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
+            var page = Encoding.UTF8.GetBytes("<html><title>Summer gallery</title><video src=\"harbour.mp4\"></video><a href='/media/fireworks.mp4'>more</a></html>");
+            return new LocalHttpServer(r => (200, r.Url.EndsWith(".mp4") ? clip : page));
+        }
+
         /// <summary>The media clip, then empty transport-stream packets.</summary>
         private static byte[] ClipAndEmptyPackets(int count)
         {
@@ -127,9 +135,7 @@ namespace VideoConverter.Tests.MiroVia
         [Fact]
         public void APageQuotingTwoVideosGivesBothConverted()
         {
-            var clip = File.ReadAllBytes(OneClipJobTestBase.MediaClip);
-            var page = Encoding.UTF8.GetBytes("<html><title>Summer gallery</title><video src=\"harbour.mp4\"></video><a href='/media/fireworks.mp4'>more</a></html>");
-            using (var server = new LocalHttpServer(r => (200, r.Url.EndsWith(".mp4") ? clip : page)))
+            using (var server = GalleryServer())
             {
                 var mainViewModel = Paste(server.Address + "gallery");
                 Assert.True(SpinWait.SpinUntil(() => Track.Tracks.Count == 2, 10000));

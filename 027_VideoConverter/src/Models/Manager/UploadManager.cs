@@ -771,7 +771,7 @@ namespace VideoConverter.Models.Manager
                                     MicroSecsToTimeSpanConverter.Convert(uploadSource.Duration));
                             }
 
-                            Marshal.ReleaseComObject(src);
+                            if (Marshal.IsComObject(src)) Marshal.ReleaseComObject(src);
                         }
                         else
                         {
