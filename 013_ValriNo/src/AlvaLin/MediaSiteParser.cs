@@ -57,7 +57,8 @@ namespace AlvaLin
         }
 
         /// <summary>
-        /// Raised on a pool thread when DetectUrlAsync has finished, with LastError.
+        /// Raised when DetectUrlAsync has finished, with LastError, on the synchronization context current when it was called
+        /// (a pool thread where there was none).
         /// </summary>
         public event EventHandler<ParsingResult> DetectedUrl;
 
@@ -90,10 +91,11 @@ namespace AlvaLin
         public void DetectUrlAsync()
         {
             _isCompleted = false;
+            var context = SynchronizationContext.Current ?? new SynchronizationContext();
             ThreadPool.QueueUserWorkItem(_ =>
             {
                 Parse();
-                DetectedUrl?.Invoke(this, LastError);
+                context.Post(__ => DetectedUrl?.Invoke(this, LastError), null);
             });
         }
 

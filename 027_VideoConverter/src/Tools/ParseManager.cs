@@ -12,8 +12,9 @@ namespace VideoConverter.Tools
 {
     /// <summary>
     /// Parses the addresses the user adds off the UI thread and hands each single video on as a URL track,
-    /// on the thread that created the manager; an address with no video is told to the user there. A list of videos
-    /// is one playlist track in a FoundlingBuild build (its row starts the videos' parsers), elsewhere an address each.
+    /// on the thread that created the manager; an address with no video, or whose server can't be reached, is told to the
+    /// user there. A list of videos is one playlist track in a FoundlingBuild build (its row starts the videos' parsers),
+    /// elsewhere an address each.
     /// </summary>
     public class ParseManager
     {
@@ -46,6 +47,10 @@ namespace VideoConverter.Tools
                     if (result == MediaSiteParser.ParsingResult.NoLinks)
                     {
                         Post(() => _dialogShower.Show(QuavaLia.MsgTitleNoVideo, QuavaLia.MsgTextNoVideo));
+                    }
+                    else if (result == MediaSiteParser.ParsingResult.InternetProblems)
+                    {
+                        Post(() => _dialogShower.Show(QuavaLia.MsgTitleConnectionError, QuavaLia.MsgTextConnectionError));
                     }
                     return;
                 }

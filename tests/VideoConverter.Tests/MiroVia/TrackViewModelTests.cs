@@ -92,6 +92,25 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(MediaSiteParser.ParsingResult.NoLinks, Detect("http://127.0.0.1:" + port + "/video/clip.mp4"));
         }
 
+        [Fact]
+        public void DetectionIsToldOnTheContextThatAsked()
+        {
+            using (var server = new LocalHttpServer(r => (200, new string('m', 1000))))
+            {
+                Thread asked = null, told = null;
+                JobThread.Run(() =>
+                {
+                    asked = Thread.CurrentThread;
+                    var parser = new MediaSiteParser(server.Address + "video/clip.mp4");
+                    parser.DetectedUrl += (sender, r) => told = Thread.CurrentThread;
+                    parser.DetectUrlAsync();
+                    JobThread.RunUntil(() => told != null);
+                });
+
+                Assert.Same(asked, told);
+            }
+        }
+
         private static MediaSiteParser.ParsingResult? Detect(string url)
         {
             var parser = new MediaSiteParser(url);

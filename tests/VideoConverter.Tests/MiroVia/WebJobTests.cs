@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -211,20 +212,34 @@ namespace VideoConverter.Tests.MiroVia
             }
         }
 
+        /// <summary>Pastes an address in the start's main window, waits for a message and gives the captions told; no row is added.</summary>
+        private List<string> PasteUntilTold(string url)
+        {
+            var dialogs = new RecordingDialogs();
+            SynchronizationContext.SetSynchronizationContext(null);
+            _services = new AppServices(new Regedit(_key)) { DialogShower = dialogs };
+            _services.CreateMainViewModel(_navigator, null).AddFiles(new[] { url });
+
+            Assert.True(SpinWait.SpinUntil(() => dialogs.Captions.Count > 0, 60000));
+            Assert.Empty(Track.Tracks);
+            return dialogs.Captions;
+        }
+
         [Fact]
         public void AnAddressWithNoVideoTellsTheUser()
         {
-            var dialogs = new RecordingDialogs();
             using (var server = new LocalHttpServer(r => (404, string.Empty)))
-            {
-                SynchronizationContext.SetSynchronizationContext(null);
-                _services = new AppServices(new Regedit(_key)) { DialogShower = dialogs };
-                _services.CreateMainViewModel(_navigator, null).AddFiles(new[] { server.Address + "video/missing.mp4" });
+                Assert.Equal(new[] { Common.QuavaLia.MsgTitleNoVideo }, PasteUntilTold(server.Address + "video/missing.mp4"));
+        }
 
-                Assert.True(SpinWait.SpinUntil(() => dialogs.Captions.Count > 0, 60000));
-                Assert.Equal(new[] { Common.QuavaLia.MsgTitleNoVideo }, dialogs.Captions);
-                Assert.Empty(Track.Tracks);
-            }
+        [Fact]
+        public void APageWhoseServerCantBeReachedTellsTheUser()
+        {
+            string page;
+            using (var gone = new LocalHttpServer(r => (200, string.Empty)))
+                page = gone.Address + "pages/news.html";
+
+            Assert.Equal(new[] { Common.QuavaLia.MsgTitleConnectionError }, PasteUntilTold(page));
         }
 
         /// <summary>Every event of a download and of opening its converted file has a sender; the senders post through the local server.</summary>
