@@ -250,8 +250,8 @@ namespace VideoConverter.Tests.MiroVia
         [Fact]
         public void TwoPastedVideosAreUploaded()
         {
-            // the rows come on the parser's thread
-            SynchronizationContext.SetSynchronizationContext(null);
+            // the rows come one at a time, as on the program's UI thread, on the parsers' threads
+            SynchronizationContext.SetSynchronizationContext(new WebJobTests.ListThread());
             using (var server = WebJobTests.GalleryServer())
             {
                 var window = UploadFromTheYoutubeEntry(false, mainViewModel =>

@@ -63,7 +63,7 @@ namespace VideoConverter.Tests.MiroVia
             return mainViewModel;
         }
 
-        private sealed class ListThread : SynchronizationContext
+        internal sealed class ListThread : SynchronizationContext
         {
             public override void Post(SendOrPostCallback d, object state)
             {
