@@ -140,7 +140,13 @@ namespace VideoConverter.Tests.MiroVia
         [Fact]
         public void PlainWindowShowsTheAnnouncedPackBannerWhileFollowingTheConversion()
         {
-            using (var server = new LocalHttpServer(request => (200, request.Body.Contains("gold_pack") ? "version=2\nshow_count=3" : "version=0\nshow_count=3")))
+            // the server answers once the window is up, as a remote one does: an answer the window's own first showing overtakes is lost
+            var shown = new ManualResetEventSlim();
+            using (var server = new LocalHttpServer(request =>
+            {
+                shown.Wait(5000);
+                return (200, request.Body.Contains("gold_pack") ? "version=2\nshow_count=3" : "version=0\nshow_count=3");
+            }))
             {
                 Common.AdvertisingPostRequester.Url = server.Address + "advertising";
                 var services = new AppServices(new Regedit(_path));
@@ -152,6 +158,7 @@ namespace VideoConverter.Tests.MiroVia
                     settings, null, () => _updates++, null, null, null, null, "DE", "FVC", null, null);
                 Assert.True(manager.Convert());
                 window.ShowProgress();
+                shown.Set();
 
                 // the unlicensed Gold Pack's banner shows once the server announces a new version of it; the Subtitles Pack's version is not new
                 var pages = Assert.IsType<OrderedAdvertisingPageViewModel>(window.ExternalAdvertisingMainPageViewModel);
