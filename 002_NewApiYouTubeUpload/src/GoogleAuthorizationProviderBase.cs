@@ -82,12 +82,16 @@ namespace NewApiYouTubeUpload
             try
             {
                 _userCredential.RevokeTokenAsync(CancellationToken.None).Wait();
+                _userCredential = null;
             }
             catch (AggregateException ex)
             {
                 // A token error from the revoke call is swallowed; any other failure is rethrown.
                 if (ex.InnerExceptions.Any(exception => exception is TokenResponseException))
+                {
+                    _userCredential = null;
                     return;
+                }
 
                 throw;
             }
