@@ -40,7 +40,7 @@ namespace NewApiYouTubeUpload
             Video video = GetVideo(videoTitle, videoDescription, tags, privacyStatus);
             // Stays open after this method returns so Resume can continue. ResponseReceived or
             // Cancel disposes it.
-            _fileStream = new FileStream(filePath, FileMode.Open);
+            _fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             _fileSize = _fileStream.Length;
 
             _videosInsertRequest = youtubeService.Videos.Insert(video, "snippet,status", _fileStream, "video/*");
@@ -73,7 +73,7 @@ namespace NewApiYouTubeUpload
             // A 104,857,600-byte file gives 1,048,576-byte chunks, about one progress report per
             // 1%. Files under 26,214,400 bytes use the 262,144 minimum.
             long chunkSize = fileSize/(100/PercentageOfCompletition);
-            return (int) Math.Max(MinimumChunkSize, chunkSize);
+            return (int) Math.Max(MinimumChunkSize, chunkSize - chunkSize % MinimumChunkSize);
         }
 
         public async void Resume()
