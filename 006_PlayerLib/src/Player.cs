@@ -87,7 +87,7 @@ namespace PlayerLib
         #region public
 
         public delegate void ErrorEventHandler(string errorText);
-        public event ErrorEventHandler Error;
+        public event ErrorEventHandler Error = delegate { };
        
 
         public delegate void StateChangeHandler();
@@ -102,7 +102,7 @@ namespace PlayerLib
         public event SeekStatusChangeHandler SeekStatusChange;
 
         public delegate void SceneSearchingChangedHandler(bool IsSearching);
-        public event SceneSearchingChangedHandler SceneSearchingCnange;
+        public event SceneSearchingChangedHandler SceneSearchingCnange = delegate { };
 
         /// <summary>
         /// Replacing the control here does not move its event handlers or add it to Controls.
@@ -1005,6 +1005,8 @@ namespace PlayerLib
                         break;
                     }
             }
+            // A seek made during the search closed the gate and was stored; replay it now.
+            if (_CanSeek == 0) CheckNextSeek();
         }
 
         //проигрывание ролика после предыдущего шага было закончено, можно производить следущее действие            
