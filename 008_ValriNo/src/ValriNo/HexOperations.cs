@@ -13,7 +13,7 @@ namespace ValriNo
 
         /// <summary>
         /// Returns false and leaves str unchanged for null input or when unescaping throws.
-        /// Percent-decoding runs first, then '+' becomes a space, as in form encoding.
+        /// '+' becomes a space first, then percent-decoding runs, as in form encoding.
         /// </summary>
         public static bool fromUTF8toString(String hexCode, ref String str)
         {
@@ -22,8 +22,7 @@ namespace ValriNo
 
             try
             {
-                str = Uri.UnescapeDataString(hexCode);
-                str = str.Replace('+',' ');
+                str = Uri.UnescapeDataString(hexCode.Replace('+',' '));
             }
             catch
             {
