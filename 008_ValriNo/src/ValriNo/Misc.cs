@@ -61,10 +61,31 @@ public static class Misc
                 case "User-Agent":
                     request.UserAgent = collection[headerName];
                     break;
+                case "Range":
+                    SetRange(request, collection[headerName]);
+                    break;
                 default:
                     request.Headers[headerName] = collection[headerName];
                     break;
             }
+        }
+    }
+
+    private static void SetRange(HttpWebRequest request, String value)
+    {
+        var eq = value.IndexOf('=');
+        var unit = value.Substring(0, eq).Trim();
+        foreach (var part in value.Substring(eq + 1).Split(','))
+        {
+            var dash = part.IndexOf('-');
+            var from = part.Substring(0, dash).Trim();
+            var to = part.Substring(dash + 1).Trim();
+            if (from.Length == 0)
+                request.AddRange(unit, -Int64.Parse(to));
+            else if (to.Length == 0)
+                request.AddRange(unit, Int64.Parse(from));
+            else
+                request.AddRange(unit, Int64.Parse(from), Int64.Parse(to));
         }
     }
 
@@ -829,7 +850,7 @@ public static class Misc
     public static Double TotalBytes(String p)
     {
         double bytes = 0;
-        var match = Regex.Match(p, "(\\d+,{0,1}\\d+)*");
+        var match = Regex.Match(p, "^(\\d+(?:,\\d+)?)");
         if (match.Success)
         {
             var strBytes = match.Groups[1].ToString().Replace(",", ".");
