@@ -92,11 +92,13 @@ namespace SubtitleDownloaderLib
         {
             try
             {
-                if (makeRequest(GOOGLE, proxyUrl, login, password) == null)
+                HttpWebResponse webResponse = makeRequest(GOOGLE, proxyUrl, login, password);
+                if (webResponse == null)
                 {
                     return false;
                 }
 
+                webResponse.Close();
                 return true;
             }
             catch

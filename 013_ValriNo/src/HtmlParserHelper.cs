@@ -326,7 +326,7 @@ namespace ValriNo
                     var request = HttpGen.Instance().CreateRequest("https://www.google.com");
                     // Ten seconds, in milliseconds.
                     request.Timeout = 10000;
-                    HttpGen.Instance().GetResponse(request);
+                    HttpGen.Instance().GetResponse(request)?.Close();
                 }
             }
             catch

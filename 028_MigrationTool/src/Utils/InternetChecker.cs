@@ -27,6 +27,7 @@ namespace MigrationTool.Utils
 
                 var httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
                 _isInternetConnectionEnabled = httpWebResponse.StatusCode == HttpStatusCode.OK;
+                httpWebResponse.Close();
                 return _isInternetConnectionEnabled;
             }
             catch (Exception)
