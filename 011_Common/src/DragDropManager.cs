@@ -43,13 +43,12 @@ namespace Common
         }
 
         /// <summary>
-        /// Assigns the field directly, so no handlers are hooked here. Only the ListBox setter
-        /// subscribes the handlers and sets AllowDrop.
+        /// Assigns through the ListBox setter, which subscribes the handlers and sets AllowDrop.
         /// </summary>
         public DragDropManager(ListBox listBox)
             : this()
         {
-            this._listBox = listBox;
+            this.ListBox = listBox;
         }
 
         public DragDropManager(ListBox listBox, double opacity)
@@ -218,11 +217,11 @@ namespace Common
                     ++newIndex;
             }
 
-            if(newIndex > 0 && newIndex > oldIndex)
+            if(newIndex > 0 && oldIndex > -1 && newIndex > oldIndex)
                 --newIndex;
 
             // Dropping onto the item's own slot leaves the list unchanged.
-            if (oldIndex == newIndex)
+            if (oldIndex == newIndex && oldIndex > -1)
                 return;
 
             // -1 means the cursor was over no item. The top 2 px of the list (IsDragToFirst)
@@ -236,7 +235,7 @@ namespace Common
                     newIndex = 0;
                 }
                 else
-                    newIndex = itemsSource.Count - 1;
+                    newIndex = oldIndex > -1 ? itemsSource.Count - 1 : itemsSource.Count;
             }
 
             // With a handler attached nothing is moved here; the handler makes the change and
@@ -286,7 +285,7 @@ namespace Common
 
         void ListBoxDragOver(object sender, DragEventArgs e)
         {
-            e.Effects = DragDropEffects.None;
+            e.Effects = DragDropEffects.Move;
 
             int index = this.IndexUnderDragCursor;
 
@@ -428,8 +427,9 @@ namespace Common
             bi.StreamSource = new MemoryStream(ms.ToArray());
             bi.EndInit();
 
-            // The line is as wide as the first item's container and as tall as the image.
-            ListBoxItem firstElem = GetListBoxItem(0);
+            // The line is as wide as the first item's container (or the dragged item's when the
+            // first has none) and as tall as the image.
+            ListBoxItem firstElem = GetListBoxItem(0) ?? GetListBoxItem(_selectedIndex);
             Rect bounds = VisualTreeHelper.GetDescendantBounds(firstElem);
             double width = bounds.Width;
 
