@@ -574,11 +574,9 @@ namespace Common
                     break;
 
                 case DravotoDialogIcon.None:
-                    // The empty relative Uri goes with a collapsed image, so nothing is shown for
-                    // it.
-                    icon.UriSource = new Uri("", UriKind.RelativeOrAbsolute);
+                    // No image is loaded and the image is collapsed, so nothing is shown for it.
                     ImgVisible = Visibility.Collapsed;
-                    break;
+                    return null;
 
                 case DravotoDialogIcon.Question:
                     icon.UriSource = new Uri("/QuavaLia;component/DravotoDialogs/Icon/confirm.png", UriKind.RelativeOrAbsolute);
@@ -600,9 +598,8 @@ namespace Common
                     break;
 
                 default:
-                    icon.UriSource = new Uri("", UriKind.RelativeOrAbsolute);
                     ImgVisible = Visibility.Collapsed;
-                    break;
+                    return null;
             }
             icon.EndInit();
             return icon;
@@ -777,10 +774,11 @@ namespace Common
         /// </summary>
         public DravotoDialogResult ShowDravotoDialog(Dispatcher dispatcher)
         {
-            // Invoke on the current thread's own dispatcher runs the delegate before returning.
-            // The dialog is therefore shown synchronously on the calling thread, and result is set
-            // when Invoke returns. No owner or close-button setting is applied here.
-            Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() => {
+            // Invoke on the given dispatcher (or the current thread's own one when none is given)
+            // blocks until the delegate has run. The dialog is therefore shown on that dispatcher's
+            // thread, and result is set when Invoke returns. No owner or close-button setting is
+            // applied here.
+            (dispatcher ?? Dispatcher.CurrentDispatcher).Invoke(DispatcherPriority.Normal, new ThreadStart(() => {
                 viewDialog = new DravotoDialogView();
                 viewDialog.DataContext = this;
                 viewDialog.Closing += Dialog_Closing;
@@ -970,7 +968,7 @@ namespace Common
 
         /// <summary>
         /// This is the only helper that goes through the Dispatcher overload, so the dialog runs on
-        /// the calling thread's dispatcher.
+        /// the given dispatcher.
         /// </summary>
         public static DravotoDialogResult Show(string dialogCaptionText, string dialogText, DravotoDialogButton dialogButton, DravotoDialogIcon dialogIcon, Dispatcher dispatcher)
         {
