@@ -39,8 +39,9 @@ namespace Common
         private static void ReSetSelectedItems(ListBox listBox)
         {
             IList selectedItems = GetSelectedItems(listBox);
-            // The bound list is cleared and refilled, so it must be non-null and writable; setting
-            // the property to null makes this throw.
+            // The bound list is cleared and refilled, so it must be writable; a null list is skipped.
+            if (selectedItems == null)
+                return;
             selectedItems.Clear();
 
             if (listBox.SelectedItems != null)
