@@ -223,12 +223,13 @@ namespace DownloaderCommon.Actions
         public void Restart()
         {
             Stop();
+            _downloader = null;
             Initialize();
         }
 
         public void Stop()
         {
-            if (State == State.Finished)
+            if (State == State.Finished || _videoInfo == null)
             {
                 return;
             }
@@ -484,6 +485,7 @@ namespace DownloaderCommon.Actions
             Logger.Info("DownloadAction finished. Url: {0}", _videoInfo.m_url);
             // The size is saved here so Processed can still report a value after _downloader is
             // gone.
+            _progressTimer.Stop();
             _downloaded = _downloader.FileSize;
             _progress = 100;
             State = State.Finished;
@@ -516,7 +518,8 @@ namespace DownloaderCommon.Actions
         private void StopTimerAndRemoveDownload()
         {
             _progressTimer.Stop();
-            ThreadPool.QueueUserWorkItem(state => DownloadManager.RemoveDownload(_downloader));
+            IDownloader downloader = _downloader;
+            ThreadPool.QueueUserWorkItem(state => DownloadManager.RemoveDownload(downloader));
         }
 
         private void DownloadManagerDownloadRemoved(object sender, DownloaderEventArgs e)
