@@ -77,6 +77,7 @@ namespace DownloaderCommon.Actions
                 var backupFile = _outputFile + "_";
 
                 File.Move(_outputFile, backupFile);
+                var cutDone = false;
                 try
                 {
                     // -ss before -i seeks the input, and -t is a duration, so End is used as a
@@ -85,12 +86,21 @@ namespace DownloaderCommon.Actions
                     var parameters = $"-ss {_cutVideoTimeRange.Start.ToString(@"hh\:mm\:ss")} -i \"{backupFile}\" -c copy" +
                                      $" -t {_cutVideoTimeRange.End.ToString(@"hh\:mm\:ss")} \"{_outputFile}\"";
                     _ffmpegHelper.Start(parameters);
+                    cutDone = true;
                 }
                 finally
                 {
-                    // The moved-aside source is deleted whether or not ffmpeg succeeds, so a
-                    // failed cut leaves no copy of the original.
-                    DeleteFile(backupFile);
+                    // The moved-aside source is deleted only when ffmpeg succeeded; otherwise it is
+                    // moved back under the original name.
+                    if (cutDone)
+                    {
+                        DeleteFile(backupFile);
+                    }
+                    else
+                    {
+                        DeleteFile(_outputFile);
+                        File.Move(backupFile, _outputFile);
+                    }
                 }
             }
             catch (Exception)
