@@ -29,11 +29,14 @@ namespace DownloaderCommon.Errors
         }
 
         /// <summary>
-        /// This compares Error without null checks, so a null operand throws
-        /// NullReferenceException.
+        /// This compares Error; a null operand equals only another null.
         /// </summary>
         public static bool operator ==(ConversionError firstError, ConversionError secondError)
         {
+            if (ReferenceEquals(firstError, null) || ReferenceEquals(secondError, null))
+            {
+                return ReferenceEquals(firstError, secondError);
+            }
             return firstError.Error == secondError.Error;
         }
 
