@@ -74,9 +74,21 @@ namespace DownloaderCommon.ThreadSafeQueue
         {
             // The loop takes the next action under the lock, so a request arriving during Execute
             // runs after it instead of starting a second worker.
-            while (!CheckNextIsEmpty())
+            try
             {
-                _currentAction.Execute();
+                while (!CheckNextIsEmpty())
+                {
+                    _currentAction.Execute();
+                }
+            }
+            catch
+            {
+                lock (_locker)
+                {
+                    _currentAction = QueueAction.Empty;
+                    _isAvailable = true;
+                }
+                throw;
             }
         }
 
