@@ -202,7 +202,8 @@ namespace BDWriter
         {
             BDStructure.Coordinator coordinator = new BDStructure.Coordinator();
 
-            // chapterLen is in minutes; a non-numeric string throws here, outside the try block.
+            // chapterLen is in minutes; a non-numeric string throws here, outside the try block,
+            // and remuxer_RunWorkerCompleted turns that into errorState.
             TimeSpan time = new TimeSpan(0, (int)Convert.ToInt32(this.chapterLen), 0);
             TimeSpan auxTime = new TimeSpan(0, 0, 0);
 
@@ -237,6 +238,10 @@ namespace BDWriter
 
         private void remuxer_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                this.errorState = BDState.CAN_NOT_REMUX_FILE;
+            }
             this.progress = -1;
         }
         #endregion
