@@ -105,9 +105,10 @@ namespace AlvaLin
         /// <param name="level">Режим</param>
         private void ProcessDetect(SingleVideoInfo info, DetectMode level)
         {
-            for (int k = 0; k < info.VideoLink.Count; k++)
+            List<QualityInfo> links = new List<QualityInfo>(info.VideoLink);
+            for (int k = 0; k < links.Count; k++)
             {
-                QualityInfo qInfo = info.VideoLink[k];
+                QualityInfo qInfo = links[k];
                 // RTMP links always take the light path, even in FFMPEG mode, because the full check
                 // reads the stream over HTTP.
                 if (level == DetectMode.NORMAL || qInfo.m_protocol == Protocol.RTMP)
@@ -425,11 +426,12 @@ namespace ValriNo
             lock (m_lock)
             {
                 DetectResult ret = new DetectResult { QualityInfo = l, isAlive = true };
+                string tempFile = null;
 
                 try
                 {
                     // узнать адрес временного файла
-                    string tempFile = Path.GetTempFileName();
+                    tempFile = Path.GetTempFileName();
                     // открытие потока для последующего чтения данных из него                 
                     using (Stream s = GetResponceStream(ret))
                     {
@@ -483,11 +485,28 @@ namespace ValriNo
                 catch
                 {
                     ret.isAlive = false;
+                    DeleteTempFile(tempFile);
                     return ret;
                 }
                 mSource.Close();
+                DeleteTempFile(tempFile);
 
                 return ret;
+            }
+        }
+
+        private static void DeleteTempFile(string path)
+        {
+            try
+            {
+                if (path != null)
+                    File.Delete(path);
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
             }
         }
 
