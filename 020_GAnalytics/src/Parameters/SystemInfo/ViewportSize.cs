@@ -7,9 +7,9 @@ namespace GAnalytics.Parameters.SystemInfo
 	public class ViewportSize : AParameter<string>
 	{
 		/// <summary>
-		/// Sent under the key "sr", the same key as ScreenResolution, and checked the same way.
+		/// Sent under the key "vp", and checked the same way as ScreenResolution.
 		/// </summary>
-		public ViewportSize(int width, int height) : base("sr", width + "x" + height, new StringBytesLessThanValidator(20).And(new ResolutionStringValidator()))
+		public ViewportSize(int width, int height) : base("vp", width + "x" + height, new StringBytesLessThanValidator(20).And(new ResolutionStringValidator()))
 		{ }
 	}
 }
