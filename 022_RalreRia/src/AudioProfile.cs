@@ -367,7 +367,6 @@ namespace RalreRia
                                                       (af.SamplePerSec ==  8000 && ExBytesPerSec[c0] >  32000)
                                                       ))
                                 && !(ExBytesPerSec[c0] == 576000 && af.SamplePerSec == 48000 && af.Channels == 2)
-                                && !(ExBytesPerSec[c0] <= 576000 && af.SamplePerSec == 48000 && af.Channels == 2)
                                 )
                             {
                                 af.BytesPerSec = ExBytesPerSec[c0];
