@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Text;
 using System.Runtime.InteropServices;
 
 namespace RalreRia
@@ -877,14 +878,14 @@ namespace RalreRia
                             string szCodecName = "";
                             uint dwCodecNameLen = 0;
                             // The first call, with a null buffer, returns the name length; the
-                            // second call fills a string of that length, and the trailing NULs are
+                            // second call fills a buffer of that length, and the trailing NULs are
                             // then trimmed.
                             if (CodecInfo3.GetCodecName(ref MediaTypeAudio, i, null, ref dwCodecNameLen) == 0)
                             {
-                                szCodecName = new string('\x0000', (int)dwCodecNameLen);
-                                if (CodecInfo3.GetCodecName(ref MediaTypeAudio, i, szCodecName, ref dwCodecNameLen) == 0)
+                                StringBuilder codecName = new StringBuilder((int)dwCodecNameLen);
+                                if (CodecInfo3.GetCodecName(ref MediaTypeAudio, i, codecName, ref dwCodecNameLen) == 0)
                                 {
-                                    szCodecName = szCodecName.TrimEnd('\x0000');
+                                    szCodecName = codecName.ToString().TrimEnd('\x0000');
                                     szCodecName = szCodecName.Replace("Windows Media Audio", "WMA");
                                     if (LastCodectype == WMFSDKFunctions.WMMEDIASUBTYPE_WMSP1)
                                     {

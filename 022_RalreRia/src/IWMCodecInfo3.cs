@@ -1,4 +1,5 @@
 using System;
+using System.Text;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
@@ -25,17 +26,17 @@ namespace RalreRia
         Int32 /* HRESULT */ GetCodecFormat([In] ref Guid /* REFGUID */ guidType, [In] UInt32 /* DWORD */ dwCodecIndex, [In] UInt32 /* DWORD */ dwFormatIndex, [Out] out IWMStreamConfig /* IWMStreamConfig ** */ ppIStreamConfig);
         
         /// <summary>
-        /// The name buffer is a managed string marked Out; pcchName carries the buffer size in
+        /// The name buffer is a StringBuilder marked Out; pcchName carries the buffer size in
         /// characters in and the needed size out.
         /// </summary>
         [PreserveSig]
-        Int32 /* HRESULT */ GetCodecName([In] ref Guid /* REFGUID */ guidType, [In] UInt32 /* DWORD */ dwCodecIndex, [Out, MarshalAs(UnmanagedType.LPWStr)] string /* wchar_t * */ wszName, [In, Out] ref UInt32 /* DWORD * */ pcchName);
+        Int32 /* HRESULT */ GetCodecName([In] ref Guid /* REFGUID */ guidType, [In] UInt32 /* DWORD */ dwCodecIndex, [Out, MarshalAs(UnmanagedType.LPWStr)] StringBuilder /* wchar_t * */ wszName, [In, Out] ref UInt32 /* DWORD * */ pcchName);
         
         /// <summary>
         /// Returns both a stream configuration and a text description for one format of one codec.
         /// </summary>
         [PreserveSig]
-        Int32 /* HRESULT */ GetCodecFormatDesc([In] ref Guid /* REFGUID */ guidType, [In] UInt32 /* DWORD */ dwCodecIndex, [In] UInt32 /* DWORD */ dwFormatIndex, [Out] out IWMStreamConfig /* IWMStreamConfig ** */ ppIStreamConfig, [Out, MarshalAs(UnmanagedType.LPWStr)] string /* wchar_t * */ wszDesc, [In, Out] ref UInt32 /* DWORD * */ pcchName);
+        Int32 /* HRESULT */ GetCodecFormatDesc([In] ref Guid /* REFGUID */ guidType, [In] UInt32 /* DWORD */ dwCodecIndex, [In] UInt32 /* DWORD */ dwFormatIndex, [Out] out IWMStreamConfig /* IWMStreamConfig ** */ ppIStreamConfig, [Out, MarshalAs(UnmanagedType.LPWStr)] StringBuilder /* wchar_t * */ wszDesc, [In, Out] ref UInt32 /* DWORD * */ pcchName);
 
         /// <summary>
         /// pdwSize passes the byte array length in and the length written out.
@@ -44,11 +45,11 @@ namespace RalreRia
         Int32 /* HRESULT */ GetCodecFormatProp([In] ref Guid /* REFGUID */ guidType, [In] UInt32 /* DWORD */ dwCodecIndex, [In] UInt32 /* DWORD */ dwFormatIndex, [In, MarshalAs(UnmanagedType.LPWStr)] string /* const wchar_t * */ pszName, [Out] out WMT_ATTR_DATATYPE /* WMT_ATTR_DATATYPE * */ pType, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] /* BYTE * */ pValue, [In, Out] ref UInt32 /* DWORD * */ pdwSize);
 
         /// <summary>
-        /// Unlike the other getters, pdwSize here is a plain value, not a ref, so the native side
-        /// cannot report a size back through it.
+        /// As with the other getters, pdwSize passes the byte array length in and the length
+        /// written out.
         /// </summary>
         [PreserveSig]
-        Int32 /* HRESULT */ GetCodecProp([In] ref Guid /* REFGUID */ guidType, [In] UInt32 /* DWORD */ dwCodecIndex, [In, MarshalAs(UnmanagedType.LPWStr)] string /* const wchar_t * */ pszName, [Out] out WMT_ATTR_DATATYPE /* WMT_ATTR_DATATYPE * */ pType, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] /* BYTE * */ pValue, [In, Out] UInt32 /* DWORD * */ pdwSize);
+        Int32 /* HRESULT */ GetCodecProp([In] ref Guid /* REFGUID */ guidType, [In] UInt32 /* DWORD */ dwCodecIndex, [In, MarshalAs(UnmanagedType.LPWStr)] string /* const wchar_t * */ pszName, [Out] out WMT_ATTR_DATATYPE /* WMT_ATTR_DATATYPE * */ pType, [Out, MarshalAs(UnmanagedType.LPArray)] byte[] /* BYTE * */ pValue, [In, Out] ref UInt32 /* DWORD * */ pdwSize);
         
         /// <summary>
         /// This member uses MethodImpl PreserveSig, which has the same effect as the attribute form
