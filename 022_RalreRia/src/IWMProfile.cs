@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace RalreRia
 {
@@ -29,13 +30,13 @@ InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
         /// characters.
         /// </summary>
         [PreserveSig]
-        Int32 /* HRESULT */ GetName([Out, MarshalAs(UnmanagedType.LPWStr)] string /* wchar_t * */ pwszName, [In, Out] ref UInt32 /* DWORD * */ pcchName);
+        Int32 /* HRESULT */ GetName([Out, MarshalAs(UnmanagedType.LPWStr)] StringBuilder /* wchar_t * */ pwszName, [In, Out] ref UInt32 /* DWORD * */ pcchName);
 
         [PreserveSig]
         Int32 /* HRESULT */ SetName([In, MarshalAs(UnmanagedType.LPWStr)] string /* const wchar_t * */ pwszName);
 
         [PreserveSig]
-        Int32 /* HRESULT */ GetDescription([Out, MarshalAs(UnmanagedType.LPWStr)] string /* wchar_t * */ pwszDescription, [In, Out] ref UInt32 /* DWORD * */ pcchDescription);
+        Int32 /* HRESULT */ GetDescription([Out, MarshalAs(UnmanagedType.LPWStr)] StringBuilder /* wchar_t * */ pwszDescription, [In, Out] ref UInt32 /* DWORD * */ pcchDescription);
 
         [PreserveSig]
         Int32 /* HRESULT */ SetDescription([In, MarshalAs(UnmanagedType.LPWStr)] string /* const wchar_t * */ pwszDescription);

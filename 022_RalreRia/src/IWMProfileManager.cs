@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace RalreRia
 {
@@ -26,7 +27,7 @@ namespace RalreRia
         /// characters in and the needed length out.
         /// </summary>
         [PreserveSig]
-        Int32 /* HRESULT */ SaveProfile([In, MarshalAs(UnmanagedType.Interface)] IWMProfile /* IWMProfile * */ pIWMProfile, [Out, MarshalAs(UnmanagedType.LPWStr)] string /* wchar_t * */ pwszProfile, [In, Out] ref UInt32 /* DWORD * */ pdwLength);
+        Int32 /* HRESULT */ SaveProfile([In, MarshalAs(UnmanagedType.Interface)] IWMProfile /* IWMProfile * */ pIWMProfile, [Out, MarshalAs(UnmanagedType.LPWStr)] StringBuilder /* wchar_t * */ pwszProfile, [In, Out] ref UInt32 /* DWORD * */ pdwLength);
 
         [PreserveSig]
         Int32 /* HRESULT */ GetSystemProfileCount([Out] out UInt32 /* DWORD * */ pcProfiles);

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace RalreRia
 {
@@ -23,13 +24,13 @@ InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
         /// The name length here is a 16-bit WORD, unlike the DWORD lengths in IWMProfile.
         /// </summary>
         [PreserveSig]
-        Int32 /* HRESULT */ GetStreamName([Out, MarshalAs(UnmanagedType.LPWStr)] string /* wchar_t * */ pwszStreamName, [In, Out] ref UInt16 /* WORD * */ pcchStreamName);
+        Int32 /* HRESULT */ GetStreamName([Out, MarshalAs(UnmanagedType.LPWStr)] StringBuilder /* wchar_t * */ pwszStreamName, [In, Out] ref UInt16 /* WORD * */ pcchStreamName);
 
         [PreserveSig]
         Int32 /* HRESULT */  SetStreamName([In, MarshalAs(UnmanagedType.LPWStr)] string /* const wchar_t * */ pwszStreamName);
 
         [PreserveSig]
-        Int32 /* HRESULT */  GetConnectionName([Out, MarshalAs(UnmanagedType.LPWStr)] string /* wchar_t * */ pwszInputName, [In, Out] ref UInt16 /* WORD * */ pcchInputName);
+        Int32 /* HRESULT */  GetConnectionName([Out, MarshalAs(UnmanagedType.LPWStr)] StringBuilder /* wchar_t * */ pwszInputName, [In, Out] ref UInt16 /* WORD * */ pcchInputName);
 
         [PreserveSig]
         Int32 /* HRESULT */  SetConnectionName([In, MarshalAs(UnmanagedType.LPWStr)] string /* const wchar_t * */ pwszInputName);
