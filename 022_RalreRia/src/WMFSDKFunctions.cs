@@ -21,7 +21,7 @@ namespace RalreRia
         /// Each subtype property builds a new Guid on every read, so callers may pass it by ref
         /// without changing a shared value.
         /// </summary>
-        public static Guid WMMEDIASUBTYPE_MP3 { get { return new Guid("00000050-0000-0010-8000-00AA00389B71"); } }
+        public static Guid WMMEDIASUBTYPE_MP3 { get { return new Guid("00000055-0000-0010-8000-00AA00389B71"); } }
         public static Guid WMMEDIASUBTYPE_PCM { get { return new Guid("00000001-0000-0010-8000-00AA00389B71"); } }
         public static Guid WMMEDIASUBTYPE_WMAudio_Lossless { get { return new Guid("00000163-0000-0010-8000-00AA00389B71"); } }
         public static Guid WMMEDIASUBTYPE_WMAudioV8 { get { return new Guid("00000161-0000-0010-8000-00AA00389B71"); } }
