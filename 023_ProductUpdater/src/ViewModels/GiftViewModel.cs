@@ -37,6 +37,8 @@ namespace ProductUpdater.ViewModels
         public void StartFvc()
         {
             var appPath = GetPathToFvc();
+            if (string.IsNullOrEmpty(appPath))
+                return;
             var appDirectory = Path.GetDirectoryName(appPath);
             var process = new Process
             {
