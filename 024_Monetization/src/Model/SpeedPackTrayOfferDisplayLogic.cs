@@ -102,8 +102,8 @@ namespace Monetization.Model
         }
 
         /// <summary>
-        /// Also runs from the scheduler's timer thread without taking _locker, so it can overlap a
-        /// locked call.
+        /// Also runs from the scheduler's timer thread, which takes _locker first, so it cannot
+        /// overlap a locked call.
         /// </summary>
         private void StateUpdated()
         {
@@ -137,7 +137,13 @@ namespace Monetization.Model
 
         private void StartPreiodicalChecks()
         {
-            _periodicScheduler.Start(_stateUpdateInterval, StateUpdated);
+            _periodicScheduler.Start(_stateUpdateInterval, () =>
+            {
+                lock (_locker)
+                {
+                    StateUpdated();
+                }
+            });
         }
 
         /// <summary>
