@@ -170,9 +170,9 @@ namespace Monetization.Services.KingLevel
             var ofViewModel = ContainerViewModel.OfferViewModel as ExitOfferViewModel;
             if (ofViewModel != null)
             {
-                // This close path bypasses CloseEnterKey and does not reset _containerViewVisible.
-                // A later Show call will then not navigate, because the flag still reads as open.
-                ofViewModel.OnCloseButtonClicked += () => _navigator.CloseByInstance(ContainerViewModel);
+                // This close path bypasses CloseEnterKey, so it resets _containerViewVisible itself.
+                // A later Show call will then navigate again, because the flag reads as closed.
+                ofViewModel.OnCloseButtonClicked += () => { _navigator.CloseByInstance(ContainerViewModel); _containerViewVisible = false; };
             }
             ContainerViewModel.OfferViewModel.OnAlreadyHaveKeyButtonClicked += offerHandler.HandleAlreadyHaveKey;
             ContainerViewModel.OfferViewModel.OnPayPalButtonClicked += offerHandler.HandlePayWithPayPal;
