@@ -27,6 +27,8 @@ namespace Monetization.Views.CustomControls
 	    {
 	        if (d is PackFeaturesListControl self && e.NewValue is IList<string> source)
 	        {
+	            self.LeftColumn.ItemsSource = null;
+	            self.RightColumn.ItemsSource = null;
 	            self.LeftColumn.Items.Clear();
 	            self.RightColumn.Items.Clear();
 	       
