@@ -24,7 +24,6 @@ namespace iTunesLib
     [ComImport, Guid("53AE1704-491C-4289-94A0-958815675A3D")]
     public interface IITLibraryPlaylist : IITPlaylist
     {
-        IITTrackCollection Tracks { get; }
         IITOperationStatus AddFile(string filePath);
     }
 

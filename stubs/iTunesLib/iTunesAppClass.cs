@@ -30,7 +30,11 @@ namespace iTunesLib
             return playlist;
         }
 
-        internal IITTrackCollection Tracks { get { return new Collection<IITTrack>(_tracks); } }
+        /// <summary>
+        /// Every library track, each reporting the library as its playlist, as the player's library tracks do.
+        /// </summary>
+        internal IITTrackCollection Tracks { get { return new Collection<IITTrack>(_tracks.ConvertAll(track => ((Track)track).In(_library))); } }
+        internal IITTrackCollection TracksOf(IITPlaylist playlist) { return new Collection<IITTrack>(_tracks.FindAll(track => track.Playlist == playlist)); }
 
         /// <summary>
         /// Imports a file into the library; the track remembers the playlist it was added through.
@@ -69,6 +73,7 @@ namespace iTunesLib
             }
 
             public string Name { get; set; }
+            public IITTrackCollection Tracks { get { return _app.TracksOf(this); } }
             public void Delete() { _app.Remove(this); }
             public IITOperationStatus AddFile(string filePath) { return _app.AddFile(filePath, this); }
         }
@@ -76,22 +81,39 @@ namespace iTunesLib
         class Track : IITFileOrCDTrack
         {
             readonly iTunesAppClass _app;
+            readonly Track _entry;
 
             public Track(iTunesAppClass app, IITPlaylist playlist, FileInfo file)
             {
                 _app = app;
+                _entry = this;
                 Playlist = playlist;
                 Name = Path.GetFileNameWithoutExtension(file.Name);
                 Location = file.FullName;
                 Size = (int)file.Length;
             }
 
+            Track(Track entry, IITPlaylist playlist)
+            {
+                _app = entry._app;
+                _entry = entry;
+                Playlist = playlist;
+                Name = entry.Name;
+                Location = entry.Location;
+                Size = entry.Size;
+            }
+
+            /// <summary>
+            /// The same library entry as reached through another playlist, which it reports as its own.
+            /// </summary>
+            internal IITTrack In(IITPlaylist playlist) { return new Track(this, playlist); }
+
             public string Name { get; set; }
             public IITPlaylist Playlist { get; }
             public int Duration { get { return 0; } }
             public int Size { get; }
             public string Location { get; set; }
-            public void Delete() { _app.Remove(this); }
+            public void Delete() { _app.Remove(_entry); }
         }
 
         class OperationStatus : IITOperationStatus

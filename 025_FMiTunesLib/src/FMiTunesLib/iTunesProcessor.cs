@@ -218,7 +218,7 @@ namespace FMiTunesLib
                 iTunesLib.IITTrackCollection TrackCollection;
                 TrackCollection = Library.Tracks;
                 //ну и собственно сам трек
-                iTunesLib.IITFileOrCDTrack iTrack;
+                iTunesLib.IITTrack iTrack;
                 int count = TrackCollection.Count;
 
                 trackNames = new string[count];
@@ -228,7 +228,7 @@ namespace FMiTunesLib
                 {
                     // Player collection indices run from 1 to Count, so count itself is a valid
                     // index down to 1.
-                    iTrack = TrackCollection[count] as iTunesLib.IITFileOrCDTrack;
+                    iTrack = TrackCollection[count];
 
                     // Fills the array from the front while reading the collection backwards; with
                     // Count 3, item 3 goes to slot 0 and item 1 to slot 2, so the names come out
@@ -251,14 +251,23 @@ namespace FMiTunesLib
             try
             {
                 iTunesLib.IITTrackCollection Tracks;
-                Tracks = iTunes.LibraryPlaylist.Tracks;
+                Tracks = null;
+
+                foreach (iTunesLib.IITPlaylist playlist in iTunes.LibrarySource.Playlists)
+                {
+                    if (playlist.Name.Equals(playlistName))
+                    {
+                        Tracks = playlist.Tracks;
+                        break;
+                    }
+                }
 
                 System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
 
                 // Player collection indices are 1-based, hence the range 1..Count inclusive.
-                for (int i = 1; i <= Tracks.Count; i++)
+                for (int i = 1; Tracks != null && i <= Tracks.Count; i++)
                 {
-                    // Each track is taken from the library playlist and compared by its own
+                    // Each track is taken from the named playlist and compared by its own
                     // Playlist property, with an exact, case-sensitive name match.
                     if (Tracks[i].Playlist.Name.Equals(playlistName))
                     {

@@ -36,6 +36,9 @@ namespace iTunesLib {
     public interface IITPlaylist : IITObject {
         [DispId(1610743809)]
         string Name { [DispId(1610743809)] [return: MarshalAs(UnmanagedType.BStr)] get; [DispId(1610743809)] [param: In, MarshalAs(UnmanagedType.BStr)] set; }
+
+        [DispId(1610809358)]
+        IITTrackCollection Tracks { [DispId(1610809358)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
     [ComImport]
