@@ -207,8 +207,8 @@ namespace Dravoto.CustomControls
 
             // Registering the parts in the window's name scope lets storyboards begun on the
             // window resolve them by these names.
-            RegisterName(AnimationImage, _image);
-            RegisterName(InversedAnimationImage, _inverseImage);
+            RegisterTemplateName(AnimationImage, _image);
+            RegisterTemplateName(InversedAnimationImage, _inverseImage);
 
             _ballStoryboard = (Storyboard)TryFindResource(WaitingAnimation);
         }
@@ -221,14 +221,23 @@ namespace Dravoto.CustomControls
                 return;
             }
 
-            RegisterName(WindowBasement, _mainBorder);
+            RegisterTemplateName(WindowBasement, _mainBorder);
 
             _windowShowAnimation = (Storyboard)TryFindResource(WindowShowAnimation);
             var halfWindowHideAnimation = (Storyboard)TryFindResource(WindowHideAnimation);
 
             // The clone gives this window its own copy, so the Completed handler is attached to it
             // and not to the shared resource.
-            _windowHideAnimation = halfWindowHideAnimation.Clone();
+            _windowHideAnimation = halfWindowHideAnimation != null ? halfWindowHideAnimation.Clone() : null;
+        }
+
+        private void RegisterTemplateName(string name, object element)
+        {
+            if (FindName(name) != null)
+            {
+                UnregisterName(name);
+            }
+            RegisterName(name, element);
         }
 
         #endregion

@@ -261,6 +261,10 @@ namespace Dravoto.CustomControls
 
             // Registering under the part name lets storyboards begun on the window reach the
             // decorator by that name.
+            if (FindName(PART_Decorator) != null)
+            {
+                UnregisterName(PART_Decorator);
+            }
             RegisterName(PART_Decorator, Decorator);
 
             if (ShowAnimationType != AnimationType.None)
