@@ -53,7 +53,7 @@ namespace Dravoto.CustomControls
 
         private static void OnHasCloseButtonChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PopupMessage wnd = (PopupMessage)d;
+            BaseCustomWindow wnd = (BaseCustomWindow)d;
             if (wnd.CloseButton != null)
             {
                 if ((bool)e.NewValue)
@@ -90,7 +90,7 @@ namespace Dravoto.CustomControls
         /// </summary>
         private static void OnShowAnimationTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PopupMessage wnd = (PopupMessage)d;
+            BaseCustomWindow wnd = (BaseCustomWindow)d;
             AnimationType animationType = (AnimationType)e.NewValue;
             wnd.ShowAnimation = wnd.GetAnimation(animationType, AnimationUsage.ShowWindow);
         }
@@ -103,7 +103,7 @@ namespace Dravoto.CustomControls
 
         private static void OnHideAnimationTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PopupMessage wnd = (PopupMessage)d;
+            BaseCustomWindow wnd = (BaseCustomWindow)d;
             AnimationType animationType = (AnimationType)e.NewValue;
             wnd.HideAnimation = wnd.GetAnimation(animationType, AnimationUsage.HideWindow);
         }
