@@ -136,9 +136,12 @@ namespace Dravoto.CustomControls
                 EditableImagePart.Source = EditableImage;
                 EditableImagePart.EndInit();
             }
-            EditableTextPart.Text = EditableText;
-            EditableTextPart.GotFocus += EditableTextPart_GotFocus;
-            EditableTextPart.LostFocus += EditableTextPart_LostFocus;
+            if (EditableTextPart != null)
+            {
+                EditableTextPart.Text = EditableText;
+                EditableTextPart.GotFocus += EditableTextPart_GotFocus;
+                EditableTextPart.LostFocus += EditableTextPart_LostFocus;
+            }
         }
 
         private void EditableTextPart_LostFocus(object sender, RoutedEventArgs e)
