@@ -91,6 +91,12 @@ namespace Dravoto.CustomControls
 
         private void InitializeStarButtons()
         {
+            foreach (var oldStarButton in _starButtonsCollection)
+            {
+                oldStarButton.StarButtonClicked -= OnStarButtonClicked;
+            }
+            _starButtonsCollection.Clear();
+
             for (var i = 0; i < StarsCount; i++)
             {
                 var starButton = new StarButton();
