@@ -88,9 +88,9 @@ namespace Dravoto.CustomControls
         return;
 
       // Every strip and corner is sized from ShadowSize, so a zero or negative size, or a control
-      // narrower or shorter than two shadows, would give rectangles with negative extents; nothing
+      // too narrow or too short to hold the strips, would give rectangles with negative extents; nothing
       // is drawn then.
-      if (ShadowSize <= 0 || this.ActualWidth < ShadowSize * 2 || this.ActualHeight < ShadowSize * 2)
+      if (ShadowSize <= 0 || this.ActualWidth < ShadowSize * 5 || this.ActualHeight < ShadowSize * 4.5 + 2)
         return;
 
       // render shadow effect
