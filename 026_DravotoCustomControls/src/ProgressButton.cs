@@ -107,7 +107,7 @@ namespace Dravoto.CustomControls
             if (btn != null && btn.EllipseProgress != null)
             {
                 btn.MaxProgress = (double)e.NewValue;
-                btn.Progress = btn.Progress;
+                OnProgressPropertyChanged(btn, new DependencyPropertyChangedEventArgs(ProgressProperty, btn.Progress, btn.Progress));
             }
         }
 
@@ -216,7 +216,7 @@ namespace Dravoto.CustomControls
                 // used on later updates. For example, with MaxHeight 82 and Progress/MaxProgress
                 // of 40/100 the result is 32, which becomes 31 x 32. A result of 0 collapses the
                 // disc.
-                var ellipsSize = (int)(EllipseProgress.MaxHeight * Progress / MaxProgress);
+                var ellipsSize = MaxProgress > 0 ? (int)(EllipseProgress.MaxHeight * Progress / MaxProgress) : 0;
                 if (ellipsSize == 0)
                 {
                     EllipseProgress.Width = EllipseProgress.Height = 0;
@@ -225,6 +225,11 @@ namespace Dravoto.CustomControls
                 {
                     EllipseProgress.Width = --ellipsSize;
                     EllipseProgress.Height = ++ellipsSize;
+                }
+                else
+                {
+                    EllipseProgress.Width = ellipsSize;
+                    EllipseProgress.Height = ellipsSize + 1;
                 }
                 // Only the fill is set here. The border brush is set on the first progress update.
                 EllipseProgress.Background = BlueBrush;
