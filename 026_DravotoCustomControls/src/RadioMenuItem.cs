@@ -29,7 +29,7 @@ namespace Dravoto.CustomControls
 		}
 		/// <summary>
 		/// Keeps the template's radio button in the same group as the item; if the template is not
-		/// applied yet, OnApplyTemplate does not copy the name.
+		/// applied yet, OnApplyTemplate copies the name.
 		/// </summary>
 		private static void OnGroupNameChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -67,6 +67,7 @@ namespace Dravoto.CustomControls
 			RadioMark = this.GetTemplateChild(PART_radio) as RadioButton;
 			if (RadioMark != null)
 			{
+				RadioMark.GroupName = this.GroupName;
 				RadioMark.Checked += RadioMark_Checked;
 				RadioMark.Unchecked += RadioMark_Unchecked;
 
