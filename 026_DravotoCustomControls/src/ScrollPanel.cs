@@ -183,8 +183,8 @@ namespace Dravoto.CustomControls
         }
 
         /// <summary>
-        /// Restoring from maximized re-applies the left index saved on maximize, relative to the
-        /// current offset. Index 0 or an out-of-range index leaves the offset unchanged.
+        /// Restoring from maximized puts back the left index saved on maximize. Index 0 or an
+        /// out-of-range index leaves the offset unchanged.
         /// </summary>
         private void ParentWindowStateChanged(object sender, EventArgs e)
         {
@@ -197,7 +197,8 @@ namespace Dravoto.CustomControls
             if (parentWindow.WindowState == WindowState.Normal &&
                 _firstItemIndexBeforeMaximize > 0 && _firstItemIndexBeforeMaximize < Items.Count)
             {
-                Canvas.SetLeft(MovingHost, Canvas.GetLeft(MovingHost) - _firstItemIndexBeforeMaximize * ItemWidth);
+                Canvas.SetLeft(MovingHost, -_firstItemIndexBeforeMaximize * ItemWidth);
+                UpdateItemsPosition();
             }
         }
 
@@ -205,7 +206,7 @@ namespace Dravoto.CustomControls
         {
             if (StartItemIndex > 0 && StartItemIndex < Items.Count && MovingHost != null)
             {
-                Canvas.SetLeft(MovingHost, Canvas.GetLeft(MovingHost) - StartItemIndex * ItemWidth);
+                Canvas.SetLeft(MovingHost, -StartItemIndex * ItemWidth);
             }
 
             UpdateItemsPosition();
@@ -502,15 +503,15 @@ namespace Dravoto.CustomControls
         }
 
         /// <summary>
-        /// The shift is relative to the current offset, not absolute. Values set before the
-        /// template is applied are ignored here.
+        /// The given item is placed first. Values set before the template is applied are ignored
+        /// here.
         /// </summary>
         private static void OnStartItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var sp = d as ScrollPanel;
             if (sp != null && sp.MovingHost != null && (int) e.NewValue >= 0 && (int) e.NewValue < sp.Items.Count)
             {
-                Canvas.SetLeft(sp.MovingHost, Canvas.GetLeft(sp.MovingHost) - (int) e.NewValue*sp.ItemWidth);
+                Canvas.SetLeft(sp.MovingHost, -(int) e.NewValue*sp.ItemWidth);
                 sp.UpdateItemsPosition();
             }
         }

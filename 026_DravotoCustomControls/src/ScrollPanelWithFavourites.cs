@@ -159,13 +159,12 @@ namespace Dravoto.CustomControls
             {
                 if (scrollPanel.MovingHost != null)
                 {
-                    // Out-of-range indices are ignored, and the shift is relative to the current
-                    // left, so setting the property twice moves the strip twice.
+                    // Out-of-range indices are ignored, and the strip is placed so the given item
+                    // comes first.
                     if ((int)e.NewValue >= 0 && (int)e.NewValue < scrollPanel.Items.Count)
                     {
                         Canvas.SetLeft(scrollPanel.MovingHost,
-                                       Canvas.GetLeft(scrollPanel.MovingHost) -
-                                       (int)e.NewValue * scrollPanel.ItemWidth);
+                                       -(int)e.NewValue * scrollPanel.ItemWidth);
 
                         scrollPanel.UpdateItemsPosition();
                     }
@@ -386,8 +385,8 @@ namespace Dravoto.CustomControls
                 if (_firstItemIndexBeforeMaximize > 0 && _firstItemIndexBeforeMaximize < Items.Count)
                 {
                     Canvas.SetLeft(MovingHost,
-                                   Canvas.GetLeft(MovingHost) -
-                                   _firstItemIndexBeforeMaximize * ItemWidth);
+                                   -_firstItemIndexBeforeMaximize * ItemWidth);
+                    UpdateItemsPosition();
                 }
             }
         }
@@ -397,8 +396,7 @@ namespace Dravoto.CustomControls
             if (StartItemIndex > 0 && StartItemIndex < Items.Count && MovingHost != null)
             {
                 Canvas.SetLeft(MovingHost,
-                               Canvas.GetLeft(MovingHost) -
-                               StartItemIndex * ItemWidth);
+                               -StartItemIndex * ItemWidth);
             }
 
             UpdateItemsPosition();
@@ -679,7 +677,7 @@ namespace Dravoto.CustomControls
             {
                 RightScrollButton.IsEnabled = false;
                 _velocity = BaseVelocity;
-                var itemMoveMount = Items.Count - RightItemIndex;
+                var itemMoveMount = Items.Count - 1 - RightItemIndex;
                 _widthToScroll = _widthToScroll - ItemWidth * itemMoveMount;
                 _timer.Start();
             }
