@@ -60,12 +60,12 @@ namespace Dravoto.CustomControls
 				return;
 			}
 
-			// Skip drawing when the size is zero or negative, or the element is smaller than two
-			// shadow widths, so no rectangle gets a negative size. With ShadowSize 4 the element
-			// needs at least 8 by 8.
+			// Skip drawing when the size is zero or negative, or the element is narrower than three
+			// shadow widths or shorter than three and a half, so no rectangle gets a negative size.
+			// With ShadowSize 4 the element needs at least 12 by 14.
 			if (this.ShadowSize <= 0 ||
-				 this.ActualWidth < this.ShadowSize * 2 ||
-				 this.ActualHeight < this.ShadowSize * 2)
+				 this.ActualWidth < this.ShadowSize * 3 ||
+				 this.ActualHeight < this.ShadowSize * 3.5)
 			{
 				return;
 			}
