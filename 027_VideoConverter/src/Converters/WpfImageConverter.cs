@@ -5,6 +5,7 @@ using System.Windows.Interop;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Media;
+using System.Runtime.InteropServices;
 
 
 namespace VideoConverter.Converters
@@ -12,6 +13,9 @@ namespace VideoConverter.Converters
   [ValueConversion(typeof(Bitmap),typeof(ImageSource))]
   public class WpfImageConverter : IValueConverter
   {
+    [DllImport("gdi32.dll")]
+    [return: MarshalAs(UnmanagedType.Bool)]
+    private static extern bool DeleteObject(IntPtr hObject);
 
 
     public object Convert(object value, Type targetType, object parameter,
@@ -30,12 +34,20 @@ namespace VideoConverter.Converters
 
         // An empty source rectangle copies the whole bitmap, and a zero palette handle means no
         // palette is passed.
-        BitmapSource bitmapsource_t =
+        BitmapSource bitmapsource_t;
+        try
+        {
+          bitmapsource_t =
           Imaging.CreateBitmapSourceFromHBitmap(
               hbitmap_t, //HBITMAP hbitmap,
               System.IntPtr.Zero, // HPALETTE hpalette,
               Int32Rect.Empty,// prectangle,
               bmo);
+        }
+        finally
+        {
+          DeleteObject(hbitmap_t);
+        }
 
         return bitmapsource_t;
 
