@@ -141,9 +141,9 @@ namespace VideoConverter.Models
             DVDFolder = IsVideoTsFolder(DVDFolder);
 
             string targetTSFolder = "";
-            // A source path that starts with a backslash is placed under \VIDEO_TS on the disc.
+            // A source folder holding VIDEO_TS.IFO is placed under \VIDEO_TS on the disc.
             // Any other path goes to the disc root.
-            if (DVDFolder.StartsWith("\\"))
+            if (File.Exists(Path.Combine(DVDFolder, "VIDEO_TS.IFO")))
                 targetTSFolder = "\\VIDEO_TS";
             else
                 targetTSFolder = "\\";
@@ -321,10 +321,14 @@ namespace VideoConverter.Models
             // The timer is stopped first so this tick runs only once per Burn call.
             m_Timer.Stop();
 
-            // When cancelled before the tick, the burn never starts and no done event follows.
-            // Cancel already set the state in that case.
+            // When cancelled before the tick, the burn never starts and no done event follows,
+            // so the state is set and BurnFinished is raised here.
             if (m_Cancelled == 1)
             {
+                m_BurnCancelled = true;
+                m_State = BurnerState.Cancelled;
+                if (this.BurnFinished != null)
+                    this.BurnFinished();
                 return;
             }
             else

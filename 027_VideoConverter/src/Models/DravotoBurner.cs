@@ -277,7 +277,11 @@ namespace VideoConverter.Models
         {
             ((DispatcherTimer)sender).Stop();
             if (_cancelled)
+            {
+                BurnState = OperationState.Cancelled;
+                BurnFinished?.Invoke();
                 return;
+            }
             _progress = 0;
             FoxBurner.BurnDoneEvent += OnBurnDoneEvent;
             if (!FoxBurner.Prepare() || !FoxBurner.Burn())
