@@ -22,6 +22,7 @@ namespace VideoConverter.Models
         public List<string> FilesToiTunes;
         public string ExportToiTunesErrorMsg = "";
         private BackgroundWorker _exportToiTunesWorker;
+        private readonly object _filesToiTunesLock = new object();
         public FMiTunesLib.iTunesProcessor ITunesProc;
 
         #endregion
@@ -128,11 +129,14 @@ namespace VideoConverter.Models
                         }
                     }
 
-                    if (FilesToiTunes == null)
+                    lock (_filesToiTunesLock)
                     {
-                        FilesToiTunes = new List<string>();
+                        if (FilesToiTunes == null)
+                        {
+                            FilesToiTunes = new List<string>();
+                        }
+                        FilesToiTunes.Add(TrackManagers[trackManagerIndex].FileName);
                     }
-                    FilesToiTunes.Add(TrackManagers[trackManagerIndex].FileName);
                     
                     if (_exportToiTunesWorker == null)
                     {
@@ -154,7 +158,18 @@ namespace VideoConverter.Models
                 }
             }
             
-            MoveFinishedTrack(trackManagerIndex);
+            if (this.Converter.SourceQueue[sourceIndex].State != OperationState.Failed)
+            {
+                MoveFinishedTrack(trackManagerIndex);
+            }
+        }
+
+        private int FilesToiTunesCount()
+        {
+            lock (_filesToiTunesLock)
+            {
+                return FilesToiTunes.Count;
+            }
         }
 
         private void ExportToiTunesWorkerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -191,9 +206,14 @@ namespace VideoConverter.Models
                 }
 
                 _logger.Debug("iTunes add track begin: " + DateTime.Now);
-                for (int i = 0; i < FilesToiTunes.Count; i++)
+                for (int i = 0; i < FilesToiTunesCount(); i++)
                 {
-                    error = ITunesProc.addTrack(FilesToiTunes[i]);
+                    string file;
+                    lock (_filesToiTunesLock)
+                    {
+                        file = FilesToiTunes[i];
+                    }
+                    error = ITunesProc.addTrack(file);
                     if (error != ErrorCode.Ok)
                     {
                         ExportToiTunesErrorMsg = QuavaLia.MsgTextErrExpToiTunes;
@@ -202,7 +222,10 @@ namespace VideoConverter.Models
                     // Each file is removed right after its add attempt, success or not, and i is
                     // stepped back so the loop reads index 0 again; files queued while the loop
                     // runs are still picked up because Count is re-read.
-                    FilesToiTunes.RemoveRange(i, 1);
+                    lock (_filesToiTunesLock)
+                    {
+                        FilesToiTunes.RemoveRange(i, 1);
+                    }
                     i--;
                 }
 
