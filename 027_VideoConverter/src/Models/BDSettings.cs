@@ -75,6 +75,7 @@ namespace VideoConverter.Models
             DiscSize = DiscSizes.BDStandard;
             
             ReadFromRegistry();
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => WriteToRegistry();
         }
 
         ~BDSettings()

@@ -141,10 +141,10 @@ namespace VideoConverter.Models
             _menuVideoFormat = new FormatCodecVideo();
             DVDSize = DiscSizes.DVDStandard;
             ReadFromRegistry();
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => WriteToRegistry();
         }
         /// <summary>
-        /// Settings are saved from the finalizer, so when that happens depends on garbage
-        /// collection.
+        /// Settings are saved when the process exits and also when the finalizer runs.
         /// </summary>
         ~DVDSettings()
         {

@@ -135,11 +135,11 @@ namespace VideoConverter.Models
             HTML5Presets.Add("OGG", ConverterCommon.Models.Presets.PresetsByGroup("OGG"));
 
             ReadFromRegistry();
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => WriteToRegistry();
         }
 
         /// <summary>
-        /// This runs on the finalizer thread when the object is collected, so saving happens at no
-        /// fixed time.
+        /// Settings are saved when the process exits and also when the finalizer runs.
         /// </summary>
         ~HTML5Settings()
         {

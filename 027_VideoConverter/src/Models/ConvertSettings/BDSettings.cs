@@ -51,6 +51,7 @@ namespace VideoConverter.Models.ConvertSettings
             Format = "BD";
             DiscSize = DiscSizes.BDStandard;
             ReadFromRegistry();
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => WriteToRegistry();
         }
 
         ~BDSettings()

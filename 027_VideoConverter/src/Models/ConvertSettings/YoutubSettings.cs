@@ -19,6 +19,8 @@ namespace VideoConverter.Models.ConvertSettings
 
         private static Logger _logger = LogManager.GetCurrentClassLogger();
 
+        private static readonly object RegistryLock = new object();
+
         public static readonly byte[] Key = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
         public bool YoutubeIsPrivate { get; set; }
@@ -44,35 +46,41 @@ namespace VideoConverter.Models.ConvertSettings
         {
             YoutubeIsPrivate = false;
             ReadFromRegistry();
+            AppDomain.CurrentDomain.ProcessExit += (sender, args) => WriteToRegistry();
         }
 
         ~YouTubeSettings()
         {
-            // Settings are saved only when the finalizer runs, so when this happens depends on
-            // garbage collection.
+            // Settings are saved when the process exits and also when the finalizer runs.
             WriteToRegistry();
         }
 
         void ReadFromRegistry()
         {
-            Regedit.Open(false);
-            // When values are absent, remembering sign-in defaults to on, the account index to 0
-            // and exporting to off.
-            RememberLoginPassword = Regedit.GetValue(RememberLoginPasswordString, true);
-            // Read straight into the field so the stored index is kept even when it is outside the
-            // current account list; CurrentYoutubeAccount then falls back to an empty Account.
-            _currentYoutubeAccountIndex = Regedit.GetValue(YoutubeLoginIndexString, 0);
-            ExportToiTunes = Regedit.GetValue(ExportToiTunesString, false);
-            Regedit.Close();
+            lock (RegistryLock)
+            {
+                Regedit.Open(false);
+                // When values are absent, remembering sign-in defaults to on, the account index to 0
+                // and exporting to off.
+                RememberLoginPassword = Regedit.GetValue(RememberLoginPasswordString, true);
+                // Read straight into the field so the stored index is kept even when it is outside the
+                // current account list; CurrentYoutubeAccount then falls back to an empty Account.
+                _currentYoutubeAccountIndex = Regedit.GetValue(YoutubeLoginIndexString, 0);
+                ExportToiTunes = Regedit.GetValue(ExportToiTunesString, false);
+                Regedit.Close();
+            }
         }
 
         void WriteToRegistry()
         {
-            Regedit.Open(true);
-            Regedit.SetValue(RememberLoginPasswordString, RememberLoginPassword);
-            Regedit.SetValue(YoutubeLoginIndexString, _currentYoutubeAccountIndex);
-            Regedit.SetValue(ExportToiTunesString, ExportToiTunes);
-            Regedit.Close();
+            lock (RegistryLock)
+            {
+                Regedit.Open(true);
+                Regedit.SetValue(RememberLoginPasswordString, RememberLoginPassword);
+                Regedit.SetValue(YoutubeLoginIndexString, _currentYoutubeAccountIndex);
+                Regedit.SetValue(ExportToiTunesString, ExportToiTunes);
+                Regedit.Close();
+            }
         }
 
         public Account CurrentYoutubeAccount

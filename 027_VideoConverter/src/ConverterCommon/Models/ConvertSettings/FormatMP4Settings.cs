@@ -11,6 +11,7 @@ namespace ConverterCommon.Models.ConvertSettings
         public FormatMP4Settings() : base("Apple")
         {
             ReadFromRegistry();
+            System.AppDomain.CurrentDomain.ProcessExit += (sender, args) => WriteToRegistry();
         }
 
         ~FormatMP4Settings()
