@@ -248,6 +248,8 @@ namespace VideoConverter.Models
                 if (!CheckConvertErrors())
                   m_State = OperationState.Success;
               }
+              else if (m_CurrentTrackIndex == m_SourceQueue.Count)
+                m_CurrentTrackIndex = m_SourceQueue.Count - 1;
             }
             else if (Tracks.Count == TrackCount)
             {
