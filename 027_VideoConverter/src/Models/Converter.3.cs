@@ -148,9 +148,10 @@ namespace VideoConverter.Models
                 Trace.WriteLine(" no dxva: " + resultNoDXVA, videoFormat.CodecBSTR + ":");
 
                 // The outer key follows the codec actually tested on this pass, not the pass
-                // number. The first pass may therefore fill either the true or the false entry.
-                results[videoFormat.CodecBSTR == "cuda.h264"][false] = resultNoDXVA;
-                results[videoFormat.CodecBSTR == "cuda.h264"][true] = resultDXVA;
+                // number, when a true entry exists; otherwise the false entry is used. The first
+                // pass may therefore fill either the true or the false entry.
+                results[videoFormat.CodecBSTR == "cuda.h264" && results.ContainsKey(true)][false] = resultNoDXVA;
+                results[videoFormat.CodecBSTR == "cuda.h264" && results.ContainsKey(true)][true] = resultDXVA;
 
                 // With no CUDA entry there is nothing to compare against, so only one pass runs.
                 if (!results.Keys.Contains(true))
