@@ -606,6 +606,12 @@ namespace VideoConverter.Models
            catch (Exception e)
            {
                Trace.WriteLineIf(App.ATraceSwitch.TraceError, "Converter.ConvertTrack Exception : " + e.ToString(), "Converter");
+               if (m_CurrentTrackIndex >= 0 && m_CurrentTrackIndex < m_SourceQueue.Count)
+               {
+                   m_SourceQueue[m_CurrentTrackIndex].State = OperationState.Error;
+                   if (eb != null)
+                       eb.Invoke(m_CurrentTrackIndex);
+               }
            }
        }
 
@@ -621,6 +627,8 @@ namespace VideoConverter.Models
                return;
            }
            VideoCodecPreset codec = LoadCodecPreset(isCUDA, 0);          
+           if (codec.Options == null || codec.Options.Count == 0)
+               return;
            if (isCUDA)
            {
                videoFormat.CodecBSTR = "cuda.h264";                                              
