@@ -570,6 +570,8 @@ namespace VideoConverter.Models
 			for(int i = 0; i < sources.Count; i++)
 			{
 				MediaSource mediaSource = sources[i] as MediaSource;
+				if(mediaSource == null)
+					videoFormats.Add(null);
 				if(mediaSource != null)
 				{
 					FormatCodecVideo formatCodecVideo = (FormatCodecVideo)mediaSource.GetTrackCodecFormat(16, 0);
