@@ -548,7 +548,8 @@ namespace VideoConverter.Models
             long newVideoBitrate = ConvertProperties.VideoBitrate(outputFormatAudio, totalFileSize, duration);
 
             //not to set bitrate greater than max allowed by preset
-            newVideoBitrate = Math.Min(maxVideoBitrate, Math.Max(preset.Video.Bitrate.Min, newVideoBitrate));
+            newVideoBitrate = Math.Max(preset.Video.Bitrate.Min, newVideoBitrate);
+            if (maxVideoBitrate > 0) newVideoBitrate = Math.Min(maxVideoBitrate, newVideoBitrate);
 
             outputFormatVideo.Bitrate = (int)newVideoBitrate;
             return outputFormatVideo.Bitrate;
