@@ -452,7 +452,7 @@ namespace VideoConverter.Models
             if (intList.First() > maxValue)
                 return intList.First();
 
-            return intList.Last();
+            return maxValue > 0 ? intList.Last(v => v <= maxValue) : intList.Last();
         }
 
         /// <summary>
