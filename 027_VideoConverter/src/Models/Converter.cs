@@ -142,6 +142,7 @@ namespace VideoConverter.Models
 			m_State = OperationState.Null;
 			m_TotalDuration = 0;
 			m_ConvertedTracksDuration = 0;
+			m_SizeInBytes = 0;
 			m_SourceQueue.Clear();
 			m_URLTracksInJoin = null;
 			m_DVDIntTemp = false;
@@ -348,7 +349,7 @@ namespace VideoConverter.Models
 				case "DVD":
 					if (TrackCount == Tracks.Count)
 					{
-						if (m_ConvertProperties.Join && Tracks.Count > 1)
+						if (m_ConvertProperties.Join && Tracks.Count > 1 || m_SourceQueue.Count == 0)
 							m_SizeInBytes = CreateSourceQueue();
 
 						// A saved DVD folder never overwrites an existing one. A numeric suffix is
