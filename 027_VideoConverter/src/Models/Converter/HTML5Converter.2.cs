@@ -342,6 +342,11 @@ namespace VideoConverter.Models.Converter
                         return;
                     }
                 }
+
+                if (CurrentTrackIndex == SourceQueue.Count)
+                {
+                    CurrentTrackIndex = SourceQueue.Count - 1;
+                }
             }
             else
             {
