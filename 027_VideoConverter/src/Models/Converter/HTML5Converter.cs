@@ -219,6 +219,7 @@ namespace VideoConverter.Models.Converter
                 newOut.AudioFormats.Add(null);
                 newOut.FileFormats.Add(null);
                 newOut.Index = i;
+                preset = _settings.ChosenPresets[i];
                 if (i > 0)
                 {
                     newOut.Track.OutputAudioFormat = null;
@@ -344,13 +345,14 @@ namespace VideoConverter.Models.Converter
                 if ((SourceQueue[CurrentTrackIndex] as HTML5ConvertSource).Index == _settings.ChosenPresets.Count - 1)
                 {
                     SourceQueue[CurrentTrackIndex].State = OperationState.Finished;
-                    // Downloaded tracks carry their own adult flag and only the file at the
-                    // current path is hidden.
+                    // Downloaded tracks carry their own adult flag and the file of every format
+                    // is hidden.
                     if (SourceQueue[CurrentTrackIndex].Track is URLTrackBase)
                     {
                         if ((SourceQueue[CurrentTrackIndex].Track as URLTrackBase).IsAdultVideo && _options.MakeAdultVideoHidden)
                         {
-                            File.SetAttributes(SourceQueue[CurrentTrackIndex].OutputPath, FileAttributes.Hidden);
+                            foreach (string outputPath in (SourceQueue[CurrentTrackIndex] as HTML5ConvertSource).OutputPaths)
+                                File.SetAttributes(outputPath, FileAttributes.Hidden);
                         }
                     }
                     else
@@ -363,7 +365,8 @@ namespace VideoConverter.Models.Converter
                             {
                                 if (Tracks[i] is URLTrackBase && (Tracks[i] as URLTrackBase).IsAdultVideo)
                                 {
-                                    File.SetAttributes(SourceQueue[CurrentTrackIndex].OutputPath, FileAttributes.Hidden);
+                                    foreach (string outputPath in (SourceQueue[CurrentTrackIndex] as HTML5ConvertSource).OutputPaths)
+                                        File.SetAttributes(outputPath, FileAttributes.Hidden);
                                     break;
                                 }
                                 }
@@ -453,6 +456,10 @@ namespace VideoConverter.Models.Converter
                     {
                         State = OperationState.Finished;
                     }
+                }
+                else if (CurrentTrackIndex == SourceQueue.Count)
+                {
+                    CurrentTrackIndex = SourceQueue.Count - 1;
                 }
             }
             else

@@ -371,6 +371,8 @@ namespace VideoConverter.Models.Converter
                 State = OperationState.Ended;
               }
             }
+            else if (CurrentTrackIndex == SourceQueue.Count)
+              CurrentTrackIndex = SourceQueue.Count - 1;
           }
           else if (Tracks.Count == TrackCount)
           {

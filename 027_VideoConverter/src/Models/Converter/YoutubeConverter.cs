@@ -389,6 +389,10 @@ namespace VideoConverter.Models.Converter
                                         State = OperationState.ConversionFinished;
                                     }
                                 }
+                                else
+                                {
+                                    CurrentTrackIndex = SourceQueue.Count - 1;
+                                }
                             }
                         }
                         else
