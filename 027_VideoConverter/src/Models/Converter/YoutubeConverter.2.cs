@@ -179,7 +179,7 @@ namespace VideoConverter.Models.Converter
       // Fill all output names for all sources
       for (int i = 0; i < SourceQueue.Count; i++)
       {
-        SourceQueue[i].OutputPath = Path.Combine(_options.TempFolder,
+        SourceQueue[i].OutputPath = Path.Combine(_options.TempFolder ?? String.Empty,
                                                  Path.ChangeExtension(SourceQueue[i].Name + DateTime.Now.Ticks, ".mp4"));
       }
 
