@@ -607,7 +607,7 @@ namespace VideoConverter.Models
         }
 
         /// <summary>
-        /// Exceptions are only logged, and State is left as it is. Statistics are sent first, so a
+        /// Exceptions are logged and end the run in Error. Statistics are sent first, so a
         /// failure there also skips CreateDVD.
         /// </summary>
         public override void ConvertTrack()
@@ -623,6 +623,16 @@ namespace VideoConverter.Models
             catch (Exception e)
             {
                 _logger.Error("Converter.ConvertTrack Exception : " + e);
+                StatisticLog.LogTaskEnd(_conversionSessionGuid);
+                CloseURLTrackMediaSources();
+                RestoreTransformDeleteIntervals();
+                _timer.Stop();
+                if (0 <= CurrentTrackIndex && CurrentTrackIndex < SourceQueue.Count)
+                {
+                    SourceQueue[CurrentTrackIndex].State = OperationState.Error;
+                }
+                State = OperationState.Error;
+                ConvertFinishedCall(CurrentTrackIndex);
             }
         }
 
