@@ -33,6 +33,7 @@ namespace VideoConverter.Models
 
                 RewriteExistenedFile = false;
                 _outputDVDDirectory = value;
+                WriteToRegistry();
             }
         }
 
@@ -86,14 +87,6 @@ namespace VideoConverter.Models
             
         }
 
-        /// <summary>
-        /// The finalizer saves the folder, so the write happens whenever the object is collected,
-        /// not at a fixed point.
-        /// </summary>
-        ~DiscSettings()
-        {
-            WriteToRegistry();
-        }
 
         void ReadFromRegistry()
         {
