@@ -119,14 +119,14 @@ namespace VideoConverter.Models.DownloadURL
 				
 				_downloadSourceQueue.Add(fSource);
 				// Tracks with neither an audio nor a video stream stay in the queue but send no
-				// start event. The event below reads Video.Width, so it relies on a video stream
-				// being present.
+				// start event. The event below reports zero dimensions when there is no video
+				// stream.
 				if (qInfo?.Audio == null && qInfo?.Video == null)
 				{
 					continue;
 				}
 				QualityInfo qinfo = ( QualityInfo ) fSource.QualityInfo.DownloaderQInfo;
-				_analytics.HandleEvent(new FvcStartVideoDownloadEvent($"{qinfo?.m_formatType}", fSource.Duration.ToString(), fSource.QualityInfo.Video.Width, fSource.QualityInfo.Video.Height, qinfo?.m_size ?? 0, qinfo.UseDash));
+				_analytics.HandleEvent(new FvcStartVideoDownloadEvent($"{qinfo?.m_formatType}", fSource.Duration.ToString(), fSource.QualityInfo.Video?.Width ?? 0, fSource.QualityInfo.Video?.Height ?? 0, qinfo?.m_size ?? 0, qinfo.UseDash));
 			}
 		}
 
@@ -644,7 +644,7 @@ namespace VideoConverter.Models.DownloadURL
 
 									var qinfo = ( QualityInfo ) _downloadSourceQueue[ i ].QualityInfo.DownloaderQInfo;
 									_analytics.HandleEvent(new FvcFinishVideoDownloadEvent($"{qinfo?.m_formatType}", _downloadSourceQueue [i].Duration.ToString(),
-										_downloadSourceQueue [ i ].QualityInfo.Video.Width, _downloadSourceQueue [ i ].QualityInfo.Video.Height, qinfo?.m_size ?? 0,
+										_downloadSourceQueue [ i ].QualityInfo.Video?.Width ?? 0, _downloadSourceQueue [ i ].QualityInfo.Video?.Height ?? 0, qinfo?.m_size ?? 0,
 										qinfo.UseDash));
 								}
 
@@ -839,7 +839,7 @@ namespace VideoConverter.Models.DownloadURL
 					{
 						_downloadSourceQueue [ i ].State = OperationState.Paused;
 						// HTTP sources reset their shown percent when paused.
-						if (_downloadSourceQueue [ i ].QualityInfo != null && (( QualityInfo ) _downloadSourceQueue [ i ].QualityInfo.DownloaderQInfo).m_protocol == Protocol.Http)
+						if (_downloadSourceQueue [ i ].QualityInfo != null && (_downloadSourceQueue [ i ].QualityInfo.DownloaderQInfo as QualityInfo)?.m_protocol == Protocol.Http)
 						{
 							_downloadSourceQueue [ i ].Percent = 0;
 						}

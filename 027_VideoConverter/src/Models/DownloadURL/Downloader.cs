@@ -801,7 +801,7 @@ namespace VideoConverter.Models.DownloadURL
                 {
                     _downloadSourceQueue[i].State = OperationState.Pausing;
                     // M3u8 sources have their percent reset to 0 on pause.
-                    if (_downloadSourceQueue[i].QualityInfo != null && ((AlvaLin.QualityInfo) _downloadSourceQueue[i].QualityInfo.DownloaderQInfo).m_protocol == Protocol.M3u8)
+                    if (_downloadSourceQueue[i].QualityInfo != null && (_downloadSourceQueue[i].QualityInfo.DownloaderQInfo as AlvaLin.QualityInfo)?.m_protocol == Protocol.M3u8)
                     {
                         _downloadSourceQueue[i].Percent = 0;
                     }
