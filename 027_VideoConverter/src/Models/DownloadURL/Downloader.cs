@@ -113,8 +113,8 @@ namespace VideoConverter.Models.DownloadURL
                 }
                 var chosenQInfo = (AlvaLin.QualityInfo) s.QualityInfo.DownloaderQInfo;
 
-                _analytics.HandleEvent(new FvcStartVideoDownloadEvent(chosenQInfo?.m_formatType.ToString() ?? "", s.Duration.ToString(), s.QualityInfo.Video.Width,
-                    s.QualityInfo.Video.Height, chosenQInfo?.m_size ?? 0 ,  chosenQInfo.UseDash, chosenQInfo.HlsInfo!=null));
+                _analytics.HandleEvent(new FvcStartVideoDownloadEvent(chosenQInfo?.m_formatType.ToString() ?? "", s.Duration.ToString(), s.QualityInfo.Video?.Width ?? 0,
+                    s.QualityInfo.Video?.Height ?? 0, chosenQInfo?.m_size ?? 0 ,  chosenQInfo.UseDash, chosenQInfo.HlsInfo!=null));
             }
         }
 
@@ -620,7 +620,7 @@ namespace VideoConverter.Models.DownloadURL
                                     var chosenQInfo = (AlvaLin.QualityInfo) _downloadSourceQueue[i].QualityInfo.DownloaderQInfo;
 
                                     _analytics.HandleEvent(new FvcFinishVideoDownloadEvent(chosenQInfo?.m_formatType.ToString() ?? "", _downloadSourceQueue[i].Duration.ToString(),
-                                        _downloadSourceQueue[i].QualityInfo.Video.Width, _downloadSourceQueue[i].QualityInfo.Video.Height,
+                                        _downloadSourceQueue[i].QualityInfo.Video?.Width ?? 0, _downloadSourceQueue[i].QualityInfo.Video?.Height ?? 0,
                                         chosenQInfo?.m_size ?? 0 , chosenQInfo.UseDash, chosenQInfo.HlsInfo!=null));
                                 }
                                 Mediator.Instance.NotifyColleagues(ViewModelMessage.SourceStateChanged, i);
