@@ -33,7 +33,7 @@ namespace VideoConverter.Models.DownloadURL
             initURLTrack._title = initURLTrack.LinkInfo.m_title;
             // The title is cut to 200 characters before the blank check, and the symbol cleanup
             // runs last, so the Untitled fallback is cleaned too.
-            if (initURLTrack._title.Length > 200)
+            if (initURLTrack._title != null && initURLTrack._title.Length > 200)
                 initURLTrack._title = initURLTrack._title.Substring(0, 200);
 
             if (string.IsNullOrWhiteSpace(initURLTrack._title))
