@@ -50,7 +50,7 @@ namespace VideoConverter.Models.DownloadURL
             track._title = track.LinkInfo.m_title;
             // The cap of 200 characters comes before the blank check, so a title made only of
             // spaces still becomes Untitled.
-            if (track._title.Length > 200)
+            if (track._title != null && track._title.Length > 200)
             {
                 track._title = track._title.Substring(0, 200);
             }
