@@ -18,6 +18,7 @@ namespace VideoConverter.Models {
 	public partial class Downloader : DownloaderBase {
 		private DispatcherTimer _timer;
 		private readonly BackgroundWorker _pauseResumeWorker;
+		private bool _pauseResumePending;
 		private const int MaxTasks = 5; // максимально количество одновременных процессов
 		// Переменные, отвечающие за распределение процентов
 		// При обработке будет виден прогресс анализа + 1 % на загрузку + конвертирование -- попрогресу загрузки + сохранение
@@ -45,6 +46,7 @@ namespace VideoConverter.Models {
 
 			_pauseResumeWorker		= new BackgroundWorker();
 			_pauseResumeWorker.DoWork += new DoWorkEventHandler(PauseResumeWorkerDoWork);
+			_pauseResumeWorker.RunWorkerCompleted += PauseResumeWorkerCompleted;
 
 			Mediator.Instance.Register( Cancel, ViewModelMessage.Cancel );
 		}
@@ -566,7 +568,7 @@ namespace VideoConverter.Models {
 					if ( _downloadSourceQueue[i].State == OperationState.InProcess ) {
 						_downloadSourceQueue[i].State = OperationState.Paused;
 						// For this protocol the shown track percent is reset to 0 on pause.
-						if ( ((AlvaLin.QualityInfo)_downloadSourceQueue[i].QualityInfo.DownloaderQInfo).m_protocol == Protocol.PROT_YOUTUBE ) // youtube special
+						if ( _downloadSourceQueue[i].QualityInfo != null && ((AlvaLin.QualityInfo)_downloadSourceQueue[i].QualityInfo.DownloaderQInfo).m_protocol == Protocol.PROT_YOUTUBE ) // youtube special
 							_downloadSourceQueue[i].Percent = 0;
 
 						Mediator.Instance.NotifyColleagues(ViewModelMessage.ChangeURL, i);
@@ -575,10 +577,11 @@ namespace VideoConverter.Models {
 				}
 
 				// The worker runs the downloader pause/start calls on a background thread. If it
-				// is still busy from the previous call, its loop already re-reads State and picks
-				// up the new request.
+				// is still busy from the previous call, it is run again once it completes.
 				if ( !_pauseResumeWorker.IsBusy )
 					_pauseResumeWorker.RunWorkerAsync();
+				else
+					_pauseResumePending = true;
 				_logger.Debug("After download pause: " + DateTime.Now);
 			}
 		}
@@ -595,6 +598,8 @@ namespace VideoConverter.Models {
 				}
 				if ( !_pauseResumeWorker.IsBusy )
 					_pauseResumeWorker.RunWorkerAsync();
+				else
+					_pauseResumePending = true;
 				_timer.Start();
 			}
 		}
@@ -626,6 +631,12 @@ namespace VideoConverter.Models {
 		}
 		#endregion
 		#region BackGroundWorkersDo
+		private void PauseResumeWorkerCompleted (object sender, RunWorkerCompletedEventArgs e) {
+			if ( _pauseResumePending ) {
+				_pauseResumePending = false;
+				_pauseResumeWorker.RunWorkerAsync();
+			}
+		}
 		/// <summary>
 		/// The loop repeats until no downloader needed a Pause or Start call in a full pass, so
 		/// downloaders that change state late are still caught. It quits at once if the operation
