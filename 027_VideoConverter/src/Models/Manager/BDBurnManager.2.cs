@@ -984,7 +984,7 @@ namespace VideoConverter.Models.Manager
                     }
 
                     // The drive still holds the source disc. It is unlocked and ejected, and the
-                    // user is asked for a writable Blu-ray. Only a Custom result goes on to the
+                    // user is asked for a writable Blu-ray. Only a CustomDiscProperties result goes on to the
                     // disc check; any other result cancels the whole job.
                     if (DiscIsInput)
                     {
@@ -999,7 +999,7 @@ namespace VideoConverter.Models.Manager
 
                         Burner.FoxBurner.EjectDevice();
 
-                        if (_dravotoDialog.ShowDravotoDialog() == DravotoDialogResult.Custom)
+                        if (_dravotoDialog.ShowDravotoDialog() == DravotoDialogResult.CustomDiscProperties)
                         {
                             // The post-conversion check sets the erase flag from its result,
                             // because CheckDiscCompilanceToConvertedDVDBD does not set
