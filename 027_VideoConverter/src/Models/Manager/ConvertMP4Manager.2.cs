@@ -25,6 +25,7 @@ namespace VideoConverter.Models.Manager
     public class ConvertMP4Manager : ConvertManager
     {
         public List<string> FilesToiTunes;
+        private readonly object _filesToiTunesLock = new object();
         private BackgroundWorker _exportToiTunesWorker;
         public iTunesProcessor ITunesProc;
         public FormatMP4Settings ConvertMP4Settings { get; private set; }
@@ -112,11 +113,14 @@ namespace VideoConverter.Models.Manager
                     }
                 }
 
-                if (FilesToiTunes == null)
+                lock (_filesToiTunesLock)
                 {
-                    FilesToiTunes = new List<string>();
+                    if (FilesToiTunes == null)
+                    {
+                        FilesToiTunes = new List<string>();
+                    }
+                    FilesToiTunes.Add(TrackManagers[trackManagerIndex].FileName);
                 }
-                FilesToiTunes.Add(TrackManagers[trackManagerIndex].FileName);
 
                 // The worker is created and wired once; later finished files are just appended and
                 // picked up by the running loop, and it is restarted only when idle.
@@ -175,16 +179,28 @@ namespace VideoConverter.Models.Manager
                 _logger.Debug("iTunes add track begin: " + DateTime.Now);
                 // The loop never advances i: i--, i++ cancel out and each pass removes index 0, so
                 // it drains the list in order until empty, including files added while it runs.
-                for (int i = 0; i < FilesToiTunes.Count(); i--, i++)
+                for (int i = 0; ; i--, i++)
                 {
-                    err = ITunesProc.addTrack(FilesToiTunes[i]);
+                    string file;
+                    lock (_filesToiTunesLock)
+                    {
+                        if (i >= FilesToiTunes.Count())
+                        {
+                            break;
+                        }
+                        file = FilesToiTunes[i];
+                    }
+                    err = ITunesProc.addTrack(file);
                     if (err != ErrorCode.NOERROR)
                     {
                         ExportToiTunesErrorMsg = QuavaLia.MsgTextErrExpToiTunes;
                     }
                     // Removing the entry whether or not addTrack failed keeps the loop moving; a
                     // failed file is only reflected in the error message.
-                    FilesToiTunes.RemoveRange(i, 1);
+                    lock (_filesToiTunesLock)
+                    {
+                        FilesToiTunes.RemoveRange(i, 1);
+                    }
                 }
                 _logger.Debug("iTunes add track end: " + DateTime.Now);
             }

@@ -25,6 +25,8 @@ namespace VideoConverter.Models.Manager
 {
     public partial class ConvertMP4Manager : ConvertManager
     {
+        private readonly object _filesToiTunesLock = new object();
+
         static ConvertMP4Manager()
         {
             _logger = LogManager.GetCurrentClassLogger();
@@ -132,14 +134,17 @@ namespace VideoConverter.Models.Manager
                     }
                 }
 
-                if (FilesToiTunes == null)
+                lock (_filesToiTunesLock)
                 {
-                    FilesToiTunes = new List<string>();
-                }
+                    if (FilesToiTunes == null)
+                    {
+                        FilesToiTunes = new List<string>();
+                    }
 
-                // Files accumulate here. A running worker picks them up because its loop re-reads
-                // Count on every pass.
-                FilesToiTunes.Add(TrackManagers[trackIndex].FileName);
+                    // Files accumulate here. A running worker picks them up because its loop re-reads
+                    // Count on every pass.
+                    FilesToiTunes.Add(TrackManagers[trackIndex].FileName);
+                }
 
                 if (_exportToiTunesWorker == null)
                 {
@@ -211,15 +216,27 @@ namespace VideoConverter.Models.Manager
                 _logger.Debug("iTunes add track begin: " + DateTime.Now);
                 // The index never advances. Each pass removes the head item, so the loop drains
                 // the list, including items appended while it runs.
-                for (int i = 0; i < FilesToiTunes.Count();)
+                for (int i = 0; ;)
                 {
-                    if (ITunesProc.addTrack(FilesToiTunes[i]) != ErrorCode.ok)
+                    string file;
+                    lock (_filesToiTunesLock)
+                    {
+                        if (i >= FilesToiTunes.Count())
+                        {
+                            break;
+                        }
+                        file = FilesToiTunes[i];
+                    }
+                    if (ITunesProc.addTrack(file) != ErrorCode.ok)
                     {
                         // One failed file does not stop the batch. Only the message is set, and
                         // the remaining files are still tried.
                         ExportToiTunesErrorMsg = QuavaLia.MsgTextErrExpToiTunes;
                     }
-                    FilesToiTunes.RemoveRange(i, 1);
+                    lock (_filesToiTunesLock)
+                    {
+                        FilesToiTunes.RemoveRange(i, 1);
+                    }
                 }
                 _logger.Debug("iTunes add track end: " + DateTime.Now);
             }
