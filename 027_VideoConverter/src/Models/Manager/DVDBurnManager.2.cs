@@ -1208,7 +1208,7 @@ namespace VideoConverter.Models.Manager
 
 					// Source and target are the same drive. The tray is unlocked and ejected, the
 					// user is asked for a writable disc, and arrival events resolve that prompt.
-					// Any answer other than Ok, or a failed check, cancels the job.
+					// Cancelling or closing the prompt, or a failed check, cancels the job.
 					if (DiscIsInput)
 					{
 						_logger.Info("Disc is input");
@@ -1222,7 +1222,8 @@ namespace VideoConverter.Models.Manager
 						MainView._MainView.DiscArrival += DeviceArrival;
 						Burner.LockMedium(false);
 						Burner.FoxBurner.EjectDevice();
-						if (_dravotoDialog.ShowDravotoDialog() == DravotoDialogResult.Ok)
+						DravotoDialogResult promptRes = _dravotoDialog.ShowDravotoDialog();
+						if (promptRes != DravotoDialogResult.Cancel && promptRes != DravotoDialogResult.Close)
 						{
 							switch (CheckDiscCompilanceToConvertedDVDBD())
 							{
