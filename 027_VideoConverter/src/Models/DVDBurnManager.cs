@@ -1402,10 +1402,7 @@ namespace VideoConverter.Models
                 }
                 return;
             }
-            DravotoDialog.Show(QuavaLia.MsgTitleFailedToCreateTempFolder,
-                QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory +
-                ".\n\n" +
-                string.Format(QuavaLia.MsgTextRequiredFreeSpace, low_priority_size / 1024 / 1024));
+            Cancel();
             Mediator.Instance.NotifyColleagues(ViewModelMessage.NoEnoughSpace, null);
         }
         #endregion BurnerEvents

@@ -1174,8 +1174,6 @@ namespace VideoConverter.Models.Manager
             }
             else
             {
-                DravotoDialog.Show(QuavaLia.MsgTitleFailedToCreateTempFolder,
-                    QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + string.Format(QuavaLia.MsgTextRequiredFreeSpace, downLoadedFilesSize / 1024 / 1024));
                 Cancel();
             }
         }

@@ -1129,7 +1129,6 @@ namespace VideoConverter.Models.Manager
             }
             else
             {
-                DravotoDialog.Show(QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + String.Format(QuavaLia.MsgTextRequiredFreeSpace, finalMovieSize / 1024 / 1024));
                 Cancel();
             }
         }

@@ -978,7 +978,6 @@ namespace VideoConverter.Models.Manager
                 Converter.Convert();
                 return;
             }
-            DravotoDialog.Show(QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + string.Format(QuavaLia.MsgTextRequiredFreeSpace, sizeForTemp / 1024 / 1024));
             Cancel();
         }
 

@@ -1407,9 +1407,7 @@ namespace VideoConverter.Models.Manager
 			}
 			else
 			{
-				DravotoDialog.Show(QuavaLia.MsgTitleFailedToCreateTempFolder,
-									QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" +
-									String.Format(QuavaLia.MsgTextRequiredFreeSpace, sizeFolder / 1024 / 1024));
+				Cancel();
 
 				Mediator.Instance.NotifyColleagues(ViewModelMessage.NunsubscribeFromDownloaderDetectionFinished);
 			}

@@ -1121,7 +1121,7 @@ _analogWaiting.InitializeStyle();
             }
             else
             {
-                DravotoDialog.Show(QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + ".\n\n" + string.Format(QuavaLia.MsgTextRequiredFreeSpace, tempFolderSize / 1024 / 1024));
+                Cancel();
                 ConverterCommon.Tools.Mediator.Mediator.Instance.NotifyColleagues(ViewModelMessage.DownloadingFinished, null);
             }
         }

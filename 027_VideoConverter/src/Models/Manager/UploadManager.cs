@@ -613,8 +613,7 @@ namespace VideoConverter.Models.Manager
                 }
                 else
                 {
-                    DravotoDialog.Show(QuavaLia.MsgTitleFailedToCreateTempFolder, QuavaLia.MsgTextNoFreeSpaceOrCanNotCreateTempDirectory + 
-                        ".\n\n" + string.Format(QuavaLia.MsgTextRequiredFreeSpace, tempFreeSpaceRequired / 1024 / 1024));
+                    Cancel();
                     Mediator.Instance.NotifyColleagues(ViewModelMessage.CloseProgress, null);
                 }
             }
