@@ -1101,7 +1101,7 @@ namespace VideoConverter.Models.Manager
         }
 
         /// <summary>
-        /// The uploader is stopped rather than paused. Resume only restarts it from Paused.
+        /// The uploader is stopped rather than paused. Resume restarts it from Paused or Stopped.
         /// </summary>
         public override void Pause()
         {
@@ -1142,7 +1142,7 @@ namespace VideoConverter.Models.Manager
             {
                 Downloader.Resume();
             }
-            if (_uploader.State == OperationState.Paused)
+            if (_uploader.State == OperationState.Paused || _uploader.State == OperationState.Stopped)
             {
                 _uploader.Resume();
             }
