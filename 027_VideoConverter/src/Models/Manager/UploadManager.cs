@@ -1083,6 +1083,7 @@ namespace VideoConverter.Models.Manager
                     if (Track.Tracks[iTrack] is URLTrackBase)
                     {
                         urlTracks.Add(Track.Tracks[iTrack] as URLTrackBase);
+                        DownloadsCount++;
                         trackManager = TrackManagerWithoutConversion(Track.Tracks[iTrack]);
                         trackManager.IndexInDownloader = urlTracks.Count - 1;
                         // URL tracks are downloaded. Only those longer than the limit also count
