@@ -106,8 +106,8 @@ namespace VideoConverter.Models
 			image = NoImage;
 			var ms = mediaSource as FMMediaSourceLib.MediaSource;
 			bool panoramaFlag = false;
-			// Panorama is switched off while the thumbnail is made and switched back on before the
-			// normal return.
+			// Panorama is switched off while the thumbnail is made and switched back on before
+			// every return.
 			if (ms is FMMediaSourceLib.MediaSourceImage && (ms as FMMediaSourceLib.MediaSourceImage).PanoramaEnabled != 0)
 			{
 				panoramaFlag = true;
@@ -308,6 +308,11 @@ namespace VideoConverter.Models
 			catch (Exception)
 			{
 				return false;
+			}
+			finally
+			{
+				if (panoramaFlag)
+					(ms as FMMediaSourceLib.MediaSourceImage).PanoramaEnabled = (sbyte)FMMediaSourceLib.PanoramaImageEnum.PANORAMA_IMAGE_ENABLED;
 			}
 		}
 
