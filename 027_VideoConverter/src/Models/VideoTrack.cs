@@ -503,7 +503,7 @@ namespace VideoConverter.Models
                 {
                     int ind = m_CollectionAudioProps.IndexOf(value);
                     if (ind < m_CollectionAudioProps.Count() && ind >= 0)
-                        CurrentAudioIndex = 0;
+                        CurrentAudioIndex = ind;
                 }
             }
         }
