@@ -92,7 +92,7 @@ namespace VideoConverter.Models
 			foreach (ConvertSource source in SourceQueue)
 			{
 				// Tick suffix keeps output names unique across runs with the same source name.
-				source.OutputPath = Path.Combine(_options.TempFolder, Path.ChangeExtension(source.Name + DateTime.Now.Ticks, ".mp4"));
+				source.OutputPath = Path.Combine(_options.TempFolder ?? string.Empty, Path.GetFileNameWithoutExtension(source.OutputPath) + DateTime.Now.Ticks + "." + _youtubeSettings.Preset.FormatFile.Extension);
 			}
 
 			State = OperationState.Processing;

@@ -180,7 +180,7 @@ namespace VideoConverter.Models.Converter
       for (int i = 0; i < SourceQueue.Count; i++)
       {
         SourceQueue[i].OutputPath = Path.Combine(_options.TempFolder ?? String.Empty,
-                                                 Path.ChangeExtension(SourceQueue[i].Name + DateTime.Now.Ticks, ".mp4"));
+                                                 Path.GetFileNameWithoutExtension(SourceQueue[i].OutputPath) + DateTime.Now.Ticks + "." + _youTubeSettings.Preset.FormatFile.Extension);
       }
 
       State = OperationState.Active;

@@ -215,7 +215,7 @@ namespace VideoConverter.Models.Converter
             {
                 // A tick count is added to each name so that repeated runs, or parts sharing a
                 // name, do not overwrite each other in the temp folder.
-                SourceQueue[i].OutputPath = Path.Combine(_options.TempFolder, Path.ChangeExtension(SourceQueue[i].Name + DateTime.Now.Ticks, ".mp4"));
+                SourceQueue[i].OutputPath = Path.Combine(_options.TempFolder ?? string.Empty, Path.GetFileNameWithoutExtension(SourceQueue[i].OutputPath) + DateTime.Now.Ticks + "." + _youTubeSettings.Preset.FormatFile.Extension);
             }
 
             State = OperationState.Converting;
