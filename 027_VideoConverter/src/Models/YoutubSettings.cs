@@ -68,6 +68,10 @@ namespace VideoConverter.Models {
 			YoutubeIsPrivate = false;
 
 			ReadFromRegistry();
+			AppDomain.CurrentDomain.ProcessExit += (sender, e) => {
+				GC.SuppressFinalize(this);
+				WriteToRegistry();
+			};
 		}
 
 		~YoutubSettings() {
