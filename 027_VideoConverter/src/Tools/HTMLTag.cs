@@ -81,9 +81,8 @@ namespace VideoConverter.Tools
                 _loadXMLWorker.DoWork += LoadXMLWorkerDoWork;
             }
 
-            // If the variant changes while a load is running, RunWorkerAsync throws because the
-            // worker is busy.
-            if ((_this == null && !_loadXMLWorker.IsBusy) || _notEmpty != notEmpty)
+            // No new load is started while one is still running.
+            if (!_loadXMLWorker.IsBusy && (_this == null || _notEmpty != notEmpty))
             {
                 _notEmpty = notEmpty;
                 _loadXMLWorker.RunWorkerAsync();
