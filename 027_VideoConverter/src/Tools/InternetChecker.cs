@@ -16,9 +16,11 @@ namespace VideoConverter.Tools
         HttpWebRequest httpWebRequest = WebRequest.Create("http://www.facebook.com") as HttpWebRequest;
         httpWebRequest.Timeout = 5000;
         httpWebRequest.Credentials = CredentialCache.DefaultNetworkCredentials;
-        var tresponse = httpWebRequest.GetResponse();
-        HttpWebResponse response = tresponse as HttpWebResponse;
-        return response.StatusCode == HttpStatusCode.OK;
+        using (var tresponse = httpWebRequest.GetResponse())
+        {
+          HttpWebResponse response = tresponse as HttpWebResponse;
+          return response.StatusCode == HttpStatusCode.OK;
+        }
       }
       catch (Exception)
       {
