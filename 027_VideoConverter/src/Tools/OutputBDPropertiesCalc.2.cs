@@ -131,7 +131,7 @@ namespace VideoConverter.Tools
 			List<FormatCodecAudio> outputAudioFormats;
 			List<FormatCodecVideo> outputVideoFormats;
 			_BDSettings.Quality = OutputBDProperties(_BDSettings as IBDSettings, inputAudioFormats, inputVideoFormats, out outputAudioFormats,
-				out outputVideoFormats, durations, JoinSettings.Join, false);
+				out outputVideoFormats, durations, _options.UseCUDA, JoinSettings.Join);
             // Joined output has one format for the whole disc. Otherwise the output lists are
             // expected to hold one entry per track, in track order.
             if (JoinSettings.Join)
@@ -440,8 +440,9 @@ namespace VideoConverter.Tools
         }
 
 		/// <summary>
-		/// Single-title wrapper. A null input format becomes an empty list, and the matching output
-		/// is null when the calculation produces no entry.
+		/// Single-title wrapper. A null video format becomes an empty list, a null audio format beside
+		/// a video stays a null entry, and the matching output is null when the calculation produces
+		/// no entry.
 		/// </summary>
 		public static BDQualityType OutputBDProperties(IBDSettings cProps, FormatCodecAudio audioFormat, FormatCodecVideo videoFormat, out FormatCodecAudio outputAudioFormat, out FormatCodecVideo outputVideoFormat,
 			TimeSpan duration, bool useCuda)
@@ -449,7 +450,7 @@ namespace VideoConverter.Tools
 			List<FormatCodecAudio> audioFormats = new List<FormatCodecAudio>();
 			List<FormatCodecVideo> videoFormats = new List<FormatCodecVideo>();
 
-			if (audioFormat != null)
+			if (audioFormat != null || videoFormat != null)
 			{
 				audioFormats.Add(audioFormat);
 			}
