@@ -112,8 +112,8 @@ namespace VideoConverter.Tools
         }
 
         /// <summary>
-        /// Shared body for the synchronous call and the worker. The list indexes used below assume
-        /// one output entry per entry in _tracks when not joining.
+        /// Shared body for the synchronous call and the worker. When not joining, the output lists
+        /// hold one entry per track, or one per child for playlists.
         /// </summary>
         private void CalculateProperties(object sender, DoWorkEventArgs e)
         {
@@ -146,32 +146,33 @@ namespace VideoConverter.Tools
             }
             else
             {
+                int k = 0;
                 for (int i = 0; i < _tracks.Count; i++)
                 {
                     // Для видеоплейлистов необходимо установить выходные параметры аудио и видео для каждого из треков
                     if (Configuration.IsEnabled<FoundlingBuildConfigToggle>())
                     {
                         URLPlayListTrack playListTrack = _tracks[i] as URLPlayListTrack;
-                        // For a playlist every child track gets the same output formats as the
-                        // playlist entry at index i.
+                        // For a playlist each child track gets its own entry from the output
+                        // lists.
                         if (playListTrack?.VideoTracks != null)
                         {
                             foreach (URLTrack t in playListTrack.VideoTracks)
                             {
-                                t.OutputAudioFormat = outputAudioFormats[i];
-                                t.OutputVideoFormat = outputVideoFormats[i];
+                                t.OutputAudioFormat = outputAudioFormats[k];
+                                t.OutputVideoFormat = outputVideoFormats[k++];
                             }
                         }
                         else
                         {
-                            _tracks[i].OutputAudioFormat = outputAudioFormats[i];
-                            _tracks[i].OutputVideoFormat = outputVideoFormats[i];
+                            _tracks[i].OutputAudioFormat = outputAudioFormats[k];
+                            _tracks[i].OutputVideoFormat = outputVideoFormats[k++];
                         }
                     }
                     else
                     {
-                        _tracks[i].OutputAudioFormat = outputAudioFormats[i];
-                        _tracks[i].OutputVideoFormat = outputVideoFormats[i];
+                        _tracks[i].OutputAudioFormat = outputAudioFormats[k];
+                        _tracks[i].OutputVideoFormat = outputVideoFormats[k++];
                     }
                 }
             }
@@ -330,7 +331,7 @@ namespace VideoConverter.Tools
         {
             foreach (Track track in _tracks)
             {
-                if (track is URLTrack && !(track as URLTrack).Parser.IsCompleted)
+                if (track is URLTrack && (track as URLTrack).Parser?.IsCompleted == false)
                 {
                     return;
                 }
@@ -486,8 +487,8 @@ namespace VideoConverter.Tools
         }
 
         /// <summary>
-        /// Single-title wrapper. A null input leaves its list empty, and a null output means no
-        /// format came back for it.
+        /// Single-title wrapper. A null input leaves its list empty, except that a null audio is
+        /// kept beside a video, and a null output means no format came back for it.
         /// </summary>
         public static BDQualityType OutputBDProperties(IBDSettings cProps,
             FormatCodecAudio audioFormat,
@@ -498,7 +499,7 @@ namespace VideoConverter.Tools
             List<FormatCodecAudio> audioFormats = new List<FormatCodecAudio>();
             List<FormatCodecVideo> videoFormats = new List<FormatCodecVideo>();
 
-            if (audioFormat != null)
+            if (audioFormat != null || videoFormat != null)
             {
                 audioFormats.Add(audioFormat);
             }
