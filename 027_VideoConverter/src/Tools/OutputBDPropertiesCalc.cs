@@ -131,6 +131,7 @@ namespace VideoConverter.Tools
             List<FormatCodecVideo> outVideoFormats;
 
             _BDSettings.Quality = OutputBDProperties(_BDSettings, audioFormats, videoFormats, out outAudioFormats, out outVideoFormats, durations, _options.UseCUDA, JoinSettings.Join);
+            int outIndex = 0;
 
             // In join mode the calculator returns a single output, so only index 0 is used.
             if (JoinSettings.Join)
@@ -141,8 +142,8 @@ namespace VideoConverter.Tools
             else
                 for (int i = 0; i < _tracks.Count; i++)
                 {
-                    // Indexes of the output lists follow _tracks, so every playlist entry gets its
-                    // playlist's formats at index i.
+                    // The output lists hold one entry per flattened title, so every playlist entry
+                    // takes the next index in order.
                     if (Configuration.IsEnabled<FoundlingBuildConfigToggle>())
                     {
                         var playlist = _tracks[i] as URLPlayListTrack;
@@ -150,14 +151,16 @@ namespace VideoConverter.Tools
                         {
                             foreach (var track in playlist.VideoTracks)
                             {
-                                track.OutputAudioFormat = outAudioFormats[i];
-                                track.OutputVideoFormat = outVideoFormats[i];
+                                track.OutputAudioFormat = outAudioFormats[outIndex];
+                                track.OutputVideoFormat = outVideoFormats[outIndex];
+                                outIndex++;
                             }
                         }
                         else
                         {
-                            _tracks[i].OutputAudioFormat = outAudioFormats[i];
-                            _tracks[i].OutputVideoFormat = outVideoFormats[i];
+                            _tracks[i].OutputAudioFormat = outAudioFormats[outIndex];
+                            _tracks[i].OutputVideoFormat = outVideoFormats[outIndex];
+                            outIndex++;
                         }
                         continue;
                     }
@@ -321,7 +324,7 @@ namespace VideoConverter.Tools
         {
             foreach (var track in _tracks)
             {
-                if (track is URLTrack && !(track as URLTrack).Parser.IsCompleted)
+                if (track is URLTrack && (track as URLTrack).Parser?.IsCompleted == false)
                     return;
             }
             _calcTimer.Stop();
@@ -456,14 +459,15 @@ namespace VideoConverter.Tools
         }
 
         /// <summary>
-        /// Single-title wrapper. A null input format leaves its list empty and gives a null output.
+        /// Single-title wrapper. A null video format leaves its list empty and gives a null output;
+        /// a null audio format is kept beside a video so the lists stay aligned.
         /// </summary>
         public static BDQualityType OutputBDProperties(IBDSettings cProps, FormatCodecAudio audioFormat, FormatCodecVideo videoFormat,
             out FormatCodecAudio outputAudioFormat, out FormatCodecVideo outputVideoFormat, TimeSpan duration, bool useCuda)
         {
             List<FormatCodecAudio> audioFormats = new List<FormatCodecAudio>();
             List<FormatCodecVideo> videoFormats = new List<FormatCodecVideo>();
-            if (audioFormat != null)
+            if (audioFormat != null || videoFormat != null)
                 audioFormats.Add(audioFormat);
             if (videoFormat != null)
                 videoFormats.Add(videoFormat);
