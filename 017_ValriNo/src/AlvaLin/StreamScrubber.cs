@@ -568,11 +568,21 @@ namespace ValriNo
             int tStride = origin[0];
             byte[] v = (byte[])(dynamic)origin.GetSafeArray();
             IntPtr bufferPtr = Marshal.AllocHGlobal(v.Length);
-            Marshal.Copy(v, 0, bufferPtr, v.Length);
+            try
+            {
+                Marshal.Copy(v, 0, bufferPtr, v.Length);
 
-            // Bitmap wraps bufferPtr without copying it, so that memory must stay allocated for as
-            // long as the preview is used.
-            r.preview = new Bitmap(origin.Width, origin.Height, tStride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, bufferPtr);
+                // Bitmap wraps bufferPtr without copying it, so the preview is a copy of it and the
+                // memory is freed afterwards.
+                using (var wrapped = new Bitmap(origin.Width, origin.Height, tStride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, bufferPtr))
+                {
+                    r.preview = new Bitmap(wrapped);
+                }
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(bufferPtr);
+            }
 
         }
 

@@ -289,11 +289,21 @@ namespace VideoConverter.Models
 				int rowStep = (int)videoSource.RowStep;
 				byte[] byteArray = (byte[])videoSource.GetSafeArray();
 				// The pixels are copied to unmanaged memory because this Bitmap constructor does
-				// not copy them. The buffer must stay valid for as long as the bitmap is used.
+				// not copy them, so the image is a copy of it and the buffer is freed afterwards.
 				IntPtr IntPtrArray = System.Runtime.InteropServices.Marshal.AllocHGlobal(byteArray.Length);
-				System.Runtime.InteropServices.Marshal.Copy(byteArray, 0, IntPtrArray, byteArray.Length);
+				try
+				{
+					System.Runtime.InteropServices.Marshal.Copy(byteArray, 0, IntPtrArray, byteArray.Length);
 
-				tempImage = new System.Drawing.Bitmap((int)videoSource.Width, (int)videoSource.Height, rowStep, System.Drawing.Imaging.PixelFormat.Format24bppRgb, IntPtrArray);
+					using (var wrapped = new System.Drawing.Bitmap((int)videoSource.Width, (int)videoSource.Height, rowStep, System.Drawing.Imaging.PixelFormat.Format24bppRgb, IntPtrArray))
+					{
+						tempImage = new System.Drawing.Bitmap(wrapped);
+					}
+				}
+				finally
+				{
+					System.Runtime.InteropServices.Marshal.FreeHGlobal(IntPtrArray);
+				}
 
 				System.Runtime.InteropServices.Marshal.ReleaseComObject(videoSource);
 

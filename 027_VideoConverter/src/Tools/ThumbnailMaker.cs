@@ -28,6 +28,7 @@ using NLog;
         private MediaSource _mediaSource;
         private ThumbnailSearch _search;
         private bool manualCancelSearch;
+        private readonly object _searchLock = new object();
 
         private static Logger _logger = LogManager.GetCurrentClassLogger();
 
@@ -105,8 +106,11 @@ using NLog;
             // Checking both flags here keeps a released search from being read.
             if (_getImageWorker.CancellationPending || manualCancelSearch)
             {
-                Marshal.ReleaseComObject(_search);
-                _search = null;
+                lock (_searchLock)
+                {
+                    Marshal.ReleaseComObject(_search);
+                    _search = null;
+                }
                 _image = OpeningImage;
                 e.Cancel = true;
                 return;
@@ -125,10 +129,13 @@ using NLog;
 
             // After a failed Read the search is still closed and released, and e.Result stays
             // null, so the completed handler reports NoImage.
-            _search.Close();
+            lock (_searchLock)
+            {
+                _search.Close();
 
-            Marshal.ReleaseComObject(_search);
-            _search = null;
+                Marshal.ReleaseComObject(_search);
+                _search = null;
+            }
         }
 
         #endregion
@@ -219,8 +226,10 @@ using NLog;
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _logger.Error(ex.ToString(), ThumbnailMakerString);
+                return false;
             }
 
             return true;
@@ -229,14 +238,20 @@ using NLog;
         public void Cancel()
         {
             // Only a running search is cancelled. Otherwise this only drops the source reference.
-            if (_search != null && _getImageWorker.IsBusy)
+            lock (_searchLock)
             {
-                manualCancelSearch = true;
-                _search.Cancel();
-                // Source data is released before CancelAsync, so the search is not left waiting on
-                // it.
-                _mediaSource.ReleaseInternalData();
-                _getImageWorker.CancelAsync();
+                if (_search != null && _getImageWorker.IsBusy)
+                {
+                    manualCancelSearch = true;
+                    _search.Cancel();
+                    // Source data is released before CancelAsync, so the search is not left waiting on
+                    // it.
+                    if (_mediaSource != null)
+                    {
+                        _mediaSource.ReleaseInternalData();
+                    }
+                    _getImageWorker.CancelAsync();
+                }
             }
 
             _mediaSource = null;
@@ -415,12 +430,22 @@ using NLog;
                 int stride = DbgGetResultFrameLineSize(frame);
 
                 byte[] pixelArray = (byte[])frame.GetSafeArray();
-                // The Bitmap built on this pointer does not copy the pixels. The memory must
-                // outlive _image and is never freed here.
+                // The Bitmap built on this pointer does not copy the pixels, so _image is a copy
+                // of it and the memory is freed afterwards.
                 IntPtr unmanagedPixelArray = Marshal.AllocHGlobal(pixelArray.Length);
-                Marshal.Copy(pixelArray, 0, unmanagedPixelArray, pixelArray.Length);
+                try
+                {
+                    Marshal.Copy(pixelArray, 0, unmanagedPixelArray, pixelArray.Length);
 
-                _image = new Bitmap(frame.Width, frame.Height, stride, PixelFormat.Format24bppRgb, unmanagedPixelArray);
+                    using (var wrapped = new Bitmap(frame.Width, frame.Height, stride, PixelFormat.Format24bppRgb, unmanagedPixelArray))
+                    {
+                        _image = new Bitmap(wrapped);
+                    }
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(unmanagedPixelArray);
+                }
 
                 if (_isPanorama)
                 {
