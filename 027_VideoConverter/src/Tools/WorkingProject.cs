@@ -665,11 +665,12 @@ namespace VideoConverter.Tools.WorkingProject
                         _workingProjectList.ConvertFolder = FormatSettings.OutputDirectory;
                         _workingProjectList.PresetIndex = (_mainViewModel.SettingsList["Apple"] as FormatMP4Settings).PresetIndex;
                         _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", (_mainViewModel.SettingsList["Apple"] as FormatMP4Settings).PresetIndex);
-                        // At least one output folder is expected here. Slot 0 is written as
+                        // Slot 0, when present, is written as
                         // "OutputDirectory", and slots 1 onward as "OutputPath1", "OutputPath2"
                         // and so on. These match the keys LoadConvertParameters reads back, up to
                         // OutputPath4.
-                        _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
+                        if (FormatSettings.OutputPathCollection.Count > 0)
+                            _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
 
                         for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
                         {
@@ -689,7 +690,8 @@ namespace VideoConverter.Tools.WorkingProject
                         _workingProjectList.ConvertFolder = FormatSettings.OutputDirectory;
                         _workingProjectList.PresetIndex = (_mainViewModel.SettingsList["HTML5"] as HTML5Settings).PresetIndex;
                         _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", (_mainViewModel.SettingsList["HTML5"] as HTML5Settings).PresetIndex);
-                        _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
+                        if (FormatSettings.OutputPathCollection.Count > 0)
+                            _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
 
                         for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
                         {
@@ -712,7 +714,8 @@ namespace VideoConverter.Tools.WorkingProject
                     {
                         _workingProjectList.PresetIndex = FormatSettings.PresetIndexCurrentFormat;
                         _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", FormatSettings.PresetIndexCurrentFormat);
-                        _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
+                        if (FormatSettings.OutputPathCollection.Count > 0)
+                            _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
 
                         for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
                         {
