@@ -950,7 +950,8 @@ namespace VideoConverter.ViewModels
 			}
 			else
 			{
-				UserPhoto.Clear();
+				if (UserPhoto != null)
+					UserPhoto.Clear();
 			}
 			DropOutVisible = isVisible;
 			OnPropertyChanged(DropOutVisibleString);
