@@ -51,15 +51,16 @@ namespace VideoConverter.ViewModels.GoldPackActivationViewModels
     }
 
     /// <summary>
-    /// Title is recomputed only when IsInstalling changes. Setting IsInstalling to its default
-    /// false raises no change, so Title stays empty. Later edits to DefaultTitle or InstallingTitle
-    /// do not reach Title until IsInstalling flips again.
+    /// Title is recomputed whenever IsInstalling, DefaultTitle or InstallingTitle changes, so
+    /// binding DefaultTitle with IsInstalling left at false fills Title, and later edits to
+    /// DefaultTitle or InstallingTitle reach Title at once.
     /// </summary>
     protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
     {
-      if (e.Property == IsInstallingProperty)
+      if (e.Property == IsInstallingProperty || e.Property == DefaultTitleProperty
+        || e.Property == InstallingTitleProperty)
       {
-        if ((bool)e.NewValue)
+        if (IsInstalling)
         {
           // This overwrites whatever was last assigned to Title.
           Title = InstallingTitle;
