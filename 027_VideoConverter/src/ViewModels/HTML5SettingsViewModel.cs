@@ -123,7 +123,7 @@ namespace VideoConverter.ViewModels
                 // model. Integer division truncates, so 100 with 3 chosen stores 33, and reading
                 // it back gives 99.
                 OutputFileSizeViewModel.EditedSizeInMBytes =
-                    value / _settings.IsGroupChosen.Values.Sum(value1 => value1 ? 1 : 0);
+                    value / Math.Max(1, _settings.IsGroupChosen.Values.Sum(value1 => value1 ? 1 : 0));
             }
         }
 
