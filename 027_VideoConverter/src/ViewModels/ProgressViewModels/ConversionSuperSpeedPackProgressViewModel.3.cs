@@ -25,7 +25,7 @@ namespace VideoConverter.ViewModels.ProgressViewModels
     /// <summary>
     /// Represents View Model of the Converting Process Window that displays the process of conversion of the Super Speed Pack.
     /// </summary>
-    sealed class ConversionSuperSpeedPackProgressViewModel : ProgressViewModel
+    sealed partial class ConversionSuperSpeedPackProgressViewModel : ProgressViewModel
     {
         private readonly IPaymentParametersBuilder _paymentParametersBuilder;
         private TimeSpan _estimationTimeSpan;
