@@ -29,6 +29,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
 {
     public partial class ChooseFormatPropertiesViewModel : VideoFormatPropertiesViewModel
     {
+        private string _pendingFormat;
         /// <summary>
         /// The preset list is filled before `_formatSettings` exists. The `SelectedPresetIndex`
         /// setter skips recalculation while that field is null.
@@ -55,9 +56,10 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             _settingsProvider = settingsProvider;
             FillFullInfoList(Presets);
             _videoName = FormatSettings.OutputFileName;
-            // Only the calculator present at construction is subscribed. `ChangePresets` later
-            // builds new calculators and does not attach this handler to them.
-            _outputPropertiesCalc.CalculationFinished += () => ChangePresets(Format);
+            // The calculator present at construction rebuilds the presets when it finishes.
+            // Calculators built later by `ChangePresets` also report their results and retry a
+            // format that was skipped.
+            _outputPropertiesCalc.CalculationFinished += () => ChangePresets(_pendingFormat ?? Format);
             // `_track` is captured once here. `TrackDuration` keeps using it even if tracks are
             // added later, while `VideoName` and `Thumbnail` read the current last track.
             _track = Track.Tracks.LastOrDefault();
@@ -180,15 +182,23 @@ namespace VideoConverter.ViewModels.SettingsViewModels
         void ChangePresets(String format)
         {
             // Skipped while a calculation runs. The `CalculationFinished` handler calls this again
-            // for the current format afterwards.
+            // for the requested format afterwards.
             if (IsCalculatingFormatProperties)
             {
+                _pendingFormat = format;
                 return;
             }
+            _pendingFormat = null;
 
             _formatSettings = (FormatSettings)_settingsProvider.GetSettings(format);
             _manager.UpdateSettings(_formatSettings);
             _outputPropertiesCalc = new OutputPropertiesCalc(_formatSettings, Track.Tracks, _options, _sizeEstimator);
+            _outputPropertiesCalc.CalculationFinished += CalculationOutputFormatPropertiesFinished;
+            _outputPropertiesCalc.CalculationFinished += () =>
+            {
+                if (_pendingFormat != null)
+                    ChangePresets(_pendingFormat);
+            };
             var presets = new System.Collections.Generic.List<PresetViewModel>();
 
             bool fileSizeWasChanged = false;
