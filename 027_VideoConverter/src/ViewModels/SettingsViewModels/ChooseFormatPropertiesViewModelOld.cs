@@ -229,12 +229,24 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             }
         }
 
+        private String _pendingFormat;
+
+        private void RetryPendingFormat()
+        {
+            if (_pendingFormat != null)
+                ChangePresets(_pendingFormat);
+        }
+
         private void ChangePresets(String format)
         {
-            // While a calculation is running the call is dropped; the CalculationFinished handler
+            // While a calculation is running the format is kept; the CalculationFinished handler
             // calls this again afterwards.
             if (IsCalculatingFormatProperties)
+            {
+                _pendingFormat = format;
                 return;
+            }
+            _pendingFormat = null;
 
             // Base presets are reloaded only on a real format change; the first call, with no
             // settings yet, does not reload.
@@ -250,6 +262,8 @@ namespace VideoConverter.ViewModels.SettingsViewModels
                 : _removeBrandingVisibilityProviderWithLicenses;
 
             _outputPropertiesCalc = new OutputPropertiesCalc(_formatSettings, Track.Tracks, _options, _sizeEstimator);
+            _outputPropertiesCalc.CalculationFinished += CalculationOutputFormatPropertiesFinished;
+            _outputPropertiesCalc.CalculationFinished += () => RetryPendingFormat();
 
             var filteredPresets = new List<PresetViewModel>();
             Boolean needToRecalculateSizeEstimation = false;
