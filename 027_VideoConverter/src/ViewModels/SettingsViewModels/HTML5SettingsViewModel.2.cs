@@ -85,10 +85,10 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             // Reads back the per-format value times the group count. There is no floor here, so
             // this is 0 when no group is chosen.
             get { return OutputFileSizeViewModel.EditedSizeInMBytes * ((_settings.IsGroupChosen.Values).ToList().Sum(value1 => value1 ? 1 : 0)); }
-            // Needs at least one chosen group, because the divisor is the group count and integer
-            // division by zero throws. Division truncates: 100 over 3 groups stores 33, which
+            // The divisor is the group count, taken as at least 1 when no group is chosen.
+            // Division truncates: 100 over 3 groups stores 33, which
             // reads back as 99.
-            set { OutputFileSizeViewModel.EditedSizeInMBytes = value / ((_settings.IsGroupChosen.Values).ToList().Sum(value1 => value1 ? 1 : 0)); }
+            set { OutputFileSizeViewModel.EditedSizeInMBytes = value / Math.Max(1, (_settings.IsGroupChosen.Values).ToList().Sum(value1 => value1 ? 1 : 0)); }
         }
         public override long MaxSizeInMBytes
         {
