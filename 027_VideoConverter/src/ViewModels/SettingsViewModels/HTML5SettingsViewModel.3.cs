@@ -116,8 +116,8 @@ namespace VideoConverter.ViewModels.SettingsViewModels
 			{
 				// The total typed by the user is split evenly across chosen groups with integer
 				// division, so 100 over 3 groups stores 33 each and reads back as 99. With no
-				// group chosen the divisor is zero and this throws DivideByZeroException.
-				OutputFileSizeViewModel.EditedSizeInMBytes = value/_settings.IsGroupChosen.Values.ToList().Sum(value1 => (value1 ? 1 : 0));
+				// group chosen the whole value is stored as if one group were chosen.
+				OutputFileSizeViewModel.EditedSizeInMBytes = value/Math.Max(1, _settings.IsGroupChosen.Values.ToList().Sum(value1 => (value1 ? 1 : 0)));
 			}
 		}
 
