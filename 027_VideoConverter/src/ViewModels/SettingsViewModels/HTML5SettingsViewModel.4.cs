@@ -100,7 +100,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             {
                 // The total is split evenly across the chosen groups. Integer division drops the
                 // remainder, so 301 with three groups chosen stores 100 per group.
-                OutputFileSizeViewModel.EditedSizeInMBytes = value / _settings.IsGroupChosen.Values.ToList().Sum(value1 => value1 ? 1 : 0);
+                OutputFileSizeViewModel.EditedSizeInMBytes = value / Math.Max(1, _settings.IsGroupChosen.Values.ToList().Sum(value1 => value1 ? 1 : 0));
             }
         }
 
