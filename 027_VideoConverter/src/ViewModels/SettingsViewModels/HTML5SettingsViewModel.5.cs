@@ -77,11 +77,11 @@ namespace VideoConverter.ViewModels.SettingsViewModels
 
         public override long EditedSizeInMBytes
         {
-            // The total is shown for all chosen groups, but one per-group value is stored. Setting
-            // it needs at least one chosen group, and the split uses integer division: 100 over 3
+            // The total is shown for all chosen groups, but one per-group value is stored. With no
+            // chosen group the value is stored undivided, and the split uses integer division: 100 over 3
             // groups stores 33 and then reads back 99.
             get { return OutputFileSizeViewModel.EditedSizeInMBytes*_settings.IsGroupChosen.Values.ToList().Sum(value1 => value1 ? 1 : 0); }
-            set { OutputFileSizeViewModel.EditedSizeInMBytes = value/_settings.IsGroupChosen.Values.ToList().Sum(value1 => value1 ? 1 : 0); }
+            set { OutputFileSizeViewModel.EditedSizeInMBytes = value/Math.Max(1, _settings.IsGroupChosen.Values.ToList().Sum(value1 => value1 ? 1 : 0)); }
         }
 
         public override long MaxSizeInMBytes
