@@ -165,8 +165,8 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             {
                 var values = _settings.IsGroupChosen.Values.ToList();
                 // Integer division, so 100 MB over three formats stores 33 and reads back as 99.
-                // With no format chosen this divides by zero.
-                OutputFileSizeViewModel.EditedSizeInMBytes = value / values.Sum(value1 => (value1 ? 1 : 0));
+                // With no format chosen the count is taken as 1.
+                OutputFileSizeViewModel.EditedSizeInMBytes = value / Math.Max(1, values.Sum(value1 => (value1 ? 1 : 0)));
             }
         }
 

@@ -110,11 +110,11 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             }
             // The total is divided back by the chosen-format count with integer division, so 100
             // MB over 3 formats stores 33 MB and reads back as 99 MB. With no format chosen, the
-            // count is zero and the division throws.
+            // count is taken as 1.
             set
             {
-                OutputFileSizeViewModel.EditedSizeInMBytes = value / _settings.IsGroupChosen.Values.ToList()
-                                                                              .Sum(value1 => value1 ? 1 : 0);
+                OutputFileSizeViewModel.EditedSizeInMBytes = value / Math.Max(1, _settings.IsGroupChosen.Values.ToList()
+                                                                              .Sum(value1 => value1 ? 1 : 0));
             }
         }
 
