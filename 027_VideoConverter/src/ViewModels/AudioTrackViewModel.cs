@@ -122,6 +122,7 @@ namespace VideoConverter.ViewModels
                     ThumbnailMaker.ThumbnailSize(result.Width, result.Height, out thumbnailWidth, out thumbnailHeight);
                     System.Drawing.Image.GetThumbnailImageAbort callback = new System.Drawing.Image.GetThumbnailImageAbort(ThumbnailCallback);
                     Image = (Bitmap)result.GetThumbnailImage(thumbnailWidth, thumbnailHeight, callback, IntPtr.Zero);
+                    result.Dispose();
                 }
                 else
                 {

@@ -135,6 +135,7 @@ namespace VideoConverter.ViewModels.TrackViewModels
 
                     System.Drawing.Image.GetThumbnailImageAbort callback = ThumbnailCallback;
                     Image = (Bitmap)bitmap.GetThumbnailImage(thumbnailWidth, thumbnailHeight, callback, IntPtr.Zero);
+                    bitmap.Dispose();
                 }
                 else
                 {

@@ -163,6 +163,7 @@ namespace VideoConverter.ViewModels.TrackViewModels
                     ThumbnailMaker.ThumbnailSize(thumb.Width, thumb.Height, out width, out height);
                     System.Drawing.Image.GetThumbnailImageAbort callback = ThumbnailCallback;
                     Image = (Bitmap)thumb.GetThumbnailImage(width, height, callback, IntPtr.Zero);
+                    thumb.Dispose();
                     _track.SetMediaSourceOrDefaultThumbnail(Image, Resources.preview_blue);
                 }
                 else

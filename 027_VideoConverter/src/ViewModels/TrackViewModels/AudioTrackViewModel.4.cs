@@ -127,6 +127,7 @@ namespace VideoConverter.ViewModels.TrackViewModels
 
                     System.Drawing.Image.GetThumbnailImageAbort callBack = ThumbnailCallback;
                     Image = (Bitmap)bmp.GetThumbnailImage(width, height, callBack, IntPtr.Zero);
+                    bmp.Dispose();
                     _track.SetMediaSourceOrDefaultThumbnail(Image, Resources.preview_blue);
                 }
                 else

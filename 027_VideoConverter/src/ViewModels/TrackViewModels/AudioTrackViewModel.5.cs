@@ -137,6 +137,7 @@ namespace VideoConverter.ViewModels.TrackViewModels
                     ThumbnailMaker.ThumbnailSize(newImage.Width, newImage.Height, out width, out height);
                     var callback = new Image.GetThumbnailImageAbort(ThumbnailCallback);
                     Image = (Bitmap) newImage.GetThumbnailImage(width, height, callback, IntPtr.Zero);
+                    newImage.Dispose();
                 }
                 else
                 {

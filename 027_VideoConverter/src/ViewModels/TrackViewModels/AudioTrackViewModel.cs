@@ -136,6 +136,7 @@ namespace VideoConverter.ViewModels.TrackViewModels
 					ThumbnailMaker.ThumbnailSize(thumb.Width, thumb.Height, out int width, out int height);
 					var imageAbort = new System.Drawing.Image.GetThumbnailImageAbort(ThumbnailCallback);
 					Image = (Bitmap)thumb.GetThumbnailImage(width, height, imageAbort, IntPtr.Zero);
+					thumb.Dispose();
 					_track.SetMediaSourceOrDefaultThumbnail(Image, Resources.preview_blue);
 				}
 				else
