@@ -247,6 +247,7 @@ namespace VideoConverter.ViewModels.TrackViewModels {
 
 			Image.GetThumbnailImageAbort callback = ThumbnailCallback;
 			_image = (Bitmap)b.GetThumbnailImage(width, height, callback, IntPtr.Zero);
+			b.Dispose();
 			
 			// Applies the orientation of media source 0, turning the stored pixels so the
 			// thumbnail appears upright.

@@ -329,6 +329,7 @@ namespace VideoConverter.ViewModels.TrackViewModels
             ConverterCommon.Tools.ThumbnailMaker.ThumbnailSize(originalImage.Width, originalImage.Height, out w, out h);
             System.Drawing.Image.GetThumbnailImageAbort callb = ThumbnailCallback;
             _image = (Bitmap)originalImage.GetThumbnailImage(w, h, callb, IntPtr.Zero);
+            originalImage.Dispose();
             // Throws if there is no media source or the format isn't a FormatCodecVideo.
             switch (((FormatCodecVideo)(((SlideShowTrack)_track).MediaSources[0].GetTrackCodecFormat(VideoStreamType, 0))).Orientation)
             {

@@ -406,6 +406,7 @@ namespace VideoConverter.ViewModels.TrackViewModels
             System.Drawing.Image.GetThumbnailImageAbort myCallback = ThumbnailCallback;
 
             _image = (Bitmap)bitmap.GetThumbnailImage(thumbWidth, thumbHeight, myCallback, IntPtr.Zero);
+            bitmap.Dispose();
 
             // The orientation is read from the first media source's video codec format, and each
             // value maps to the RotateFlip applied below. Any value not listed leaves the image
