@@ -1073,8 +1073,7 @@ namespace VideoConverter.ViewModels
             }
             else
             {
-                AudioCodecIndex = 0;
-                HasAudio = false;
+                _hasVideo = false;
             }
         }
 

@@ -930,8 +930,7 @@ namespace VideoConverter.ViewModels
             }
             else
             {
-                this.AudioCodecIndex = 0;
-                this.HasAudio = false;
+                this._hasVideo = false;
             }
         }
 

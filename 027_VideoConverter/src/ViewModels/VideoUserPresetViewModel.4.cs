@@ -1242,8 +1242,7 @@ namespace VideoConverter.ViewModels
 			}
 			else
 			{
-				AudioCodecIndex = 0;
-				HasAudio = false;
+				_hasVideo = false;
 			}
 		}
 

@@ -869,8 +869,7 @@ namespace VideoConverter.ViewModels
             }
             else
             {
-                AudioCodecIndex = 0;
-                HasAudio = false;
+                _hasVideo = false;
             }
         }
 
