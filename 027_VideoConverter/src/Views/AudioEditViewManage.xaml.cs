@@ -1109,11 +1109,12 @@ namespace VideoConverter.Views
             player = new Player();
             SetSliderValueBinding();
             // Passing true for handledEventsToo is needed because the Slider handles its own
-            // mouse-button and key events, and these handlers would otherwise never run.
+            // mouse-button events, and these handlers would otherwise never run. The key handlers
+            // skip handled events, since the preview handlers already act on the keys they mark.
             slTime.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(slTrack_MouseLeftButtonDown), true);
             slTime.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(slTrack_MouseLeftButtonUp), true);
-            slTime.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(Window_KeyDown), true);
-            slTime.AddHandler(UIElement.KeyUpEvent, new KeyEventHandler(Window_KeyUp), true);
+            slTime.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(Window_KeyDown), false);
+            slTime.AddHandler(UIElement.KeyUpEvent, new KeyEventHandler(Window_KeyUp), false);
             slTime.MouseLeave += slTrack_MouseLeave;
 
             player.Loaded += handler;

@@ -768,10 +768,10 @@ namespace VideoConverter.Views
 
 			slTime.AddHandler(UIElement.MouseLeftButtonDownEvent, new MouseButtonEventHandler(slTrack_MouseLeftButtonDown), true);
 			slTime.AddHandler(UIElement.MouseLeftButtonUpEvent, new MouseButtonEventHandler(slTrack_MouseLeftButtonUp), true);
-			// Registered with handledEventsToo so the slider's own handling of mouse and arrow
-			// keys does not hide these events.
-			slTime.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(Window_KeyDown), true);
-			slTime.AddHandler(UIElement.KeyUpEvent, new KeyEventHandler(Window_KeyUp), true);
+			// The key handlers skip handled events, since the preview handlers already act on the
+			// keys they mark.
+			slTime.AddHandler(UIElement.KeyDownEvent, new KeyEventHandler(Window_KeyDown), false);
+			slTime.AddHandler(UIElement.KeyUpEvent, new KeyEventHandler(Window_KeyUp), false);
 			slTime.MouseLeave += slTrack_MouseLeave;
 
 			player.Loaded += handler;
