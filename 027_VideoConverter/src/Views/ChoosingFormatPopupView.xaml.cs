@@ -24,8 +24,8 @@ namespace VideoConverter.Views
 
         private void WindowLoadedHandle(object sender, RoutedEventArgs e)
         {
-            // Screen coordinates of the main view's corner, where the popup is placed to cover it.
-            Point topLeftPointTranslated = MainView._MainView.PointToScreen(new Point(0, 0));
+            // Screen coordinates of the main view's corner in device-independent units, where the popup is placed to cover it.
+            Point topLeftPointTranslated = PresentationSource.FromVisual(MainView._MainView).CompositionTarget.TransformFromDevice.Transform(MainView._MainView.PointToScreen(new Point(0, 0)));
 
             // Otherwise the popup keeps its default size and place.
             if (Application.Current.MainWindow is MainView mainWindow)
