@@ -377,11 +377,17 @@ namespace MigrationTool.Utils
                 return;
             }
 
-            _registryKey = _baseRegistryKey.OpenSubKey(_regPath, true);
-            if (_registryKey != null)
+            if (_state == State.Editing)
             {
                 _registryKey.DeleteValue(name);
-                _registryKey.Close();
+                return;
+            }
+
+            var key = _baseRegistryKey.OpenSubKey(_regPath, true);
+            if (key != null)
+            {
+                key.DeleteValue(name);
+                key.Close();
             }
         }
 
