@@ -26,6 +26,8 @@ namespace VideoConverter.Tests.PlayerLib
             public override bool Open(object pSourceVideo, long rtPos) { return true; }
             public override bool GetCurrentTimeFrame(ref long start, ref long stop, ref long now) { return false; }
             public override bool Play() { Plays++; return true; }
+            public override bool SceneSearchStart() { return true; }
+            public override bool SceneSearchStop() { return true; }
 
             public override bool SeekTo(long rtPos)
             {
@@ -80,6 +82,20 @@ namespace VideoConverter.Tests.PlayerLib
             ControlReportsSeekDone();
             Assert.False(_player.IsSeeking);
             Assert.Equal(TimeSpan.FromSeconds(5), _player.CurrentTime);
+        }
+
+        [Fact]
+        public void SeekAskedDuringASceneSearchIsSentWhenTheSearchEnds()
+        {
+            Assert.True(_player.SceneSearchStart());
+            _player.SeekTo(TimeSpan.FromSeconds(2));
+            Assert.Empty(_control.Seeks);
+
+            typeof(Player).GetMethod("fmplayer_StatusChange", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(_player, new object[] { _control, new _DPlayerMSEvents_StatusChangeEvent((int)StateType.SeekStepState, (int)StopType.SceneSearch) });
+
+            Assert.False(_player.IsSearching);
+            Assert.Equal(new long[] { 2000000 }, _control.Seeks);
         }
 
         [Fact]
