@@ -113,5 +113,18 @@ namespace VideoConverter.Tests.DownloaderCommon
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void StoppingADownloadWithNoPathToSaveToLeavesItFailed()
+        {
+            var video = new SingleVideoInfo { m_url = "http://127.0.0.1/clip.mp4" };
+            video.AddVideoLinkInfo(new QualityInfo("http://127.0.0.1/clip.mp4"));
+            var action = CreateDownload(video, "");
+            Assert.Equal(State.Error, action.State);
+
+            action.Stop();
+
+            Assert.Equal(State.Error, action.State);
+        }
     }
 }
