@@ -64,5 +64,21 @@ namespace VideoConverter.Tests.RalreRia
             Assert.True(profile.isLossless("flac"));
             Assert.False(profile.isLossless("libmp3lame"));
         }
+
+        [Fact]
+        public void StereoVorbisAt48000OffersTheBitratesOfItsBand()
+        {
+            var profile = Create();
+            profile.SetDefaultProperties();
+            profile.Group = "OGG";
+            profile.Format = "ogg";
+            profile.CodecsName = "Vorbis";
+            profile.Channels = 2;
+            profile.SamplePerSec = 48000;
+            profile.GUIView = 1;
+
+            profile.SetFilter();
+            Assert.Equal(new[] { 160000, 240000, 320000, 448000 }, profile.GetBytesPerSec());
+        }
     }
 }
