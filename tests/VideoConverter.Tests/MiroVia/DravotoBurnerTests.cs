@@ -59,6 +59,36 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
+        public void CancellingBeforeTheBurnStartsEndsTheBurnAsCancelled()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "VIDEO_TS"));
+            File.WriteAllText(Path.Combine(folder, "VIDEO_TS", "VIDEO_TS.IFO"), "clip");
+            var burner = DravotoBurner.CreateBurner();
+            burner.Init(DravotoBurner.BurnProjectType.DVD, "E:");
+            var finished = 0;
+            DravotoBurner.ProcessFinishedHandler handler = () => finished++;
+            burner.BurnFinished += handler;
+            try
+            {
+                JobThread.Run(() =>
+                {
+                    burner.Burn(folder, "MOVIE");
+                    burner.Cancel();
+                    JobThread.RunUntil(() => finished > 0);
+                });
+            }
+            finally
+            {
+                burner.BurnFinished -= handler;
+                Directory.Delete(folder, true);
+            }
+
+            Assert.Equal(OperationState.Cancelled, burner.BurnState);
+            Assert.Equal(1, finished);
+        }
+
+        [Fact]
         public void BurningToTheImageDeviceWritesTheDiscFolderAsAnIsoImage()
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
