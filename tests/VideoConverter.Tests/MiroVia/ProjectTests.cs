@@ -270,5 +270,22 @@ namespace VideoConverter.Tests.MiroVia
             File.WriteAllText(path, "<WorkingProject><Track");
             Assert.Empty(Restarted().Tracks);
         }
+
+        [Fact]
+        public void ASessionWhoseOutputFoldersAreAllGoneIsStillSaved()
+        {
+            foreach (var name in new[] { "OutputDirectory", "OutputPath1", "OutputPath2" })
+                _regedit.SetValue(name, Path.Combine(_folder, "gone"));
+            var mainViewModel = NewMainViewModel();
+            var video = new VideoTrack { Title = "kept.avi", MediaSource = new MediaSourceFile() };
+            video.MediaSource.Open(NewClip("kept.avi"));
+            mainViewModel.TrackOpenedEvent(video);
+            mainViewModel.ChooseFormat("MP4");
+
+            WorkingProject.SaveProject(_projectName);
+
+            Track.Tracks.Clear();
+            Assert.Equal(new[] { "kept.avi" }, Restarted().Tracks.Cast<TrackViewModel>().Select(row => row.Title));
+        }
     }
 }
