@@ -249,6 +249,18 @@ namespace VideoConverter.Tests.MiroVia
         }
 
         [Fact]
+        public void AFormatPickedInTheOpenChooserGetsItsPresets()
+        {
+            var navigator = new RecordingNavigator();
+            StartWithAClip(navigator, out _).ChooseFormat("MP4");
+            var chooser = Assert.IsType<ChooseFormatPropertiesViewModel>(navigator.Shown[0]);
+
+            chooser.SelectedFormat = "AVI";
+
+            Assert.Equal(new[] { "AVI 480p" }, chooser.PresetList.Cast<PresetViewModel>().Select(preset => preset.Name));
+        }
+
+        [Fact]
         public void AConversionStartedFromAFormatDialogMakesTheStartAskForFeedback()
         {
             ConvertAfterAStart(out var services);
