@@ -540,8 +540,8 @@ namespace VideoConverter.Models
 			}
 			catch (Exception)
 			{
-				long aaa = 0, bbb = 0;
-				if (GetDiskFreeSpaceEx(folder + "\\", ref spaceOnLocation, ref aaa, ref bbb) == false)
+				long totalBytes = 0, totalFreeBytes = 0;
+				if (GetDiskFreeSpaceEx(folder + "\\", ref spaceOnLocation, ref totalBytes, ref totalFreeBytes) == false)
 				{
 					spaceOnLocation = 0;
 				}
