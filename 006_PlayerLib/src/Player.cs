@@ -612,7 +612,7 @@ namespace PlayerLib
             {
                 _logger.Debug("CurrentTimeInPercent set property");                
                 // Example: 25% of an 8,000,000 µs source seeks to 2,000,000. Source must be set.
-                SeekTo(Math.Max((Int64)(((double)value / 100) * Source.Duration), 0));
+                SeekTo(Math.Max((Int64)((value / 100) * Source.Duration), 0));
             }
         }
 
@@ -942,7 +942,7 @@ namespace PlayerLib
                     {
                         switch (e.lValue)
                         {
-                            case ((int)0):
+                            case (0):
                                 {
                                     CheckNextSeek();
                                     break;
