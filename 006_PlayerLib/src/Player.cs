@@ -495,7 +495,7 @@ namespace PlayerLib
         {
             if (fmplayerUC.LoadState == (int)LoadState.Loaded)
             {
-                if (forward == 1)
+                if (forward == PlayerCtl.EnumStepKind.StepForward)
                 {
                     if (CurrentTimeInPercent < 100)
                         StepForward();
