@@ -13,11 +13,11 @@ namespace Feedback.Converters
             if (values[0] is bool && values[1] is bool)
             {
                 // Inverted, so true means the box is not focused.
-                bool elementInFocus = !(bool) values[0];
+                bool elementNotInFocus = !(bool) values[0];
                 bool hasText = (bool) values[1];
 
                 // The watermark shows only while the box is focused and empty.
-                if (elementInFocus || hasText)
+                if (elementNotInFocus || hasText)
                 {
                     return Visibility.Collapsed;
                 }
