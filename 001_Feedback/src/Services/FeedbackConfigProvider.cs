@@ -13,9 +13,9 @@ namespace Feedback.Services
             {
                 // Parsing depends on FeedbackConfigModel requiring "Enabled", so a document
                 // without it lands in the catch.
-                var deserializeObject = JsonConvert.DeserializeObject<FeedbackConfigModel>(configJson);
+                var config = JsonConvert.DeserializeObject<FeedbackConfigModel>(configJson);
                 // A "null" document yields a null object, which counts as disabled.
-                IsFeedbackEnabled = deserializeObject?.IsFeedbackEnabled ?? false;
+                IsFeedbackEnabled = config?.IsFeedbackEnabled ?? false;
             }
             catch (JsonSerializationException)
             {
