@@ -72,9 +72,7 @@ namespace ElnoRia
             if (result == OperationResult.Failed)
                 return UpdateInfo.Empty;
 
-            UpdateInfo updateInfo = ParseManifest(manifest);
-
-            return updateInfo;
+            return ParseManifest(manifest);
         }
 
         private static UpdateInfo ParseManifest(string manifest)
