@@ -80,8 +80,8 @@ namespace ElnoRia
             try
             {
                 var xmlReader = new StringReader(manifest);
-                var xmlMan = new XmlSerializer(typeof(UpdateInfo));
-                return (UpdateInfo)xmlMan.Deserialize(xmlReader);
+                var serializer = new XmlSerializer(typeof(UpdateInfo));
+                return (UpdateInfo)serializer.Deserialize(xmlReader);
             }
             catch (Exception) // реакции пользователя на неопознанные исключения нет
             {
