@@ -141,9 +141,8 @@ namespace ValriNo
             if (match.Success)
             {
                 string thumbnailHref = Uri.UnescapeDataString(match.Groups[1].ToString());
-                var thumbUrl = thumbnailHref.StartsWith("http:") || thumbnailHref.StartsWith("https:") ?
+                ThumbnailUrl = thumbnailHref.StartsWith("http:") || thumbnailHref.StartsWith("https:") ?
                                          thumbnailHref : "http:" + thumbnailHref;
-                ThumbnailUrl = thumbUrl;
             }
         }
 
