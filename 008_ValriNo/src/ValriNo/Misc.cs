@@ -352,32 +352,32 @@ public static class Misc
 
             myXmlDoc.Load(sr);
 
-            XmlNodeList xnl = myXmlDoc.GetElementsByTagName(tagName);
+            XmlNodeList nodes = myXmlDoc.GetElementsByTagName(tagName);
 
-            if (xnl.Count == 0)
+            if (nodes.Count == 0)
             {
                 return false;
             }
 
-            if (xnl.Count != 1)
+            if (nodes.Count != 1)
             {
                 return false;
             }
 
-            XmlAttributeCollection xac = xnl[0].Attributes;
+            XmlAttributeCollection attributes = nodes[0].Attributes;
 
-            if (xac == null || xac.Count == 0)
+            if (attributes == null || attributes.Count == 0)
             {
                 return false;
             }
 
-            for (int i = 0; i < xac.Count; i++)
+            for (int i = 0; i < attributes.Count; i++)
             {
                 for (int j = 0; j < attributeList.Count; j++)
                 {
-                    if (xac[i].Name.Equals(attributeList[j]))
+                    if (attributes[i].Name.Equals(attributeList[j]))
                     {
-                        valueTable.Add(attributeList[j], xac[i].Value);
+                        valueTable.Add(attributeList[j], attributes[i].Value);
                         break;
                     }
                 }
@@ -426,9 +426,9 @@ public static class Misc
 
             for (int i = 0; i < nodeArr.Count; i++)
             {
-                XmlNodeList xnl = myXmlDoc.GetElementsByTagName(nodeArr[i]);
+                XmlNodeList nodes = myXmlDoc.GetElementsByTagName(nodeArr[i]);
 
-                if (xnl.Count == 0)
+                if (nodes.Count == 0)
                 {
                     // Returns at the first missing name, leaving the entries added so far in the
                     // table.
@@ -440,7 +440,7 @@ public static class Misc
                     valueTable = new Hashtable();
                 }
 
-                valueTable.Add(nodeArr[i], xnl[0].InnerText);
+                valueTable.Add(nodeArr[i], nodes[0].InnerText);
             }
         }
         catch
@@ -483,9 +483,9 @@ public static class Misc
 
             for (int i = 0; i < nodeArr.Count; i++)
             {
-                XmlNodeList xnl = myXmlDoc.GetElementsByTagName(nodeArr[i]);
+                XmlNodeList nodes = myXmlDoc.GetElementsByTagName(nodeArr[i]);
 
-                if (xnl.Count <= nodeNumList[i])
+                if (nodes.Count <= nodeNumList[i])
                 {
                     return false;
                 }
@@ -495,7 +495,7 @@ public static class Misc
                     valueTable = new Hashtable();
                 }
 
-                valueTable.Add(nodeArr[i], xnl[nodeNumList[i]].InnerText);
+                valueTable.Add(nodeArr[i], nodes[nodeNumList[i]].InnerText);
             }
         }
         catch
