@@ -744,7 +744,7 @@ public static class Misc
     /// </summary>
     public static Int64 TotalSeconds(String durString)
     {
-        Int64 min2sec = 0;
+        Int64 totalSeconds = 0;
 
         var match = Regex.Match(durString, "(\\d+:\\d+:\\d+)");
         if (!match.Success)
@@ -757,9 +757,9 @@ public static class Misc
             }
             else
             {
-                if (!Int64.TryParse(durString, out min2sec))
+                if (!Int64.TryParse(durString, out totalSeconds))
                 {
-                    min2sec = 0;
+                    totalSeconds = 0;
                 }
             }
         }
@@ -768,21 +768,21 @@ public static class Misc
             durString = match.Groups[1].ToString();
         }
 
-        if (min2sec == 0)
+        if (totalSeconds == 0)
         {
             // TimeSpan rejects minutes or seconds of 60 or more, so "75:10" gives 0.
             TimeSpan span;
             if (TimeSpan.TryParse(durString, out span))
             {
-                min2sec = (long)span.TotalSeconds;
+                totalSeconds = (long)span.TotalSeconds;
             }
             else
             {
-                min2sec = 0;
+                totalSeconds = 0;
             }
         }
 
-        return min2sec;
+        return totalSeconds;
     }
 
     /// <summary>
@@ -792,7 +792,7 @@ public static class Misc
     /// <returns>Was convertion successfull?</returns>
     public static Boolean ParseSec(ref String dur)
     {
-        Int64 min2sec = 0;
+        Int64 totalSeconds = 0;
         if (dur.Contains("min"))
         {
             //youporn
@@ -803,14 +803,14 @@ public static class Misc
                     // Minutes are the text before " min". Seconds are the text after "min " up to
                     // " sec", so "12 min 5 sec" gives 725. Non-numeric text makes Convert throw,
                     // and nothing here catches it.
-                    min2sec += Convert.ToInt64(dur.Substring(0, i)) * 60;
+                    totalSeconds += Convert.ToInt64(dur.Substring(0, i)) * 60;
 
                     for (int j = i + " min".Length; j < dur.Length; j++)
                     {
                         if ((j + " sec".Length <= dur.Length) && (dur.Substring(j, " sec".Length).Equals(" sec")))
                         {
-                            min2sec += Convert.ToInt64(dur.Substring(i + " min".Length + 1,
-                                                                    j - (i + " min".Length + 1)));
+                            totalSeconds += Convert.ToInt64(dur.Substring(i + " min".Length + 1,
+                                                                         j - (i + " min".Length + 1)));
                         }
                     }
                 }
@@ -829,12 +829,12 @@ public static class Misc
         }
 
         // A total of zero, as in "0 min 0 sec", counts as failure.
-        if (0 == min2sec)
+        if (0 == totalSeconds)
         {
             return false;
         }
 
-        dur = Convert.ToString(min2sec);
+        dur = Convert.ToString(totalSeconds);
         return true;
     }
 
