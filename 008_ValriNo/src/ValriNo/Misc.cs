@@ -843,14 +843,14 @@ public static class Misc
     #region File size
 
     /// <summary>
-    /// The size number must begin p, and a comma is read as the decimal point. Example: "1,5 Mb"
+    /// The size number must begin sizeText, and a comma is read as the decimal point. Example: "1,5 Mb"
     /// gives 1.5 × 1048576 = 1572864, and "12 Kb" gives 12288. The unit test is case-sensitive and
     /// checks "Mb" before "Kb".
     /// </summary>
-    public static Double TotalBytes(String p)
+    public static Double TotalBytes(String sizeText)
     {
         double bytes = 0;
-        var match = Regex.Match(p, "^(\\d+(?:,\\d+)?)");
+        var match = Regex.Match(sizeText, "^(\\d+(?:,\\d+)?)");
         if (match.Success)
         {
             var strBytes = match.Groups[1].ToString().Replace(",", ".");
@@ -858,11 +858,11 @@ public static class Misc
             bytes = Double.Parse(strBytes, System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        if (p.Contains("Mb"))
+        if (sizeText.Contains("Mb"))
         {
             bytes = bytes * 1024 * 1024;
         }
-        else if (p.Contains("Kb"))
+        else if (sizeText.Contains("Kb"))
         {
             bytes *= 1024;
         }
