@@ -123,10 +123,8 @@ namespace SubtitleDownloaderLib
                 // Hours, minutes and seconds are not zero-padded: 3723045 ms gives 1:2:3,045, not
                 // 01:02:03,045. Days are not included, so durations of 24 hours or more wrap.
                 TimeSpan time = TimeSpan.FromMilliseconds(milliSecs);
-                string t = string.Format("{0}:{1}:{2},{3}", time.Hours, time.Minutes,
+                return string.Format("{0}:{1}:{2},{3}", time.Hours, time.Minutes,
                     time.Seconds, Convert.ToString(time.Milliseconds).PadLeft(3, '0'));
-
-                return t;
             }
             catch
             {
