@@ -29,7 +29,7 @@ namespace SubtitleDownloaderLib
             try
             {
                 contentDictionary = new Dictionary<SubtitleType, string>();
-                string c = null;
+                string content = null;
                 videoKey = null;
 
                 if (string.IsNullOrEmpty(videoKey = parseVideoKey(mediaUrl)))
@@ -37,11 +37,11 @@ namespace SubtitleDownloaderLib
                     return Errors.WRONG_INPUT_PARAMETERS;
                 }
 
-                foreach (SubtitleType t in Constants.DetectUrls.Keys)
+                foreach (SubtitleType type in Constants.DetectUrls.Keys)
                 {
-                    if (!string.IsNullOrEmpty(c = Facilities.request(Constants.DetectUrls[t] + videoKey, proxy, login, password)))
+                    if (!string.IsNullOrEmpty(content = Facilities.request(Constants.DetectUrls[type] + videoKey, proxy, login, password)))
                     {
-                        contentDictionary.Add(t, c);
+                        contentDictionary.Add(type, content);
                     }
 
                 }
