@@ -55,7 +55,7 @@ namespace SubtitleDownloaderLib
             {
                 List<SubtitleInfo> subInfos = new List<SubtitleInfo>();
                 // Reused across iterations; each detect call assigns it before it is read.
-                List<SubtitleInfo> sI = null;
+                List<SubtitleInfo> detectedInfos = null;
 
                 foreach (SubtitleType type in contentDictionary.Keys)
                 {
@@ -64,9 +64,9 @@ namespace SubtitleDownloaderLib
                         case SubtitleType.CLOSED_CAPTION:
                             {
                                 if (ClosedCaption.detectSubtitleInfo(contentDictionary[SubtitleType.CLOSED_CAPTION],
-                                    videoKey, ref sI) == Errors.OK && sI!=null && sI.Count>0)
+                                    videoKey, ref detectedInfos) == Errors.OK && detectedInfos!=null && detectedInfos.Count>0)
                                 {
-                                    subInfos.AddRange(sI);
+                                    subInfos.AddRange(detectedInfos);
                                 }
 
                                 break;
@@ -75,9 +75,9 @@ namespace SubtitleDownloaderLib
                         case SubtitleType.ANNOTATION:
                             {
                                 if (Annotation.detectSubtitleInfo(contentDictionary[SubtitleType.ANNOTATION],
-                                    videoKey, ref sI) == Errors.OK && sI != null && sI.Count > 0)
+                                    videoKey, ref detectedInfos) == Errors.OK && detectedInfos != null && detectedInfos.Count > 0)
                                 {
-                                    subInfos.AddRange(sI);
+                                    subInfos.AddRange(detectedInfos);
                                 }
 
                                 break;
