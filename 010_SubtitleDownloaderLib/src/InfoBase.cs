@@ -5,11 +5,11 @@ namespace SubtitleDownloaderLib
     /// </summary>
     public class InfoBase
     {
-        string m_fileName;
+        string m_filePath;
         public string FilePath
         {
-            get { return m_fileName; }
-            set { m_fileName = value; }
+            get { return m_filePath; }
+            set { m_filePath = value; }
         }
     }
 }
