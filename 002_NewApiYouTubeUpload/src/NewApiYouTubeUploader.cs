@@ -96,17 +96,16 @@ namespace NewApiYouTubeUpload
 
         private static YouTubeService InitializeYouTubeService(UserCredential credential)
         {
-            YouTubeService youtubeService = new YouTubeService(new BaseClientService.Initializer()
+            return new YouTubeService(new BaseClientService.Initializer()
                 {
                     HttpClientInitializer = credential,
                     ApplicationName = Assembly.GetExecutingAssembly().GetName().Name
                 });
-            return youtubeService;
         }
 
         private static Video GetVideo(string videoTitle, string videoDescription, string[] tags, string privacyStatus)
         {
-            Video video = new Video
+            return new Video
             {
                 Snippet = new VideoSnippet
                 {
@@ -120,7 +119,6 @@ namespace NewApiYouTubeUpload
                     PrivacyStatus = privacyStatus
                 }
             };
-            return video;
         }
 
         public void Cancel()
