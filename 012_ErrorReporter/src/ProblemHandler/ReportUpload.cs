@@ -11,7 +11,7 @@ namespace ProblemHandler
     public class ReportUpload
     {
         private readonly HttpWebRequest request;
-        private readonly byte[] dataProper;
+        private readonly byte[] body;
 
         public ReportUpload(string logPath, string email, string version)
         {
@@ -25,13 +25,13 @@ namespace ProblemHandler
             }
 
             request.Method = "POST";
-            var data = DateTime.Now.Ticks.ToString("x", System.Globalization.CultureInfo.InvariantCulture);
-            request.ContentType = "multipart/form-data; boundary=" + data;
+            var boundary = DateTime.Now.Ticks.ToString("x", System.Globalization.CultureInfo.InvariantCulture);
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
 
             var sb = new StringBuilder();
-            string boundary = "--";
+            string dashes = "--";
             string crlf = "\r\n";
-            sb.Append(boundary).Append(data).Append(crlf);
+            sb.Append(dashes).Append(boundary).Append(crlf);
             sb.Append("Content-Disposition: form-data; name=\"uploadedfile\"; filename=\"" + Guid.NewGuid().ToString() + "\"");
             sb.Append(crlf);
             sb.Append(crlf);
@@ -42,10 +42,10 @@ namespace ProblemHandler
                 sb.Append(sr.ReadToEnd());
             }
 
-            sb.Append(boundary).Append(data).Append(crlf);
+            sb.Append(dashes).Append(boundary).Append(crlf);
 
-            dataProper = Encoding.UTF8.GetBytes(sb.ToString());
-            request.ContentLength = dataProper.Length;
+            body = Encoding.UTF8.GetBytes(sb.ToString());
+            request.ContentLength = body.Length;
         }
 
         /// <summary>
@@ -53,10 +53,10 @@ namespace ProblemHandler
         /// </summary>
         public bool Send()
         {
-            using (Stream rqst = request.GetRequestStream())
+            using (Stream requestStream = request.GetRequestStream())
             {
-                rqst.Write(dataProper, 0, dataProper.Length);
-                rqst.Close();
+                requestStream.Write(body, 0, body.Length);
+                requestStream.Close();
             }
 
             using (HttpWebResponse resp = (HttpWebResponse)request.GetResponse())
