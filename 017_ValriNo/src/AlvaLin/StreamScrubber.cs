@@ -129,39 +129,39 @@ namespace AlvaLin
         }
 
         //обработка результата операции 
-        private void ProcessDetectResult(DetectorHelper.DetectResult r)
+        private void ProcessDetectResult(DetectorHelper.DetectResult detectResult)
         {
             // Workers finish in any order, so shared video info and the counter change only under
             // this lock.
             lock (m_lock)
             {
-                if (r.isAlive)
+                if (detectResult.isAlive)
                 {
                     // The first live result that has a duration sets the video duration.
-                    if (m_videoInfo.m_duration == 0) m_videoInfo.m_duration = r.duration; 
+                    if (m_videoInfo.m_duration == 0) m_videoInfo.m_duration = detectResult.duration; 
                     // When a probe found nothing, fallback values are used: 25 fps, 44100 Hz and 2
                     // channels.
-                    if (r.QualityInfo.m_video.FrameRate == 0) r.QualityInfo.m_video.FrameRate = 25;
-                    if (r.QualityInfo.m_audio.SampleRate == 0) r.QualityInfo.m_audio.SampleRate = 44100;
-                    if (r.QualityInfo.m_audio.Channels == 0) r.QualityInfo.m_audio.Channels = 2;
+                    if (detectResult.QualityInfo.m_video.FrameRate == 0) detectResult.QualityInfo.m_video.FrameRate = 25;
+                    if (detectResult.QualityInfo.m_audio.SampleRate == 0) detectResult.QualityInfo.m_audio.SampleRate = 44100;
+                    if (detectResult.QualityInfo.m_audio.Channels == 0) detectResult.QualityInfo.m_audio.Channels = 2;
                     // The first preview a worker produced is kept. Otherwise, when a thumbnail URL
                     // exists, it is downloaded and replaces the current preview.
-                    if (m_videoInfo.PreviewBitmap == null && r.preview != null)
+                    if (m_videoInfo.PreviewBitmap == null && detectResult.preview != null)
                     {
                         // определить превью
-                        m_videoInfo.PreviewBitmap = r.preview;
+                        m_videoInfo.PreviewBitmap = detectResult.preview;
                     }
                     else if (!string.IsNullOrEmpty(m_videoInfo.m_thumbnail))
                     {
                         // определить превью
-                        m_videoInfo.PreviewBitmap = ProcessPreview(m_videoInfo.m_thumbnail, r.QualityInfo);
+                        m_videoInfo.PreviewBitmap = ProcessPreview(m_videoInfo.m_thumbnail, detectResult.QualityInfo);
                     }
                 }
                 else
                 {
                     // Dead links are dropped from the list, so after completion only working
                     // qualities remain.
-                    m_videoInfo.VideoLink.Remove(r.QualityInfo);
+                    m_videoInfo.VideoLink.Remove(detectResult.QualityInfo);
                 }
                 // Decremented for dead links too, so completion does not depend on how many links
                 // are alive.
@@ -307,17 +307,17 @@ namespace ValriNo
         /// <summary>
         /// Основные параметры
         /// </summary>
-        /// <param name="l">Данные о размере экрана,количестве кадров в секунду, числе каналов и т.д</param>
-        /// <param name="r">Данные о размере экрана,количестве кадров в секунду, числе каналов и т.д</param>
+        /// <param name="info">Данные о размере экрана,количестве кадров в секунду, числе каналов и т.д</param>
+        /// <param name="detectResult">Данные о размере экрана,количестве кадров в секунду, числе каналов и т.д</param>
 
-        private static void ProcessRTMPDetect(QualityInfo l, DetectResult r)
+        private static void ProcessRTMPDetect(QualityInfo info, DetectResult detectResult)
         {
             // Shares one static lock with ProcessFFMpegDetect, so only one RTMP or full probe runs
             // at a time across all detectors.
             lock (m_lock)
             {
                 // получение информации о видео
-                RtmpProtocolStream stream = new RtmpProtocolStream(l);
+                RtmpProtocolStream stream = new RtmpProtocolStream(info);
                 try
                 {
                     try
@@ -336,31 +336,31 @@ namespace ValriNo
                     }
                     catch
                     {
-                        r.isAlive = false;
+                        detectResult.isAlive = false;
                     }
                 }
                 finally
                 {
                     stream.Close();
                 }
-                if (!r.isAlive)
+                if (!detectResult.isAlive)
                     return;
                 string buff = stream.rtmpDumpOutput;
 
-                l.m_video.Height = ExtractInt(buff, @"height.+?(\d+)");
-                l.m_video.Width = ExtractInt(buff, @"width.+?(\d+)");
+                info.m_video.Height = ExtractInt(buff, @"height.+?(\d+)");
+                info.m_video.Width = ExtractInt(buff, @"width.+?(\d+)");
 
                 //Определяем codecID для видео
-                int videodatarate = ExtractInt(buff, @"videocodecid.+?(\d+)");
+                int videoCodecId = ExtractInt(buff, @"videocodecid.+?(\d+)");
                 // Numeric FLV codec ids are mapped here. Ids not listed leave CodecID unchanged.
-                if (videodatarate == 2) l.m_video.CodecID = CodecID.FM_CODEC_ID_FLV1;
-                else if (videodatarate == 4) l.m_video.CodecID = CodecID.FM_CODEC_ID_VP6F;
-                else if (videodatarate == 7) l.m_video.CodecID = CodecID.FM_CODEC_ID_H264;
+                if (videoCodecId == 2) info.m_video.CodecID = CodecID.FM_CODEC_ID_FLV1;
+                else if (videoCodecId == 4) info.m_video.CodecID = CodecID.FM_CODEC_ID_VP6F;
+                else if (videoCodecId == 7) info.m_video.CodecID = CodecID.FM_CODEC_ID_H264;
                 
                 //Определяем codecID для аудио
-                int audiodatarate = ExtractInt(buff, @"audiocodecid.+?(\d+)");
-                if (audiodatarate == 2) l.m_audio.CodecID = CodecID.FM_CODEC_ID_MP3;
-                else if (audiodatarate == 10) l.m_audio.CodecID = CodecID.FM_CODEC_ID_AAC;
+                int audioCodecId = ExtractInt(buff, @"audiocodecid.+?(\d+)");
+                if (audioCodecId == 2) info.m_audio.CodecID = CodecID.FM_CODEC_ID_MP3;
+                else if (audioCodecId == 10) info.m_audio.CodecID = CodecID.FM_CODEC_ID_AAC;
 
                 // These patterns need a decimal point. A value printed without one is not matched
                 // and is read as 0.
@@ -374,19 +374,19 @@ namespace ValriNo
                 // Without bitrates the size keeps its previous value.
                 if (sizebyDuration > 0)
                 {
-                    l.m_size = (long)(sizebyDuration * duration * 1024);
+                    info.m_size = (long)(sizebyDuration * duration * 1024);
                 }
 
-                l.m_video.FrameRate = ExtractDouble(buff, @"videoframerate.+?(\d+?\.\d+)");
-                l.m_audio.Channels = ExtractInt(buff, @"audiochannels.+?(\d+)");
-                if (l.m_audio.Channels == 0)
+                info.m_video.FrameRate = ExtractDouble(buff, @"videoframerate.+?(\d+?\.\d+)");
+                info.m_audio.Channels = ExtractInt(buff, @"audiochannels.+?(\d+)");
+                if (info.m_audio.Channels == 0)
                 {
                     // Used when no channel count is printed: a "stereo TRUE" line means 2
                     // channels, otherwise 0.
                     Match match = Regex.Match(buff, @"stereo\s+TRUE");
-                    l.m_audio.Channels = match.Success ? 2 : 0;
+                    info.m_audio.Channels = match.Success ? 2 : 0;
                 }
-                l.m_audio.SampleRate = ExtractInt(buff, @"audiosamplerate.+?(\d+)");
+                info.m_audio.SampleRate = ExtractInt(buff, @"audiosamplerate.+?(\d+)");
             }
         }
 
@@ -421,11 +421,11 @@ namespace ValriNo
         /// Copies the start of the stream to a temp file and lets MediaSourceFile probe it. Any
         /// exception marks the link dead.
         /// </summary>
-        internal static DetectResult ProcessFFMpegDetect(QualityInfo l, MediaSourceFile mSource)
+        internal static DetectResult ProcessFFMpegDetect(QualityInfo info, MediaSourceFile mSource)
         {
             lock (m_lock)
             {
-                DetectResult ret = new DetectResult { QualityInfo = l, isAlive = true };
+                DetectResult ret = new DetectResult { QualityInfo = info, isAlive = true };
                 string tempFile = null;
 
                 try
@@ -532,17 +532,17 @@ namespace ValriNo
         /// Finds a frame, then rotates and resizes it through an ordered queue. Rotate is added
         /// first, so it runs before the resize.
         /// </summary>
-        private static void ProcessPreview(MediaSourceFile mSource, DetectResult r)
+        private static void ProcessPreview(MediaSourceFile mSource, DetectResult detectResult)
         {
             ThumbnailSearch searcher = new ThumbnailSearch();
             //создание экземпляра COM объекта CLSID_TransformResize
-            TransformResize fltr = new TransformResize();
+            TransformResize resizer = new TransformResize();
             //создание экземпляра COM объекта CLSID_TransformRotate
             TransformRotate rotater = new TransformRotate();
             //создание экземпляра COM объекта CLSID_TransformOrderedQueue
             TransformOrderedQueue ordered = new TransformOrderedQueue();
             ordered.Add(rotater);
-            ordered.Add(fltr);
+            ordered.Add(resizer);
             
 
             searcher.SetSource(mSource);
@@ -554,29 +554,29 @@ namespace ValriNo
             IMediaDataVideo origin = searcher.Read() as IMediaDataVideo;
             searcher.Close();
             //установка поля
-            fltr.SetPadColor(0, 0, 0);
-            fltr.SetCrop(100, 0, 0, 0, 0);
-            fltr.PixelFormat = 3;
-            fltr.PutData(origin);
+            resizer.SetPadColor(0, 0, 0);
+            resizer.SetCrop(100, 0, 0, 0, 0);
+            resizer.PixelFormat = 3;
+            resizer.PutData(origin);
 
-            object tData = fltr.GetData() as IMediaDataVideo;
+            object resizedData = resizer.GetData() as IMediaDataVideo;
             // освобождение неуправляемых ресурсов
             Marshal.ReleaseComObject(origin);
 
-            origin = tData as IMediaDataVideo;
+            origin = resizedData as IMediaDataVideo;
             // шаг строки изображения
-            int tStride = origin[0];
-            byte[] v = (byte[])(dynamic)origin.GetSafeArray();
-            IntPtr bufferPtr = Marshal.AllocHGlobal(v.Length);
+            int stride = origin[0];
+            byte[] pixels = (byte[])(dynamic)origin.GetSafeArray();
+            IntPtr bufferPtr = Marshal.AllocHGlobal(pixels.Length);
             try
             {
-                Marshal.Copy(v, 0, bufferPtr, v.Length);
+                Marshal.Copy(pixels, 0, bufferPtr, pixels.Length);
 
                 // Bitmap wraps bufferPtr without copying it, so the preview is a copy of it and the
                 // memory is freed afterwards.
-                using (var wrapped = new Bitmap(origin.Width, origin.Height, tStride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, bufferPtr))
+                using (var wrapped = new Bitmap(origin.Width, origin.Height, stride, System.Drawing.Imaging.PixelFormat.Format24bppRgb, bufferPtr))
                 {
-                    r.preview = new Bitmap(wrapped);
+                    detectResult.preview = new Bitmap(wrapped);
                 }
             }
             finally
@@ -587,15 +587,15 @@ namespace ValriNo
         }
 
         //открытие потока видео
-        private static Stream GetResponceStream(DetectResult r)
+        private static Stream GetResponceStream(DetectResult detectResult)
         {
-            HttpWebRequest request = GlobalSettings.HttpGen.Instance().CreateRequest(r.QualityInfo.m_url, SerializeableCookie.Convert(r.QualityInfo.m_cookie));
-            Misc.SetHeadersToWebRequest(request, r.QualityInfo.GetHeaders());
+            HttpWebRequest request = GlobalSettings.HttpGen.Instance().CreateRequest(detectResult.QualityInfo.m_url, SerializeableCookie.Convert(detectResult.QualityInfo.m_cookie));
+            Misc.SetHeadersToWebRequest(request, detectResult.QualityInfo.GetHeaders());
             HttpWebResponse response = GlobalSettings.HttpGen.Instance().GetResponse(request) as HttpWebResponse;
 
             // Records Content-Length as the size before the body is read; it is -1 when the header
             // is absent.
-            r.QualityInfo.m_size = response.ContentLength;
+            detectResult.QualityInfo.m_size = response.ContentLength;
             return response.GetResponseStream();
         }
     }
