@@ -204,7 +204,7 @@ namespace BDWriter
 
             // chapterLen is in minutes; a non-numeric string throws here, outside the try block,
             // and remuxer_RunWorkerCompleted turns that into errorState.
-            TimeSpan time = new TimeSpan(0, (int)Convert.ToInt32(this.chapterLen), 0);
+            TimeSpan time = new TimeSpan(0, Convert.ToInt32(this.chapterLen), 0);
             TimeSpan auxTime = new TimeSpan(0, 0, 0);
 
             TimeSpan firstTimePoint = new TimeSpan(0, 0, 0);
