@@ -228,11 +228,11 @@ namespace BDWriter
         private void remuxer_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             TimeSpan timeChanged = (TimeSpan)e.UserState;
-            TimeSpan peresech = this.length - timeChanged;
-            double peresechDouble = (peresech.TotalSeconds);
-            if ((peresechDouble < this.length.TotalSeconds) && (peresechDouble >= 0))
+            TimeSpan processed = this.length - timeChanged;
+            double processedSeconds = (processed.TotalSeconds);
+            if ((processedSeconds < this.length.TotalSeconds) && (processedSeconds >= 0))
             {
-                this.progress = (int)((peresechDouble) / (this.length.TotalSeconds) * 100);
+                this.progress = (int)((processedSeconds) / (this.length.TotalSeconds) * 100);
             }
         }
 
