@@ -95,9 +95,9 @@ namespace BDWriter
                 int pageCount = this.m_a_titles.Count / Const.MOTION_MENU_ELEMENT_COUNT + ((this.m_a_titles.Count % Const.MOTION_MENU_ELEMENT_COUNT == 0) ? 0 : 1);
                 menuLenUsec = this.m_i_menuDuration * pageCount;
             }
-            long m_menuSize = (long)(((double)menuLenUsec / 1000000) * (double)(this.m_p_menuCodecV.Bitrate + this.m_p_menuCodecA.Bitrate) / 8.0);
+            long menuSize = (long)(((double)menuLenUsec / 1000000) * (double)(this.m_p_menuCodecV.Bitrate + this.m_p_menuCodecA.Bitrate) / 8.0);
             // Reserves the menu size plus a further 10,000,000 bytes.
-            long diskSize = this.m_i_diskSize - m_menuSize - 10 * 1000000;
+            long diskSize = this.m_i_diskSize - menuSize - 10 * 1000000;
 
             int MAXBITRATE = 39000000;
             this.m_e_quality = BDQualityType.BD_GREEN;
@@ -173,26 +173,25 @@ namespace BDWriter
                     }
                 }
             }
-            // Once every title is at index 0, a flat bitrate is shared out: r = (space left after
+            // Once every title is at index 0, a flat bitrate is shared out: (space left after
             // audio) × 8 / total seconds. Durations under 8 s in total make the divisor zero.
             if (resolutionExhausted)
             {
                 long fullDurationUs = 0;
-                long fullDurationMs = 0;
+                long fullAudioSize = 0;
                 for (int i = 0; i < this.m_a_titles.Count; ++i)
                 {
                     fullDurationUs += this.m_a_titles[i].m_i_duration;
-                    // Despite the name, this is audio bytes: whole seconds × audio bytes per
-                    // second.
-                    fullDurationMs += (this.m_a_titles[i].m_i_duration / 1000000 * (this.m_a_titles[i].m_i_bitrateA / 8));
+                    // Audio bytes: whole seconds × audio bytes per second.
+                    fullAudioSize += (this.m_a_titles[i].m_i_duration / 1000000 * (this.m_a_titles[i].m_i_bitrateA / 8));
                 }
-                long v_diskSize = diskSize - fullDurationMs;
-                long r = (v_diskSize) / (fullDurationUs / 8000000);
-                if (v_diskSize <= 0 || r < BDPresets.m_i_MINIMAL_BITRATE)
+                long videoSpace = diskSize - fullAudioSize;
+                long flatBitrate = (videoSpace) / (fullDurationUs / 8000000);
+                if (videoSpace <= 0 || flatBitrate < BDPresets.m_i_MINIMAL_BITRATE)
                     this.m_e_quality = BDQualityType.BD_BLACK;
                 for (int i = 0; i < this.m_a_titles.Count; ++i)
                 {
-                    this.m_a_titles[i].m_i_bitrate = (int)r;
+                    this.m_a_titles[i].m_i_bitrate = (int)flatBitrate;
                     this.m_a_titles[i].Update(false);
                 }
             }
