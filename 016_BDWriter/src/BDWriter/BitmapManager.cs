@@ -67,9 +67,9 @@ namespace BDWriter
                     {
                         // Last partial sheet, e.g. 20 titles on sheet index 2 leaves 20 - 18 = 2
                         // items.
-                        int lostItems = titles.Length - Constants.ONE_SIDE_COUNT * i;
-                        curTitles = new string[lostItems];
-                        for (int j = 0; j < lostItems; j++)
+                        int remainingCount = titles.Length - Constants.ONE_SIDE_COUNT * i;
+                        curTitles = new string[remainingCount];
+                        for (int j = 0; j < remainingCount; j++)
                         {
                             curTitles[j] = titles[Constants.ONE_SIDE_COUNT * i + j];
                         }
@@ -116,17 +116,17 @@ namespace BDWriter
                 Graphics mainGraphics = null;
                 for (int i = 0; i < titles.Count; i++)
                 {
-                    byte[] tmp = null;
+                    byte[] backgroundBytes = null;
                     if (isNavigated)
                     {
-                        tmp = (byte[])AlroTra.ResImages.ResourceManager.GetObject("jpg_bg");
+                        backgroundBytes = (byte[])AlroTra.ResImages.ResourceManager.GetObject("jpg_bg");
                     }
                     else
                     {
-                        tmp = (byte[])AlroTra.ResImages.ResourceManager.GetObject("jpg_bg_no_nav");
+                        backgroundBytes = (byte[])AlroTra.ResImages.ResourceManager.GetObject("jpg_bg_no_nav");
                     }
 
-                    System.IO.Stream imageStream = new System.IO.MemoryStream(tmp, false);
+                    System.IO.Stream imageStream = new System.IO.MemoryStream(backgroundBytes, false);
 
                     mainPicture = new Bitmap(imageStream);
                     mainPicture.MakeTransparent();
