@@ -21,8 +21,8 @@ namespace BDWriter
                 Bitmap tempBitmap = new Bitmap(1, 1, PixelFormat.Format32bppArgb);
                 int width = 0;
                 Graphics tempGraphics = Graphics.FromImage(tempBitmap);
-                SizeF e = tempGraphics.MeasureString(title, font);
-                width = (int)e.Width;
+                SizeF titleSize = tempGraphics.MeasureString(title, font);
+                width = (int)titleSize.Width;
                 while (width > maxWidth)
                 {
                     title = title.Substring(0, title.Length - 1);
