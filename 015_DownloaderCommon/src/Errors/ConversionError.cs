@@ -81,8 +81,7 @@ namespace DownloaderCommon.Errors
         /// </summary>
         public static implicit operator ConversionError(uint code)
         {
-            var result = new ConversionError {Error = code};
-            return result;
+            return new ConversionError {Error = code};
         }
 
         public override int GetHashCode()
