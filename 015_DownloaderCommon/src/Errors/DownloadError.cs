@@ -46,8 +46,7 @@ namespace DownloaderCommon.Errors
         /// </summary>
         public static implicit operator DownloadError(uint code)
         {
-            var result = new DownloadError(code);
-            return result;
+            return new DownloadError(code);
         }
     }
 }
