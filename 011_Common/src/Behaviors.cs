@@ -17,7 +17,7 @@ namespace Common
         public static readonly DependencyProperty HandleDropProperty =
             DependencyProperty.RegisterAttached(
             "HandleDrop", typeof(bool), typeof(LastDragEventArgsHandler),
-            new FrameworkPropertyMetadata((bool)false, OnHandleDropChanged));
+            new FrameworkPropertyMetadata(false, OnHandleDropChanged));
         private static void OnHandleDropChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             Control ctl = d as Control;
