@@ -36,7 +36,7 @@ namespace Common
         private ListBox _listBox;
         private Point _mouseDownPosition;
         private bool _showAdorner = true;
-        private Thread th;
+        private Thread _scrollThread;
 
         public DragDropManager()
         {
@@ -322,17 +322,17 @@ namespace Common
 
             // The scroll loop never ends by itself; it runs until the thread is aborted after
             // DoDragDrop returns.
-            th = new Thread(ListBoxScroll);
+            _scrollThread = new Thread(ListBoxScroll);
                 
             this.UpdateDragAdornerLocation();
 
-            th.Start();
+            _scrollThread.Start();
 
             // DoDragDrop blocks here, pumping messages, until the drop or cancel, so the cleanup
             // below runs once per drag.
             this.PerformDragOperation();
 
-            th.Abort();
+            _scrollThread.Abort();
 
             this.FinishDragOperation(itemToDrag, myGhostLayer);
             this.FinishDragOperation(myAdornerLine);
