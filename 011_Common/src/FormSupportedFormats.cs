@@ -70,8 +70,7 @@ namespace Common
 
         public static void Show()
         {
-            FormSupportedFormats temp = new FormSupportedFormats();
-            temp.ShowFormSupportedFormat();
+            new FormSupportedFormats().ShowFormSupportedFormat();
         }
     }
 }
