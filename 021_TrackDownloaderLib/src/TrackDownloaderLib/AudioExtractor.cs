@@ -42,9 +42,9 @@ namespace TrackDownloaderLib
 
                 // The codec format object comes back late-bound. It is assigned to
                 // IFormatCodecBase below so the muxer can be given a typed codec.
-                dynamic freeIFomat = msSource.GetTrackCodecFormat((int)trackInfo.TrackType, (int)trackInfo.TrackNumber);
+                dynamic codecFormat = msSource.GetTrackCodecFormat((int)trackInfo.TrackType, (int)trackInfo.TrackNumber);
 
-                IFormatCodecBase codec = freeIFomat;
+                IFormatCodecBase codec = codecFormat;
                 // Asks the codec to carry its extra data (the decoder configuration) into the
                 // muxed output. Without it the written samples would have no header to describe
                 // them.
@@ -171,8 +171,8 @@ namespace TrackDownloaderLib
 
                 if (result == (uint)ExtractionError.TRACK_EXTRACTION_OK)
                 {
-                    dynamic codYD = mSource.GetTrackCodecFormat((int)trackInfo.TrackType, (int)trackInfo.TrackNumber);  
-                    IFormatCodecBase iAAC = codYD;
+                    dynamic codecFormat = mSource.GetTrackCodecFormat((int)trackInfo.TrackType, (int)trackInfo.TrackNumber);  
+                    IFormatCodecBase iAAC = codecFormat;
                     // Fetches the codec's extra data before IsUseExtraData is set, so that the
                     // data is present when the converter takes the format.
                     iAAC.GetExtraData();
@@ -237,23 +237,23 @@ namespace TrackDownloaderLib
         /// </summary>
         static string ProcessFormatBSTR(CodecID codecID)
         {
-            string fbstr = null;
+            string formatName = null;
 
             switch (codecID)
             {
                 
                 case CodecID.FM_CODEC_ID_AAC:
-                    fbstr = "ipod";
+                    formatName = "ipod";
                     break;
 
                 case CodecID.FM_CODEC_ID_MP3:
                 case CodecID.FM_CODEC_ID_MP3ADU:
                 case CodecID.FM_CODEC_ID_MP3ON4:
-                    fbstr = "mp3";
+                    formatName = "mp3";
                     break;
                                    
                 case CodecID.FM_CODEC_ID_VORBIS:
-                    fbstr = "ogg";
+                    formatName = "ogg";
                     break;
 
                 default:
@@ -261,7 +261,7 @@ namespace TrackDownloaderLib
 
             }
 
-            return fbstr;
+            return formatName;
         }
 
         /// <summary>
