@@ -48,7 +48,7 @@ namespace TrackDownloaderLib
                 // Asks the codec to carry its extra data (the decoder configuration) into the
                 // muxed output. Without it the written samples would have no header to describe
                 // them.
-                codec.IsUseExtraData = 1;
+                codec.IsUseExtraData = (int)FMCoreGeneralLogical.FM_TRUE;
 
                 FormatFile formatFile = (FormatFile)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("5CA42ABA-47BB-43DA-9AD2-A7C125A31F3D")));
                 // Picks the output container from the codec. An unsupported codec throws here,
