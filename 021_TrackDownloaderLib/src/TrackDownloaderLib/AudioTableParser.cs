@@ -140,9 +140,9 @@ namespace TrackDownloaderLib
 
                 // Hashtable keys come out in no fixed order. They are copied out here and sorted
                 // ascending below.
-                foreach (int stf in sampleCountInOneChunk.Keys)
+                foreach (int firstChunk in sampleCountInOneChunk.Keys)
                 {
-                    tempKeys.Add(stf);
+                    tempKeys.Add(firstChunk);
                 }
 
                 int j = 0;
