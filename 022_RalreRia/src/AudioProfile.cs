@@ -1288,7 +1288,7 @@ namespace RalreRia
                         else pAudioFormatEx.Pass = 1;
                         pAudioFormatEx.GUIView = 1;
                         pAudioFormatEx.Channels = (byte)(pFormatEx.nChannels);
-                        pAudioFormatEx.SamplePerSec = (int)(pFormatEx.nSamplesPerSec);
+                        pAudioFormatEx.SamplePerSec = pFormatEx.nSamplesPerSec;
                         if (fIsVBR == 0)
                         {
                             // Integer division of bytes per second by block align; e.g. 20000 /
@@ -1298,7 +1298,7 @@ namespace RalreRia
                             {
                                 // Stored as bits per second, e.g. 16000 * 8 = 128000; only values
                                 // between 1000 and 2000000 are kept.
-                                pAudioFormatEx.BytesPerSec = (int)(pFormatEx.nAvgBytesPerSec * 8);
+                                pAudioFormatEx.BytesPerSec = pFormatEx.nAvgBytesPerSec * 8;
                                 if (pAudioFormatEx.BytesPerSec > 1000 && pAudioFormatEx.BytesPerSec < 2000000)
                                 {
                                     guidCodecType = pMediaType.subtype;
@@ -1311,7 +1311,7 @@ namespace RalreRia
                             {
                                 // 2147483492 - 2147483392 + 10000000 = 10000100, the same fixed
                                 // value the FLAC rows use.
-                                pAudioFormatEx.BytesPerSec = (int)(pFormatEx.nAvgBytesPerSec - 2147483392 + 10000000);
+                                pAudioFormatEx.BytesPerSec = pFormatEx.nAvgBytesPerSec - 2147483392 + 10000000;
                                 guidCodecType = pMediaType.subtype;
                                 FullProfiles.Add(pAudioFormatEx);
                             }
@@ -1321,12 +1321,12 @@ namespace RalreRia
                         if (pFormatEx.nChannels < 7)
                         {
                             pAudioFormatEx.Channels = (byte)(pFormatEx.nChannels);
-                            pAudioFormatEx.SamplePerSec = (int)(pFormatEx.nSamplesPerSec);
+                            pAudioFormatEx.SamplePerSec = pFormatEx.nSamplesPerSec;
                             if (fIsVBR == 0)
                             {
                                 if ((float)(pFormatEx.nAvgBytesPerSec / pFormatEx.nBlockAlign) >= (pFormatEx.nAvgBytesPerSec >= 4000 ? 5f : 3f))
                                 {
-                                    pAudioFormatEx.BytesPerSec = (int)(pFormatEx.nAvgBytesPerSec * 8);
+                                    pAudioFormatEx.BytesPerSec = pFormatEx.nAvgBytesPerSec * 8;
                                     if (pAudioFormatEx.BytesPerSec > 1000 && pAudioFormatEx.BytesPerSec < 2000000)
                                     {
                                         guidCodecType = pMediaType.subtype;
@@ -1337,7 +1337,7 @@ namespace RalreRia
                             else
                                 if (pFormatEx.nAvgBytesPerSec == 2147483492)
                                 {
-                                    pAudioFormatEx.BytesPerSec = (int)(pFormatEx.nAvgBytesPerSec - 2147483392 + 10000000);
+                                    pAudioFormatEx.BytesPerSec = pFormatEx.nAvgBytesPerSec - 2147483392 + 10000000;
                                     guidCodecType = pMediaType.subtype;
                                     FullProfiles.Add(pAudioFormatEx);
                                 }
