@@ -880,10 +880,10 @@ namespace RalreRia
                             // The first call, with a null buffer, returns the name length; the
                             // second call fills a buffer of that length, and the trailing NULs are
                             // then trimmed.
-                            if (CodecInfo3.GetCodecName(ref MediaTypeAudio, i, null, ref dwCodecNameLen) == 0)
+                            if (CodecInfo3.GetCodecName(ref MediaTypeAudio, i, null, ref dwCodecNameLen) == S_OK)
                             {
                                 StringBuilder codecName = new StringBuilder((int)dwCodecNameLen);
-                                if (CodecInfo3.GetCodecName(ref MediaTypeAudio, i, codecName, ref dwCodecNameLen) == 0)
+                                if (CodecInfo3.GetCodecName(ref MediaTypeAudio, i, codecName, ref dwCodecNameLen) == S_OK)
                                 {
                                     szCodecName = codecName.ToString().TrimEnd('\x0000');
                                     szCodecName = szCodecName.Replace("Windows Media Audio", "WMA");
@@ -1178,7 +1178,7 @@ namespace RalreRia
                 if ((fIsVBR == 0) &&
                    (NS_E_UNSUPPORTED_PROPERTY == hr))
                 {
-                    hr = 0;
+                    hr = S_OK;
                 }
                 else
                 {
