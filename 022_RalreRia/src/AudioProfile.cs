@@ -1029,7 +1029,7 @@ namespace RalreRia
                 AudioFormatex ap = FullProfiles[p];
                 // CodecID indexes every support list, so these lists must stay parallel and in the
                 // order the codecs were added.
-                List<string> CG = supportCodecGroups[ap.CodecID];
+                List<string> codecGroups = supportCodecGroups[ap.CodecID];
                 byte wantedID =  0;
 
                 // With no group chosen, wantedID stays 0, so only group 0 rows pass; when a group
@@ -1037,18 +1037,18 @@ namespace RalreRia
                 // equal that group's ID.
                 if (propGroup.Length != 0)
                 {
-                    int CgID = CG.IndexOf(propGroup);
-                    if (CgID < 0) continue; 
-                    List<byte> CGx = supportCodecGroupsID[ap.CodecID];
-                    wantedID = CGx[CgID];
+                    int groupIndex = codecGroups.IndexOf(propGroup);
+                    if (groupIndex < 0) continue; 
+                    List<byte> codecGroupIds = supportCodecGroupsID[ap.CodecID];
+                    wantedID = codecGroupIds[groupIndex];
                 }
 
                 if (ap.GroupID == wantedID)
                 {
-                    List<string> CF = supportFileFormats[ap.CodecID];
+                    List<string> fileFormats = supportFileFormats[ap.CodecID];
                     if (propFormat.Length != 0)
                     {
-                        if (!CF.Contains(propFormat)) continue;
+                        if (!fileFormats.Contains(propFormat)) continue;
 
                         // MP3 (codec 0) in an "mp4" format drops rates of 12000 Hz and below;
                         // "swf" allows only 44100, 22050 and 11025.
@@ -1078,10 +1078,10 @@ namespace RalreRia
                                                         // When no group or format is chosen, all groups or
                                                         // formats of each matching codec are offered;
                                                         // otherwise only the chosen one is echoed back.
-                                                        if (propGroup.Length == 0) { for (int e0 = 0; e0 < CG.Count(); e0++) if (!outlistGroups.Contains(CG[e0])) outlistGroups.Add(CG[e0]); }
+                                                        if (propGroup.Length == 0) { for (int e0 = 0; e0 < codecGroups.Count(); e0++) if (!outlistGroups.Contains(codecGroups[e0])) outlistGroups.Add(codecGroups[e0]); }
                                                         else if (!outlistGroups.Contains(propGroup)) outlistGroups.Add(propGroup);
 
-                                                        if (propFormat.Length == 0) { for (int e0 = 0; e0 < CF.Count(); e0++) if (!outlistFormats.Contains(CF[e0])) outlistFormats.Add(CF[e0]); }
+                                                        if (propFormat.Length == 0) { for (int e0 = 0; e0 < fileFormats.Count(); e0++) if (!outlistFormats.Contains(fileFormats[e0])) outlistFormats.Add(fileFormats[e0]); }
                                                         else if (!outlistFormats.Contains(propFormat)) outlistFormats.Add(propFormat);
 
                                                         // Entries are added without duplicates; the codec
@@ -1119,16 +1119,16 @@ namespace RalreRia
         /// </summary>
         public bool isLossless(string CodecGUID)
         {
-            bool ll = false;
+            bool lossless = false;
             for (int s = 0; s < supportCodecsGUID.Count(); s++)
             {
                 if (supportCodecsGUID[s].Contains(CodecGUID))
                 {
-                    if (supportCodecsLossless[s] == 0) { ll = false; return ll; }
-                    else { ll = true; return ll; }
+                    if (supportCodecsLossless[s] == 0) { lossless = false; return lossless; }
+                    else { lossless = true; return lossless; }
                 }
             }
-            return ll;
+            return lossless;
         }
 
         /// <summary>
@@ -1136,16 +1136,16 @@ namespace RalreRia
         /// </summary>
         public bool isAnyBitrate(string CodecGUID)
         {
-            bool ll = false;
+            bool anyBitrate = false;
             for (int s = 0; s < supportCodecsGUID.Count(); s++)
             {
                 if (supportCodecsGUID[s].Contains(CodecGUID))
                 {
-                    if (supportCodecsAnyBitrate[s] == 0) { ll = false; return ll; }
-                    else { ll = true; return ll; }
+                    if (supportCodecsAnyBitrate[s] == 0) { anyBitrate = false; return anyBitrate; }
+                    else { anyBitrate = true; return anyBitrate; }
                 }
             }
-            return ll;
+            return anyBitrate;
         }
         /// <summary>
         /// Applies the VBR flag and, when VBR is on, the pass count to the codec's enumeration
