@@ -17,9 +17,9 @@ namespace ProductUpdater.Model
 		{
 			get
 			{
-				using (var sessionn = _regedit.OpenReadonlySession())
+				using (var session = _regedit.OpenReadonlySession())
 				{
-					_value = sessionn.GetValue(RegistryKey, 0);
+					_value = session.GetValue(RegistryKey, 0);
 				}
 				return _value;
 			}
