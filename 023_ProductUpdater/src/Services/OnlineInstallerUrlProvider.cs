@@ -23,8 +23,7 @@ namespace ProductUpdater.Services
         private string DownloadReleasesIni()
         {
             var client = new WebClient {Proxy = new WebProxy()};
-            var releasesIni = client.DownloadString(new Uri(PathToReleasesIni));
-            return releasesIni;
+            return client.DownloadString(new Uri(PathToReleasesIni));
         }
 
         private Dictionary<AppType, string> ApplicationToIniSectionMapping = new Dictionary<AppType, string>
