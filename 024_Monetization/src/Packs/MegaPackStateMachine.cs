@@ -193,8 +193,7 @@ namespace Monetization.Packs
         /// </summary>
         private StateMachine<State, MegaPackStateMachineTrigger>.TriggerWithParameters<object> WrapTriggerWithParameters(MegaPackStateMachineTrigger trigger)
         {
-            var t = new StateMachine<State, MegaPackStateMachineTrigger>.TriggerWithParameters<object>(trigger);
-            return t;
+            return new StateMachine<State, MegaPackStateMachineTrigger>.TriggerWithParameters<object>(trigger);
         }
 
         private void OnUrlFastspringOpening(object param)
