@@ -264,9 +264,9 @@ namespace Dravoto.CustomControls
 
         private void PasswordBoxPasswordChanged(object sender, RoutedEventArgs e)
         {
-            var pd = (System.Windows.Controls.PasswordBox)sender;
+            var passwordBox = (System.Windows.Controls.PasswordBox)sender;
 
-            if (pd == null)
+            if (passwordBox == null)
             {
                 return;
             }
@@ -277,7 +277,7 @@ namespace Dravoto.CustomControls
             }
 
             this.PasswordChangedByInput = true;
-            this.Password = pd.Password;
+            this.Password = passwordBox.Password;
         }
 
         #endregion
@@ -288,17 +288,17 @@ namespace Dravoto.CustomControls
         {
             // Acts only when the event comes from the control itself, not from an inner part; the
             // part for the current mode must exist.
-            var tb = e.OriginalSource as ShowablePasswordBox;
+            var showablePasswordBox = e.OriginalSource as ShowablePasswordBox;
 
-            if (tb != null)
+            if (showablePasswordBox != null)
             {
-                if (tb.ShowPassword)
+                if (showablePasswordBox.ShowPassword)
                 {
-                    tb.TextBox.SelectAll();   
+                    showablePasswordBox.TextBox.SelectAll();   
                 }
                 else
                 {
-                    tb.PasswordBox.SelectAll();
+                    showablePasswordBox.PasswordBox.SelectAll();
                 }
             }
         }
@@ -317,12 +317,12 @@ namespace Dravoto.CustomControls
 
             if (parent != null)
             {
-                var tb = (ShowablePasswordBox)parent;
-                if (!tb.IsKeyboardFocusWithin)
+                var showablePasswordBox = (ShowablePasswordBox)parent;
+                if (!showablePasswordBox.IsKeyboardFocusWithin)
                 {
                     // If the text box is not yet focused, give it the focus and
                     // stop further processing of this click event.
-                    tb.Focus();
+                    showablePasswordBox.Focus();
                     e.Handled = true;
                 }
             }
