@@ -502,11 +502,11 @@ namespace Dravoto.CustomControls
             if (source.CompositionTarget == null) return default(Point);
             // TransformFromDevice scales by the inverse of the DPI ratio of the window's current
             // monitor.
-            var matrix2 = source.CompositionTarget.TransformFromDevice;
-            var x = info.rcWork;
+            var fromDevice = source.CompositionTarget.TransformFromDevice;
+            var workArea = info.rcWork;
             // Converts the monitor work area from device pixels to device-independent units. At
             // 144 DPI the factor is 1.5, so a work area 1920x1040 pixels becomes 1280x693.3 units.
-            return matrix2.Transform(new Point(x.Right - x.Left, x.Bottom - x.Top));
+            return fromDevice.Transform(new Point(workArea.Right - workArea.Left, workArea.Bottom - workArea.Top));
         }
 
         private void NonRectWindow_StateChanged(object sender, EventArgs e)
