@@ -6,7 +6,7 @@ namespace Dravoto.CustomControls
     public static class AnimationTypeExtensions
     {
         private const string ShowAnimationOpacityOnly = "PART_ShowOpacityOnlyAnimation";
-        private const string ShowAnimationOpacitResize = "PART_ShowOpacityResizeAnimation";
+        private const string ShowAnimationOpacityResize = "PART_ShowOpacityResizeAnimation";
 
         private const string HideAnimationOpacityOnly = "PART_HideOpacityOnlyAnimation";
         private const string HideAnimationOpacityResize = "PART_HideOpacityResizeAnimation";
@@ -44,7 +44,7 @@ namespace Dravoto.CustomControls
                         {
                             case AnimationUsage.ShowWindow:
                                 {
-                                    return ShowAnimationOpacitResize;
+                                    return ShowAnimationOpacityResize;
                                 }
                             case AnimationUsage.HideWindow:
                                 {
