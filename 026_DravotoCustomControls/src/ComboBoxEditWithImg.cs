@@ -12,7 +12,7 @@ namespace Dravoto.CustomControls
     {
         #region Fields
         public static readonly DependencyProperty EditableImageProperty =
-            DependencyProperty.Register("EditableImage", typeof(BitmapSource), typeof(ComboBoxEditWithImg), new PropertyMetadata(null, OnEditableImageePropertyChanged));
+            DependencyProperty.Register("EditableImage", typeof(BitmapSource), typeof(ComboBoxEditWithImg), new PropertyMetadata(null, OnEditableImagePropertyChanged));
 
         public static readonly DependencyProperty EditableTextProperty =
             DependencyProperty.Register("EditableText", typeof(string), typeof(ComboBoxEditWithImg), new PropertyMetadata(string.Empty, OnEditableTextPropertyChanged));
@@ -42,7 +42,7 @@ namespace Dravoto.CustomControls
             set { SetValue(EditableImageProperty, value); }
         }
 
-        private static void OnEditableImageePropertyChanged(DependencyObject c, DependencyPropertyChangedEventArgs e)
+        private static void OnEditableImagePropertyChanged(DependencyObject c, DependencyPropertyChangedEventArgs e)
         {
             ComboBoxEditWithImg wnd = c as ComboBoxEditWithImg;
             if (wnd != null && wnd.EditableImagePart != null)
