@@ -64,8 +64,7 @@ namespace VideoConverter.Models
 		{
 			get
 			{
-				Common.Presets.FrameRateStruct frameRate = new Common.Presets.FrameRateStruct(1, 25);
-				return frameRate;
+				return new Common.Presets.FrameRateStruct(1, 25);
 			}
 		}
 
