@@ -511,20 +511,20 @@ namespace VideoConverter.Models
 
             double frames = joinDur * frameRate / (double)startFrames;
 
-            double sizeND = (double)frames * 2048.0;
+            double sizeND = frames * 2048.0;
 
             double sizeD = 2048.0 * frames / 2.0;
 
-            double durBytes = (double)(audioBitrate * joinDur / 8.0); // audio length
+            double durBytes = audioBitrate * joinDur / 8.0; // audio length
             double sizeN = (durBytes * 2048.0) / 2015.0;
 
             // video stream
-            double sizeOfMovie = (double)joinDur * frameRate;
-            double Video = (double)(videoBitrate * joinDur / 8);
-            double n2 = (double)(sizeOfMovie * 2048.0) / 2015.0;
+            double sizeOfMovie = joinDur * frameRate;
+            double Video = videoBitrate * joinDur / 8;
+            double n2 = (sizeOfMovie * 2048.0) / 2015.0;
             // Assumes one byte per frame of the video payload goes into the 2015-byte packing and
             // the rest into 2025-byte packing. The same split is inverted in VideoBitrate.
-            double n5 = (double)((Video - sizeOfMovie) * 2048.0) / 2025.0;
+            double n5 = ((Video - sizeOfMovie) * 2048.0) / 2025.0;
 
             return (sizeND + sizeD + sizeN + n2 + n5);
         }
@@ -555,14 +555,14 @@ namespace VideoConverter.Models
             double Ka = audioBitrate * joinDur / 8.0;
             double Sa = (Ka * 2048.0) / 2015.0;
 
-            double sizeOfMovie = (double)joinDur * frameRate;
+            double sizeOfMovie = joinDur * frameRate;
             double Sm = sizeOfMovie * 2048.0 / 2015.0;
 
-            double Sv = (double)totalSize - F_NAV - Sd - Sa - Sm;
+            double Sv = totalSize - F_NAV - Sd - Sa - Sm;
 
             double Kv = Sv * 2025.0 / 2048.0;
 
-            double Rm = Kv + (double)joinDur * frameRate;
+            double Rm = Kv + joinDur * frameRate;
 
             // If duration plus padding is zero this divides by zero. Math.Min then yields NaN, and
             // the int cast of that is undefined in value. A space short enough to make Sv negative
