@@ -174,7 +174,7 @@ namespace VideoConverter.Models
                     {
                         guid = new Guid("44957D10-42CD-4EE6-8F56-B2A151F26EBB");
                         MediaSourceSyncReader multiMediaSource = Activator.CreateInstance(Type.GetTypeFromCLSID(guid)) as MediaSourceSyncReader;
-                        multiMediaSource.AddTrack(16, 0, mediaSource, 0);
+                        multiMediaSource.AddTrack(MediaTrackTypeVideo, 0, mediaSource, 0);
                         multiMediaSource.AddTrack(32, 0, silenceAudio, 0);
                         audioSource = multiMediaSource as MediaSource;
                     }
@@ -195,7 +195,7 @@ namespace VideoConverter.Models
                 // for the Youtube format.
                 if (!String.IsNullOrWhiteSpace(Presets.VideoCodecSTR(preset.Video.CodecProfile, Options.CreateOptions().UseCUDA)) || (m_ConvertProperties.CurrentFormat == "Youtube"))
                 {
-                    inputVideoFormat = (FormatCodecVideo)mediaSource.GetTrackCodecFormat(16, 0);
+                    inputVideoFormat = (FormatCodecVideo)mediaSource.GetTrackCodecFormat(MediaTrackTypeVideo, 0);
                 }
                 int srcWidth = 0;
                 int srcHeight = 0;

@@ -574,16 +574,16 @@ namespace VideoConverter.Models
 					videoFormats.Add(null);
 				if(mediaSource != null)
 				{
-					FormatCodecVideo formatCodecVideo = (FormatCodecVideo)mediaSource.GetTrackCodecFormat(16, 0);
+					FormatCodecVideo formatCodecVideo = (FormatCodecVideo)mediaSource.GetTrackCodecFormat(MediaTrackTypeVideo, 0);
 					videoFormats.Add(formatCodecVideo);
 					if(formatCodecVideo != null)
 					{
 						// Rotations with flag 8 or 2 swap the sides, so the format is temporarily
 						// reinitialised as height by width before sizes are compared. The original
 						// values are stored by index so they can be restored afterwards.
-						if(mediaSource is MediaSourceFile && (mediaSource as MediaSourceFile).GetTrackTransform(16, 0) is TransformRotate)
+						if(mediaSource is MediaSourceFile && (mediaSource as MediaSourceFile).GetTrackTransform(MediaTrackTypeVideo, 0) is TransformRotate)
 						{
-							TransformRotate transformRotate = (TransformRotate)(mediaSource as MediaSourceFile).GetTrackTransform(16, 0);
+							TransformRotate transformRotate = (TransformRotate)(mediaSource as MediaSourceFile).GetTrackTransform(MediaTrackTypeVideo, 0);
 							if((transformRotate.RotateMode & 8u) != 0u || (transformRotate.RotateMode & 2u) != 0u)
 							{
 								widths.Add(i, formatCodecVideo.Width);
@@ -620,7 +620,7 @@ namespace VideoConverter.Models
 				Thread.Sleep(50);
 				App.DoEvents();
 			}
-			var formatCodecVideo = detector.GetTrackCodecFormat(16, 0) as FormatCodecVideo;
+			var formatCodecVideo = detector.GetTrackCodecFormat(MediaTrackTypeVideo, 0) as FormatCodecVideo;
 			if (formatCodecVideo != null)
 			{
 				width = formatCodecVideo.Width;
