@@ -530,7 +530,7 @@ namespace VideoConverter.Models
                 double totalFileSizeMax, totalFileSizeMin;
                 if (m_ConvertProperties.CorrectnessFileSizeFactor>1)
                 {
-                    totalFileSizeMax = ConvertProperties.TotalSize(outputFormatAudio, (int)maxVideoBitrate, duration);
+                    totalFileSizeMax = ConvertProperties.TotalSize(outputFormatAudio, maxVideoBitrate, duration);
                     totalFileSize = totalFileSize * m_ConvertProperties.CorrectnessBatchSizeFactor + totalFileSizeMax * (1 - m_ConvertProperties.CorrectnessBatchSizeFactor);
                 } else
                 {
