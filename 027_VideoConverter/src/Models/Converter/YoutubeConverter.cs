@@ -593,7 +593,7 @@ namespace VideoConverter.Models.Converter
             }
             else // NOTE: Using base delete intervals inside DeleteInterval
             {
-                long result1Old = 0;
+                long cutPoint = 0;
                 while (true)
                 {
                     source = new ConvertSource { Name = MiroVia.Part + " " + part.ToString() };
@@ -614,41 +614,41 @@ namespace VideoConverter.Models.Converter
                     // Each part starts from a fresh copy of the track's own deletions. Adding the
                     // part's cut-off ranges to delIntervalBase itself would carry them into every
                     // later part.
-                    DeleteInterval tmp = delIntervalBase.CreateCopy();
+                    DeleteInterval partDelInterval = delIntervalBase.CreateCopy();
 
-                    // result1Old holds the source-time position where the previous part ended, or
+                    // cutPoint holds the source-time position where the previous part ended, or
                     // 0 for the first part. This part starts there.
-                    var result1 = result1Old;
+                    var partStart = cutPoint;
                     if (part != 1)
                     {
-                        result1 = result1Old;
-                        tmp.AddInterval(0, result1);
+                        partStart = cutPoint;
+                        partDelInterval.AddInterval(0, partStart);
                     }
 
                     // NOTE: MaxYoutubeVideoLength constraint here:
-                    long result1forMax = delIntervalBase.Source2Result(result1);
-                    long result1forMaxNew = result1forMax + maxDuration;
+                    long editedPartStart = delIntervalBase.Source2Result(partStart);
+                    long editedPartEnd = editedPartStart + maxDuration;
                     // Once the next cut point plus one part length reaches the track's total
                     // duration, the cut point moves to the end of the source file, so this part
                     // runs to the end and the loop stops after it.
-                    if (result1forMaxNew >= durationSaved)
+                    if (editedPartEnd >= durationSaved)
                     {
-                        result1Old = mediaSourceFileDuration;
+                        cutPoint = mediaSourceFileDuration;
                     }
                     else
                     {
                         // The cut point is worked out on the timeline left after the base
                         // deletions and then mapped back to source time, so each part holds up to
                         // maxDuration of content that remains after those deletions.
-                        result1Old = delIntervalBase.Result2Source(result1forMaxNew);
+                        cutPoint = delIntervalBase.Result2Source(editedPartEnd);
                     }
 
                     // If the part ends before the end of the source, everything after its cut
                     // point is removed and the part is exactly maxDuration long. The last part
                     // gets whatever edited time is left.
-                    if (result1Old < mediaSourceFileDuration)
+                    if (cutPoint < mediaSourceFileDuration)
                     {
-                        tmp.AddInterval(result1Old, mediaSourceFileDuration);
+                        partDelInterval.AddInterval(cutPoint, mediaSourceFileDuration);
 
                         source.Duration = maxDuration;
                     }
@@ -656,16 +656,16 @@ namespace VideoConverter.Models.Converter
                     {
                         // Example: an edited duration of 23h with this part starting at edited 20h
                         // gives 3h.
-                        source.Duration = durationSaved - result1forMax;
+                        source.Duration = durationSaved - editedPartStart;
                     }
 
-                    source.DelInterval = tmp;
+                    source.DelInterval = partDelInterval;
                     source.Playlist = playlistName;
 
                     SourceQueue.Add(source);
 
                     // The loop only exits here, once a part reaches the end of the source file.
-                    if (result1Old >= mediaSourceFileDuration)
+                    if (cutPoint >= mediaSourceFileDuration)
                     {
                         break;
                     }
