@@ -504,11 +504,11 @@ namespace VideoConverter.Models.Manager
                 {
                     if (Downloader.DownloadSourceQueue[i].State != OperationState.Error)
                     {
-                        FormatCodecVideo f1 = null;
-                        FormatCodecAudio f2 = null;
-                        FormatProperties(Downloader.DownloadSourceQueue[i].QualityInfo, preset, Downloader.DownloadSourceQueue[i].Track.Duration, out f1, out f2);
-                        video.Add(f1);
-                        audio.Add(f2);
+                        FormatCodecVideo videoFormat = null;
+                        FormatCodecAudio audioFormat = null;
+                        FormatProperties(Downloader.DownloadSourceQueue[i].QualityInfo, preset, Downloader.DownloadSourceQueue[i].Track.Duration, out videoFormat, out audioFormat);
+                        video.Add(videoFormat);
+                        audio.Add(audioFormat);
                     }
                 }
                 // The first converter source joins the candidate formats, so local files also
