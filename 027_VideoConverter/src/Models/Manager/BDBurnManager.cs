@@ -507,8 +507,8 @@ namespace VideoConverter.Models.Manager
                     if (_dravotoDialog != null) _dravotoDialog.SetDialogResult(DravotoDialogResult.Cancel);
                     _dravotoDialog = new DravotoDialog(string.Format(QuavaLia.MsgTitleWrongDVDMediaType, "Blu-ray"), MiroVia.MsgTextWrongBluRayMediaType,
                             DravotoDialogButton.Cancel_OK_Change, DravotoDialogIcon.Question);
-                    DravotoDialogResult res2 = _dravotoDialog.ShowDravotoDialog();
-                    switch (res2)
+                    DravotoDialogResult dialogResult = _dravotoDialog.ShowDravotoDialog();
+                    switch (dialogResult)
                     {
                         case DravotoDialogResult.Cancel:
                         case DravotoDialogResult.No:
@@ -688,8 +688,8 @@ namespace VideoConverter.Models.Manager
                     // it.
                     _dravotoDialog = new DravotoDialog(string.Format(QuavaLia.MsgTitleWrongDVDMediaType, discType), MiroVia.MsgTextWrongBluRayMediaType,
                             DravotoDialogButton.Yes_No, DravotoDialogIcon.Question);
-                    DravotoDialogResult res2 = _dravotoDialog.ShowDravotoDialog();
-                    switch (res2)
+                    DravotoDialogResult dialogResult = _dravotoDialog.ShowDravotoDialog();
+                    switch (dialogResult)
                     {
                         case DravotoDialogResult.Cancel:
                         case DravotoDialogResult.No:
