@@ -599,7 +599,7 @@ namespace VideoConverter.Models.Manager
                             fWindow.IsEnabled = false;
                         }
                     }
-                    var result1 = Burner.FormatDisc();
+                    var formatResult = Burner.FormatDisc();
                     foreach (Window fWindow in Application.Current.Windows)
                     {
                         if (fWindow != MainView._MainView)
@@ -610,7 +610,7 @@ namespace VideoConverter.Models.Manager
                     // The medium is unlocked after formatting. A successful format re-runs the
                     // whole check, which locks the disc again when it is accepted.
                     Burner.LockMedium(false);
-                    switch (result1)
+                    switch (formatResult)
                     {
                         case FormatDiscResult.OK:
                             return CheckDiscCompilanceToConvertProperties();
@@ -825,7 +825,7 @@ namespace VideoConverter.Models.Manager
                             fWindow.IsEnabled = false;
                         }
                     }
-                    var result1 = Burner.FormatDisc();
+                    var formatResult = Burner.FormatDisc();
                     foreach (Window fWindow in Application.Current.Windows)
                     {
                         if (fWindow != MainView._MainView)
@@ -834,7 +834,7 @@ namespace VideoConverter.Models.Manager
                         }
                     }
                     Burner.LockMedium(false);
-                    switch (result1)
+                    switch (formatResult)
                     {
                         case FormatDiscResult.OK:
                             return CheckDiscCompilanceToConvertedDVDBD();
