@@ -164,7 +164,7 @@ namespace VideoConverter.Models.Manager
             string filename = "";
             // The project type is always Blu-ray. Folder output leaves the file name empty and
             // file output off.
-            BurnProjectType BpT = BurnProjectType.BluRay;
+            BurnProjectType burnProjectType = BurnProjectType.BluRay;
             switch (_BDSettings.BurnAction)
             {
                 case BurnActionEnum.Burn:
@@ -175,17 +175,17 @@ namespace VideoConverter.Models.Manager
                     filename = _BDSettings.OutputPath;
                     if (!SettingsBase.RewriteExistenedFile && File.Exists(_BDSettings.OutputPath))
                     {
-                        string tmpFilenameWOE = Path.GetFileNameWithoutExtension(_BDSettings.OutputPath);
+                        string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(_BDSettings.OutputPath);
                         int idInd = 1;
-                        while (File.Exists(Path.Combine(_BDSettings.OutputDirectory, tmpFilenameWOE + " (" + idInd + ").iso"))) idInd++;
-                        filename = Path.Combine(_BDSettings.OutputDirectory, tmpFilenameWOE + " (" + idInd + ").iso");
+                        while (File.Exists(Path.Combine(_BDSettings.OutputDirectory, fileNameWithoutExtension + " (" + idInd + ").iso"))) idInd++;
+                        filename = Path.Combine(_BDSettings.OutputDirectory, fileNameWithoutExtension + " (" + idInd + ").iso");
                     }
                     break;
                 case BurnActionEnum.SaveFolder:
                     break;
             }
 
-            Burner.Init(BpT, filename, fileOut);
+            Burner.Init(burnProjectType, filename, fileOut);
 
             // On failure everything set up so far is released through Dispose.
             if (!PrepareConverterToConvert(Track.Tracks.Count))
