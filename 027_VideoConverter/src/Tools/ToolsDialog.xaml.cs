@@ -35,8 +35,8 @@ namespace VideoConverter.Tools
                 // Random.Next's upper bound is exclusive, so the index always falls within the
                 // list; an empty list makes Next return 0 and the indexer throws, which the catch
                 // below swallows.
-                int ranomTweet = random.Next(0, Common.SocialButtons.VideoConverterTwits.Count);
-                System.Diagnostics.Process.Start(Common.SocialButtons.VideoConverterTwits[ranomTweet]);
+                int tweetIndex = random.Next(0, Common.SocialButtons.VideoConverterTwits.Count);
+                System.Diagnostics.Process.Start(Common.SocialButtons.VideoConverterTwits[tweetIndex]);
             }
             catch (Exception) {}
         }
