@@ -468,8 +468,7 @@ namespace VideoConverter.Models.Converter
 
             foreach (var track in Tracks)
             {
-                var cur = (Track)track;
-                CreateYoutubeSource(cur);
+                CreateYoutubeSource(track);
             }
 
             for (int i = 0; i < SourceQueue.Count; i++)
