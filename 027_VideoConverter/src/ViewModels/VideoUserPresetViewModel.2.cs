@@ -551,10 +551,10 @@ namespace VideoConverter.ViewModels
                 }
                 if (VideoCodecManager != null)
                 {
-                    var gr = VideoCodecManager.VideoCodecByCodecSTR(codecStr);
-                    if (gr != null)
+                    var codec = VideoCodecManager.VideoCodecByCodecSTR(codecStr);
+                    if (codec != null)
                     {
-                        frameRates = gr.FrameRates;
+                        frameRates = codec.FrameRates;
                     }
                 }
                 //Если количество FrameRate равно 1 и вышеописанные 2 условия верны, то пользователю выводим весь список FrameRate
@@ -597,10 +597,10 @@ namespace VideoConverter.ViewModels
 
             //конвертировать в прямой список и в обратном порядке добавить, для того , чтобы 
             //первым был original 
-            var v2 = _frameRate.Values.ToList();
-            for (var i = v2.Count - 1; i >= 0; i--)
+            var frameRateNames = _frameRate.Values.ToList();
+            for (var i = frameRateNames.Count - 1; i >= 0; i--)
             {
-                FrameRateCollection.Add(v2[i]);
+                FrameRateCollection.Add(frameRateNames[i]);
             }
 
             switch (_groupName)
@@ -649,35 +649,35 @@ namespace VideoConverter.ViewModels
         /// </summary>
         protected void SetCodecRestrictions(int videoCodecIndex)
         {            
-            string codecName = "";
+            string codecCuid = "";
 
             if (videoCodecIndex >= 0 && videoCodecIndex < VideoCodecCollection.Count)
             {
-                codecName = _videoCodec.Where(k => string.Compare(k.Value, VideoCodecCollection[videoCodecIndex], StringComparison.OrdinalIgnoreCase) == 0).Select(k => k.Key).FirstOrDefault();
+                codecCuid = _videoCodec.Where(k => string.Compare(k.Value, VideoCodecCollection[videoCodecIndex], StringComparison.OrdinalIgnoreCase) == 0).Select(k => k.Key).FirstOrDefault();
             }
 
 
             string codecSTR = string.Empty;
-            if (codecName != null)
+            if (codecCuid != null)
             {
-                if (CodecProfiles.Keys.Contains(codecName))
+                if (CodecProfiles.Keys.Contains(codecCuid))
                 {
                     //CUID -> CodecProfile GUID -> VideoCodec -> VideoPreset -> VideoCodecSTR
                     //CUID -> VideoCodecPreset -> CODEC_STR
-                    codecSTR = CodecProfiles[codecName].VideoCodecPreset(_options.UseCUDA).CodecSTR;
+                    codecSTR = CodecProfiles[codecCuid].VideoCodecPreset(_options.UseCUDA).CodecSTR;
                 }
                 if (VideoCodecManager != null)
                 {
-                    var gr = VideoCodecManager.VideoCodecByCodecSTR(codecSTR);
-                    if (gr != null)
+                    var codec = VideoCodecManager.VideoCodecByCodecSTR(codecSTR);
+                    if (codec != null)
                     {
-                        _minHeightVideo = gr.MinHeight;
-                        _minWidthVideo = gr.MinWidth;
-                        _maxHeightVideo = gr.MaxHeight;
-                        _maxWidthVideo = gr.MaxWidth;
+                        _minHeightVideo = codec.MinHeight;
+                        _minWidthVideo = codec.MinWidth;
+                        _maxHeightVideo = codec.MaxHeight;
+                        _maxWidthVideo = codec.MaxWidth;
                         // The codec's MaxBitrate is divided by 1000 so it matches VideoBitrate in
                         // kbps. Example: 8,000,000 becomes 8000.
-                        _maxBitrateVideo = gr.MaxBitrate / 1000;
+                        _maxBitrateVideo = codec.MaxBitrate / 1000;
                     }
                 }
             }
@@ -929,10 +929,10 @@ namespace VideoConverter.ViewModels
                     {
                         if (_videoCodec.ContainsKey(preset.Video.CodecProfile))
                         {
-                            string s1 = _videoCodec[preset.Video.CodecProfile];
-                            if (VideoCodecCollection.Contains(s1))
+                            string codecName = _videoCodec[preset.Video.CodecProfile];
+                            if (VideoCodecCollection.Contains(codecName))
                             {
-                                VideoCodecIndex = VideoCodecCollection.IndexOf(s1);
+                                VideoCodecIndex = VideoCodecCollection.IndexOf(codecName);
                             }
                             else
                             {
@@ -978,10 +978,10 @@ namespace VideoConverter.ViewModels
                     FrameRateStruct key = preset.Video.FrameRate.Value;
                     if (_frameRate.ContainsKey(key))
                     {
-                        string s1 = _frameRate[key];
-                        if (FrameRateCollection.Contains(s1))
+                        string frameRateName = _frameRate[key];
+                        if (FrameRateCollection.Contains(frameRateName))
                         {
-                            FrameRateIndex = FrameRateCollection.IndexOf(s1);
+                            FrameRateIndex = FrameRateCollection.IndexOf(frameRateName);
                         }
                         else
                         {
