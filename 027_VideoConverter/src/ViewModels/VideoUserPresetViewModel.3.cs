@@ -258,8 +258,8 @@ namespace VideoConverter.ViewModels
             {
                 var videoCodec = _videoCodec.Where(k => String.Compare(k.Value, this.VideoCodecCollection[this.VideoCodecIndex], StringComparison.OrdinalIgnoreCase) == 0)
                                         .Select(k => k.Key).FirstOrDefault();
-                string str = Presets.CodecProfiles[videoCodec].VideoCodecPreset(this._options.UseCUDA).CodecSTR;
-                if (str == "h263")
+                string codecStr = Presets.CodecProfiles[videoCodec].VideoCodecPreset(this._options.UseCUDA).CodecSTR;
+                if (codecStr == "h263")
                 {
                     this.SizeVideoEnabled = false;
                     this.OnPropertyChanged(this.SizeVideoEnabledString);
@@ -515,21 +515,21 @@ namespace VideoConverter.ViewModels
                     .FirstOrDefault();
             }
 
-            string str = String.Empty;
+            string codecStr = String.Empty;
             List<FrameRateStruct> list = new List<FrameRateStruct>();
             if (videoCodec != null)
             {
                 if (Presets.CodecProfiles.Keys.Contains(videoCodec))
                 {
-                    str = Presets.CodecProfiles[videoCodec].VideoCodecPreset(this._options.UseCUDA).CodecSTR;
+                    codecStr = Presets.CodecProfiles[videoCodec].VideoCodecPreset(this._options.UseCUDA).CodecSTR;
                 }
 
                 // ReSharper disable once RedundantCheckBeforeAssignment
                 if (Presets.VideoCodecManager != null)
                 {
-                    VideoCodec videoCodecTemp = Presets.VideoCodecManager.VideoCodecByCodecSTR(str);
-                    if (videoCodecTemp != null)
-                        list = videoCodecTemp.FrameRates;
+                    VideoCodec codec = Presets.VideoCodecManager.VideoCodecByCodecSTR(codecStr);
+                    if (codec != null)
+                        list = codec.FrameRates;
                 }
                 // A single all-zero entry, or no list at all, means the codec defines no rates, so
                 // the manager's general list is used instead.
@@ -610,33 +610,33 @@ namespace VideoConverter.ViewModels
         /// </summary>
         protected void SetCodecRestrictions(int videoCodecIndex)
         {
-            string videoCodecs = "";
+            string videoCodec = "";
             if (0 <= videoCodecIndex && videoCodecIndex < this.VideoCodecCollection.Count)
             {
-                videoCodecs = this._videoCodec.Where(k =>
+                videoCodec = this._videoCodec.Where(k =>
                         String.Compare(k.Value, this.VideoCodecCollection[videoCodecIndex], StringComparison.OrdinalIgnoreCase) == 0)
                     .Select(k => k.Key)
                     .FirstOrDefault();
             }
-            string str = string.Empty;
-            if (videoCodecs != null)
+            string codecStr = string.Empty;
+            if (videoCodec != null)
             {
-                if (Presets.CodecProfiles.Keys.Contains(videoCodecs))
+                if (Presets.CodecProfiles.Keys.Contains(videoCodec))
                 {
-                    str = Presets.CodecProfiles[videoCodecs].VideoCodecPreset(this._options.UseCUDA).CodecSTR;
+                    codecStr = Presets.CodecProfiles[videoCodec].VideoCodecPreset(this._options.UseCUDA).CodecSTR;
                 }
 
                 // ReSharper disable once RedundantCheckBeforeAssignment
                 if (Presets.VideoCodecManager != null)
                 {
-                    VideoCodec videoCodecTemp = Presets.VideoCodecManager.VideoCodecByCodecSTR(str);
-                    if (videoCodecTemp != null)
+                    VideoCodec codec = Presets.VideoCodecManager.VideoCodecByCodecSTR(codecStr);
+                    if (codec != null)
                     {
-                        this.MinHeightVideo = videoCodecTemp.MinHeight;
-                        this.MinWidthVideo = videoCodecTemp.MinWidth;
-                        this.MaxHeightVideo = videoCodecTemp.MaxHeight;
-                        this.MaxWidthVideo = videoCodecTemp.MaxWidth;
-                        this.MaxBitrateVideo = videoCodecTemp.MaxBitrate / 1000;
+                        this.MinHeightVideo = codec.MinHeight;
+                        this.MinWidthVideo = codec.MinWidth;
+                        this.MaxHeightVideo = codec.MaxHeight;
+                        this.MaxWidthVideo = codec.MaxWidth;
+                        this.MaxBitrateVideo = codec.MaxBitrate / 1000;
                     }
                 }
             }
@@ -663,9 +663,9 @@ namespace VideoConverter.ViewModels
             {
                 return;
             }
-            var videoCodecTemp = this._videoCodec.Where(k => String.Compare(k.Value, this.VideoCodecCollection[this.VideoCodecIndex], StringComparison.OrdinalIgnoreCase) == 0)
+            var videoCodec = this._videoCodec.Where(k => String.Compare(k.Value, this.VideoCodecCollection[this.VideoCodecIndex], StringComparison.OrdinalIgnoreCase) == 0)
                                     .Select(k => k.Key).FirstOrDefault();
-            string str = Presets.CodecProfiles[videoCodecTemp].VideoCodecPreset(this._options.UseCUDA).CodecSTR;
+            string codecStr = Presets.CodecProfiles[videoCodec].VideoCodecPreset(this._options.UseCUDA).CodecSTR;
             // The current size is captured before the list is cleared and is then matched again
             // against the new list, so a size both lists share stays selected.
             var widthHeight = this._frameSize.Where(k => String.Compare(k.Value, this.FrameSizeCollection[this.FrameSizeIndex], StringComparison.OrdinalIgnoreCase) == 0)
@@ -676,7 +676,7 @@ namespace VideoConverter.ViewModels
             this.FrameSizeCollection.Clear();
             // h263 allows only these fixed sizes, so this list has no Original, Custom or up-to
             // entry.
-            if (this._groupName == "3GP" && str == "h263")
+            if (this._groupName == "3GP" && codecStr == "h263")
             {
                 this._frameSize.Add(new List<int> { 1408, 1152 }, "1408 x 1152");
                 this._frameSize.Add(new List<int> { 704, 576 }, "704 x 576");
