@@ -185,8 +185,7 @@ namespace VideoConverter.ViewModels.ProgressTestLineViewModels
 
         void OpenMediaFile()
 	    {
-            var extention2 = FileName;
-            var pathToPlayer = ExecutableFinder.FindExecutable(extention2);
+            var pathToPlayer = ExecutableFinder.FindExecutable(FileName);
 
             // When the associated executable's path contains either name, the Open With dialog is
             // shown instead of launching.
