@@ -502,11 +502,11 @@ namespace VideoConverter.ViewModels
                 return;
             }
 
-            string tmpStr = _settings.DiscName;
+            string discName = _settings.DiscName;
 
-            if (ConverterBase.ContainsUnwantedSymbols(ref tmpStr))
+            if (ConverterBase.ContainsUnwantedSymbols(ref discName))
             {
-                DiscName = tmpStr;
+                DiscName = discName;
             }
 
             _settings.UpdateDiscFormats();
@@ -759,12 +759,12 @@ namespace VideoConverter.ViewModels
                 {
                     do
                     {
-                        string tmp = _settings.DiscName;
+                        string discName = _settings.DiscName;
                         // An empty name still gets measured; the loop ends only once its width is
                         // under the limit.
-                        if (tmp != string.Empty)
+                        if (discName != string.Empty)
                         {
-                            _settings.DiscName = tmp.Substring(0, tmp.Length - 1);
+                            _settings.DiscName = discName.Substring(0, discName.Length - 1);
                         }
                         formattedText = new System.Windows.Media.FormattedText(
                                             _settings.DiscName,
