@@ -95,7 +95,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             SettingsBase.RewriteExistenedFile = false;
             
             // Saved so the directory can be restored if it is left empty after the window closes.
-            var tempDir = FormatSettings.OutputDirectory;
+            var oldOutputDirectory = FormatSettings.OutputDirectory;
 
 
             // A single track is named after its title and a joined job after the join title; batch
@@ -125,7 +125,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             // An empty directory after the window closes is put back to the value saved on entry.
             if (FormatSettings.OutputDirectory == "")
             {
-                FormatSettings.OutputDirectory = tempDir;
+                FormatSettings.OutputDirectory = oldOutputDirectory;
             }
 
             // Any estimate still running is stopped once the window has closed.

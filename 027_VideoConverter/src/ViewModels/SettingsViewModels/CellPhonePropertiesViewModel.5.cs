@@ -109,7 +109,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             
             // The output directory is saved so it can be restored if it comes back empty after
             // navigation.
-            string temp = FormatSettings.OutputDirectory;
+            string oldOutputDirectory = FormatSettings.OutputDirectory;
             // One track uses its own title plus the preset extension. Joined tracks use the join
             // title. A batch leaves the name empty.
             if (Track.Tracks.Count <= 1)
@@ -134,7 +134,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             _navigator.NavigateTo(this);
             if (FormatSettings.OutputDirectory == "")
             {
-                FormatSettings.OutputDirectory = temp;
+                FormatSettings.OutputDirectory = oldOutputDirectory;
             }
             // The calculation runs only while the screen is shown, and is cancelled once
             // NavigateTo returns.

@@ -125,7 +125,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             InitCalculationOutputFormatProperties();
             SettingsBase.RewriteExistenedFile = false;
             // Kept so the folder can be restored if it is left empty when the screen closes.
-            string tmpOutputFolder = FormatSettings.OutputDirectory;
+            string oldOutputDirectory = FormatSettings.OutputDirectory;
             // Zero tracks also enters this branch and reads Tracks[0], so at least one track is
             // required. A track titled "clip" with extension "mp4" gives "clip.mp4". Unjoined
             // batches get an empty name.
@@ -156,7 +156,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             // before.
             if (FormatSettings.OutputDirectory == "")
             {
-                FormatSettings.OutputDirectory = tmpOutputFolder;
+                FormatSettings.OutputDirectory = oldOutputDirectory;
             }
             // Pairs with InitCalculationOutputFormatProperties at the start, ending the estimate
             // once navigation returns.
