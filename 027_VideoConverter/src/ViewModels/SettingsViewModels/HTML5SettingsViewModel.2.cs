@@ -241,7 +241,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             _outputPropertiesCalc.Init();
             SettingsBase.RewriteExistenedFile = false;
             // Remembered so it can be restored if the dialog leaves the directory empty.
-            string tempFolder = FormatSettings.OutputDirectory;
+            string oldOutputDirectory = FormatSettings.OutputDirectory;
             // This branch also runs when Count is 0, and Tracks[0] then throws, so at least one
             // track must exist.
             if (Track.Tracks.Count <= 1)
@@ -281,7 +281,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             }
             if (FormatSettings.OutputDirectory == "")
             {
-                FormatSettings.OutputDirectory = tempFolder;
+                FormatSettings.OutputDirectory = oldOutputDirectory;
             }
             CancelCalculationOutputFormatProperties();
 

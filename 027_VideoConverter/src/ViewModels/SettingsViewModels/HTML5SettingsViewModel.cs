@@ -262,7 +262,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
                 _analytics.HandleEvent(new RemoveBrandingOutputFormShownEvent(Format));
             _outputPropertiesCalc.Init();
             SettingsBase.RewriteExistenedFile = false;
-            var _prevOutputPath = FormatSettings.OutputDirectory;
+            var oldOutputDirectory = FormatSettings.OutputDirectory;
             // With at most one track, the name comes from the first track, so Tracks must hold at
             // least one item here. Several tracks get a name only when joined. Otherwise the name
             // is left empty so each track keeps its own name.
@@ -291,7 +291,7 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             // An output directory cleared while the dialog was open is put back to its value from
             // before opening.
             if ((FormatSettings.OutputDirectory) == "")
-                FormatSettings.OutputDirectory = _prevOutputPath;
+                FormatSettings.OutputDirectory = oldOutputDirectory;
             CancelCalculationOutputFormatProperties();
             foreach (var viewModel in OutputPathCollection)
                 viewModel.OnlyDirectoryShow = false;
