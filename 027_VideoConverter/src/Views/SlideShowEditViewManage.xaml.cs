@@ -1176,7 +1176,7 @@ namespace VideoConverter.Views
 		public void CancelSliderValueBinding()
 		{
 			_logger.Debug("CancelSliderValueBinding");
-			slTime.Value = (double)slTime.Value;
+			slTime.Value = slTime.Value;
 		}
 
 		private void slTime_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
