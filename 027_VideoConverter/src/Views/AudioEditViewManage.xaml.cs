@@ -325,8 +325,7 @@ namespace VideoConverter.Views
             // Each side is capped on its own, so 2560×1440 becomes 1900×1080, and 2560×900 becomes
             // 1900×900. The aspect ratio isn't preserved when only one side is capped.
             _logger.Debug("New player size: " + Math.Min((int)widthPlayer, 1900) + " " + Math.Min((int)heightPlayer, 1080));
-            bool ret = context.SetSize(Math.Min((int)widthPlayer, 1900), Math.Min((int)heightPlayer, 1080));
-            return ret;
+            return context.SetSize(Math.Min((int)widthPlayer, 1900), Math.Min((int)heightPlayer, 1080));
         }
 
         #endregion
