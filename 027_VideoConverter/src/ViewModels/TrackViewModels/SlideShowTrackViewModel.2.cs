@@ -198,7 +198,7 @@ namespace VideoConverter.ViewModels.TrackViewModels {
 						// 240 and a codec format for track 0 of kind 32; any failure shows the
 						// same opening error.
 						if (mediaSource.GetTrackCount(240)>0) {
-							if (mediaSource.GetTrackCodecFormat(32, 0) != null) {
+							if (mediaSource.GetTrackCodecFormat((int)MediaSourceTrackTypes.MEDIATRACKAUDIO, 0) != null) {
 								_insertionNewAudio = true;
 								st.AudioFileNameCollection.Insert(0, fileName);
 								// The new entry goes just before the existing soundtracks,
@@ -251,7 +251,7 @@ namespace VideoConverter.ViewModels.TrackViewModels {
 			
 			// Applies the orientation of media source 0, turning the stored pixels so the
 			// thumbnail appears upright.
-			switch (((FormatCodecVideo)((SlideShowTrack)_track).MediaSources[0].GetTrackCodecFormat(16, 0)).Orientation) {
+			switch (((FormatCodecVideo)((SlideShowTrack)_track).MediaSources[0].GetTrackCodecFormat((int)MediaSourceTrackTypes.MEDIATRACKVIDEO, 0)).Orientation) {
 				case PhotoOrientation.Undefined:
 					break;
 				case PhotoOrientation.TopLeft:
