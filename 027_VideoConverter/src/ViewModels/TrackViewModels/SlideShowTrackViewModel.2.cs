@@ -240,14 +240,14 @@ namespace VideoConverter.ViewModels.TrackViewModels {
 		/// </summary>
 		public void UpdateImageAsync() {
 			if (((SlideShowTrack)_track).ImageFileNameList.Count == 0) return;
-			Bitmap b = BitmapCreator.FromFile(((SlideShowTrack)_track).ImageFileNameList.First());
+			Bitmap bitmap = BitmapCreator.FromFile(((SlideShowTrack)_track).ImageFileNameList.First());
 		
 			int width, height;
-			ThumbnailMaker.ThumbnailSize(b.Width, b.Height, out width, out height);
+			ThumbnailMaker.ThumbnailSize(bitmap.Width, bitmap.Height, out width, out height);
 
 			Image.GetThumbnailImageAbort callback = ThumbnailCallback;
-			_image = (Bitmap)b.GetThumbnailImage(width, height, callback, IntPtr.Zero);
-			b.Dispose();
+			_image = (Bitmap)bitmap.GetThumbnailImage(width, height, callback, IntPtr.Zero);
+			bitmap.Dispose();
 			
 			// Applies the orientation of media source 0, turning the stored pixels so the
 			// thumbnail appears upright.
