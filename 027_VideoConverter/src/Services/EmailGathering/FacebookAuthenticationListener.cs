@@ -59,10 +59,10 @@ namespace VideoConverter.Services.EmailGathering
         {
             // Port 0 lets the OS pick a free port; it is released again before HttpListener binds,
             // so another process could take it in between.
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint) l.LocalEndpoint).Port;
-            l.Stop();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
             return port;
         }
 
@@ -86,9 +86,9 @@ namespace VideoConverter.Services.EmailGathering
                     if (context.Request.HttpMethod.ToUpper() != "POST")
                         continue;
 
-                    using (var r = new StreamReader(context.Request.InputStream))
+                    using (var reader = new StreamReader(context.Request.InputStream))
                     {
-                        return r.ReadToEnd();
+                        return reader.ReadToEnd();
                     }
                 }
             }
