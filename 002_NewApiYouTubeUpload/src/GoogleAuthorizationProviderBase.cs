@@ -98,7 +98,7 @@ namespace NewApiYouTubeUpload
         }
 
         /// <summary>
-        /// Sends a 32-byte ASCII payload with a 120 ms timeout. Returns false on any non-success
+        /// Sends a 32-byte ASCII payload with a 5 s timeout. Returns false on any non-success
         /// reply or PingException; other exceptions propagate.
         /// </summary>
         private static bool CheckNetworkReachability()
@@ -108,7 +108,7 @@ namespace NewApiYouTubeUpload
             options.DontFragment = true;
             string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
             byte[] buffer = Encoding.ASCII.GetBytes(data);
-            int timeout = 120;
+            int timeout = 5000;
             try
             {
                 PingReply reply = pingSender.Send("youtube.com", timeout, buffer, options);

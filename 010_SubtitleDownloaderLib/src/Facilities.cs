@@ -120,10 +120,10 @@ namespace SubtitleDownloaderLib
 
             try
             {
-                // Hours, minutes and seconds are not zero-padded: 3723045 ms gives 1:2:3,045, not
-                // 01:02:03,045. Days are not included, so durations of 24 hours or more wrap.
+                // Hours, minutes and seconds are zero-padded: 3723045 ms gives 01:02:03,045. Days
+                // are not included, so durations of 24 hours or more wrap.
                 TimeSpan time = TimeSpan.FromMilliseconds(milliSecs);
-                return string.Format("{0}:{1}:{2},{3}", time.Hours, time.Minutes,
+                return string.Format("{0:00}:{1:00}:{2:00},{3}", time.Hours, time.Minutes,
                     time.Seconds, Convert.ToString(time.Milliseconds).PadLeft(3, '0'));
             }
             catch

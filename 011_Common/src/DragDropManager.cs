@@ -487,12 +487,16 @@ namespace Common
 
                 //Get position in the listbox first.
                 ListBoxItem item = GetListBoxItem(_selectedIndex);
-                Point itemPosition = item.TranslatePoint(new Point(0, 0), ListBox);
+                // A container scrolled out of view is gone, and the ghost keeps its place.
+                if (item != null)
+                {
+                    Point itemPosition = item.TranslatePoint(new Point(0, 0), ListBox);
 
-                //Get the distance from the mouse location to the start of the item container
-                //  and add that to the item start position in the list box
-                double top = itemPosition.Y + ptCursor.Y - this._mouseDownPosition.Y;
-                this._dragAdorner.SetOffsets(left, top);
+                    //Get the distance from the mouse location to the start of the item container
+                    //  and add that to the item start position in the list box
+                    double top = itemPosition.Y + ptCursor.Y - this._mouseDownPosition.Y;
+                    this._dragAdorner.SetOffsets(left, top);
+                }
             }
 
             // The line gets the same placement as the ghost; ListBoxScroll repositions it on each
@@ -506,12 +510,15 @@ namespace Common
 
                 //Get position in the listbox first.
                 ListBoxItem item = GetListBoxItem(_selectedIndex);
-                Point itemPosition = item.TranslatePoint(new Point(0, 0), this.ListBox);
+                if (item != null)
+                {
+                    Point itemPosition = item.TranslatePoint(new Point(0, 0), this.ListBox);
 
-                //Get the distance from the mouse location to the start of the item container
-                //  and add that to the item start position in the list box
-                double top = itemPosition.Y + ptCursor.Y - this._mouseDownPosition.Y;
-                this._dragAdonerLine.SetOffsets(left, top);
+                    //Get the distance from the mouse location to the start of the item container
+                    //  and add that to the item start position in the list box
+                    double top = itemPosition.Y + ptCursor.Y - this._mouseDownPosition.Y;
+                    this._dragAdonerLine.SetOffsets(left, top);
+                }
             }
         }
 

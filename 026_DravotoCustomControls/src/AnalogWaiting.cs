@@ -162,20 +162,19 @@ namespace Dravoto.CustomControls
         public override void OnApplyTemplate()
         {
             // Detaching first stops a re-applied template from leaving a handler on the old close
-            // button or adding SourceInitialized twice.
+            // button or adding the Loaded handler twice.
             UnsubscribeToTemplatePartsEvents();
 
-            SourceInitialized -= AnalogWaiting_SourceInitialized;
+            Loaded -= AnalogWaiting_SourceInitialized;
             base.OnApplyTemplate();
 
-            // The storyboards resolved here are only started in SourceInitialized, once the window
-            // handle exists.
+            // The storyboards resolved here are only started once the window has loaded.
             InitializeWaitingAnimation();
             InitializeWindowAnimation();
 
             InitializeCloseButton();
             this.KeyUp += AnalogWaiting_KeyUp;
-            SourceInitialized += AnalogWaiting_SourceInitialized;
+            Loaded += AnalogWaiting_SourceInitialized;
             SubscribeToTemplatePartsEvents();
         }
 

@@ -239,13 +239,14 @@ namespace Dravoto.CustomControls
             // decorator part exists.
             InitializeAnimation();
 
-            SourceInitialized += BaseCustomWindow_SourceInitialized;
+            Loaded += BaseCustomWindow_SourceInitialized;
             SubscribeToTemplatePartsEvents();
         }
 
         void BaseCustomWindow_SourceInitialized(object sender, EventArgs e)
         {
-            // Starts once the window handle exists, and only if the decorator part was found.
+            // Starts once the window has loaded, after its template, and only if the decorator part
+            // was found.
             if (ShowAnimation != null && ShowAnimationType != AnimationType.None && Decorator != null)
             {
                 BeginStoryboard(ShowAnimation);

@@ -377,7 +377,7 @@ namespace Dravoto.CustomControls
         {
             // ------ UNsubscribe form events
             UnsubscribeFromTemplatePartsEvents();
-            SourceInitialized -= NonRectWindow_SourceInitialized;
+            Loaded -= NonRectWindow_SourceInitialized;
 
             base.OnApplyTemplate();
 
@@ -431,13 +431,13 @@ namespace Dravoto.CustomControls
             }
             
             // The requested state is stored and the window is forced to Normal here. The stored
-            // state is applied again in SourceInitialized, once a handle exists for the monitor
+            // state is applied again once the window has loaded, when a handle exists for the monitor
             // query and the system menu.
             _startWindowState = this.WindowState;
             this.WindowState = WindowState.Normal;
             // Unsubscribed above first, so applying the template again does not add a second
             // handler.
-            SourceInitialized += NonRectWindow_SourceInitialized;
+            Loaded += NonRectWindow_SourceInitialized;
 
             // ------ subscribe form events
             SubscribeToTemplatePartsEvents();
@@ -445,7 +445,7 @@ namespace Dravoto.CustomControls
 
         public void Restore()
         {
-            // Needs a window handle, so it is valid only after SourceInitialized has run.
+            // Needs a window handle, so it is valid only after the window has loaded.
             ShowWindowAsync(_helper.Handle, SW_RESTORE);
         }
 

@@ -268,7 +268,8 @@ namespace Dravoto.CustomControls
             // 116-pixel items gives index 3.
             var leftItemIndex = (int)Math.Abs(Math.Round(Canvas.GetLeft(MovingHost) / ItemWidth));
             var availibleWidth = ActualWidth - LeftScrollButton.ActualWidth - RightScrollButton.ActualWidth;
-            var totalItemsFitInControl = (int) Math.Floor(availibleWidth/ItemWidth);
+            // At least one item is on screen, even when the control is narrower than an item.
+            var totalItemsFitInControl = Math.Max(1, (int) Math.Floor(availibleWidth/ItemWidth));
 
             // When every item fits, the host is moved back so the first item sits at the left
             // edge.

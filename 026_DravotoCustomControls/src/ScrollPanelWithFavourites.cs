@@ -463,7 +463,8 @@ namespace Dravoto.CustomControls
             // Rounds to the nearest item: left -250 with width 116 gives 2.16, so item 2.
             var startIndex = (int)Math.Abs(Math.Round(Canvas.GetLeft(MovingHost) / ItemWidth));
             var width = ActualWidth - LeftScrollButton.ActualWidth - RightScrollButton.ActualWidth;
-            var itemsOnScreen = (int)Math.Floor(width / ItemWidth);
+            // At least one item is on screen, even when the control is narrower than an item.
+            var itemsOnScreen = Math.Max(1, (int)Math.Floor(width / ItemWidth));
 
             // When every item fits, the strip is moved back to its start and the first item
             // becomes index 0.

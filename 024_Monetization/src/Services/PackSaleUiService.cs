@@ -74,6 +74,10 @@ namespace Monetization.Services
             InitializeWaitingKeyViewModel();
             #endregion
 
+            #region Initialize SurveyAfterOffer ViewModel
+            InitializeSurveyAfterOfferViewModel(surveyHandler);
+            #endregion
+
             #region Initialize ContainerViewModel
             // The offer handler is subscribed before the visibility reset, so the handler still
             // sees the window as visible when it runs. Either way, the next Show call reopens the
@@ -155,8 +159,6 @@ namespace Monetization.Services
         public void ShowSurveyAfterOffer()
         {
             EnsureInitialized();
-            // SurveyAfterOfferViewModel is never assigned during initialization, so it holds
-            // whatever the container created itself.
             ContainerViewModel.SwitchTo(ContainerViewModel.SurveyAfterOfferViewModel);
             EnsureContainerViewVisible();
         }
@@ -383,6 +385,12 @@ namespace Monetization.Services
         private void InitializeWaitingKeyViewModel()
         {
             ContainerViewModel.WaitingKeyViewModel = _packViewModelsFactory.CreateWaitingKeyViewModel();
+        }
+
+        private void InitializeSurveyAfterOfferViewModel(ISurveyHandler surveyHandler)
+        {
+            ContainerViewModel.SurveyAfterOfferViewModel = _packViewModelsFactory.CreateSurveyAfterOfferViewModel();
+            ContainerViewModel.SurveyAfterOfferViewModel.OkSurveyClicked += surveyHandler.HandleOk;
         }
     }
 }

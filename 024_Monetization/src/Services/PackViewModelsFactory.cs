@@ -83,7 +83,6 @@ namespace Monetization.Services
 
         public ISurveyAfterOfferViewModel CreateSurveyAfterOfferViewModel()
         {
-            // Not called from the initialization path of PackSaleUiService.
             return new SurveyAfterOfferViewModel(_analytics, new SurveyAfterOfferTextProvider());
         }
     }

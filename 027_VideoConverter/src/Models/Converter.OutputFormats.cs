@@ -559,8 +559,8 @@ namespace VideoConverter.Models
         public static void CorrectWidthHeihgtToBitrate(int aspectX, int aspectY, double framerate, int bitrate, out int outputWidth, out int outputHeight)
         {
             
-            // Any aspect width of 7 or below, or a non-positive rate, returns the aspect numbers
-            // as the size itself.
+            // Any aspect width of 7 or below, or a non-positive rate, takes the aspect numbers as
+            // the size itself. Either way the size is then rounded to even numbers.
             if (framerate > 0 && aspectX > 7 && aspectY>0)
             {
                 // This inverts bitrate formula 0 to find the scale of the aspect ratio that fits
@@ -574,10 +574,8 @@ namespace VideoConverter.Models
                 outputWidth = aspectX;
                 outputHeight = aspectY;
             }
-            // The results of SetMultiple are not assigned back, so outputWidth and outputHeight
-            // leave unchanged.
-            SetMultiple(outputWidth, 2, 0, 0);
-            SetMultiple(outputHeight, 2, 0, 0);
+            outputWidth = SetMultiple(outputWidth, 2, 0, 0);
+            outputHeight = SetMultiple(outputHeight, 2, 0, 0);
             
         }
 

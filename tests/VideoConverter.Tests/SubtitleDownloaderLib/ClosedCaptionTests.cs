@@ -25,9 +25,9 @@ namespace VideoConverter.Tests.SubtitleDownloaderLib
             Assert.Equal(Errors.OK, new SubtitleDownloader().parseSubtitles(new List<SubtitleInfo> { info }, OutputFormatType.SRT));
 
             var lines = File.ReadAllLines(info.FilePath);
-            Assert.Equal("0:0:1,500 --> 0:0:3,750", lines[1]);
+            Assert.Equal("00:00:01,500 --> 00:00:03,750", lines[1]);
             Assert.Equal("Hello & welcome", lines[2]);
-            Assert.Equal("0:1:1,020 --> 0:1:1,520", lines[5]);
+            Assert.Equal("00:01:01,020 --> 00:01:01,520", lines[5]);
             Directory.Delete(dir, true);
         }
     }

@@ -146,8 +146,8 @@ namespace VideoConverter.ViewModels.SettingsViewModels
             {
                 switch (_settings.MenuType)
                 {
-                    case BDMenuType.DravotoClassic: { return 0; }
-                    case BDMenuType.DravotoMotion:  { return 1; }
+                    case BDMenuType.DravotoMotion:  { return 0; }
+                    case BDMenuType.DravotoClassic: { return 1; }
                     case BDMenuType.NoMenu:          { return 2; }
                 }
                 return 0;
@@ -158,10 +158,10 @@ namespace VideoConverter.ViewModels.SettingsViewModels
                 switch (value)
                 {                    
                     case 0:
-                        _settings.MenuType = BDMenuType.DravotoClassic;
+                        _settings.MenuType = BDMenuType.DravotoMotion;
                         break;
                     case 1:
-                        _settings.MenuType = BDMenuType.DravotoMotion;
+                        _settings.MenuType = BDMenuType.DravotoClassic;
                         break;
                     case 2:
                         _settings.MenuType = BDMenuType.NoMenu;
