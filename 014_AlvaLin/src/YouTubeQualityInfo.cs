@@ -47,8 +47,13 @@ namespace AlvaLin
         /// </summary>
         public override QualityInfo GetVideoAndAudioQuality(Func<int, long> audioSizeRecalculate)
         {
-            // With no audio entries this is null and the next line throws.
+            // With no audio entry of a positive bitrate this is null, and the quality is returned
+            // unchanged.
             QualityInfo audioInfo = GetBestAudioQuality();
+            if (audioInfo == null)
+            {
+                return this;
+            }
             m_audio = audioInfo.m_audio;
             long size = audioSizeRecalculate(audioInfo.m_audio.Bitrate);
             m_size +=  size * 1024;

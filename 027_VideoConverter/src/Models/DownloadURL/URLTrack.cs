@@ -138,9 +138,10 @@ namespace VideoConverter.Models.DownloadURL
 			if (vi is YouTubeQualityInfo ytqi)
 			{
 				// Only switches to the best audio stream when some audio entry has a nonzero codec
-				// ID; otherwise the audio attached to the chosen quality is kept.
+				// ID and one has a positive bitrate; otherwise the audio attached to the chosen
+				// quality is kept.
 				if (ytqi._audioInfos.Any(i => (i.m_audio.CodecID) != 0))
-					audio = ytqi.GetBestAudioQuality().m_audio;
+					audio = ytqi.GetBestAudioQuality()?.m_audio ?? audio;
 			}
 			if (audio != null)
 			{
