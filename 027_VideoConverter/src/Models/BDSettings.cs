@@ -85,34 +85,40 @@ namespace VideoConverter.Models
 
         void ReadFromRegistry()
         {
-            Regedit.Open(false);
+            lock (Regedit)
+            {
+                Regedit.Open(false);
 
-            try
-            {
-                // A stored number outside the enum still casts; the catch only handles a failed
-                // read, falling back to a one-page scroll menu.
-                MenuType = (BDWriter.BDMenuType)Regedit.GetValue(MenuTypeString, (int)BDWriter.BDMenuType.ScrollOnePage);
-            } catch (Exception)
-            {
-                MenuType = BDWriter.BDMenuType.ScrollOnePage;
+                try
+                {
+                    // A stored number outside the enum still casts; the catch only handles a failed
+                    // read, falling back to a one-page scroll menu.
+                    MenuType = (BDWriter.BDMenuType)Regedit.GetValue(MenuTypeString, (int)BDWriter.BDMenuType.ScrollOnePage);
+                } catch (Exception)
+                {
+                    MenuType = BDWriter.BDMenuType.ScrollOnePage;
+                }
+
+                CurrentDrive = Regedit.GetValue(DriveString, string.Empty);
+
+                Regedit.Close();
             }
-
-            CurrentDrive = Regedit.GetValue(DriveString, string.Empty);
-
-            Regedit.Close();
         }
 
         void WriteToRegistry()
         {
-            Regedit.Open(true);
-            // The drive is saved only after a drive list with entries has been filled, so a
-            // never-filled list keeps the earlier stored drive.
-            if (Drives != null && Drives.Count>0 )
+            lock (Regedit)
             {
-                Regedit.SetValue(DriveString, CurrentDrive);
+                Regedit.Open(true);
+                // The drive is saved only after a drive list with entries has been filled, so a
+                // never-filled list keeps the earlier stored drive.
+                if (Drives != null && Drives.Count>0 )
+                {
+                    Regedit.SetValue(DriveString, CurrentDrive);
+                }
+                Regedit.SetValue(MenuTypeString, (int)MenuType);
+                Regedit.Close();
             }
-            Regedit.SetValue(MenuTypeString, (int)MenuType);
-            Regedit.Close();
         }
 
         public static TimeSpan MenuDuration(BDWriter.BDMenuType menuType, int chaptersCount, TimeSpan chapterDur)

@@ -154,42 +154,48 @@ namespace VideoConverter.Models
         #region DVDLoop options
         void ReadFromRegistry()
         {
-            SettingsBase.Regedit.Open(false);
-            Loop = SettingsBase.Regedit.GetValue(DVDSettings.LoopString, false);
-            CurrentDrive = SettingsBase.Regedit.GetValue(DVDSettings.DriveString, string.Empty);
-            // Only menu indexes 0, 2, 3 and 4 are accepted. Any other stored value falls back to
-            // 3.
-            _menuIndex = SettingsBase.Regedit.GetValue(DVDSettings.MenuIndexString, 3);
-            // if no menu/autoplay
-            if (_menuIndex != 0 && _menuIndex != 2 && _menuIndex != 3 && _menuIndex != 4)
+            lock (SettingsBase.Regedit)
             {
-                _menuIndex = 3;
+                SettingsBase.Regedit.Open(false);
+                Loop = SettingsBase.Regedit.GetValue(DVDSettings.LoopString, false);
+                CurrentDrive = SettingsBase.Regedit.GetValue(DVDSettings.DriveString, string.Empty);
+                // Only menu indexes 0, 2, 3 and 4 are accepted. Any other stored value falls back to
+                // 3.
+                _menuIndex = SettingsBase.Regedit.GetValue(DVDSettings.MenuIndexString, 3);
+                // if no menu/autoplay
+                if (_menuIndex != 0 && _menuIndex != 2 && _menuIndex != 3 && _menuIndex != 4)
+                {
+                    _menuIndex = 3;
+                }
+                _audioIndex = SettingsBase.Regedit.GetValue(DVDSettings.AudioIndexString, 0);
+                MenuTemplateList = DVDMenuTemplate.LoadDVDMenuTemplates();
+                MenuTemplateIndex = SettingsBase.Regedit.GetValue(DVDSettings.MenuTemplateIndexString, 0);
+                // Clamps a stale template index that no longer fits the reloaded list. A negative
+                // stored value is not caught here.
+                if (MenuTemplateIndex >= MenuTemplateList.Count) MenuTemplateIndex = 0;
+                SettingsBase.Regedit.Close();
             }
-            _audioIndex = SettingsBase.Regedit.GetValue(DVDSettings.AudioIndexString, 0);
-            MenuTemplateList = DVDMenuTemplate.LoadDVDMenuTemplates();
-            MenuTemplateIndex = SettingsBase.Regedit.GetValue(DVDSettings.MenuTemplateIndexString, 0);
-            // Clamps a stale template index that no longer fits the reloaded list. A negative
-            // stored value is not caught here.
-            if (MenuTemplateIndex >= MenuTemplateList.Count) MenuTemplateIndex = 0;
-            SettingsBase.Regedit.Close();
         }
         void WriteToRegistry()
         {
-            SettingsBase.Regedit.Open(true);
-
-            SettingsBase.Regedit.SetValue(DVDSettings.MenuIndexString, MenuIndex);
-            SettingsBase.Regedit.SetValue(DVDSettings.LoopString, Loop);
-
-            // The drive is stored only after a drive list exists, so an empty scan does not
-            // overwrite the saved choice.
-            if (Drives != null && Drives.Count > 0)
+            lock (SettingsBase.Regedit)
             {
-                SettingsBase.Regedit.SetValue(DVDSettings.DriveString, this.CurrentDrive);
-            }
+                SettingsBase.Regedit.Open(true);
 
-            SettingsBase.Regedit.SetValue(DVDSettings.AudioIndexString, _audioIndex);
-            SettingsBase.Regedit.SetValue(DVDSettings.MenuTemplateIndexString, MenuTemplateIndex);
-            SettingsBase.Regedit.Close();
+                SettingsBase.Regedit.SetValue(DVDSettings.MenuIndexString, MenuIndex);
+                SettingsBase.Regedit.SetValue(DVDSettings.LoopString, Loop);
+
+                // The drive is stored only after a drive list exists, so an empty scan does not
+                // overwrite the saved choice.
+                if (Drives != null && Drives.Count > 0)
+                {
+                    SettingsBase.Regedit.SetValue(DVDSettings.DriveString, this.CurrentDrive);
+                }
+
+                SettingsBase.Regedit.SetValue(DVDSettings.AudioIndexString, _audioIndex);
+                SettingsBase.Regedit.SetValue(DVDSettings.MenuTemplateIndexString, MenuTemplateIndex);
+                SettingsBase.Regedit.Close();
+            }
         }
         #endregion
         #region Calc DVD formats for chosen tracks

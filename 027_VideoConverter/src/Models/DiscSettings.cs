@@ -90,28 +90,34 @@ namespace VideoConverter.Models
 
         void ReadFromRegistry()
         {
-            Regedit.Open(false);
-
-            // A value stored under "OutputDirectory" serves only as the default for the
-            // OutputDVDDirectory key read below.
-            var def=Regedit.GetValue("OutputDirectory", "");
-
-            if (string.IsNullOrEmpty(def))
+            lock (Regedit)
             {
-                // With no stored folder, the default falls back to a video folder path.
-                def = Common.Regedit.SpecialFolder_MyVideos(Common.Regedit.SpecialFolder_SampleVideo);
+                Regedit.Open(false);
+
+                // A value stored under "OutputDirectory" serves only as the default for the
+                // OutputDVDDirectory key read below.
+                var def=Regedit.GetValue("OutputDirectory", "");
+
+                if (string.IsNullOrEmpty(def))
+                {
+                    // With no stored folder, the default falls back to a video folder path.
+                    def = Common.Regedit.SpecialFolder_MyVideos(Common.Regedit.SpecialFolder_SampleVideo);
+                }
+
+                _outputDVDDirectory = Regedit.GetValue(OutputDVDDirectoryString, def);
+
+                Regedit.Close();
             }
-
-            _outputDVDDirectory = Regedit.GetValue(OutputDVDDirectoryString, def);
-
-            Regedit.Close();
         }
 
         void WriteToRegistry()
         {
-            Regedit.Open(true);
-            Regedit.SetValue(OutputDVDDirectoryString, _outputDVDDirectory);
-            Regedit.Close();
+            lock (Regedit)
+            {
+                Regedit.Open(true);
+                Regedit.SetValue(OutputDVDDirectoryString, _outputDVDDirectory);
+                Regedit.Close();
+            }
         }
 
         public virtual void UpdateDiscFormats()

@@ -148,20 +148,26 @@ namespace VideoConverter.Models
 
         private void ReadFromRegistry()
         {
-            Regedit.Open(false);
-            IsGroupChosen["HTML5"] = Regedit.GetValue(MP4IsCheckedString, true);
-            IsGroupChosen["WebM"] = Regedit.GetValue(WebMIsCheckedString, true);
-            IsGroupChosen["OGG"] = Regedit.GetValue(OGGIsCheckedString, true);
-            Regedit.Close();
+            lock (Regedit)
+            {
+                Regedit.Open(false);
+                IsGroupChosen["HTML5"] = Regedit.GetValue(MP4IsCheckedString, true);
+                IsGroupChosen["WebM"] = Regedit.GetValue(WebMIsCheckedString, true);
+                IsGroupChosen["OGG"] = Regedit.GetValue(OGGIsCheckedString, true);
+                Regedit.Close();
+            }
         }
 
         private void WriteToRegistry()
         {
-            Regedit.Open(true);
-            Regedit.SetValue(MP4IsCheckedString, IsGroupChosen["HTML5"]);
-            Regedit.SetValue(WebMIsCheckedString, IsGroupChosen["WebM"]);
-            Regedit.SetValue(OGGIsCheckedString, IsGroupChosen["OGG"]);
-            Regedit.Close();
+            lock (Regedit)
+            {
+                Regedit.Open(true);
+                Regedit.SetValue(MP4IsCheckedString, IsGroupChosen["HTML5"]);
+                Regedit.SetValue(WebMIsCheckedString, IsGroupChosen["WebM"]);
+                Regedit.SetValue(OGGIsCheckedString, IsGroupChosen["OGG"]);
+                Regedit.Close();
+            }
         }
 
         /// <summary>

@@ -80,25 +80,29 @@ namespace VideoConverter.Models {
 		#endregion Constructors
 
 		private void ReadFromRegistry() {
-			Regedit.Open(false);
+			lock (Regedit) {
+				Regedit.Open(false);
 
-			RememberLoginPassword = Regedit.GetValue(RememberLoginPasswordString, true);
-			// Assigns the field directly, so a stored index is kept even when it exceeds the
-			// current account count. CurrentYoutubeAccount then falls back to an empty Account.
-			_currentYoutubeAccountIndex = Regedit.GetValue(YoutubeLoginIndexString, 0);
-			ExportToiTunes = Regedit.GetValue(ExportToiTunesString, false);
+				RememberLoginPassword = Regedit.GetValue(RememberLoginPasswordString, true);
+				// Assigns the field directly, so a stored index is kept even when it exceeds the
+				// current account count. CurrentYoutubeAccount then falls back to an empty Account.
+				_currentYoutubeAccountIndex = Regedit.GetValue(YoutubeLoginIndexString, 0);
+				ExportToiTunes = Regedit.GetValue(ExportToiTunesString, false);
 
-			Regedit.Close();
+				Regedit.Close();
+			}
 		}
 
 		private void WriteToRegistry() {
-			Regedit.Open(true);
+			lock (Regedit) {
+				Regedit.Open(true);
 
-			Regedit.SetValue(RememberLoginPasswordString, RememberLoginPassword);
-			Regedit.SetValue(YoutubeLoginIndexString, _currentYoutubeAccountIndex);
-			Regedit.SetValue(ExportToiTunesString, ExportToiTunes);
+				Regedit.SetValue(RememberLoginPasswordString, RememberLoginPassword);
+				Regedit.SetValue(YoutubeLoginIndexString, _currentYoutubeAccountIndex);
+				Regedit.SetValue(ExportToiTunesString, ExportToiTunes);
 
-			Regedit.Close();
+				Regedit.Close();
+			}
 		}
 
 		/// <summary>

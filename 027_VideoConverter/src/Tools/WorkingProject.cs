@@ -391,9 +391,12 @@ namespace VideoConverter.Tools.WorkingProject
 
         private static void LoadFavouriteButton()
         {
-            _mainViewModel.Regedit.Open(false);
-            _mainViewModel.ReadFromRegistryFavouriteButton(_mainViewModel.Regedit);
-            _mainViewModel.Regedit.Close();
+            lock (_mainViewModel.Regedit)
+            {
+                _mainViewModel.Regedit.Open(false);
+                _mainViewModel.ReadFromRegistryFavouriteButton(_mainViewModel.Regedit);
+                _mainViewModel.Regedit.Close();
+            }
         }
         
         /// <summary>
@@ -401,40 +404,43 @@ namespace VideoConverter.Tools.WorkingProject
         /// </summary>
         public static void LoadOutputFolders(IRegedit regedit)
         {
-            regedit.Open(false);
-            // Five output folders come from the registry. The first three fall back to defaults
-            // when blank; the last two stay blank when unset.
-            var dirs = new string[5];
-            dirs[0] = regedit.GetValue("OutputDirectory", string.Empty);
-            dirs[1] = regedit.GetValue("OutputPath1", string.Empty);
-            dirs[2] = regedit.GetValue("OutputPath2", string.Empty);
-            dirs[3] = regedit.GetValue("OutputPath3", string.Empty);
-            dirs[4] = regedit.GetValue("OutputPath4", string.Empty);
-            if (string.IsNullOrEmpty(dirs[0]))
-                dirs[0] = ConstantPaths.DefaultOutputFolder0;
-            if (string.IsNullOrEmpty(dirs[1]))
-                dirs[1] = ConstantPaths.DefaultOutputFolder1;
-            if (string.IsNullOrEmpty(dirs[2]))
-                dirs[2] = ConstantPaths.DefaultOutputFolder2;
+            lock (regedit)
+            {
+                regedit.Open(false);
+                // Five output folders come from the registry. The first three fall back to defaults
+                // when blank; the last two stay blank when unset.
+                var dirs = new string[5];
+                dirs[0] = regedit.GetValue("OutputDirectory", string.Empty);
+                dirs[1] = regedit.GetValue("OutputPath1", string.Empty);
+                dirs[2] = regedit.GetValue("OutputPath2", string.Empty);
+                dirs[3] = regedit.GetValue("OutputPath3", string.Empty);
+                dirs[4] = regedit.GetValue("OutputPath4", string.Empty);
+                if (string.IsNullOrEmpty(dirs[0]))
+                    dirs[0] = ConstantPaths.DefaultOutputFolder0;
+                if (string.IsNullOrEmpty(dirs[1]))
+                    dirs[1] = ConstantPaths.DefaultOutputFolder1;
+                if (string.IsNullOrEmpty(dirs[2]))
+                    dirs[2] = ConstantPaths.DefaultOutputFolder2;
 
-            FormatSettings.OutputPathCollection.Clear();
+                FormatSettings.OutputPathCollection.Clear();
             
-            // Only folders that exist on disk are kept, so positions in the collection can shift.
-            // A stored index may then point at a different folder than when it was saved.
-            foreach (var dir in dirs)
-            {
-                if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir))
-                    FormatSettings.OutputPathCollection.Add(new Common.OutputPathViewModel(FormatSettings.OutputFileName, dir));
+                // Only folders that exist on disk are kept, so positions in the collection can shift.
+                // A stored index may then point at a different folder than when it was saved.
+                foreach (var dir in dirs)
+                {
+                    if (!string.IsNullOrEmpty(dir) && Directory.Exists(dir))
+                        FormatSettings.OutputPathCollection.Add(new Common.OutputPathViewModel(FormatSettings.OutputFileName, dir));
+                }
+                var index = regedit.GetValue("OutputPathIndex", 0);
+                // Stored indexes out of range fall back to 0. Example: index 3 with only two existing
+                // folders gives 0.
+                if (index > FormatSettings.OutputPathCollection.Count - 1 || index <= 0)
+                {
+                    index = 0;
+                }
+                regedit.Close();
+                FormatSettings.OutputPathCurrentIndex = index;
             }
-            var index = regedit.GetValue("OutputPathIndex", 0);
-            // Stored indexes out of range fall back to 0. Example: index 3 with only two existing
-            // folders gives 0.
-            if (index > FormatSettings.OutputPathCollection.Count - 1 || index <= 0)
-            {
-                index = 0;
-            }
-            regedit.Close();
-            FormatSettings.OutputPathCurrentIndex = index;
         }
 
         private static void LoadConvertParameters()
@@ -624,110 +630,116 @@ namespace VideoConverter.Tools.WorkingProject
 
         private static void SaveFavouriteButton()
         {
-            _mainViewModel.Regedit.Open(true);
-            _mainViewModel.WriteToRegistryFavouriteButton(_mainViewModel.Regedit);
-            _mainViewModel.Regedit.Close();
+            lock (_mainViewModel.Regedit)
+            {
+                _mainViewModel.Regedit.Open(true);
+                _mainViewModel.WriteToRegistryFavouriteButton(_mainViewModel.Regedit);
+                _mainViewModel.Regedit.Close();
+            }
         }
 
         private static void SaveConvertParameters()
         {
-            _mainViewModel.Regedit.Open(true);
-            // The group name is stored for every format, including Youtube, which saves nothing
-            // else.
-            _workingProjectList.LastConvertGroupName = SettingsBase.CurrentFormat;
-            switch (SettingsBase.CurrentFormat)
+            lock (_mainViewModel.Regedit)
             {
-                case "DVD":
-                    if (_mainViewModel.SettingsList.ContainsKey("DVD"))
-                    {
-                        _workingProjectList.DVDMenuTemplateIndex = (_mainViewModel.SettingsList["DVD"] as DVDSettings).MenuTemplateIndex;
-                        _workingProjectList.DiscTitle = (_mainViewModel.SettingsList["DVD"] as DiscSettings).DiscName;
-                        _mainViewModel.Regedit.SetValue("DVDMenuTemplateIndex", _workingProjectList.DVDMenuTemplateIndex);
-                    }
-                    break;
+                _mainViewModel.Regedit.Open(true);
+                // The group name is stored for every format, including Youtube, which saves nothing
+                // else.
+                _workingProjectList.LastConvertGroupName = SettingsBase.CurrentFormat;
+                switch (SettingsBase.CurrentFormat)
+                {
+                    case "DVD":
+                        if (_mainViewModel.SettingsList.ContainsKey("DVD"))
+                        {
+                            _workingProjectList.DVDMenuTemplateIndex = (_mainViewModel.SettingsList["DVD"] as DVDSettings).MenuTemplateIndex;
+                            _workingProjectList.DiscTitle = (_mainViewModel.SettingsList["DVD"] as DiscSettings).DiscName;
+                            _mainViewModel.Regedit.SetValue("DVDMenuTemplateIndex", _workingProjectList.DVDMenuTemplateIndex);
+                        }
+                        break;
                     
-                case "BD":
-                    if (_mainViewModel.SettingsList.ContainsKey("BD"))
-                    {
-                        _workingProjectList.BDMenuIndex = (int)((_mainViewModel.SettingsList["BD"] as BDSettings).MenuType);
-                        _workingProjectList.DiscTitle = (_mainViewModel.SettingsList["BD"] as DiscSettings).DiscName;
-                        _mainViewModel.Regedit.SetValue("BDMenuType", _workingProjectList.BDMenuIndex);
-                    }
-                    break;
+                    case "BD":
+                        if (_mainViewModel.SettingsList.ContainsKey("BD"))
+                        {
+                            _workingProjectList.BDMenuIndex = (int)((_mainViewModel.SettingsList["BD"] as BDSettings).MenuType);
+                            _workingProjectList.DiscTitle = (_mainViewModel.SettingsList["BD"] as DiscSettings).DiscName;
+                            _mainViewModel.Regedit.SetValue("BDMenuType", _workingProjectList.BDMenuIndex);
+                        }
+                        break;
 
-                // Apple and MP3 both take their preset from the "Apple" settings entry. The
-                // registry key is still named after the current format, for example
-                // "MP3PresetIndex".
-                case "Apple":
-                case "MP3":
-                    if (_mainViewModel.SettingsList != null && _mainViewModel.SettingsList.ContainsKey("Apple"))
-                    {
+                    // Apple and MP3 both take their preset from the "Apple" settings entry. The
+                    // registry key is still named after the current format, for example
+                    // "MP3PresetIndex".
+                    case "Apple":
+                    case "MP3":
+                        if (_mainViewModel.SettingsList != null && _mainViewModel.SettingsList.ContainsKey("Apple"))
+                        {
+                            _workingProjectList.ConvertFolder = FormatSettings.OutputDirectory;
+                            _workingProjectList.PresetIndex = (_mainViewModel.SettingsList["Apple"] as FormatMP4Settings).PresetIndex;
+                            _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", (_mainViewModel.SettingsList["Apple"] as FormatMP4Settings).PresetIndex);
+                            // Slot 0, when present, is written as
+                            // "OutputDirectory", and slots 1 onward as "OutputPath1", "OutputPath2"
+                            // and so on. These match the keys LoadConvertParameters reads back, up to
+                            // OutputPath4.
+                            if (FormatSettings.OutputPathCollection.Count > 0)
+                                _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
+
+                            for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
+                            {
+                                // Slots with a blank file path are not written, so the registry keeps
+                                // the value that key held before.
+                                if (!string.IsNullOrWhiteSpace(FormatSettings.OutputPathCollection[i].FilePath))
+                                    _mainViewModel.Regedit.SetValue("OutputPath" + i, FormatSettings.OutputPathCollection[i].Directory);
+                            }
+
+                            _mainViewModel.Regedit.SetValue("OutputPathIndex", FormatSettings.OutputPathCurrentIndex);
+                        }
+                        break;
+
+                    case "HTML5":
+                        if (_mainViewModel.SettingsList != null && _mainViewModel.SettingsList.ContainsKey("HTML5"))
+                        {
+                            _workingProjectList.ConvertFolder = FormatSettings.OutputDirectory;
+                            _workingProjectList.PresetIndex = (_mainViewModel.SettingsList["HTML5"] as HTML5Settings).PresetIndex;
+                            _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", (_mainViewModel.SettingsList["HTML5"] as HTML5Settings).PresetIndex);
+                            if (FormatSettings.OutputPathCollection.Count > 0)
+                                _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
+
+                            for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
+                            {
+                                if (!string.IsNullOrWhiteSpace(FormatSettings.OutputPathCollection[i].FilePath))
+                                    _mainViewModel.Regedit.SetValue("OutputPath" + i, FormatSettings.OutputPathCollection[i].Directory);
+                            }
+
+                            _mainViewModel.Regedit.SetValue("OutputPathIndex", FormatSettings.OutputPathCurrentIndex);
+                        }
+                        break;
+
+                    case "Youtube":
+                        break;
+
+                    default:
+                        // Unlike the other branches, the folder is recorded even when no settings are
+                        // loaded.
                         _workingProjectList.ConvertFolder = FormatSettings.OutputDirectory;
-                        _workingProjectList.PresetIndex = (_mainViewModel.SettingsList["Apple"] as FormatMP4Settings).PresetIndex;
-                        _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", (_mainViewModel.SettingsList["Apple"] as FormatMP4Settings).PresetIndex);
-                        // Slot 0, when present, is written as
-                        // "OutputDirectory", and slots 1 onward as "OutputPath1", "OutputPath2"
-                        // and so on. These match the keys LoadConvertParameters reads back, up to
-                        // OutputPath4.
-                        if (FormatSettings.OutputPathCollection.Count > 0)
-                            _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
-
-                        for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
+                        if (_mainViewModel.SettingsList != null && _mainViewModel.SettingsList.Keys.Count > 0)
                         {
-                            // Slots with a blank file path are not written, so the registry keeps
-                            // the value that key held before.
-                            if (!string.IsNullOrWhiteSpace(FormatSettings.OutputPathCollection[i].FilePath))
-                                _mainViewModel.Regedit.SetValue("OutputPath" + i, FormatSettings.OutputPathCollection[i].Directory);
+                            _workingProjectList.PresetIndex = FormatSettings.PresetIndexCurrentFormat;
+                            _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", FormatSettings.PresetIndexCurrentFormat);
+                            if (FormatSettings.OutputPathCollection.Count > 0)
+                                _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
+
+                            for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
+                            {
+                                if (!string.IsNullOrWhiteSpace(FormatSettings.OutputPathCollection[i].FilePath))
+                                    _mainViewModel.Regedit.SetValue("OutputPath" + i, FormatSettings.OutputPathCollection[i].Directory);
+                            }
+
+                            _mainViewModel.Regedit.SetValue("OutputPathIndex", FormatSettings.OutputPathCurrentIndex);
                         }
-
-                        _mainViewModel.Regedit.SetValue("OutputPathIndex", FormatSettings.OutputPathCurrentIndex);
-                    }
-                    break;
-
-                case "HTML5":
-                    if (_mainViewModel.SettingsList != null && _mainViewModel.SettingsList.ContainsKey("HTML5"))
-                    {
-                        _workingProjectList.ConvertFolder = FormatSettings.OutputDirectory;
-                        _workingProjectList.PresetIndex = (_mainViewModel.SettingsList["HTML5"] as HTML5Settings).PresetIndex;
-                        _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", (_mainViewModel.SettingsList["HTML5"] as HTML5Settings).PresetIndex);
-                        if (FormatSettings.OutputPathCollection.Count > 0)
-                            _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
-
-                        for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
-                        {
-                            if (!string.IsNullOrWhiteSpace(FormatSettings.OutputPathCollection[i].FilePath))
-                                _mainViewModel.Regedit.SetValue("OutputPath" + i, FormatSettings.OutputPathCollection[i].Directory);
-                        }
-
-                        _mainViewModel.Regedit.SetValue("OutputPathIndex", FormatSettings.OutputPathCurrentIndex);
-                    }
-                    break;
-
-                case "Youtube":
-                    break;
-
-                default:
-                    // Unlike the other branches, the folder is recorded even when no settings are
-                    // loaded.
-                    _workingProjectList.ConvertFolder = FormatSettings.OutputDirectory;
-                    if (_mainViewModel.SettingsList != null && _mainViewModel.SettingsList.Keys.Count > 0)
-                    {
-                        _workingProjectList.PresetIndex = FormatSettings.PresetIndexCurrentFormat;
-                        _mainViewModel.Regedit.SetValue(SettingsBase.CurrentFormat + "PresetIndex", FormatSettings.PresetIndexCurrentFormat);
-                        if (FormatSettings.OutputPathCollection.Count > 0)
-                            _mainViewModel.Regedit.SetValue("OutputDirectory", FormatSettings.OutputPathCollection[0].Directory);
-
-                        for (int i = 1; i < FormatSettings.OutputPathCollection.Count; i++)
-                        {
-                            if (!string.IsNullOrWhiteSpace(FormatSettings.OutputPathCollection[i].FilePath))
-                                _mainViewModel.Regedit.SetValue("OutputPath" + i, FormatSettings.OutputPathCollection[i].Directory);
-                        }
-
-                        _mainViewModel.Regedit.SetValue("OutputPathIndex", FormatSettings.OutputPathCurrentIndex);
-                    }
-                    break;
+                        break;
+                }
+                _mainViewModel.Regedit.Close();
             }
-            _mainViewModel.Regedit.Close();
         }
         
         private static void SaveTracks()

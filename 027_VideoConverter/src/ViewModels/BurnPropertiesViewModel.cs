@@ -209,9 +209,12 @@ namespace VideoConverter.ViewModels
 
         protected void WriteToRegistry()
         {
-            _regedit.Open(true);
-            _regedit.SetValue(DestinationTypeString, (int)_destinationType);
-            _regedit.Close();
+            lock (_regedit)
+            {
+                _regedit.Open(true);
+                _regedit.SetValue(DestinationTypeString, (int)_destinationType);
+                _regedit.Close();
+            }
         }
 
         #endregion

@@ -54,9 +54,12 @@ namespace VideoConverter.ViewModels
             _subtitlesPack = subtitlesPack;
             _superSpeedPack = superSpeedPack;
 
-            Regedit.Open(false);
-            ReadFromRegistryFavouriteButton(Regedit);
-            Regedit.Close();
+            lock (Regedit)
+            {
+                Regedit.Open(false);
+                ReadFromRegistryFavouriteButton(Regedit);
+                Regedit.Close();
+            }
             WorkingProject = new WorkingProject(this);
             WorkingProject.LoadOutputFolders(Regedit);
         }
@@ -216,9 +219,12 @@ namespace VideoConverter.ViewModels
             FavouriteFormats.Remove(format);
             if (isFavourite)
                 FavouriteFormats.Add(format);
-            Regedit.Open(true);
-            WriteToRegistryFavouriteButton(Regedit);
-            Regedit.Close();
+            lock (Regedit)
+            {
+                Regedit.Open(true);
+                WriteToRegistryFavouriteButton(Regedit);
+                Regedit.Close();
+            }
         }
 
         /// <summary>

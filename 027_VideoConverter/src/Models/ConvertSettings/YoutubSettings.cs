@@ -19,7 +19,7 @@ namespace VideoConverter.Models.ConvertSettings
 
         private static Logger _logger = LogManager.GetCurrentClassLogger();
 
-        private static readonly object RegistryLock = new object();
+        private static object RegistryLock => Regedit;
 
         public static readonly byte[] Key = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 

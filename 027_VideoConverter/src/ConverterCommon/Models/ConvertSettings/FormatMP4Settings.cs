@@ -27,16 +27,22 @@ namespace ConverterCommon.Models.ConvertSettings
 
         void ReadFromRegistry()
         {
-            Regedit.Open(false);
-            ExportToiTunes = Regedit.GetValue(ExportToiTunesString, false);
-            Regedit.Close();
+            lock (Regedit)
+            {
+                Regedit.Open(false);
+                ExportToiTunes = Regedit.GetValue(ExportToiTunesString, false);
+                Regedit.Close();
+            }
         }
 
         void WriteToRegistry()
         {
-            Regedit.Open(true);
-            Regedit.SetValue(ExportToiTunesString, ExportToiTunes);
-            Regedit.Close();
+            lock (Regedit)
+            {
+                Regedit.Open(true);
+                Regedit.SetValue(ExportToiTunesString, ExportToiTunes);
+                Regedit.Close();
+            }
         }
     }
 }
