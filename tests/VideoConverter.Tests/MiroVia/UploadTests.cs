@@ -183,6 +183,19 @@ namespace VideoConverter.Tests.MiroVia
             Assert.Equal(2, links.Distinct().Count());
         }
 
+        /// <summary>A join of two files too long together for one video: each is converted alone and uploaded.</summary>
+        [Fact]
+        public void AJoinTooLongForOneVideoConvertsAndUploadsEachFileAlone()
+        {
+            var window = UploadFromTheYoutubeEntry(true, mainViewModel =>
+            {
+                JoinSettings.Join = true;
+                Track.Tracks.ForEach(track => track.Duration = TimeSpan.FromHours(6));
+            }, "first", "second");
+
+            Assert.Equal(ProcessState.Uploaded, window.Manager.State);
+        }
+
         [Fact]
         public void AFileGoneBeforeTheUploadEndsItsRowInErrorAndTheWindowEnds()
         {

@@ -1007,7 +1007,7 @@ namespace VideoConverter.Models.Converter
 
                     for (int i = 0; i < SourceQueue.Count; i++)
                     {
-                        if ((SourceQueue[i] as YoutubeConvertSource).FirstIndexInJoin >= 0 && (SourceQueue[i] as YoutubeConvertSource).LastIndexInJoin >= 0)
+                        if (SourceQueue[i] is YoutubeConvertSource && (SourceQueue[i] as YoutubeConvertSource).FirstIndexInJoin >= 0 && (SourceQueue[i] as YoutubeConvertSource).LastIndexInJoin >= 0)
                         {
                             SourceQueue[i].MediaSourceJoin = CreateJoin(SourceQueue[i].VideoFormat, (SourceQueue[i] as YoutubeConvertSource).FirstIndexInJoin, (SourceQueue[i] as YoutubeConvertSource).LastIndexInJoin);
                         }
@@ -1068,14 +1068,14 @@ namespace VideoConverter.Models.Converter
                     RotatedCrop(SourceQueue[CurrentTrackIndex].Track as VideoTrack));
 
                 // A joined group is converted from its joined media source. Everything else is
-                // converted from the single opened source.
+                // converted from its own track's opened source.
                 if (JoinSettings.Join && TrackCount > 1 && SourceQueue[CurrentTrackIndex].MediaSourceJoin != null)
                 {
                     source = SourceQueue[CurrentTrackIndex].MediaSourceJoin as MediaSource;
                 }
                 else
                 {
-                    source = newTracks[0] as MediaSource;
+                    source = newTracks[JoinSettings.Join && TrackCount > 1 ? Tracks.IndexOf(SourceQueue[CurrentTrackIndex].Track) : 0] as MediaSource;
                 }
 
                 // The deletion interval carries the split cut-offs, so it must be set on the
