@@ -19,8 +19,6 @@ namespace VideoConverter.Models.ConvertSettings
 
         private static Logger _logger = LogManager.GetCurrentClassLogger();
 
-        private static object RegistryLock => Regedit;
-
         public static readonly byte[] Key = { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
         public bool YoutubeIsPrivate { get; set; }
@@ -57,7 +55,7 @@ namespace VideoConverter.Models.ConvertSettings
 
         void ReadFromRegistry()
         {
-            lock (RegistryLock)
+            lock (Regedit)
             {
                 Regedit.Open(false);
                 // When values are absent, remembering sign-in defaults to on, the account index to 0
@@ -73,7 +71,7 @@ namespace VideoConverter.Models.ConvertSettings
 
         void WriteToRegistry()
         {
-            lock (RegistryLock)
+            lock (Regedit)
             {
                 Regedit.Open(true);
                 Regedit.SetValue(RememberLoginPasswordString, RememberLoginPassword);
